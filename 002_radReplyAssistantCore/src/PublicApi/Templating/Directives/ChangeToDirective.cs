@@ -1,0 +1,60 @@
+using Microsoft.Office.Interop.Outlook;
+using NVelocity.Context;
+using NVelocity.Runtime;
+using NVelocity.Runtime.Directive;
+using NVelocity.Runtime.Parser.Node;
+using System.IO;
+using Recipient = global::Microsoft.Office.Interop.Outlook.Recipient;
+using Recipients = global::Microsoft.Office.Interop.Outlook.Recipients;
+using _MailItem = global::Microsoft.Office.Interop.Outlook._MailItem;
+
+namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
+{
+	public class ChangeToDirective : TemplateDirective
+	{
+		public override string Name
+		{
+			get
+			{
+				return "ChangeTo";
+			}
+		}
+
+		public override bool AcceptParams
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public override DirectiveType Type
+		{
+			get
+			{
+				return DirectiveType.LINE;
+			}
+		}
+
+		protected override void InitCore(IRuntimeServices rs, IInternalContextAdapter context, INode node)
+		{
+		}
+
+		protected override bool RenderCore(IInternalContextAdapter context, TextWriter writer, INode node)
+		{
+			// Returns false unless there is exactly one argument and a mail item.
+			if (node.ChildrenCount == 1)
+			{
+				object obj = node.GetChild(0).Value(context);
+				// Replaces the whole To line rather than appending; a null argument sets it to an
+				// empty string.
+				if (base.MailItem != null)
+				{
+					((_MailItem)base.MailItem).To = ((obj != null) ? obj.ToString() : "");
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+}

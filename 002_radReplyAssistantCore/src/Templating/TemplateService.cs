@@ -1,0 +1,343 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Commons.Collections;
+using Microsoft.Practices.Unity;
+using NVelocity.App;
+using NVelocity.Exception;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Logging;
+using rad.ReplyAssistant.Core.Tools;
+
+namespace rad.ReplyAssistant.Core.Templating
+{
+   public partial class TemplateService
+   {
+      private static readonly Logger mLog = LogHelper.GetCallingTypeLogger();
+      private bool mNVelocityInitialized;
+      private VelocityEngine mVelocityEngine;
+      private readonly Regex mParagraphLineFeedRegex = new Regex(@"(<\/p>([\r\n])+)");
+      private readonly Regex mTemplateFieldListRegex = new Regex(@"\[\$([^\]]+)\]");
+      /// <summary>
+      /// Matches $a.b where a does not start with mail, model, resp, reply or template and has no
+      /// underscore; $customer.Name matches, while $mailbox.X and $my_field.Name do not.
+      /// </summary>
+      private readonly Regex mMissingSubProperty = new Regex(@"\$(?!(?:mail|model|resp|reply|template))(?!\w*_)(\w+)\.(\w+)");
+      /// <summary>
+      /// Same as the detection pattern, but the second name must also be free of underscores, so
+      /// $customer.first_name is left untouched.
+      /// </summary>
+      private readonly Regex mMissingSubPropertyFix = new Regex(@"\$(?!(?:mail|model|resp|reply|template))(?!\w*_)(\w+)\.(?!\w+_)(\w+)", RegexOptions.Compiled);
+      [Dependency]
+      public ISettingsService SettingsService { get; set; }
+      /// <summary>
+      /// Replacement templatecode that might contain html-code
+      /// </summary>
+      public string DeHtmlTemplateCode(string template)
+      {
+         InitNVelocityIfNeeded();
+         // The lookbehind skips [$ field tokens; only $names directly followed by an encoded "<"
+         // are passed through DeHtmlEncode.
+         template = Regex.Replace(template, @"(?<!\[)\$[0-9a-zA-Z_\-\.]+(?=&lt;)", match => match.Value.DeHtmlEncode(), RegexOptions.IgnoreCase | RegexOptions.Compiled);
+         template = Regex.Replace(template, @"[0-9a-zA-Z_\-]+\.[0-9a-zA-Z_\-]+(?=&lt;)", match => match.Value.DeHtmlEncode(), RegexOptions.Compiled);
+         // Covers ${name and !{name; the closing brace is only looked ahead at, so it is not part
+         // of the match.
+         template = Regex.Replace(template, @"[\$\!][\{][0-9a-zA-Z_\-\.]+(?=[\}])", match => match.Value.DeHtmlEncode(), RegexOptions.Compiled);
+         return template;
+      }
+      public RenderedEmailTemplate RenderEmailTemplate(EmailTemplateVariant templateVariant,
+                                                       EmailTemplateModel model,
+                                                       TextFormat textFormat,
+                                                       CultureInfo culture)
+      {
+         InitNVelocityIfNeeded();
+         var result = new RenderedEmailTemplate();
+         result.InitVariant(model);
+         var priorCulture = Thread.CurrentThread.CurrentCulture;
+         var priorUICulture = Thread.CurrentThread.CurrentUICulture;
+         try
+         {
+            // Formatting during rendering follows the requested culture; the finally block
+            // restores both thread cultures even when the format check throws.
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = culture;
+            string textTemplate;
+            if (textFormat == TextFormat.Html)
+            {
+               textTemplate = templateVariant.HtmlTemplate;
+               textTemplate = DeHtmlTemplateCode(textTemplate);
+            }
+            else if (textFormat == TextFormat.PlainText)
+            {
+               textTemplate = templateVariant.TextTemplate;
+            }
+            else
+            {
+               throw new ArgumentOutOfRangeException("textFormat");
+            }
+            // Body, header and subject are joined only to detect fields across all three; the
+            // parts are still rendered separately below.
+            var code = textTemplate + Environment.NewLine +
+                       templateVariant.Header + Environment.NewLine +
+                       templateVariant.Subject;
+            code = FixMissingSubPropertyFieldNamesInTokens(code);
+            code = ReplaceTokensWithPropertyValue(code);
+            if (HasFields(code))
+            {
+               if (HasFieldList(code))
+               {
+                  // When the specification needs no content, HasFields is cleared here so the
+                  // rendering block below runs.
+                  var contentRequired = TryReadTemplateSpecification(code, model);
+                  if (!contentRequired)
+                  {
+                     result.HasFields = false;
+                  }
+               }
+            }
+            // While HasFields stays set, the three parts are left unrendered.
+            if (!result.HasFields)
+            {
+               var bodyResult = RenderTemplate(textTemplate, model);
+               result.RenderedTextTemplates = bodyResult.ParsedTemplate;
+               result.HasFields = bodyResult.HasFields;
+               result.RenderedErrors.AddRange(bodyResult.Errors);
+
+               // Only the body render may call TryReadTemplateSpecification; header and subject
+               // never do.
+               var headerResult = RenderTemplate(templateVariant.Header, model, showFielsDialog: false);
+               result.RenderedHeaderTemplates = headerResult.ParsedTemplate;
+               result.HasFields = headerResult.HasFields;
+               result.RenderedErrors.AddRange(headerResult.Errors);
+
+               var subjectResult = RenderTemplate(templateVariant.Subject, model, showFielsDialog: false);
+               result.RenderedSubjectTemplates = subjectResult.ParsedTemplate;
+               result.HasFields = subjectResult.HasFields;
+               result.RenderedErrors.AddRange(subjectResult.Errors);
+            }
+         }
+         finally
+         {
+            Thread.CurrentThread.CurrentCulture = priorCulture;
+            Thread.CurrentThread.CurrentUICulture = priorUICulture;
+         }
+
+         // Errors from all three parts are logged once, after the thread cultures are back.
+         if (result.RenderedErrors.Any() && mLog.IsWarnEnabled)
+         {
+            mLog.Warn("Errors in active Email-Template: {0}", templateVariant);
+            foreach (var error in result.RenderedErrors)
+            {
+               mLog.Warn(error);
+            }
+         }
+         return result;
+      }
+
+      #region Internal methods
+
+      public TemplateRenderResult RenderTemplate(string template, EmailTemplateModel model, bool showFielsDialog = true)
+      {
+         var result = new TemplateRenderResult(template);
+
+         // Null or empty input gives an empty string without touching the engine.
+         if (string.IsNullOrEmpty(template))
+         {
+            result.ParsedTemplate = string.Empty;
+         }
+         else
+         {
+            template = FixMissingSubPropertyFieldNamesInTokens(template);
+            // Text without either marker skips token replacement and NVelocity and is returned
+            // after the sub-property fix only.
+            if (HasFields(template))
+            {
+               template = ReplaceTokensWithPropertyValue(template);
+               if (showFielsDialog)
+               {
+                  if (HasFieldList(template))
+                  {
+                     var result2 = TryReadTemplateSpecification(template, model);
+                  }
+               }
+               var t = ProcessTemplate(template, model);
+               result.Errors.AddRange(t.ErrorMessages);
+               result.ParsedTemplate = t.ResultHtml;
+            }
+            else
+            {
+               result.ParsedTemplate = template;
+            }
+         }
+
+         return result;
+      }
+
+      #endregion
+
+      #region Private methods
+
+      /// <summary>
+      /// Initializes the nVelocity(velocity for .Net), if it didn't happen already.
+      /// </summary>
+      private void InitNVelocityIfNeeded()
+      {
+         // The flag is set only after Init succeeds, so a failed Init is retried on the next call.
+         if (mNVelocityInitialized)
+         {
+            return;
+         }
+
+         InitNVelocity();
+      }
+
+      /// <summary>
+      /// Replaces tokens(like [$template]) with their actual values.
+      /// </summary>
+      private string ReplaceTokensWithPropertyValue(string template)
+      {
+         // Group 1 is the whole match, so "</p>\r\n" becomes "[$_list.</p>\r\n]"; a run of several
+         // line breaks stays inside one token.
+         template = mParagraphLineFeedRegex.Replace(template, match => string.Format("[$_list.{0}]", match.Groups[1].Value));
+         template = template.Replace("[$nbsp]", "&nbsp;");
+         template = template.Replace("[$columnmarker]", "|");
+
+         return template;
+      }
+
+      /// <summary>
+      /// Creates a new context, that contains all of our objects, that we want to use in
+      /// the template.
+      /// </summary>
+      private NVelocity.Context.IContext CreateNewContext(EmailTemplateModel model)
+      {
+         var context = new TemplateContext();
+         context.Put(Constants.TemplateModelRepresentation, model.Model);
+         context.Put(Constants.TemplateResponseRepresentation, model.Response);
+         context.Put(Constants.TemplateReplyRepresentation, model.Reply);
+         context.Put(Constants.TemplateMailRepresentation, model.Mail);
+         context.Put(Constants.TemplateRepresentation, model.Template);
+
+         context.Put("date", model.CurrentDate);
+         context.Put("html", model.Html);
+         context.Put("esc", model.EscTool);
+         context.Put("institution", SettingsService.GetSettingValue<string>(Constants.SettingInstitution));
+         context.Put("department", SettingsService.GetSettingValue<string>(Constants.SettingDepartment));
+         context.Put("fullname", SettingsService.GetSettingValue<string>(Constants.SettingFullname));
+         context.Put("list", model.ValuesByList);
+         // ActiveContact must be non-null, or building the context throws.
+         context.Put("currentcontact", model.ActiveContact.Name);
+         context.Put("_outlook", model.Outlook);
+         context.Put("_response", model.Replies);
+
+         context.Put("_mail", model.Replies);
+
+         context.Put("_reply", new ReplySections(model));
+         // Additional properties are put last, after the fixed entries.
+         foreach (var pair in model.AdditionalProperties)
+         {
+            context.Put(pair.Key, pair.Value);
+         }
+
+         return context;
+      }
+
+      /// <summary>
+      /// Detects if template specification is required
+      /// by the available tokens
+      /// </summary>
+      private bool HasFieldList(string template)
+      {
+         // Either a [$...] list token or a bare sub-property token requires a specification.
+         return mTemplateFieldListRegex.IsMatch(template) || mMissingSubProperty.IsMatch(template);
+      }
+
+      /// <summary>
+      /// Detects if the template needs fields to be filled in
+      /// </summary>
+      private bool HasFields(string template)
+      {
+         return template.Contains(Constants.TemplateFieldListMarker) || template.Contains(Constants.TemplatePropertyMarker);
+      }
+
+      /// <summary>
+      /// Sets up all our required tools, that we use in the template.
+      /// </summary>
+      private void InitNVelocity()
+      {
+         mVelocityEngine = new VelocityEngine();
+         var runtimeProperties = new ExtendedProperties();
+         runtimeProperties.SetProperty("file.resource.loader.path", null);
+         var tempList = new ArrayList();
+         tempList.Add(Constants.TemplateModelRepresentation);
+         tempList.Add(Constants.TemplateResponseRepresentation);
+         tempList.Add(Constants.TemplateReplyRepresentation);
+         tempList.Add(Constants.TemplateMailRepresentation);
+         tempList.Add(Constants.TemplateRepresentation);
+         var tt = tempList;
+         runtimeProperties.SetProperty("velocimacro.library", tt);
+         mVelocityEngine.Init(runtimeProperties);
+         mNVelocityInitialized = true;
+      }
+
+      /// <summary>
+      /// Process the template. Some first minor fixes, that we need to
+      /// have. And then building the html-body; that contains the result of
+      /// the nvelocity based rendering.
+      /// </summary>
+      private TemplateParseResult ProcessTemplate(string template, EmailTemplateModel model)
+      {
+         var result = new TemplateParseResult();
+
+         try
+         {
+            using (var sw = new StringWriter())
+            {
+               var context = CreateNewContext(model);
+               // "template.vm" is only the log name NVelocity uses in its messages; no file is
+               // loaded.
+               var result2 = mVelocityEngine.Evaluate(context, sw, "template.vm", template);
+               result.ResultHtml = sw.ToString();
+            }
+         }
+         catch (ParseErrorException ex)
+         {
+            result.ErrorMessages.Add(ex.Message);
+            if (mLog.IsErrorEnabled)
+            {
+               mLog.Warn("Error parsing template: ", ex);
+            }
+         }
+
+         return result;
+      }
+
+      /// <summary>
+      /// Looks for situations where fieldnames are used as part of tokens or
+      /// are directly expressed as property of the context.
+      /// </summary>
+      private string FixMissingSubPropertyFieldNamesInTokens(string template)
+      {
+         template = mMissingSubPropertyFix.Replace(template, match =>
+         {
+            if (Constants.TemplateKeywords.Contains(match.Groups[1].Value))
+            {
+               // Known keywords are rewritten to the form b">value</ built from the captured
+               // names; unknown first names keep the original token.
+               return string.Format("{0}\">{1}</", match.Groups[2].Value, Constants.TemplateKeywords[match.Groups[1].Value]);
+            }
+            return match.Value;
+         });
+         // This runs after the regex pass, so the I_hid keyword value is turned back into the
+         // literal I_hid even where the pass above just produced it.
+         template = template.Replace(Constants.TemplateKeywords["I_hid"], "I_hid");
+         return template;
+      }
+
+      #endregion
+   }
+}

@@ -1,0 +1,100 @@
+using NLog;
+using rad.ReplyAssistant.Core.Email.Template;
+using rad.ReplyAssistant.Core.Email.Template.Configuration;
+using rad.ReplyAssistant.Core.Email.Template.Filters;
+using rad.ReplyAssistant.Core.Email.Template.Repositories;
+using rad.ReplyAssistant.Core.Enums;
+using rad.ReplyAssistant.Core.Logging;
+using rad.ReplyAssistant.Core.Managers;
+using rad.ReplyAssistant.Model;
+using rad.ReplyAssistant.Model.Repositories;
+using rad.ReplyAssistant.Model.Util;
+using rad.ReplyAssistant.Repositories;
+using Microsoft.Practices.Unity;
+using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Email.Detection;
+using rad.ReplyAssistant.Core.Email.Detection.DetectionRules;
+using rad.ReplyAssistant.Core.Email.Signature;
+using rad.ReplyAssistant.Core.Email.Signature.Outlook;
+
+namespace rad.ReplyAssistant.Core.Tools
+{
+    /// <summary>
+    /// Process-wide holder of one Unity container; every caller of Current shares the same
+    /// registrations.
+    /// </summary>
+    public class DependencyManager
+    {
+        /// <summary>
+        /// Volatile so that the unlocked null check in Current never sees a partly constructed
+        /// instance.
+        /// </summary>
+        static volatile DependencyManager instance;
+        static readonly object lck = new object();
+        public static DependencyManager Current
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    lock (lck)
+                    {
+                        // Checked again under the lock because another thread may have created the
+                        // instance between the first check and taking the lock.
+                        if (instance == null)
+                        {
+                            instance = new DependencyManager();
+                        }
+                    }
+                }
+                return instance;
+            }
+        }
+        UnityContainer container;
+        private DependencyManager()
+        {
+            Reset();
+        }
+
+        /// <summary>
+        /// Swaps in an empty container, so earlier registrations and the singletons held by the old
+        /// container can no longer be reached through this class.
+        /// </summary>
+        public void Reset()
+        {
+            container = new UnityContainer();
+        }
+
+        public void BuildUp<T>(T instance)
+        {
+            instance = container.BuildUp<T>(instance);
+        }
+        public void RegisterInstance<T>(T instance)
+        {
+            container.RegisterInstance<T>(instance);
+        }
+        public void RegisterType<T>(
+            LifetimeManager lifetimeManager,
+            params InjectionMember[] injectionMembers)
+        {
+            container.RegisterType<T>(lifetimeManager, injectionMembers);
+        }
+        public void RegisterType<TFrom, TTo>(
+           LifetimeManager lifetimeManager,
+           params InjectionMember[] injectionMembers
+           )
+        {
+            // A null name makes this the default mapping for TFrom; registering TFrom again
+            // replaces it.
+            var ret = container.RegisterType(typeof(TFrom), typeof(TTo), null, lifetimeManager, injectionMembers);
+        }
+        public T Resolve<T>()
+        {
+            return container.Resolve<T>();
+        }
+        public void Teardown(object o)
+        {
+            container.Teardown(o);
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Storyboard;
+using rad.ReplyAssistant.Core.UI.Model;
+using rad.ReplyAssistant.Core.Localization;
+using System.Linq;
+
+// ReSharper disable CheckNamespace
+namespace rad.ReplyAssistant.Core.UI.BulkSendMail
+// ReSharper restore CheckNamespace
+{
+	/// <summary>
+	/// Bulk send mail window model class.
+	/// </summary>
+	public partial class BulkSendMailWindowModel : ViewModel
+	{
+		/// <summary>
+		/// Loads the recipients.
+		/// </summary>
+		/// <param name="loadAction">The load action.</param>
+		/// <param name="loadAsync">if set to <c>true</c> [load async].</param>
+		public void LoadRecipients(Action loadAction, Boolean loadAsync)
+		{
+			Exception exception = null;
+			LocString busyText = null;
+			try
+			{
+				SetBusy(true);
+				BusyContent = Strings.SettingsWindow_LoadingSettings;
+				if (loadAsync)
+				{
+					ThreadPool.QueueUserWorkItem(o => PreventExceptionsEscapingThreads(() =>
+					{
+						try
+						{
+							loadAction();
+						}
+						catch (Exception exc)
+						{
+							ShowError(exc);
+						}
+						// Runs after both success and a shown error, so the busy notice always
+						// clears once loadAction returns or throws.
+						SetBusy(false);
+					}));
+					// The async path returns at once, before loading ends; the worker clears the
+					// busy state later, so callers must not assume the recipients are loaded.
+					return;
+				}
+				try
+				{
+					loadAction();
+				}
+				catch (Exception exc)
+				{
+					// Load errors are shown, not rethrown; only failures of the busy or error
+					// display reach the outer catch.
+					exception = exc;
+
+					ShowError(exc);
+				}
+				SetBusy(false);
+			}
+			catch (Exception exc)
+			{
+				SendExceptionReport("BulkSendMailWindowModel.LoadRecipients(Action loadAction)", exc, new SendExceptionReportParameter("loadAction", loadAction)
+					, new SendExceptionReportParameter("loadAsync", loadAsync)
+					, new SendExceptionReportParameter("busyText", busyText)
+					, new SendExceptionReportParameter("exception", exception));
+				throw;
+			}
+		}
+
+		/// <summary>
+		/// Updates the dup reason.
+		/// </summary>
+		/// <param name="recipients">The recipients.</param>
+		private void ProcessRecipients(IEnumerable<BulkSendMailRecipient> recipients)
+		{
+			try
+			{
+				// Invoke blocks until the whole loop has run on the dispatcher thread.
+				Dispatcher.Invoke(new Action(() =>
+				                              	{
+				                              		foreach (BulkSendMailRecipient recipOfLoop in recipients)
+				                              		{
+																								// Calls GetDBCSRecipient once per mapping and counts
+																								// those that resolve to this same entity.
+																								var existingRecips = recipOfLoop.Entity.ContactMappings.Where(c => DBHelper.GetDBCSRecipient(c.ContactID).Equals(recipOfLoop.Entity));
+																								UInt32 existingRecipsCount = Convert.ToUInt32(existingRecips.Count());
+																								// 0 matches gives None, 2 or more give
+																								// DuplicatesWithDifferentContactIDs, and exactly 1
+																								// is split by whether the contact is external.
+																								recipOfLoop.DupReason = (existingRecipsCount < 1)
+				                              		                                ? BulkSendMailRecipientDupReason.None
+				                              		                                : ((existingRecipsCount > 1)
+				                              		                                   	? BulkSendMailRecipientDupReason.DuplicatesWithDifferentContactIDs
+				                              		                                   	: ((recipOfLoop.Entity.ContactType == ExternalContact.ContactTypeExternal)
+				                              		                                   	   	? BulkSendMailRecipientDupReason.ExternalWithExistingInternalContactID
+				                              		                                   	   	: BulkSendMailRecipientDupReason.DuplicatesWithSameContactIDs));
+				                              		}
+				                              	}));
+			}
+			catch (Exception exc)
+			{
+				SendExceptionReport("BulkSendMailWindowModel.ProcessRecipients(IEnumerable<BulkSendMailRecipient> recipients)", exc, new SendExceptionReportParameter("recipients", recipients));
+				throw;
+			}
+		}
+	}
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Licensing;
+using rad.ReplyAssistant.Core.Localization;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.UI.Model;
+
+namespace rad.ReplyAssistant.Core.UI.BulkSendMail
+{
+    public partial class BulkSendMailWindowModel : ViewModel
+    {
+        /// <summary>
+        /// Builds one recipient per sheet row and hands only the rows that have an e-mail address
+        /// to ProcessRecipients. Columns are located by their localized header text, so a sheet
+        /// whose headers are in another UI language yields null indexes.
+        /// </summary>
+        private void ReadRecipients( FlexCel.XlsAdapter.XlsFile xls )
+        {
+            var lsCItoAdd = new List< BulkSendMailRecipient > ();
+
+            xls.ActiveSheet = ConstantTable.GetInt( 1888 );
+
+            // A null index means the header was not found. The matching field is then skipped for
+            // every row.
+            int? colFirstName = FindColumnIndex( xls, LRM.ColumnFirstNameHeader );
+            int? colLastName = FindColumnIndex( xls, LRM.ColumnLastNameHeader );
+            int? colEmail = FindColumnIndex( xls, LRM.ColumnEmailHeader );
+
+            int? colFormalGreetingBorA = FindColumnIndex( xls, LRM.ColumnFormalGreetingOverrideHeader );
+            int? colGenderBorA = FindColumnIndex( xls, LRM.ColumnGenderHeader );
+            int? colLanguageCode = FindColumnIndex( xls, LRM.ColumnLanguageCodeHeader );
+            int? colLanguageName = FindColumnIndex( xls, LRM.ColumnLanguageNameHeader );
+            int? colJobTitle = FindColumnIndex( xls, LRM.ColumnJobTitleBorA );
+            int? colDepartment = FindColumnIndex( xls, LRM.ColumnDepartmentBorA );
+            int? colCompanyName = FindColumnIndex( xls, LRM.ColumnCompanyNameBorA );
+            int? colBusinessPhone = FindColumnIndex( xls, LRM.ColumnBusinessPhoneBorA );
+            int? colMobilePhone = FindColumnIndex( xls, LRM.ColumnMobilePhoneBorA );
+            int? colWebPage = FindColumnIndex( xls, LRM.ColumnWebPageBorA );
+            int? colWorkAddressCity = FindColumnIndex( xls, LRM.ColumnWorkAddressCityBorA );
+            int? colWorkAddressCountry = FindColumnIndex( xls, LRM.ColumnWorkAddressCountryBorA );
+            int? colWorkAddressPOBox = FindColumnIndex( xls, LRM.ColumnWorkAddressPoBoxBorA );
+            int? colWorkAddressPostalCode = FindColumnIndex( xls, LRM.ColumnWorkAddressPostalCodeBorA );
+            int? colWorkAddressState = FindColumnIndex( xls, LRM.ColumnWorkAddressStateBorA );
+            int? colWorkAddressStreet = FindColumnIndex( xls, LRM.ColumnWorkAddressStreetBorA );
+            int? colHomeAddressCity = FindColumnIndex( xls, LRM.ColumnHomeAddressCityBorA );
+            int? colHomeAddressCountry = FindColumnIndex( xls, LRM.ColumnHomeAddressCountryBorA );
+            int? colHomeAddressPOBox = FindColumnIndex( xls, LRM.ColumnHomeAddressPoBoxBorA );
+            int? colHomeAddressPostalCode = FindColumnIndex( xls, LRM.ColumnHomeAddressPostalCodeBorA );
+            int? colHomeAddressState = FindColumnIndex( xls, LRM.ColumnHomeAddressStateBorA );
+            int? colHomeAddressStreet = FindColumnIndex( xls, LRM.ColumnHomeAddressStreetBorA );
+
+            int row = ConstantTable.GetInt( 1892 );
+            // The bound is inclusive and is read again on every pass.
+            while ( row <= xls.GetRowCount ( ConstantTable.GetInt( 1916 ) ) )
+            {
+                BulkSendMailRecipient cItoAdd = new BulkSendMailRecipient ();
+
+                if ( colFirstName != null )
+                    cItoAdd.FirstName = GetCellText ( xls, row, colFirstName.Value );
+
+                if ( colLastName != null )
+                    cItoAdd.LastName = GetCellText ( xls, row, colLastName.Value );
+
+                if ( colEmail != null )
+                    cItoAdd.EmailAddress = GetCellText ( xls, row, colEmail.Value );
+
+                if ( colFormalGreetingBorA != null )
+                    cItoAdd.FormalGreetingOverride = GetCellText ( xls, row, colFormalGreetingBorA.Value );
+
+                if ( colGenderBorA != null )
+                {
+                    string genderAsString = GetCellText ( xls, row, colGenderBorA.Value );
+
+                    if ( Not.NullOrEmpty ( genderAsString ) )
+                    {
+                        string male = LRM.GenderValueMaleHe;
+                        // The cell must equal the localized word exactly, ignoring case only. For
+                        // example, "HE" matches "he", but "he " does not.
+                        if ( genderAsString.Equals( male, StringComparison.OrdinalIgnoreCase ) )
+                            cItoAdd.Gender = Gender.Male;
+                        else
+                        {
+                            string female = LRM.GenderValueFemaleShe;
+                            if ( genderAsString.Equals( female, StringComparison.OrdinalIgnoreCase ) )
+                                cItoAdd.Gender = Gender.Female;
+                        }
+                    }
+                }
+
+                // Absent optional columns give an empty string. The fields above instead keep the
+                // value BulkSendMailRecipient starts with.
+                cItoAdd.LanguageCode = colLanguageCode != null ? this.GetCellText ( xls, row, colLanguageCode.Value ) : "";
+
+                cItoAdd.LanguageName = colLanguageName != null ? this.GetCellText ( xls, row, colLanguageName.Value ) : "";
+
+                cItoAdd.JobTitle = colJobTitle != null ? GetCellText ( xls, row, colJobTitle.Value ) : "";
+                cItoAdd.Department = colDepartment != null ? GetCellText ( xls, row, colDepartment.Value ) : "";
+                cItoAdd.CompanyName = colCompanyName != null ? GetCellText ( xls, row, colCompanyName.Value ) : "";
+                cItoAdd.BusinessPhone = colBusinessPhone != null ? GetCellText ( xls, row, colBusinessPhone.Value ) : "";
+                cItoAdd.MobilePhone = colMobilePhone != null ? GetCellText ( xls, row, colMobilePhone.Value ) : "";
+                cItoAdd.WebPage = colWebPage != null ? GetCellText ( xls, row, colWebPage.Value ) : "";
+                cItoAdd.WorkAddressCity = colWorkAddressCity != null ? GetCellText ( xls, row, colWorkAddressCity.Value ) : "";
+                cItoAdd.WorkAddressCountry = colWorkAddressCountry != null ? GetCellText ( xls, row, colWorkAddressCountry.Value ) : "";
+                cItoAdd.WorkAddressPOBox = colWorkAddressPOBox != null ? GetCellText ( xls, row, colWorkAddressPOBox.Value ) : "";
+                cItoAdd.WorkAddressPostalCode = colWorkAddressPostalCode != null ? GetCellText ( xls, row, colWorkAddressPostalCode.Value ) : "";
+                cItoAdd.WorkAddressState = colWorkAddressState != null ? GetCellText ( xls, row, colWorkAddressState.Value ) : "";
+                cItoAdd.WorkAddressStreet = colWorkAddressStreet != null ? GetCellText ( xls, row, colWorkAddressStreet.Value ) : "";
+                cItoAdd.HomeAddressCity = colHomeAddressCity != null ? GetCellText ( xls, row, colHomeAddressCity.Value ) : "";
+                cItoAdd.HomeAddressCountry = colHomeAddressCountry != null ? GetCellText ( xls, row, colHomeAddressCountry.Value ) : "";
+                cItoAdd.HomeAddressPOBox = colHomeAddressPOBox != null ? GetCellText ( xls, row, colHomeAddressPOBox.Value ) : "";
+                cItoAdd.HomeAddressPostalCode = colHomeAddressPostalCode != null ? GetCellText ( xls, row, colHomeAddressPostalCode.Value ) : "";
+                cItoAdd.HomeAddressState = colHomeAddressState != null ? GetCellText ( xls, row, colHomeAddressState.Value ) : "";
+                cItoAdd.HomeAddressStreet = colHomeAddressStreet != null ? GetCellText ( xls, row, colHomeAddressStreet.Value ) : "";
+
+                // This must come after FirstName and EmailAddress are filled, because the guess is
+                // built from them. It also applies when the gender cell held a value matching
+                // neither localized word. It runs even for rows that are dropped below.
+                if ( cItoAdd.Gender == Gender.Unknown )
+                    cItoAdd.Gender = GenderGuesser.Guess ( this.AddinContext, cItoAdd.EmailAddress, cItoAdd.FirstName );
+
+                // Rows without an e-mail address are silently skipped, so a default greeting is
+                // built only for rows that are kept.
+                if ( !cItoAdd.EmailAddress.IsNullOrEmpty () )
+                {
+                    // With the name columns absent, FirstName and LastName are never assigned and
+                    // keep the values BulkSendMailRecipient starts with.
+                    if ( cItoAdd.FormalGreetingOverride.IsNullOrEmpty () )
+                        cItoAdd.FormalGreetingOverride = string.Format ( LRM.AddressRecipientFromFrequentContactList, cItoAdd.FirstName, cItoAdd.LastName );
+
+                    lsCItoAdd.Add ( cItoAdd );
+                }
+
+                row += ConstantTable.GetInt( 1912 );
+
+            } // while ( row <= xls.GetRowCount () )
+
+            // This is called even when no row qualified, passing an empty list.
+            ProcessRecipients ( lsCItoAdd );
+        }
+    }
+}

@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Linq;
+using System.Drawing;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using AddinExpress.MSO;
+using Microsoft.Practices.Unity;
+using Microsoft.Office.Interop.Outlook;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Model;
+using Application = Microsoft.Office.Interop.Outlook.Application;
+using Exception = System.Exception;
+using MailMessage = rad.ReplyAssistant.Core.Model.MailMessage;
+
+namespace rad.ReplyAssistant.Core.UI
+{
+    public class CommandBarService : IDisposable
+    {
+        private readonly ImageList _iconImageList = new ImageList();
+        private readonly Dictionary<string, int> _iconMap = new Dictionary<string, int>();
+        private bool _initialized;
+
+        public CommandBarService()
+        {
+            // 32-bit depth keeps the icons' alpha channel when they are added to the list.
+            _iconImageList.ColorDepth = ColorDepth.Depth32Bit;
+            _iconImageList.TransparentColor = Color.Transparent;
+        }
+
+        [Dependency]
+        public EmailService EmailService { get; set; }
+
+        [Dependency]
+        public EmailAnalyzer EmailAnalyzer { get; set; }
+
+        [Dependency]
+        public Application OutlookApplication { get; set; }
+
+        [Dependency]
+        public ActionQueue ActionQueue { get; set; }
+
+        public ADXCommandBarPopup ExplorerReplyWithTemplateCommandBarPopup { get; set; }
+        public ADXCommandBarPopup ExplorerNewMailFromTemplateCommandBarPopup { get; set; }
+
+        /// <summary>
+        /// Runs once; the flag stops a second call from subscribing to EntitiesChanged twice and
+        /// building the menus twice.
+        /// </summary>
+        public void Initialize()
+        {
+            if (_initialized) return;
+            _initialized = true;
+
+            Initialize_();
+            InitializeExplorerReplyWithTemplateCommandBarPopup();
+            InitializeExplorerNewMailFromTemplateCommandBarPopup();
+
+            // The menus are rebuilt from now on whenever the store reports changes.
+            UnityContainerFactory.Default.Resolve<IDatabaseContext>().EntitiesChanged += EntitiesChanged;
+        }
+
+        private void EntitiesChanged(object sender, EntitiesChangedEventArgs e)
+        {
+            // Only template, folder and variant changes touch the menus, so other changes skip the
+            // rebuild.
+            var anyRelevantChanges = e.Changes().Any(o => o.Entity is EmailTemplateFolder || o.Entity is EmailTemplate || o.Entity is EmailTemplateVariant);
+
+            if (anyRelevantChanges)
+            {
+                // Icons must be reloaded first, because building the buttons looks up each
+                // template's icon in _iconMap.
+                Initialize_();
+                InitializeExplorerReplyWithTemplateCommandBarPopup();
+                InitializeExplorerNewMailFromTemplateCommandBarPopup();
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the shared image list from every distinct icon path. The position in the list
+        /// becomes the image index stored in _iconMap.
+        /// </summary>
+        private void Initialize_()
+        {
+            _iconImageList.Images.Clear();
+            _iconMap.Clear();
+
+            var transparentColor = Color.FromArgb(234, 255, 255, 255);
+
+            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            {
+                // Distinct runs after the rows are loaded, in memory. It is required because
+                // _iconMap.Add throws on a repeated path.
+                var iconFilePaths = databaseContext.WithTable<EmailTemplate>().Select(o => o.Icon).ToList().Distinct().ToList();
+                var indexCounter = 0;
+
+                foreach (var iconFilePath in iconFilePaths)
+                {
+                    var img = (Bitmap)Image.FromFile(iconFilePath);
+
+                    for (var x = 0; x < img.Width; x++)
+                    {
+                        for (var y = 0; y < img.Height; y++)
+                        {
+                            var pixel = img.GetPixel(x, y);
+
+                            // Pixels matching either colour are painted green, and buttons treat
+                            // green as transparent. Any pure green pixel already in an icon also
+                            // turns transparent.
+                            if (pixel != Color.Transparent && pixel != transparentColor) continue;
+
+                            img.SetPixel(x, y, Color.Green);
+                        }
+                    }
+
+                    _iconImageList.Images.Add(img);
+                    _iconMap.Add(iconFilePath, indexCounter);
+
+                    // indexCounter must stay in step with Images.Add, so entry n in the map is
+                    // image n in the list.
+                    indexCounter += 1;
+                }
+            }
+        }
+
+        private void InitializeExplorerReplyWithTemplateCommandBarPopup()
+        {
+            ((ADXBaseControlCollection)ExplorerReplyWithTemplateCommandBarPopup.Controls).Clear();
+
+            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            {
+                // First throws when there is no folder without a parent, so a root folder must
+                // exist.
+                var rootFolder = databaseContext.WithTable<EmailTemplateFolder>().First(o => o.ParentFolderId == null);
+
+                foreach (var folder in rootFolder.SubFolders.OrderBy(o => o.Position))
+                {
+                    if (TryGetControlFactoryForEmailTemplateFolder(folder))
+                    {
+                        CreateExplorerCommandBarButtonsForEmailTemplateFolder(ExplorerReplyWithTemplateCommandBarPopup.Controls, folder, true);
+                    }
+                }
+
+                foreach (var template in rootFolder.Templates.OrderBy(o => o.Position))
+                {
+                    // Templates flagged as potential duplicates get no button, at any depth.
+                    if (template.IsPotentialDuplicateTemplate(databaseContext)) continue;
+
+                    CreateExplorerCommandBarButtonForEmailTemplate(ExplorerReplyWithTemplateCommandBarPopup.Controls, template, true);
+                }
+            }
+        }
+
+        private void InitializeExplorerNewMailFromTemplateCommandBarPopup()
+        {
+            ((ADXBaseControlCollection)ExplorerNewMailFromTemplateCommandBarPopup.Controls).Clear();
+
+            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            {
+                var rootFolder = databaseContext.WithTable<EmailTemplateFolder>().First(o => o.ParentFolderId == null);
+
+                foreach (var folder in rootFolder.SubFolders.OrderBy(o => o.Position))
+                {
+                    if (TryGetControlFactoryForEmailTemplateFolder(folder))
+                    {
+                        CreateExplorerCommandBarButtonsForEmailTemplateFolder(ExplorerNewMailFromTemplateCommandBarPopup.Controls, folder, false);
+                    }
+                }
+
+                foreach (var template in rootFolder.Templates.OrderBy(o => o.Position))
+                {
+                    if (template.IsPotentialDuplicateTemplate(databaseContext)) continue;
+
+                    CreateExplorerCommandBarButtonForEmailTemplate(ExplorerNewMailFromTemplateCommandBarPopup.Controls, template, false);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds one popup per folder. Sub-folders come before templates, and both are ordered by
+        /// Position. Each level opens its own database context, so nested folders hold nested
+        /// contexts open.
+        /// </summary>
+        private void CreateExplorerCommandBarButtonsForEmailTemplateFolder(ADXBaseControlCollection controls, EmailTemplateFolder folder, bool isReply)
+        {
+            var item = (ADXCommandBarPopup)controls.Add(typeof(ADXCommandBarPopup), GenerateControlTag(), -1, -1, false);
+            item.Caption = folder.Name;
+            item.ControlTag = GenerateControlTag();
+            item.Temporary = false;
+            item.Visible = true;
+
+            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            {
+                var subFolders = databaseContext.WithTable<EmailTemplateFolder>().Where(o => o.ParentFolderId == folder.Id).OrderBy(o => o.Position).ToList();
+                var templates = databaseContext.WithTable<EmailTemplate>().Where(o => o.FolderId == folder.Id).OrderBy(o => o.Position).ToList();
+
+                // Iteration über subfolders und Rekursion
+                foreach (var x in subFolders)
+                {
+                    if (TryGetControlFactoryForEmailTemplateFolder(x))
+                    {
+                        CreateExplorerCommandBarButtonsForEmailTemplateFolder(item.Controls, x, isReply);
+                    }
+                }
+
+                foreach (var x in templates)
+                {
+                    if (x.IsPotentialDuplicateTemplate(databaseContext)) continue;
+
+                    CreateExplorerCommandBarButtonForEmailTemplate(item.Controls, x, isReply);
+                }
+            }
+        }
+
+        private ADXCommandBarButton CreateExplorerCommandBarButtonForEmailTemplate(ADXBaseControlCollection controls, EmailTemplate template, bool isReply)
+        {
+            var item = (ADXCommandBarButton)controls.Add(typeof(ADXCommandBarButton), GenerateControlTag(), -1, -1, false);
+            item.Caption = template.Name;
+            item.ControlTag = GenerateControlTag();
+            item.ImageTransparentColor = Color.Green;
+            item.ImageList = _iconImageList;
+            // Throws if the template's icon path was not loaded by Initialize_, which is why icons
+            // are loaded before the menus are built.
+            item.Image = _iconMap[template.Icon];
+            item.Style = ADXMsoButtonStyle.adxMsoButtonIconAndCaption;
+            item.Temporary = false;
+            item.Visible = true;
+            item.Tag = template.Id.ToString();
+
+            // The handler uses only the captured Id, so it does not depend on the context that
+            // loaded the template.
+            item.Click += delegate
+            {
+                if (isReply)
+                {
+                    ReplyWithTemplate(template.Id);
+                }
+                else
+                {
+                    CreateEmailFromTemplate(template.Id);
+                }
+            };
+
+            return item;
+        }
+
+        private string GenerateControlTag()
+        {
+            // Produces "control_" plus 32 hex digits, which is unique for each control.
+            return String.Format("control_{0}", Guid.NewGuid().ToString().Replace("-", ""));
+        }
+
+        private MailMessage CreateMailMessage(MailItem outlookMailItem)
+        {
+            var mailMessage = UnityContainerFactory.Default.Resolve<MailMessage>();
+
+            mailMessage.MessageSubject = outlookMailItem.Subject;
+            mailMessage.MessageContent = outlookMailItem.Body;
+            mailMessage.EmailAddress = outlookMailItem.SenderEmailAddress;
+            mailMessage.DisplayName = outlookMailItem.SenderName;
+            mailMessage.ReceivedAt = outlookMailItem.ReceivedTime;
+            // Must run last, because the analyzer reads the message whose fields were set above.
+            mailMessage.MessageId = EmailAnalyzer.GetMessageIdFromMailMessage(mailMessage);
+
+            return mailMessage;
+        }
+
+        private void CreateEmailFromTemplate(long emailTemplateId)
+        {
+            MailItem newMailItem = null;
+
+            try
+            {
+                newMailItem = this.OutlookApplication.CreateItem(OlItemType.olMailItem) as MailItem;
+
+                if (newMailItem != null)
+                {
+                    // The template is queued only when a mail item was actually created, and
+                    // before its window opens.
+                    ActionQueue.Enqueue(emailTemplateId);
+                    newMailItem.Display();
+                }
+
+            }
+            finally
+            {
+                if (newMailItem != null)
+                {
+                    Marshal.ReleaseComObject(newMailItem);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Replies to the first selected item only, and only when it is a MailItem. Other item
+        /// types or an empty selection do nothing.
+        /// </summary>
+        private void ReplyWithTemplate(long emailTemplateId)
+        {
+            Explorer explorer = null;
+            Selection selection = null;
+            MailItem originalMailItem = null;
+            MailItem replyMailItem = null;
+
+            try
+            {
+                explorer = OutlookApplication.ActiveExplorer();
+
+                if (explorer != null)
+                {
+                    selection = explorer.Selection;
+
+                    if (selection.Count > 0)
+                    {
+                        // Outlook collections are 1-based, so 1 is the first selected item.
+                        originalMailItem = selection[1] as MailItem;
+
+                        if (originalMailItem != null)
+                        {
+                            // Queued before the reply is created and shown, as in
+                            // CreateEmailFromTemplate.
+                            ActionQueue.Enqueue(emailTemplateId);
+                            replyMailItem = originalMailItem.Reply();
+                            replyMailItem.Display();
+                            originalMailItem.UnRead = false;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                // Every COM reference taken is released, even when a step throws.
+                if (replyMailItem != null)
+                {
+                    Marshal.ReleaseComObject(replyMailItem);
+                }
+
+                if (selection != null)
+                {
+                    Marshal.ReleaseComObject(selection);
+                }
+
+                if (originalMailItem != null)
+                {
+                    Marshal.ReleaseComObject(originalMailItem);
+                }
+
+                if (explorer != null)
+                {
+                    Marshal.ReleaseComObject(explorer);
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when the folder or any descendant holds a template. Templates later skipped as
+        /// duplicates still count, so such a folder can appear as an empty popup.
+        /// </summary>
+        private bool TryGetControlFactoryForEmailTemplateFolder(EmailTemplateFolder folder)
+        {
+            return folder.Templates.Any() || folder.SubFolders.Any(TryGetControlFactoryForEmailTemplateFolder);
+        }
+
+        public void Dispose()
+        {
+            // Detaches the handler attached in Initialize.
+            UnityContainerFactory.Default.Resolve<IDatabaseContext>().EntitiesChanged -= EntitiesChanged;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Controls;
+using Licensing;
+
+namespace rad.ReplyAssistant.Core.UI.Components
+{
+    public class UserControlBase : UserControl
+    {
+        #region Ctor
+
+        /// <summary>
+        /// Every derived control applies the default context while it is being constructed.
+        /// </summary>
+        public UserControlBase()
+        {
+            InstanceHolder25.Apply(DefaultContext.GetInstance());
+        }
+
+        #endregion
+    }
+}

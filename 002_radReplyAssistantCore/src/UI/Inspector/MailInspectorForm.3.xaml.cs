@@ -1,0 +1,251 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using AddinExpress.OL;
+using Microsoft.Office.Interop.Outlook;
+using rad.ReplyAssistant.Core.Logging;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.UI.Components;
+using rad.ReplyAssistant.Core.Templating;
+using Telerik.Windows.Controls;
+using NLog;
+
+namespace rad.ReplyAssistant.Core.UI.Inspector
+{
+    public partial class MailInspectorForm : UserControlBase
+    {
+        private void ApplySubjectTemplate()
+        {
+            if (firstText == null) return;
+
+            MailItem mail = null;
+
+            try
+            {
+                mail = Inspector.MailItem;
+                string mailText = MailTemplateService.GetMailText(mail);
+
+                if (!String.IsNullOrEmpty(firstText))
+                {
+                    // Rendering happens only while the current text still appears in the mail; if
+                    // it is gone, the mail stays unchanged.
+                    if (!String.IsNullOrWhiteSpace(mailText) && mailText.Contains(firstText))
+                    {
+                        string replacedContent;
+                        // Language is read inside the using block because the model is disposed
+                        // once the block ends.
+                        using (var templateModel = BuildEmailTemplateModel(true))
+                        {
+                            replacedContent = MailTemplateService.ParseTemplate(templateModel);
+                            DetectedLanguage = templateModel.Language;
+                        }
+                        
+                        if (!string.IsNullOrEmpty(replacedContent))
+                        {
+                            // firstText then holds the rendered text, so the next call looks for
+                            // that text in the mail instead of the old marker.
+                            this.SetMailTemplateText(firstText, replacedContent);
+                            firstText = replacedContent;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                // Each Inspector.MailItem access returns a COM reference, which is released here
+                // even when rendering throws.
+                if (mail != null) Marshal.ReleaseComObject(mail);
+            }
+        }
+
+        private void ApplyBodyTemplate()
+        {
+            if (logger.IsTraceEnabled) logger.Trace("LoadBodyTemplate: _bodyTemplateName={0}", bodyTemplate);
+
+            if (bodyTemplate == null)
+            {
+                if (logger.IsTraceEnabled) logger.Trace("LoadBodyTemplate: _bodyTemplateName==null", new object[0]);
+                return;
+            }
+
+            MailItem mail = null;
+
+            try
+            {
+                mail = Inspector.MailItem;
+                string mailText = MailTemplateService.GetMailText(mail);
+
+                // A null template returned earlier; an empty template or missing text ends up in
+                // the trace branch below.
+                if (!String.IsNullOrEmpty(bodyTemplate) && !String.IsNullOrWhiteSpace(mailText) && mailText.Contains(bodyTemplate))
+                {
+                    string replacedContent;
+                    using (var templateModel = BuildEmailTemplateModel(true))
+                    {
+                        replacedContent = MailTemplateService.ParseBodyTemplate(templateModel);
+                        DetectedLanguage = templateModel.Language;
+                    }
+
+                    if (logger.IsTraceEnabled)
+                    {
+                        logger.Trace("LoadBodyTemplate: replacedContent={0}", replacedContent);
+                    }
+
+                    if (!String.IsNullOrEmpty(replacedContent))
+                    {
+                        if (logger.IsTraceEnabled)
+                        {
+                            logger.Trace("LoadBodyTemplate: about to call ReplaceMailBodyTemplateName");
+                        }
+                        this.SetMailTemplateText(bodyTemplate, replacedContent);
+                        // Kept in step with the mail so a later call replaces this rendered text
+                        // rather than the original name.
+                        bodyTemplate = replacedContent;
+                    }
+                }
+                else
+                {
+                    if (logger.IsTraceEnabled)
+                    {
+                        logger.Trace("LoadBodyTemplate: rawContent not given: _bodyTemplateName={0}", bodyTemplate);
+                    }
+                }
+            }
+            finally
+            {
+                if (mail != null) Marshal.ReleaseComObject(mail);
+            }
+        }
+
+        private void SetMailTemplateText(string oldTemplateName, string newTemplateName)
+        {
+            // IsMailItemEdited gets this.MailItem, not the reference taken below from the
+            // inspector.
+            if (MailTemplateService.IsMailItemEdited(this.MailItem, oldTemplateName, newTemplateName)) return;
+
+            MailItem mail = null;
+
+            try
+            {
+                mail = Inspector.MailItem;
+                MailTemplateService.ReplaceMailBody(mail, oldTemplateName, newTemplateName);
+            }
+            finally
+            {
+                if (mail != null) Marshal.ReleaseComObject(mail);
+            }
+        }
+
+        #region Event handler
+
+        private void TemplatesTreeView_OnTemplateDoubleClicked(object sender, TemplateEventArgs e)
+        {
+            // Templates are never inserted into a mail shown in read mode.
+            if (isInReadMode) return;
+
+            ApplyEmailTemplate(e.TemplateId);
+        }
+
+        #endregion
+
+        private void RefreshTemplatePreviews()
+        {
+            using (var templateModel = BuildEmailTemplateModel(true))
+            {
+                string firstGreeting = SalutationProvider.GetGreeting(templateModel.Language.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
+                string secondGreeting = SalutationProvider.GetGreeting(templateModel.Language.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
+                string firstClosing = SalutationProvider.GetClosing(templateModel.Language.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
+                string secondClosing = SalutationProvider.GetClosing(templateModel.Language.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
+
+                firstGreeting = TemplateManager.GetContentAsText(TemplateEngine.Render(firstGreeting, templateModel, false));
+                secondGreeting = TemplateManager.GetContentAsText(TemplateEngine.Render(secondGreeting, templateModel, false));
+                firstClosing = TemplateManager.GetContentAsText(TemplateEngine.Render(firstClosing, templateModel, false));
+                secondClosing = TemplateManager.GetContentAsText(TemplateEngine.Render(secondClosing, templateModel, false));
+
+                // Newlines are removed before cutting the header to 50 characters so it fits on
+                // one line; the tooltip keeps the full text.
+                firstTemplateMenuItem.Header = TextHelper.Truncate(firstGreeting.Replace(Environment.NewLine, ""), 50, "");
+                firstTemplateMenuItem.ToolTip = firstGreeting.Replace(Environment.NewLine, "");
+                salutationItemTwo.Header = TextHelper.Truncate(secondGreeting.Replace(Environment.NewLine, ""), 50, "");
+                salutationItemTwo.ToolTip = secondGreeting.Replace(Environment.NewLine, "");
+                closingItemOne.Header = TextHelper.Truncate(firstClosing.Replace(Environment.NewLine, ""), 50, "");
+                closingItemOne.ToolTip = firstClosing.Replace(Environment.NewLine, "");
+                closingItemTwo.Header = TextHelper.Truncate(secondClosing.Replace(Environment.NewLine, ""), 50, "");
+                closingItemTwo.ToolTip = secondClosing.Replace(Environment.NewLine, "");
+            }
+        }
+
+        private void UpdateInspectorControls()
+        {
+            MailItem mail = null;
+            Recipients recipients = null;
+
+            try
+            {
+                mail = Inspector.MailItem;
+                recipients = mail.Recipients;
+
+                if (!isInReadMode)
+                {
+                    // Only in compose mode does the recipients menu depend on the count; read mode
+                    // leaves its state as it was.
+                    recipientsMenuItem.IsEnabled = recipients.Count > 0;
+                    forwardButton.Visibility = System.Windows.Visibility.Visible;
+                    GreetingButton.Visibility = System.Windows.Visibility.Visible;
+                    LanguageButton.Visibility = System.Windows.Visibility.Visible;
+                    bodyTab.Visibility = System.Windows.Visibility.Visible;
+                    // The close button gets a right border of 1 only in compose mode; read mode
+                    // sets every side to 0.
+                    closeButton.BorderThickness = new System.Windows.Thickness(0, 0, 1, 0);
+                }
+                else
+                {
+                    forwardButton.Visibility = System.Windows.Visibility.Collapsed;
+                    GreetingButton.Visibility = System.Windows.Visibility.Collapsed;
+                    LanguageButton.Visibility = System.Windows.Visibility.Collapsed;
+                    bodyTab.Visibility = System.Windows.Visibility.Collapsed;
+                    closeButton.BorderThickness = new System.Windows.Thickness(0, 0, 0, 0);
+                }
+
+                // The conversation box is enabled only while ConversationIndex is null or empty.
+                ConversationTextBox.IsEnabled = String.IsNullOrEmpty(mail.ConversationIndex);
+                recipientsTextBox.IsEnabled = recipients.Count > 0;
+
+                // First throws if no forms item matches IsReplyFormCollectionItem, so the panel's
+                // forms item must already be registered.
+                var item = Inspector.FormsManager.Items.OfType<ADXOlFormsCollectionItem>().First(IsReplyFormCollectionItem);
+
+                // isLoaded is false while the menu checks are set from the current layout and
+                // setting, and true again afterwards, so code that tests isLoaded can tell these
+                // changes from user clicks.
+                isLoaded = false;
+                FormLocationTopMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.TopSubpane;
+                FormLocationBottomMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.BottomSubpane;
+                manageTemplatesMenuItem.IsChecked = ConfigurationManager.GetSettingValue<bool>("ShowInDialog");
+                isLoaded = true;
+
+                // Layouts other than top and bottom subpane leave the icon unchanged.
+                switch (item.InspectorLayout)
+                {
+                    case ADXOlInspectorLayout.TopSubpane:
+                        layoutIcon.SetValue(Image.SourceProperty, new BitmapImage(new Uri("/rad.ReplyAssistant.Core;component/Images/layout_leftright.png", UriKind.Relative)));
+                        break;
+                    case ADXOlInspectorLayout.BottomSubpane:
+                        layoutIcon.SetValue(Image.SourceProperty, new BitmapImage(new Uri("/rad.ReplyAssistant.Core;component/Images/layout_topbottom.png", UriKind.Relative)));
+                        break;
+                }
+            }
+            finally
+            {
+                // Recipients came from mail and are released first; the null checks cover a
+                // failure before either was obtained.
+                if (recipients != null) Marshal.ReleaseComObject(recipients);
+                if (mail != null) Marshal.ReleaseComObject(mail);
+            }
+
+        }
+    }
+}

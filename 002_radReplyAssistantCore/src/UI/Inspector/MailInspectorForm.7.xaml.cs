@@ -1,0 +1,102 @@
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Versioning;
+using NLog;
+using Licensing;
+using rad.ReplyAssistant.Core.Addin;
+using rad.ReplyAssistant.Core.ComponentModel;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Extensions;
+using rad.ReplyAssistant.Core.Helpers;
+using rad.ReplyAssistant.Core.Launchpad;
+using rad.ReplyAssistant.Core.Localization;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Outlook;
+using rad.ReplyAssistant.Core.Properties;
+using rad.ReplyAssistant.Core.Signature;
+using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.UI.Components;
+using rad.ReplyAssistant.Core.UI.PropertyGrids;
+using rad.ReplyAssistant.Core.UI.Windows;
+using AddinExpress.MSO;
+using AddinExpress.OL;
+using Microsoft.Office.Interop.Outlook;
+using Telerik.Windows;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.RichTextBoxUI;
+using Clipboard = System.Windows.Clipboard;
+using Color = System.Windows.Media.Color;
+using ColorConverter = System.Windows.Media.ColorConverter;
+using ComboBox = System.Windows.Controls.ComboBox;
+using Control = System.Windows.Controls.Control;
+using DataFormats = System.Windows.DataFormats;
+using DragDropEffects = System.Windows.DragDropEffects;
+using FormatConvertedEventArgs = Telerik.Windows.Controls.FormatConvertedEventArgs;
+using RadWindow = Telerik.Windows.Controls.RadWindow;
+using Rectangle = System.Drawing.Rectangle;
+
+namespace rad.ReplyAssistant.Core.UI.Inspector
+{
+	/// <summary>
+	/// Form class for the interface including data handling. Is linked to Outlooks ADXInspector.
+	/// </summary>
+	public partial class MailInspectorForm : UserControlBase
+	{
+		/// <summary>
+		/// Attaches the event handlers of the layout's menus and menu items.
+		/// </summary>
+		private void AttachLayoutEvents()
+		{
+			// Each call adds another subscription to every event below, so this must run only once
+			// per form or each handler fires repeatedly.
+			replyContextMenu.Opening += SalutationMenu_OnOpening;
+			recipientsMenuItem.Click += EditGreetingMenuItem_OnClick;
+			// Both salutation items share one handler, so that handler has to tell them apart by
+			// its sender.
+			firstTemplateMenuItem.Click += InsertSalutationMenuItem_OnClick;
+			salutationItemTwo.Click += InsertSalutationMenuItem_OnClick;
+			closingItemOne.Click += InsertClosingMenuItem_OnClick;
+			closingItemTwo.Click += InsertClosingMenuItem_OnClick;
+
+			// OfType skips separators and other non-RadMenuItem entries, and items added to
+			// LanguageMenu later get no handler.
+			foreach (RadMenuItem languageItem in LanguageMenu.Items.OfType<RadMenuItem>())
+			{
+				languageItem.Click += LanguageMenuItem_OnClick;
+			}
+
+			// Top and bottom share the same Checked and Unchecked handlers, which must read the
+			// sender to know which location changed.
+			FormLocationTopMenuItem.Checked += FormLocationMenuItem_OnCheckedChanged;
+			FormLocationTopMenuItem.Unchecked += FormLocationMenuItem_OnUncheckedChanged;
+			FormLocationBottomMenuItem.Checked += FormLocationMenuItem_OnCheckedChanged;
+			FormLocationBottomMenuItem.Unchecked += FormLocationMenuItem_OnUncheckedChanged;
+			editTemplateMenuItem.Click += OpenSettingsMenuItem_OnClick;
+			manageTemplatesMenuItem.Checked += ShowTopTemplatesMenuItem_OnChecked;
+			manageTemplatesMenuItem.Unchecked += ShowTopTemplatesMenuItem_OnUnchecked;
+		}
+
+		private static bool IsMailFormItem(ADXOlFormsCollectionItem item)
+		{
+			// The string comparison is ordinal and case-sensitive.
+			return item.FormClassName == StringTable.ReadString(99194);
+		}
+
+		private static bool MatchesPrimaryTemplate(EmailTemplateVariant variant)
+		{
+			// SlateToken.Current() is read on every call, so the result follows the current value
+			// rather than a cached one.
+			return ListPager.Get(variant) == InstanceHolder027.Get(SlateToken.Current()).Name;
+		}
+
+		private static bool MatchesAlternateTemplate(EmailTemplateVariant variant)
+		{
+			return ListPager.Get(variant) == FallbackCultureResolver.Get(SlateToken.Current()).Name;
+		}
+
+		private static bool IsReplyFormCollectionItem(ADXOlFormsCollectionItem item)
+		{
+			return item.FormClassName == StringTable.ReadString(99194);
+		}
+	}
+}

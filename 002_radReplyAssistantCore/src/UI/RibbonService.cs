@@ -1,0 +1,424 @@
+namespace rad.ReplyAssistant.Core.UI
+{
+    using System;
+    using System.Drawing;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.InteropServices;
+    using System.Windows.Forms;
+    using AddinExpress.MSO;
+    using Database;
+    using Email;
+    using global::Microsoft.Practices.Unity;
+    using Localization;
+    using Model;
+    using Office = global::Microsoft.Office.Interop.Outlook;
+
+    public class RibbonService
+    {
+        [Dependency]
+        public ActionQueue ActionQueue { get; set; }
+
+        [Dependency]
+        public EmailAnalyzer EmailAnalyzer { get; set; }
+
+        [Dependency]
+        public EmailService EmailService { get; set; }
+
+        [Dependency]
+        public ImageList ImageList { get; set; }
+
+        [Dependency]
+        public Office.Application OutlookApplication { get; set; }
+
+        public void UpdateNewMailFromTemplateRibbonMenu(ADXRibbonCreateMenuEventArgs createMenuEventArgs)
+        {
+            // The menu is dynamic and is rebuilt every time it opens. Clearing it first keeps
+            // controls from being added twice.
+            createMenuEventArgs.Clear();
+
+            using (var databaseContext = Session.SessionContainer.Resolve<IDatabaseContext>())
+            {
+                var controlButtonMenuText = LocString.tabNewMailFromTemplate;
+                controlButtonMenuText += ": ";
+
+                var customControlMenu =
+                    createMenuEventArgs.AddControl(
+                        CreateCustomControlMenu(controlButtonMenuText));
+
+                // First throws InvalidOperationException if no folder has a null ParentFolderId.
+                // If several match, whichever comes first is used.
+                var rootTemplate = databaseContext.EmailTemplateFolder.First(x => x.ParentFolderId == null);
+
+                // Folders come before loose templates, and both are sorted by OrderingRank.
+                // Folders with no template anywhere below them are left out.
+                foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.OrderingRank))
+                {
+                    if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
+                        continue;
+
+                    createMenuEventArgs.AddControl(
+                        CreateControlMenuForTemplateFolder(templateFolder, true));
+                }
+
+                foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.OrderingRank))
+                {
+                    if (databaseContext.IsVariantOfTemplateInCurrentLanguage(
+                        template.Id))
+                        continue;
+
+                    createMenuEventArgs.AddControl(
+                       CreateControlButtonForTemplate(template, true, true));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gibt zurück, ob in dieser Vorlagen-Struktur mindestens eine Vorlage enthalten ist.
+        /// </summary>
+        private bool IsTemplateOrEmptyChildTemplateFoldersAvailable(EmailTemplateFolder templateFolder)
+        {
+            // A folder counts as available when it holds a template itself or any descendant
+            // folder does. Any() stops at the first hit, so the walk through the subtree ends
+            // early. A chain of folders with no templates anywhere returns false.
+            var x = (templateFolder.EmailTemplateFolders.Any(y => IsTemplateOrEmptyChildTemplateFoldersAvailable(y)) ||
+                     templateFolder.EmailTemplates.Any());
+
+            return x;
+        }
+
+        public void UpdateReplyWithTemplateRibbonMenu(ADXRibbonCreateMenuEventArgs createMenuEventArgs)
+        {
+            createMenuEventArgs.Clear();
+
+            MailMessage message;
+            Office.MailItem selectedOutlookMessage = null;
+
+            try
+            {
+                selectedOutlookMessage = EmailService.GetSelectedOutlookMessage();
+
+                // With no mail item selected the menu stays empty, and the finally block still
+                // runs.
+                if (selectedOutlookMessage == null)
+                    return;
+
+                message = _buildMailMessageFromOutlook(selectedOutlookMessage);
+
+                using (var databaseContext = Session.SessionContainer.Resolve<IDatabaseContext>())
+                {
+                    var groupPersonIdsForCurrentUser = EmailService.GetGroupPersonIdsForCurrentUser(selectedOutlookMessage).ToList();
+                    // The reply section appears only when this list has entries. The new-mail
+                    // section below is always added.
+                    if (groupPersonIdsForCurrentUser.Any())
+                    {
+                        var controlButtonMenuText = LocString.tabReply;
+                        controlButtonMenuText += ": ";
+
+                        var customControlMenu =
+                            createMenuEventArgs.AddControl(
+                                CreateCustomControlMenu(controlButtonMenuText));
+
+                        foreach (var templateId in groupPersonIdsForCurrentUser)
+                        {
+                            // First throws if no template has this id.
+                            var emailTemplate =
+                               databaseContext.EmailTemplate.First(x => x.Id == templateId);
+
+                            var controlButtonExistingVariant =
+                                emailTemplate.EmailTemplateVariants.Any(
+                                    x => x.Language == EmailAnalyzer.AnalyzeEmail(message).Name);
+
+                            var customControlMenuAddTemplate =
+                                createMenuEventArgs.AddControl(
+                                    CreateControlButtonForTemplate(
+                                        emailTemplate,
+                                        true,
+                                        controlButtonExistingVariant));
+                        }
+                    }
+
+                    var newMailMenuText = LocString.tabNewMailFromTemplate;
+                    newMailMenuText += ": ";
+
+                    createMenuEventArgs.AddControl(
+                        CreateCustomControlMenu(newMailMenuText));
+
+                    var rootTemplate = databaseContext.EmailTemplateFolder.First(x => x.ParentFolderId == null);
+
+                    foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.OrderingRank))
+                    {
+                        if (!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
+                            continue;
+
+                        createMenuEventArgs.AddControl(
+                           CreateControlMenuForTemplateFolder(templateFolder, true));
+                    }
+
+                    foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.OrderingRank))
+                    {
+                        if (databaseContext.IsVariantOfTemplateInCurrentLanguage(
+                            template.Id))
+                            continue;
+
+                        var controlButtonExistingVariant =
+                            template.EmailTemplateVariants.Any(
+                                x => x.Language == EmailAnalyzer.AnalyzeEmail(message).Name);
+
+                        createMenuEventArgs.AddControl(
+                            CreateControlButtonForTemplate(template, true, controlButtonExistingVariant));
+                    }
+                }
+            }
+            finally
+            {
+                // The COM object is released on every path, including an early return or an
+                // exception. The MailMessage keeps the values read from it before the release.
+                if (selectedOutlookMessage != null)
+                    Marshal.ReleaseComObject(selectedOutlookMessage);
+            }
+        }
+
+        private string CreateId()
+        {
+            // The "r" prefix keeps the id from starting with a digit. For example,
+            // 1b4e28ba-2fa1-11d2-883f-0016d3cca427 becomes r1b4e28ba2fa111d2883f0016d3cca427. A
+            // fresh id on every call keeps rebuilt controls from clashing with earlier ones.
+            return "r" + Guid.NewGuid().ToString().Replace("-", "");
+        }
+
+        private ADXRibbonButton CreateControlButtonForTemplate(
+            EmailTemplate template, 
+            bool isReply, 
+            bool scaleImage)
+        {
+            var button = new ADXRibbonButton
+                        {
+                            Ribbons = ADXRibbons.msrOutlookMailRead,
+                            Caption = template.Name,
+                            Id = CreateId(),
+                            ImageTransparentColor = Color.Transparent,
+                            ShowCaption = true,
+                            ImageList = ImageList,
+                            Image = 0,
+                        };
+            // The preview image is loaded only when the ribbon asks for the Image property, and it
+            // replaces index 0 from the image list. Image.FromFile throws if the file is missing
+            // or is not a valid image. When no file is set, index 0 stays in use.
+            button.PropertyChanging += (sender, e) =>
+                {
+                    if (e.PropertyType == ADXRibbonControlPropertyType.Image)
+                    {
+                        var fileName = template.PreviewImageFile;
+
+                        if (!string.IsNullOrWhiteSpace(fileName))
+                        {
+                            var previewImage = Image.FromFile(fileName);
+
+                            if (scaleImage)
+                            {
+                                // With scaleImage the image is redrawn at 16x16 pixels, and
+                                // otherwise it is passed at its file size.
+                                previewImage = new Bitmap(previewImage, 16, 16);
+                            }
+
+                            e.Value = previewImage;
+                        }
+                    }
+                };
+
+            button.OnClick += (sender, control, pressed) =>
+                {
+                    if (isReply)
+                    {
+                        OpenEmailTemplateReply(template.Id);
+                    }
+                    else
+                    {
+                        OpenNewEmailFromTemplate(template.Id);
+                    }
+                };
+
+            return button;
+        }
+
+        private ADXRibbonMenu CreateControlMenuForTemplateFolder(EmailTemplateFolder folder, bool showCaption)
+        {
+            var menu = new ADXRibbonMenu
+                       {
+                           Ribbons = ADXRibbons.msrOutlookMailRead,
+                           Dynamic = true,
+                           Caption = folder.Name,
+                           Id = CreateId(),
+                           ImageTransparentColor = Color.Transparent,
+                           ShowCaption = true,
+                           ImageList = ImageList,
+                           Image = 0,
+                       };
+
+            menu.PropertyChanging += (sender, e) =>
+            {
+                if (e.PropertyType == ADXRibbonControlPropertyType.Image)
+                {
+                    var fileName = folder.PreviewImageFile;
+
+                    if (!string.IsNullOrWhiteSpace(fileName))
+                    {
+                        var previewImage = Image.FromFile(fileName);
+
+                        e.Value = previewImage;
+                    }
+                }
+            };
+
+            // The menu is Dynamic, so its children are built only when it is opened, and only one
+            // level at a time. Each subfolder becomes its own dynamic menu, which fills itself the
+            // same way when opened.
+            menu.OnCreate += (sender, e) =>
+            {
+                foreach (var childTemplateFolder in folder.EmailTemplateFolders.OrderBy(x => x.OrderingRank))
+                {
+                    if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(childTemplateFolder))
+                        continue;
+
+                    var customControlMenu =
+                        e.AddControl(
+                            CreateControlMenuForTemplateFolder(childTemplateFolder, showCaption));
+                }
+
+                using (var databaseContext = Session.SessionContainer.Resolve<IDatabaseContext>())
+                {
+                    foreach (var template in folder.EmailTemplates.OrderBy(x => x.OrderingRank))
+                    {
+                        if (databaseContext.IsVariantOfTemplateInCurrentLanguage(
+                            template.Id))
+                            continue;
+
+                        // Here the variant mark is checked against LocString.CurrentLanguageEn,
+                        // not against the language detected in a selected message.
+                        var controlButtonExistingVariant =
+                            template.EmailTemplateVariants.Any(x => x.Language == LocString.CurrentLanguageEn.Name);
+
+                        var customControlMenuLocalizationVariant =
+                            e.AddControl(
+                                CreateControlButtonForTemplate(
+                                    template,
+                                    showCaption,
+                                    controlButtonExistingVariant));
+                    }
+                }
+            };
+
+            return menu;
+        }
+
+        private ADXRibbonMenuSeparator CreateCustomControlMenu(string caption)
+        {
+            // A separator with a caption serves as the heading for the section that follows.
+            var customControlMenu = new ADXRibbonMenuSeparator();
+            customControlMenu.Id = CreateId();
+            customControlMenu.Caption = caption;
+            // The heading is shown on both the explorer ribbon and the mail-read ribbon.
+            customControlMenu.Ribbons = ADXRibbons.msrOutlookExplorer | ADXRibbons.msrOutlookMailRead;
+            return customControlMenu;
+        }
+
+        private void OpenEmailTemplateReply(long id)
+        {
+            Office.Explorer explorer = null;
+
+            Office.Selection selection = null;
+
+            Office.MailItem mailItem = null;
+            Office.MailItem reply = null;
+
+            try
+            {
+                // Get the active Outlook window, the Explorer object.
+                explorer = OutlookApplication.ActiveExplorer();
+
+                if (explorer != null)
+                {
+                    selection = explorer.Selection;
+
+                    // Outlook collections are 1-based, so selection[1] is the first selected item.
+                    // The Count check guards that index.
+                    if (selection.Count > 0)
+                    {
+                        // The as-cast gives null for items that are not mail, and then nothing is
+                        // opened.
+                        mailItem = selection[1] as Office.MailItem;
+
+                        if (mailItem != null)
+                        {
+                            // The action is queued before Reply() and Display(), so it is already
+                            // pending when the reply window appears.
+                            ActionQueue.Enqueue(new CreateReplyFromTemplateAction(id));
+
+                            reply = (Office.MailItem)mailItem.Reply();
+
+                            reply.Display(Missing.Value);
+
+                            mailItem.UnRead = true;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                // Each object is released only if it was obtained, because any step above may have
+                // stopped early.
+                if (reply != null)
+                    Marshal.ReleaseComObject(reply);
+
+                if (selection != null)
+                    Marshal.ReleaseComObject(selection);
+
+                if (mailItem != null)
+                    Marshal.ReleaseComObject(mailItem);
+
+                if (explorer != null)
+                    Marshal.ReleaseComObject(explorer);
+            }
+        }
+
+        // neue Mail erstellen
+        private void OpenNewEmailFromTemplate(long id)
+        {
+            Office.MailItem mailItem = null;
+
+            try
+            {
+                // The as-cast yields null instead of throwing, and then nothing is queued or
+                // displayed.
+                mailItem = OutlookApplication.CreateItem(Office.OlItemType.olMailItem) as Office.MailItem;
+                if (mailItem != null)
+                {
+                    ActionQueue.Enqueue(new CreateReplyFromTemplateAction(id));
+
+                    mailItem.Display(Missing.Value);
+                }
+            }
+            finally
+            {
+                if (mailItem != null)
+                    Marshal.ReleaseComObject(mailItem);
+            }
+        }
+
+        private MailMessage _buildMailMessageFromOutlook(Office.MailItem selectedOutlookMessage)
+        {
+            var mailMessage = new MailMessage();
+            mailMessage.Subject = selectedOutlookMessage.Subject;
+            mailMessage.Body = selectedOutlookMessage.Body;
+            mailMessage.SenderEmailAddress = selectedOutlookMessage.SenderEmailAddress;
+            mailMessage.SenderName = selectedOutlookMessage.SenderName;
+            mailMessage.ReceivedTime = selectedOutlookMessage.ReceivedTime;
+            // GetRecipients receives the message built so far, so this call must stay after the
+            // fields above are set.
+            mailMessage.Recipients = EmailAnalyzer.GetRecipients(mailMessage);
+
+            return mailMessage;
+        }
+    }
+}

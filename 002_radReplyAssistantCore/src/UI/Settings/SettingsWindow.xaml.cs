@@ -1,0 +1,241 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.Unity;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Localization;
+using rad.ReplyAssistant.Core.Settings;
+using rad.ReplyAssistant.Core.Tools;
+using rad.ReplyAssistant.Core.UI.Components;
+using rad.ReplyAssistant.Core.UI.Model;
+using rad.ReplyAssistant.Core.UI.Settings;
+using rad.ReplyAssistant.Core.UI.Settings.Salutations;
+using rad.ReplyAssistant.Core.UI.Templating;
+
+namespace rad.ReplyAssistant.Core.UI.Settings
+{
+	public partial class SettingsWindow:WindowBase
+	{
+
+		#region Constructors
+
+		public SettingsWindow()
+		{
+			// Entered before InitializeComponent and left in OnClosed, so the two calls must stay
+			// paired.
+			AddIn.Instance.EnterLanguageScope(AddInConstants.Strings.Languages_GeneralLanguage);
+
+			this.InitializeComponent();
+		}
+
+		#endregion
+
+		#region Fields
+
+		private bool isOpeningLocation;
+
+		#endregion
+
+
+		#region Properties
+
+		[Dependency]
+		public EditEmailTemplateWindowManager EditEmailTemplateWindowManager { get; set; }
+
+		[Dependency]
+		public SettingsWindowModel Model { get; set; }
+
+		[Dependency]
+		public ISettingsService SettingsService { get; set; }
+
+		#endregion
+
+		#region EventHandling
+
+		private void BackupDataButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			// Saves pending edits first so the backup includes them.
+			var result = this.Save();
+
+			this.Model.BackupSettingsAndTemplates();
+		}
+
+
+		private void CancelButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			// Raising the flag around Close suppresses combo-box refreshes from entity changes
+			// while the window shuts down.
+			this.isOpeningLocation = true;
+
+			Close();
+
+			this.isOpeningLocation = false;
+		}
+
+
+		private void DatabaseContextOnEntitiesChanged(object sender, EntitiesChangedEventArgs entitiesChangedEventArgs)
+		{
+			if (this.isOpeningLocation) { return; }
+
+			this.ReplyTemplateComboBox.SetEntities();
+			this.FollowUpTemplateComboBox.SetEntities();
+			this.ClosingTemplateComboBox.SetEntities();
+		}
+
+
+		private void ModelOnActionRequested(object sender, ViewModelActionRequestEventArgs viewModelActionRequestEventArgs)
+		{
+			switch (viewModelActionRequestEventArgs.ActionType)
+			{
+				case ViewModelActionType.GoBack:
+					// Marshals Close onto the window's thread in case the model raises the request
+					// from another thread.
+					this.Dispatcher.Invoke(new System.Action(Close));
+					break;
+			}
+		}
+
+
+		private void ModelOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs propertyChangedEventArgs)
+		{
+			switch (propertyChangedEventArgs.PropertyName)
+			{
+				case nameof(SettingsWindowModel.DatabaseEntry):
+				case nameof(SettingsWindowModel.DatabaseFileSize):
+					// For example, entry "data.db" and size "12 KB" give "data.db (12 KB)".
+					this.Model.DatabasePath = string.Format("{0} ({1})", this.Model.DatabaseEntry, this.Model.DatabaseFileSize);
+					break;
+			}
+		}
+
+
+		private void OkayButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			this.isOpeningLocation = true;
+
+			var result = this.Save();
+			if (result)
+			{
+				Close();
+			}
+
+			this.isOpeningLocation = false;
+		}
+
+
+		private void OnClosed(object sender, System.EventArgs e)
+		{
+			// Removes the subscription made in OnLoaded, so the closed window is no longer
+			// referenced by the event or refreshed by it.
+			DatabaseContext.EntitiesChanged -= this.DatabaseContextOnEntitiesChanged;
+			this.TemplatesTree.OnClosed();
+			AddIn.Instance.LeaveLanguageScope(AddInConstants.Strings.Languages_GeneralLanguage);
+		}
+
+
+		private void OnLoaded(object sender, RoutedEventArgs e)
+		{
+			// proxy model actions
+			this.Model.ActionRequested += this.ModelOnActionRequested;
+
+			this.Model.AdvancedSettingsModel.PropertyChanged += this.SalutationsSettingsModelOnPropertyChanged;
+			this.Model.PropertyChanged += this.ModelOnPropertyChanged;
+
+			// Handlers are attached before bootstrapping, so property changes raised during it
+			// already update DatabasePath.
+			this.Model.BootstrapSettings();
+
+			this.DataContext = Model;
+
+			this.TemplatesTree.OnLoaded();
+
+			// Subscribed last, after the tree and combo boxes have their data context.
+			DatabaseContext.EntitiesChanged += this.DatabaseContextOnEntitiesChanged;
+		}
+
+
+		private void OpenDatabaseLocationButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			this.Model.OpenDatabaseLocation();
+		}
+
+
+		private void OpenFirstStartWindowButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			FirstStartWindow window = null;
+
+			window = ReplyAssistantContainerProvider.Instance.Resolve<FirstStartWindow>();
+			window.ShowDialog();
+		}
+
+
+		private void RestoreDataButton_OnClick(object sender, RoutedEventArgs e)
+		{
+			// Any template count above zero outside the general language counts as existing data.
+			if (AddIn.Instance.AllTemplateCounts.Any(x => x.Key != AddInConstants.Strings.Languages_GeneralLanguage && x.Value > 0))
+			{
+				// show information
+				var question = new LocString();
+				question.AddFormattedText("ReplaceExistingDb");
+				question.AddText("DoYouWantToContinue");
+				var text = question.ToString();
+
+				var caption = new LocString();
+				caption.AddFormattedText("Question");
+				caption.AddText("Information");
+
+				MessageBox.Show(text, caption.ToString(), MessageBoxButton.YesNo, MessageBoxImage.Question);
+				return;
+			}
+
+			// Pending edits are saved and the window closed before the restore replaces data.
+			var result = this.Save();
+			Close();
+
+			this.Model.RestoreSettingsAndTemplates();
+		}
+
+
+		private void SalutationsSettingsModelOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs propertyChangedEventArgs)
+		{
+			switch (propertyChangedEventArgs.PropertyName)
+			{
+				case nameof(SalutationsSettingsModel.ActiveProfileCategory):
+					this.SetTextBoxStates();
+					break;
+			}
+		}
+
+
+		private bool Save()
+		{
+			this.Model.TrySave();
+			return true;
+		}
+
+
+		private void TemplatesTreeView_OnTemplateDoubleClicked(object sender, TemplateEventArgs e)
+		{
+			this.EditEmailTemplateWindowManager.EditEmailTemplate(e.FilterByTemplateID);
+		}
+
+
+		private void SetTextBoxStates()
+		{
+			// Only the Temporal category disables both text boxes; every other category enables
+			// them.
+			if (this.Model.AdvancedSettingsModel.ActiveProfileCategory == ProfileCategory.Temporal)
+			{
+				SalutationTextBox.IsEnabled = false;
+				SignOffTextBox.IsEnabled = false;
+			}
+			else
+			{
+				SalutationTextBox.IsEnabled = true;
+				SignOffTextBox.IsEnabled = true;
+			}
+		}
+
+		#endregion
+	}
+}

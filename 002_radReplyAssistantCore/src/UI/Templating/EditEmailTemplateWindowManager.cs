@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using Licensing;
+using Microsoft.Practices.Unity;
+
+namespace rad.ReplyAssistant.Core.UI.Templating
+{
+    /// <summary>
+    /// Tracks edit windows by template id. Callers fill and empty the map through
+    /// RegisterEditWindow and UnregisterEditWindow, and OpenEditWindow never changes it.
+    /// </summary>
+    public class EditEmailTemplateWindowManager
+    {
+        private readonly Dictionary<long, EditEmailTemplateWindow> editWindows;
+
+        public EditEmailTemplateWindowManager()
+        {
+            editWindows = new Dictionary<long, EditEmailTemplateWindow>();
+        }
+
+        public void CloseEditWindow(long templateId)
+        {
+            EditEmailTemplateWindow window = default;
+            try
+            {
+                // An unknown id does nothing.
+                if (editWindows.TryGetValue(templateId, out window))
+                {
+                    WindowCloser.Apply(
+                            window,
+                            true);
+                }
+            }
+            catch (Exception e)
+            {
+                ExceptionReporter.ReportEventException(e, this, templateId, window);
+                throw;
+            }
+        }
+
+        public void OpenEditWindow(long? templateId,
+                long? copyFromTemplateId,
+                long? folderId,
+                string templateBody, 
+                System.Action<EditEmailTemplateWindow> windowClosedAction = null)
+        {
+            EditEmailTemplateWindow existingWindow = default;
+            EditEmailTemplateWindow window1 = default;
+            try
+            {              
+                EventHandler closedHandler = null;
+                // Detaches on the first close, so the action runs at most once for each
+                // subscription. Senders that are not edit windows are ignored.
+                closedHandler = (sender, args) =>
+                {
+                    EditEmailTemplateWindow window = null;
+                    try
+                    {
+                        window = sender as EditEmailTemplateWindow;
+                        if (window == null)
+                        {
+                            return;
+                        }
+                        window.Closed -= closedHandler;
+                        windowClosedAction(window);
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionReporter.ReportHandlerException(ex, this, sender, args, window);
+                        throw;
+                    }
+                };
+                // A null templateId skips the lookup for an open window.
+                if (templateId != null)
+                {
+                    if (editWindows.TryGetValue(templateId.Value,
+                                        out existingWindow))
+                    {
+                        var activated = existingWindow.Activate();
+                        if (windowClosedAction != null)
+                        {
+                            // Only hooked when an action is given, so the handler always has one
+                            // to call.
+                            existingWindow.Closed += closedHandler;
+                        }
+                    }
+                }
+
+                // Every call resolves a new window from the container, and its inputs are applied
+                // before it is shown.
+                window1 = PartsCatalog.GetContainer().Resolve<EditEmailTemplateWindow>();
+                MenuBuilder.Apply(window1, templateId);
+                LedgerEntry.Apply(window1, folderId);
+                CopyFromIdSetter.Apply(window1, copyFromTemplateId);
+                SingletonSlot47.Apply(window1, templateBody);
+                // ShowDialog blocks until the window closes, so the action below runs after the
+                // close.
+                window1.ShowDialog();
+
+                if (windowClosedAction != null)
+                {
+                    windowClosedAction(window1);
+                }
+            }
+            catch (Exception e)
+            {
+                ExceptionReporter.ReportOpenException(e, this, templateId, copyFromTemplateId, folderId, templateBody, windowClosedAction, existingWindow, window1);
+                throw;
+            }
+        }
+
+        public void RegisterEditWindow(long templateId, EditEmailTemplateWindow window)
+        {
+            try
+            {
+                // Dictionary.Add throws on a duplicate id, which is reported and rethrown. An id
+                // must be unregistered before it can be registered again.
+                editWindows.Add(templateId, window);
+            }
+            catch (Exception e)
+            { 
+                ExceptionReporter.ReportEventException(e, this, templateId, window);
+                throw;
+            }
+        }
+
+        public void UnregisterEditWindow(long templateId)
+        {
+            try
+            {
+                // Removing an id that is not registered returns false and changes nothing.
+                var removed = editWindows.Remove(templateId);
+            }
+            catch (Exception e)
+            {
+                ExceptionReporter.ReportLoadException(e, this, templateId);
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,589 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Extensions;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.UI.Model;
+using Microsoft.Practices.Unity;
+using rad.ReplyAssistant.Core.Localization;
+
+namespace rad.ReplyAssistant.Core.UI.Templating
+{
+	public class EditEmailTemplateWindowModel: ViewModel ,IDisposable
+	{
+		#region Constructors
+
+		public EditEmailTemplateWindowModel()
+		{
+			this.emailTemplateVariants=new ObservableCollection<EmailTemplateVariant>();
+			this.newEmailTemplateVariants=new List<EmailTemplateVariant>();
+			this.deletedEmailTemplateVariants=new List<EmailTemplateVariant>();
+			this.validationErrors=new ObservableCollection<ValidationError>();
+			// Subscribed before any variant is added, so every variant put into Variants gets its
+			// property handler attached.
+			this.emailTemplateVariants.CollectionChanged += this.OnEmailTemplateVariantsChanged;
+		}
+
+		#endregion
+
+		#region Fields
+
+		readonly List<EmailTemplateVariant> newEmailTemplateVariants;
+		readonly List<EmailTemplateVariant> deletedEmailTemplateVariants;
+		readonly ObservableCollection<ValidationError> validationErrors;
+		readonly ObservableCollection<EmailTemplateVariant> emailTemplateVariants;
+
+		bool hasChanges;
+		EmailTemplateVariant selectedEmailTemplateVariant;
+		long? copyFromTemplateId;
+		IDatabaseContext databaseContext;
+		EmailTemplate emailTemplate;
+		long? folderId;
+		string templateBody;
+		long? templateId;
+		TemplateService templateService;
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// The variant is tracked as new so Save inserts it, and selecting it raises the selection
+		/// events.
+		/// </summary>
+		public void AddVariant(EmailTemplateVariant variant)
+		{
+			this.newEmailTemplateVariants.Add(variant);
+			this.Variants.Add(variant);
+			this.SelectedVariant=variant;
+		}
+
+		/// <summary>
+		/// A variant that was added in this window and never saved is just dropped; one that came
+		/// from the database is queued for delete on Save. Selection then falls to the last
+		/// remaining variant, or null when none remain.
+		/// </summary>
+		public void DeleteVariant(EmailTemplateVariant variant)
+		{
+			var removedOk = this.Variants.Remove(variant);
+			if (this.newEmailTemplateVariants.Contains(variant))
+				this.newEmailTemplateVariants.Remove(variant);
+			else
+				this.deletedEmailTemplateVariants.Add(variant);
+			if (this.Variants.Any())
+				this.SelectedVariant=this.Variants.Last();
+			else
+				this.SelectedVariant=null;
+		}
+
+		public void Initialize()
+		{
+			// The root folder is the one with no parent; First throws if none exists.
+			EmailTemplateFolder rootFolder=this.DatabaseContext.EmailTemplateFolders.First(d => d.ParentFolderId==null);
+
+			if (!this.TemplateId.HasValue && !this.CopyFromTemplateId.HasValue)				// do an insert
+			{
+				//	create default object model
+				this.EmailTemplate=new EmailTemplate();
+				this.EmailTemplate.Name=string.Empty;
+				this.EmailTemplate.MacroName=string.Empty;
+				this.EmailTemplate.Prefix=string.Empty;
+				this.EmailTemplate.Suffix=string.Empty;
+				this.EmailTemplate.FolderId=rootFolder.Id;
+				// Accepting the defaults marks the blank template as unchanged, so HasChanges
+				// stays false until the user edits something.
+				this.EmailTemplate.AcceptChanges();
+
+				EmailTemplateVariant emptyVariantRtf=new EmailTemplateVariant();
+				emptyVariantRtf.Title=string.Empty;
+				emptyVariantRtf.Subject=string.Empty;
+				emptyVariantRtf.ContentType=TextFormat.Html;
+
+				if (this.ApplicationSettings.GreetingEnabled)
+				{
+					emptyVariantRtf.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_DEFAULT_GREETING));
+					emptyVariantRtf.HtmlBody=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT));
+				}
+				else
+				{
+					emptyVariantRtf.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3),this.ApplicationSettings);
+					emptyVariantRtf.HtmlBody=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT),this.ApplicationSettings.UserDisplayName);
+				}
+
+				emptyVariantRtf.Language=System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture.Name;
+				emptyVariantRtf.Signature=null;
+				emptyVariantRtf.EmailTemplate=this.EmailTemplate;
+				emptyVariantRtf.AcceptChanges();
+			}
+			else if(this.TemplateId.HasValue)				// do an update
+			{
+				this.EmailTemplate=this.DatabaseContext.EmailTemplates.First(e => e.Id==this.TemplateId);
+			}
+			else if(this.CopyFromTemplateId.HasValue)
+			{
+				EmailTemplate emailTemplate=this.DatabaseContext.EmailTemplates.First(e => e.Id==this.CopyFromTemplateId.Value);
+
+				this.EmailTemplate=new EmailTemplate();
+				this.EmailTemplate.Name=emailTemplate.Name;
+				this.EmailTemplate.MacroName=emailTemplate.MacroName;
+				this.EmailTemplate.Prefix=emailTemplate.Prefix;
+				this.EmailTemplate.Suffix=emailTemplate.Suffix;
+				this.EmailTemplate.FolderId=emailTemplate.FolderId;
+				foreach (var variant in emailTemplate.EmailTemplateVariants)
+				{
+					var copyOfVariant=new EmailTemplateVariant();
+					copyOfVariant.Body=variant.Body;
+					copyOfVariant.Position=variant.Position;
+					copyOfVariant.HtmlBody=variant.HtmlBody;
+					copyOfVariant.Language=variant.Language;
+					copyOfVariant.Signature=variant.Signature;
+					copyOfVariant.Subject=variant.Subject;
+					copyOfVariant.Title=variant.Title;
+					copyOfVariant.EmailTemplate=this.EmailTemplate;
+				}
+			}
+
+			// A preset folder overrides the loaded or copied folder and is accepted, so it does
+			// not count as an unsaved change by itself.
+			if(this.FolderId.HasValue)
+			{
+				this.EmailTemplate.FolderId=this.FolderId.Value;
+				this.EmailTemplate.AcceptChanges();
+			}
+
+			this.EmailTemplate.PropertyChanged+=this.EmailTemplatePropertyChangedHandler;
+
+			foreach(var variant in this.EmailTemplate.EmailTemplateVariants)
+			{
+				this.Variants.Add(variant);
+			}
+
+			if(this.EmailTemplate.EmailTemplateVariants.Any())
+			{
+				this.SelectedVariant=this.EmailTemplate.EmailTemplateVariants.First();
+			}
+		}
+
+		/// <summary>
+		/// Sets the flag directly, so HasChanges reports true even if no entity is dirty.
+		/// </summary>
+		public void OnBodyRichTextHasChanged()
+		{
+			this.hasChanges=true;
+			this.OnPropertyChanged("Body");
+		}
+
+		/// <summary>
+		/// Builds fixed sample data (example address, morning greeting, no gender, current input
+		/// culture) so templates can be rendered for a syntax check without a real message.
+		/// </summary>
+		private EmailTemplateModel CreateEmailTemplateModel()
+		{
+			EmailTemplateModel emailTemplateModel = new EmailTemplateModel();
+
+			emailTemplateModel.SetPreview(true);
+
+			emailTemplateModel.AddAddressies(LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_EMAIL)));
+
+			emailTemplateModel.SetCurrentDate(DateTime.Now);
+
+			emailTemplateModel.SetGreetingEnabled(true);
+
+			emailTemplateModel.SetGreetingTime(LOC.Get(new LocString(Localization.Localization.TEXT_MORNING)));
+
+			emailTemplateModel.SetGreetingTimeMorning(LOC.Get(new LocString(Localization.Localization.TEXT_MORNING)));
+
+			emailTemplateModel.SetGreetingTimeEvening(LOC.Get(new LocString(Localization.Localization.TEXT_EVENING)));
+
+			emailTemplateModel.SetGreetingTimeNight(LOC.Get(new LocString(Localization.Localization.TEXT_NIGHT)));
+
+			emailTemplateModel.SetGender(Gender.None);
+
+			emailTemplateModel.SetOrganisation(LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_ORGANISATION)));
+
+			emailTemplateModel.SetGreetingForm(GreetingForm.F_2_4);
+
+			emailTemplateModel.SetCulture(System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture);
+			return emailTemplateModel;
+		}
+
+		private void EmailTemplatePropertyChangedHandler(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "Body")
+				this.OnPropertyChanged("Body");
+			this.OnEmailTemplatePropertyChanged(e.PropertyName);
+		}
+
+		private void EmailVariantPropertyChangedHandler(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "Body")
+			{
+				this.OnPropertyChanged("Body");
+			}
+			this.OnEmailTemplateVariantPropertyChanged(e.PropertyName);
+		}
+
+		/// <summary>
+		/// Returns one past the highest position of the folder's subfolders and templates together,
+		/// so the template goes last. Positions 0, 2 and 5 give 6; an empty folder gives 0.
+		/// </summary>
+		private int GenerateEmailTemplatePosition(EmailTemplateFolder folder)
+		{
+			IEnumerable<int> folderPositions = from emailTemplateFolder in folder.EmailTemplateFolders
+			                                   select emailTemplateFolder.Position;
+			IEnumerable<int> templatePositions = from emailTemplate in folder.EmailTemplates
+			                                     select emailTemplate.Position;
+			List<int> allPositions = folderPositions.Concat(templatePositions).ToList();
+			if (allPositions.Any<int>())
+				return allPositions.Max() + 1;
+			else
+				return 0;
+		}
+
+        /// <summary>
+        /// Add or update a template and their variants using a transaction scope
+        /// </summary>
+        /// <returns><code>True</code>if it succeded, <code>false</code> on error</returns>
+		public bool Save()
+		{
+			// Checks stop at the first failing stage: no variants, then template errors, then
+			// variant errors, then template syntax. Earlier errors are cleared so only the current
+			// run's are shown.
+			this.ValidationErrors.Clear();
+			if (this.Variants.None<EmailTemplateVariant>())
+			{
+				LocString locstring=new LocString(Localization.Localization.TEXT_NO_VARIANTS_NARRATIVE);
+				this.ValidationErrors.Add(new ValidationError(null,null,LOC.Get(locstring)));
+				return false;
+			}
+			if (!this.EmailTemplate.IsValid)
+			{
+				this.ValidationErrors.AddRange(this.EmailTemplate.GetErrors());
+				return false;
+			}
+			// Once any variant is invalid, errors from every variant are collected, not just the
+			// first.
+			if (this.Variants.Any(d => !d.IsValid))
+			{
+				foreach (var emailTemplateVariant in this.Variants)
+				{
+					this.ValidationErrors.AddRange(emailTemplateVariant.GetErrors());
+				}
+				return false;
+			}
+
+			EmailTemplateModel setting=this.CreateEmailTemplateModel();
+			foreach (var variant in this.EmailTemplate.EmailTemplateVariants)
+			{
+				string txt;
+				switch (variant.ContentType)
+				{
+					case TextFormat.PlainText:
+						txt=variant.Body;
+						break;
+					case TextFormat.Html:
+						txt=this.TemplateService.ConvertHtmlToText(variant.HtmlBody);
+						break;
+					// Only plain text and HTML can be checked; any other content type ends the
+					// save with an exception.
+					default:
+						throw new ArgumentOutOfRangeException();
+				}
+
+				// The variant is rendered against the sample preview model and the output is
+				// discarded; only a syntax error stops the save, and it is reported on the
+				// variant's Title with the renderer's errors one per line.
+				TemplateRenderResult templateRenderResult=this.TemplateService.RenderTemplate(txt,setting,true);
+
+				if (templateRenderResult.HasError)
+				{
+					LocString locstring=new LocString(Localization.Localization.TEXT_SYNTAX_ERROR_NARRATIVE);
+					string message=LOC.Get(locstring)+Environment.NewLine+string.Join(Environment.NewLine,templateRenderResult.Errors);
+					this.ValidationErrors.Add(new ValidationError(variant,"Title",message));
+					return false;
+				}
+			}
+
+			// A copy also has no TemplateId, so copies are inserted here like new templates.
+			if (!this.TemplateId.HasValue)
+			{
+				EmailTemplateFolder folder=this.DatabaseContext.EmailTemplateFolders.First(d => d.Id==this.EmailTemplate.FolderId);
+				this.EmailTemplate.Position=this.GenerateEmailTemplatePosition(folder);
+				this.DatabaseContext.EmailTemplates.InsertOnSubmit(this.EmailTemplate);
+			}
+			else
+			{
+				// The position is recalculated only when the template moved to another folder,
+				// judged against the state loaded from the database; otherwise its place in the
+				// folder is kept.
+				EmailTemplate template=this.DatabaseContext.EmailTemplates.GetOriginalEntityState(this.EmailTemplate);
+
+				if (template.FolderId!=this.EmailTemplate.FolderId)
+				{
+					EmailTemplateFolder emailTemplateFolder=this.DatabaseContext.EmailTemplateFolders.First(e => e.Id==this.EmailTemplate.FolderId);
+					this.EmailTemplate.Position=this.GenerateEmailTemplatePosition(emailTemplateFolder);
+				}
+			}
+
+			// Each new variant is pointed at the template before insert, so it refers to the
+			// template being saved in this same submit.
+			foreach (var emailTemplateVariant in this.newEmailTemplateVariants)		// add new variants
+			{
+				emailTemplateVariant.EmailTemplate=this.EmailTemplate;
+				this.DatabaseContext.EmailTemplateVariants.InsertOnSubmit(emailTemplateVariant);
+			}
+
+			// Only variants that were loaded and then removed reach this list, so every delete
+			// targets a stored row.
+			foreach (var emailTemplateVariant in this.deletedEmailTemplateVariants)		// delete removed variants
+			{
+				this.DatabaseContext.EmailTemplateVariants.DeleteOnSubmit(emailTemplateVariant);
+			}
+
+			// If SubmitChanges throws, Commit is skipped, the transaction is still disposed and
+			// the exception leaves Save; the pending lists and dirty flags are kept, so a later
+			// Save submits the same work again.
+			IDatabaseTransaction databaseTransaction=this.DatabaseContext.BeginTransaction(true);
+			try
+			{
+				this.DatabaseContext.SubmitChanges();
+				databaseTransaction.Commit();
+				this.hasChanges=false;
+				this.EmailTemplate.AcceptChanges();
+
+				foreach (var emailTemplateVariant in this.Variants)
+				{
+					emailTemplateVariant.AcceptChanges();
+				}
+
+				// Recording the id makes the next Save take the update path instead of inserting
+				// the template a second time.
+				this.TemplateId=this.EmailTemplate.Id;
+				this.newEmailTemplateVariants.Clear();
+				this.deletedEmailTemplateVariants.Clear();
+			}
+			finally
+			{
+				if (databaseTransaction != null)
+					databaseTransaction.Dispose();
+			}
+			this.FolderId=this.EmailTemplate.FolderId;
+            return true;
+        }
+
+		protected virtual void OnEmailTemplatePropertyChanged(string propertyName)
+		{
+			PropertyChangedEventHandler handler=this.EmailTemplatePropertyChanged;
+			if (handler!=null)
+				handler(this,new PropertyChangedEventArgs(propertyName));
+		}
+
+		protected virtual void OnEmailTemplateVariantPropertyChanged(string propertyName)
+		{
+			PropertyChangedEventHandler handler=this.EmailTemplateVariantPropertyChanged;
+			if (handler!=null)
+				handler(this,new PropertyChangedEventArgs(propertyName));
+		}
+
+		/// <summary>
+		/// Handlers are attached on Add and detached on Remove; other actions leave them unchanged.
+		/// </summary>
+		private void OnEmailTemplateVariantsChanged(object sender,NotifyCollectionChangedEventArgs e)
+		{
+			if (e.Action==NotifyCollectionChangedAction.Add)
+			{
+				foreach(var item1 in e.NewItems.OfType<EmailTemplateVariant>())
+				{
+					item1.PropertyChanged+=this.EmailVariantPropertyChangedHandler;
+				}
+			}
+			else if(e.Action==NotifyCollectionChangedAction.Remove)
+			{
+				foreach(var item2 in e.OldItems.OfType<EmailTemplateVariant>())
+				{
+					item2.PropertyChanged-=this.EmailVariantPropertyChangedHandler;
+				}
+			}
+		}
+
+		protected virtual void OnSelectedVariantChanged()
+		{
+			EventHandler eventHandler=this.SelectedVariantChanged;
+			if (eventHandler!=null)
+				eventHandler(this,EventArgs.Empty);
+		}
+
+		protected virtual void OnSelectedVariantChanging()
+		{
+			EventHandler eventHandler=this.SelectedVariantChanging;
+			if (eventHandler!=null)
+				eventHandler(this,EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// The context is disposed together with this model.
+		/// </summary>
+		public void Dispose()
+		{
+			if (this.DatabaseContext!=null)
+				this.DatabaseContext.Dispose();
+		}
+
+		#endregion
+
+		#region Indexed properties
+
+		public long? CopyFromTemplateId
+		{
+			get
+			{
+				return this.copyFromTemplateId;
+			}
+			set
+			{
+				this.copyFromTemplateId=value;
+			}
+		}
+
+		[Dependency]
+		public IDatabaseContext DatabaseContext
+		{
+			get
+			{
+				return this.databaseContext;
+			}
+			set
+			{
+				this.databaseContext=value;
+			}
+		}
+
+		public EmailTemplate EmailTemplate
+		{
+			get
+			{
+				return this.emailTemplate;
+			}
+			set
+			{
+				this.emailTemplate=value;
+			}
+		}
+
+		public long? FolderId
+		{
+			get
+			{
+				return this.folderId;
+			}
+			set
+			{
+				this.folderId=value;
+			}
+		}
+
+		/// <summary>
+		/// True when any of these holds: the body flag is set, the template or a variant is dirty,
+		/// or variants are waiting to be deleted or inserted.
+		/// </summary>
+		public bool HasChanges
+		{
+			get
+			{
+				if (this.hasChanges==false)
+					if (!this.EmailTemplate.IsDirty)
+						if (this.EmailTemplate.EmailTemplateVariants.Any(d => d.IsDirty)==false && this.deletedEmailTemplateVariants.Any()==false)
+							return this.newEmailTemplateVariants.Any();
+				return true;
+			}
+		}
+
+		public EmailTemplateVariant SelectedVariant
+		{
+			get
+			{
+				return this.selectedEmailTemplateVariant;
+			}
+			set
+			{
+				if (value!=this.selectedEmailTemplateVariant)
+				{
+					// Changing is raised while the old variant is still selected, so listeners can
+					// read the outgoing variant before the switch.
+					this.OnSelectedVariantChanging();
+					this.selectedEmailTemplateVariant=value;
+					this.OnPropertyChanged("SelectedVariant");
+					this.OnSelectedVariantChanged();
+				}
+			}
+		}
+
+		public string TemplateBody
+		{
+			get
+			{
+				return this.templateBody;
+			}
+			set
+			{
+				this.templateBody=value;
+			}
+		}
+
+		public long? TemplateId
+		{
+			get
+			{
+				return this.templateId;
+			}
+			set
+			{
+				this.templateId=value;
+			}
+		}
+
+		[Dependency]
+		public TemplateService TemplateService
+		{
+			get
+			{
+				return this.templateService;
+			}
+			set
+			{
+				this.templateService=value;
+			}
+		}
+
+		public ObservableCollection<ValidationError> ValidationErrors
+		{
+			get
+			{
+				return this.validationErrors;
+			}
+		}
+
+		public ObservableCollection<EmailTemplateVariant> Variants
+		{
+			get
+			{
+				return this.emailTemplateVariants;
+			}
+		}
+
+		public event PropertyChangedEventHandler EmailTemplatePropertyChanged;
+
+		public event PropertyChangedEventHandler EmailTemplateVariantPropertyChanged;
+
+		public event EventHandler SelectedVariantChanged;
+
+		public event EventHandler SelectedVariantChanging;
+
+		#endregion
+	}
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Text;
+using rad.ReplyAssistant.Core.UI.Model;
+
+
+namespace rad.ReplyAssistant.Core.UI.Templating
+{
+	public class EmailTemplateDateFormatDialogModel : ViewModel
+	{
+		public EmailTemplateDateFormatDialogModel() : base()
+		{
+			m_Type = LocalizedStrings.GetString("DateType", null);
+			// Read once at construction, so a later change to the current culture does not update
+			// this format.
+			m_Format = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
+		}
+
+
+		public string Type
+		{
+			get
+			{
+				return m_Type;
+			}
+			set
+			{
+				// Notifies only when the text actually differs; string != compares contents, not
+				// references.
+				if ( value != m_Type )
+				{
+					m_Type = value;
+
+					NotifyPropertyChanged("Type");
+				}
+			}
+		}
+		
+
+		public string Format
+		{
+			get
+			{
+				return m_Format;
+			}
+			set
+			{
+				if ( value != m_Format )
+				{
+					m_Format = value;
+					
+					NotifyPropertyChanged("Format");
+				}
+			}
+		}
+
+
+		private string m_Type;
+		private string m_Format;
+
+
+	}
+}

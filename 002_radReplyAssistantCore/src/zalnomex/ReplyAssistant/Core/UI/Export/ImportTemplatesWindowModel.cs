@@ -1,0 +1,234 @@
+using NLog;
+using zalnomex.ReplyAssistant.Core.Database;
+using zalnomex.ReplyAssistant.Core.Export;
+using zalnomex.ReplyAssistant.Core.Localization;
+using zalnomex.ReplyAssistant.Core.Logging;
+using zalnomex.ReplyAssistant.Core.UI.Model;
+using zalnomex.ReplyAssistant.Core.UI.Templating;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using Microsoft.Practices.Unity;
+using zalnomex.ReplyAssistant.Core.UI.Export.Nodes;
+
+namespace zalnomex.ReplyAssistant.Core.UI.Export
+{
+    public partial class ImportTemplatesWindowModel : ViewModel
+    {
+        static readonly Logging.Logger logger = LogFactory.GetLogger(typeof (ImportTemplatesWindowModel));
+
+        string exportFilePath;
+        List<ImportNode> importNodes;
+        long targetTemplateFolderId;
+        EditEmailTemplateWindowManager editEmailTemplateWindowManager;
+        ExportManager exportManager;
+        bool overrideExistingTemplates;
+
+        /// <summary>
+        /// Set by Unity on resolve.
+        /// </summary>
+        [Dependency]
+        public EditEmailTemplateWindowManager EditEmailTemplateWindowManager
+        {
+            get { return editEmailTemplateWindowManager; }
+            set { editEmailTemplateWindowManager = value; }
+        }
+
+        public string ExportFilePath
+        {
+            get { return exportFilePath; }
+            set 
+            {
+                if(value != exportFilePath)
+                {
+                    exportFilePath = value;
+                    NotifyOfPropertyChange(() => ExportFilePath);
+                }
+            }
+        }
+
+        [Dependency]
+        public ExportManager ExportManager
+        {
+            get { return exportManager; }
+            set { exportManager = value; }
+        }
+
+        public List<ImportNode> ImportNodes
+        {
+            get { return importNodes; }
+            set 
+            {
+                // This is a reference comparison: assigning the same list instance raises no
+                // notification, even if its contents changed.
+                if(value != importNodes)
+                {
+                    importNodes = value;
+                    NotifyOfPropertyChange(() => ImportNodes);
+                }
+            }
+        }
+
+        public bool OverrideExistingTemplates
+        {
+            get { return overrideExistingTemplates; }
+            set { overrideExistingTemplates = value; }
+        }
+
+        public long TargetTemplateFolderId
+        {
+            get { return targetTemplateFolderId; }
+            set
+            {
+                if(value != targetTemplateFolderId)
+                {
+                    targetTemplateFolderId = value;
+                    NotifyOfPropertyChange(() => TargetTemplateFolderId);
+                }
+            }
+        }
+
+        public void ImportTemplates()
+        {
+            IEnumerable<ImportNode> importNodesEnumerator = GetImportNodesEnumerator();
+            using (var dbContext = UnityFactory.Container.Resolve<IDatabaseContext>())
+            {
+                // First throws if the target folder id no longer exists, and then nothing is
+                // imported.
+                var folder = dbContext.GetDatabaseTable<EmailTemplateFolder>().Where(f => f.Id == targetTemplateFolderId).First();
+                foreach(ImportNode importNode in importNodesEnumerator)
+                {
+                    AssimilateImportNode(dbContext, importNode, folder);
+                }
+                // All inserts and deletes build up in the context and are submitted in one
+                // transaction at the end, so if any node fails, no changes are submitted.
+                using(var transaction = dbContext.BeginTransaction(true))
+                {
+                    dbContext.SubmitChanges();
+                    transaction.Commit();
+                }
+            }
+        }
+
+        public void Initialize()
+        {
+            using (var dbContext = UnityFactory.Container.Resolve<IDatabaseContext>())
+            {
+                // The default target is the folder with no parent. First throws if there is none.
+                // The field is set directly, so no change notification is raised.
+                targetTemplateFolderId = dbContext.GetDatabaseTable<EmailTemplateFolder>().Where(f => f.ParentFolderId == null).First().Id;
+            }
+        }
+
+        /// <summary>
+        /// On any failure, ImportNodes keeps its previous value, the error is logged and the user
+        /// sees a localized message box.
+        /// </summary>
+        public void LoadExport()
+        {
+            PublicApi.Export.Export export = null;
+            try
+            {
+                export = ExportManager.DeserializeFromFile(exportFilePath);
+                var rootImportNode = GetImportNodeFromExportFolder(export.RootFolder);
+                // The root is expanded and selected, so the whole library is offered for import by
+                // default.
+                rootImportNode.IsExpanded = true;
+                rootImportNode.IsSelected = true;
+                ImportNodes = new List<ImportNode> { rootImportNode };
+            }
+            catch(Exception ex)
+            {
+                if (logger.IsEnabled(LogLevel.Error))
+                {
+                    logger.Log(LogLevel.Error, "Failed to import templates: ${0}", new object[] { ex });
+                }
+                var loc = LocStringResolver.Resolve();
+                var message = loc.NewReplyAssistantTemplatesCouldNotBeImportedMessage();
+                var title = loc.NewReplyAssistantTemplatesCouldNotBeImportedTitle();
+				MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+            }  
+        }
+
+        /// <summary>
+        /// Subfolders are added before templates, so folders come first under each node. Recursion
+        /// depth follows the folder nesting in the file.
+        /// </summary>
+        private ImportNode GetImportNodeFromExportFolder(PublicApi.Export.EmailTemplateFolder folder)
+        {
+            var folderNode = new EmailTemplateFolderImportNode(folder);
+            foreach (var subFolder in folder.Folders)
+            {
+                folderNode.Nodes.Add(GetImportNodeFromExportFolder(subFolder));
+            }
+            foreach (var template in folder.Templates)
+            {
+                folderNode.Nodes.Add(new EmailTemplateImportNode(template));
+            }
+            return folderNode;
+        }
+
+        /// <summary>
+        /// Templates match by title only within the target parent folder, and only the first match
+        /// counts. With OverrideExistingTemplates off, a clashing template is skipped without
+        /// notice.
+        /// </summary>
+        private void AssimilateImportNode(IDatabaseContext dbContext, ImportNode importNode, EmailTemplateFolder parentFolder)
+        {
+            if(importNode is EmailTemplateImportNode)
+            {
+                var templateImportNode = (EmailTemplateImportNode)importNode;
+                var translatedTemplate = ExportManager.ToEmailTemplate(templateImportNode.Template);
+                var otherTemplate = parentFolder.Templates.FirstOrDefault(t => t.Title == templateImportNode.Template.Title);
+                if (otherTemplate != null)
+                {
+                    if (OverrideExistingTemplates)
+                    {
+                        // The editor window for the old template is closed before the template is
+                        // deleted.
+                        EditEmailTemplateWindowManager.CloseWindow(otherTemplate.Id);
+                        dbContext.DeleteEmailTemplate(otherTemplate.Id);
+                        parentFolder.Templates.Add(translatedTemplate);
+                        dbContext.GetDatabaseTable<EmailTemplate>().Attach(translatedTemplate);
+                    }
+                }
+                else
+                {
+                    parentFolder.Templates.Add(translatedTemplate);
+                    dbContext.GetDatabaseTable<EmailTemplate>().Attach(translatedTemplate);
+                }
+            }
+            if(importNode is EmailTemplateFolderImportNode)
+            {
+                var folderImportNode = (EmailTemplateFolderImportNode)importNode;
+                // Folders are merged by title: an existing folder of the same name is reused and
+                // its children are imported into it, so no duplicate folder is created.
+                var folder = parentFolder.Folders.FirstOrDefault(f => f.Title == folderImportNode.Folder.Title);
+                if (folder != null)
+                {
+                    foreach (ImportNode folderSubNode in folderImportNode.Nodes)
+                    {
+                        AssimilateImportNode(dbContext, folderSubNode, folder);
+                    }
+                    return;
+                }
+                var translatedFolder = ExportManager.ToEmailTemplateFolder(folderImportNode.Folder);
+                parentFolder.Folders.Add(translatedFolder);
+                dbContext.GetDatabaseTable<EmailTemplateFolder>().Attach(translatedFolder);
+                foreach (ImportNode folderSubNode in folderImportNode.Nodes)
+                {
+                    AssimilateImportNode(dbContext, folderSubNode, translatedFolder);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only an IsVisible of exactly true passes.
+        /// </summary>
+        static bool DefaultIfInvisible(EmailTemplateImportNode node)
+        {
+            return node.IsVisible == true;
+        }
+    }
+}
