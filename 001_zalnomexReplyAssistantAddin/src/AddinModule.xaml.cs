@@ -1,16 +1,15 @@
 using AddinExpress.MSO;
 using AddinExpress.OL;
 using Microsoft.Office.Interop.Outlook;
-using zalnomex.ReplyAssistant.Core;
-using zalnomex.ReplyAssistant.Core.Localization;
-using zalnomex.ReplyAssistant.Core.Tools;
-using zalnomex.ReplyAssistant.Core.UI;
+using rad.ReplyAssistant.Core;
+using rad.ReplyAssistant.Core.Localization;
+using rad.ReplyAssistant.Core.Tools;
+using rad.ReplyAssistant.Core.UI;
 using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.InteropServices;
-using zalnomex.ReplyAssistant.Core.Logging;
-using zalnomex.ReplyAssistant.Core.Integration;
+using rad.ReplyAssistant.Core.Logging;
 
 namespace zalnomex.ReplyAssistant.Addin 
 {
@@ -964,7 +963,7 @@ namespace zalnomex.ReplyAssistant.Addin
             // PreInitializeApp runs.
             if (currentHostMajorVersion < 14)
             {
-                ApplicationManager.Current.ExplorerUserInterfaceType = zalnomex.ReplyAssistant.Core.UI.ExplorerUserInterfaceType.CommandBar;
+                ApplicationManager.Current.ExplorerUserInterfaceType = rad.ReplyAssistant.Core.UI.ExplorerUserInterfaceType.CommandBar;
             }
             else
             {
@@ -972,7 +971,7 @@ namespace zalnomex.ReplyAssistant.Addin
                 // alongside the ribbon tab on ribbon-based hosts.
                 ExplorerCommandBar.UseForRibbon = false;
                 ExplorerCommandBar.Visible = false;
-                ApplicationManager.Current.ExplorerUserInterfaceType = zalnomex.ReplyAssistant.Core.UI.ExplorerUserInterfaceType.Ribbon;
+                ApplicationManager.Current.ExplorerUserInterfaceType = rad.ReplyAssistant.Core.UI.ExplorerUserInterfaceType.Ribbon;
             }
             if (logger != null && logger.IsEnabled(NLog.LogLevel.Trace))
             {
@@ -1011,7 +1010,7 @@ namespace zalnomex.ReplyAssistant.Addin
                 logger.Log(NLog.LogLevel.Trace, "Beginning Shutdown...");
             }
             // This is the only place where ApplicationManager.Shutdown is called.
-            zalnomex.ReplyAssistant.Core.ApplicationManager.Current.Shutdown();
+            rad.ReplyAssistant.Core.ApplicationManager.Current.Shutdown();
         }
 
         private void AddinModule_OnError(ADXErrorEventArgs e)
@@ -1169,7 +1168,7 @@ namespace zalnomex.ReplyAssistant.Addin
             }
             this.isAppInitialized = true;
             
-            zalnomex.ReplyAssistant.Core.ApplicationManager.Current.Initialize();
+            rad.ReplyAssistant.Core.ApplicationManager.Current.Initialize();
 
             if (logger != null && logger.IsEnabled(NLog.LogLevel.Trace))
             {

@@ -1,11 +1,9 @@
-using Microsoft.Practices.Unity;
-using rad.ReplyAssistant.Core.Contacts;
+using Unity;
 using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Logging;
 using rad.ReplyAssistant.Core.Model;
-using rad.ReplyAssistant.Core.Resources;
 using rad.ReplyAssistant.Core.Tools;
 using System;
 using Microsoft.Office.Interop.Outlook;

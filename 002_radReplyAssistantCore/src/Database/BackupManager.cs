@@ -3,7 +3,7 @@ namespace rad.ReplyAssistant.Core.Database
     using System;
     using System.IO;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using NLog;
     using rad.ReplyAssistant.Core.Logging;

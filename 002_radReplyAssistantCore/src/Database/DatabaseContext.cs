@@ -9,7 +9,7 @@ using System.Data.SqlServerCe;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace rad.ReplyAssistant.Core.Database
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using rad.ReplyAssistant.Core.Logic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Office.Interop.Outlook;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Logging;

@@ -3,7 +3,7 @@ namespace rad.ReplyAssistant.Core.Email
     using Database;
     using Model;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Templating;
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace rad.ReplyAssistant.Core.Email
 {

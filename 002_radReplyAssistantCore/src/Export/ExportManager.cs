@@ -7,7 +7,7 @@ namespace rad.ReplyAssistant.Core.Export
     using System.Runtime.Serialization;
     using Database;
     using Licensing;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Linq;
     using rad.ReplyAssistant.Core.PublicApi.Export;
     

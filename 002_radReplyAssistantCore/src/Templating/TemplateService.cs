@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Commons.Collections;
-using Microsoft.Practices.Unity;
+using Unity;
 using NVelocity.App;
 using NVelocity.Exception;
 using rad.ReplyAssistant.Core.Database;

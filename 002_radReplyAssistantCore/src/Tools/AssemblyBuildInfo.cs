@@ -1,5 +1,3 @@
-using Micro;
-using Micro.Interfaces;
 
 using System;
 using System.IO;

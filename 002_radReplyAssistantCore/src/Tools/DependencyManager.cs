@@ -1,21 +1,9 @@
 using NLog;
-using rad.ReplyAssistant.Core.Email.Template;
-using rad.ReplyAssistant.Core.Email.Template.Configuration;
-using rad.ReplyAssistant.Core.Email.Template.Filters;
-using rad.ReplyAssistant.Core.Email.Template.Repositories;
-using rad.ReplyAssistant.Core.Enums;
 using rad.ReplyAssistant.Core.Logging;
-using rad.ReplyAssistant.Core.Managers;
-using rad.ReplyAssistant.Model;
-using rad.ReplyAssistant.Model.Repositories;
-using rad.ReplyAssistant.Model.Util;
-using rad.ReplyAssistant.Repositories;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using rad.ReplyAssistant.Core.Email;
-using rad.ReplyAssistant.Core.Email.Detection;
-using rad.ReplyAssistant.Core.Email.Detection.DetectionRules;
-using rad.ReplyAssistant.Core.Email.Signature;
-using rad.ReplyAssistant.Core.Email.Signature.Outlook;
 
 namespace rad.ReplyAssistant.Core.Tools
 {

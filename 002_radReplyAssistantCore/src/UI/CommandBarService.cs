@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AddinExpress.MSO;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Office.Interop.Outlook;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Email;

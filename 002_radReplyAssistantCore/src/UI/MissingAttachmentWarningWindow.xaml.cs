@@ -2,7 +2,7 @@ namespace rad.ReplyAssistant.Core.UI
 {
     #region Using Directives
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using rad.ReplyAssistant.Core.Tools;
     using System;
     using System.Windows;

@@ -9,9 +9,9 @@ namespace rad.ReplyAssistant.Core.UI
     using AddinExpress.MSO;
     using Database;
     using Email;
-    using global::Microsoft.Practices.Unity;
+    using global::Unity;
     using Localization;
-    using Model;
+    using rad.ReplyAssistant.Core.Model;
     using Office = global::Microsoft.Office.Interop.Outlook;
 
     public class RibbonService

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Licensing;
-using rad.ReplyAssistant.Context.Implementation;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.UI.Components;
-using rad.ReplyAssistant.Core.Utilities;
 
 
 namespace rad.ReplyAssistant.Core.UI

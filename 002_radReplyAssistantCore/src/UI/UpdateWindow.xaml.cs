@@ -8,7 +8,7 @@ namespace rad.ReplyAssistant.Core.UI
 
     using rad.ReplyAssistant.Core.Tools.Updates;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Interaction logic for UpdateWindow.xaml

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Microsoft.Practices.Unity;
-using Microsoft.Practices.Unity.Utility;
+using Unity;
 using rad.ReplyAssistant.Core.Logging;
 using rad.ReplyAssistant.Core.Model;
 

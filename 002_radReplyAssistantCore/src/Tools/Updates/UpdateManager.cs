@@ -10,10 +10,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Logging;
-using rad.ReplyAssistant.Core.SettingsManager;
 using rad.ReplyAssistant.Core.UI;
 
 namespace rad.ReplyAssistant.Core.Tools.Updates

@@ -6,7 +6,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 	using System.Linq;
 	using System.Reflection;
 	using System.Windows;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using Telerik.Windows.Controls;
 	using Telerik.Windows.Controls.GridView;
 	using rad.ReplyAssistant.Core.Export;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using rad.ReplyAssistant.Core.Model;
-using rad.ReplyAssistant.Core.Storyboard;
 using rad.ReplyAssistant.Core.UI.Model;
 using rad.ReplyAssistant.Core.Localization;
 using System.Linq;

@@ -1,5 +1,5 @@
 using Licensing;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Extensions;
 using System;

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.UI.Components;
 using rad.ReplyAssistant.Core.UI.Export.Nodes;

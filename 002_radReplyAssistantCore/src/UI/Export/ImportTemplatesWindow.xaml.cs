@@ -2,7 +2,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
 {
     #region Using Directives
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using rad.ReplyAssistant.Core.Tools;
     using rad.ReplyAssistant.Core.UI.Export.Nodes;
     using System.ComponentModel;

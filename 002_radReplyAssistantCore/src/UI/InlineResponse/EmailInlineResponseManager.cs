@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using AddinExpress.MSO;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Interop.Word;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Extensions;

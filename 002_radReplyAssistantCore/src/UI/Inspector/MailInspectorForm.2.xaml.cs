@@ -1,12 +1,10 @@
 using AddinExpress.OL;
 using Microsoft.Office.Interop.Outlook;
-using rad.ReplyAssistant.Core.Common;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Logging;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.UI.Components;
-using rad.ReplyAssistant.Core.Utilities;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using AddinExpress.MSO;
 using Licensing;
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Localization;
@@ -15,7 +15,6 @@ using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.UI.BulkSendMail;
 using rad.ReplyAssistant.Core.UI.Components;
-using rad.ReplyAssistant.Core.Util;
 
 using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 

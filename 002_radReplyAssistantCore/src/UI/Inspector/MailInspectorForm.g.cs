@@ -11,7 +11,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Markup;
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Practices.Unity;
+using Unity;
 using Telerik.Windows.Controls;
 using MailMessage = rad.ReplyAssistant.Core.Model.MailMessage;
 using Telerik.Windows;

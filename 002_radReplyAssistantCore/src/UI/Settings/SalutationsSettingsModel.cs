@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Licensing;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Model;

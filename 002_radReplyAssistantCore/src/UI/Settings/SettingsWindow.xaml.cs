@@ -1,15 +1,13 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Localization;
-using rad.ReplyAssistant.Core.Settings;
 using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Components;
 using rad.ReplyAssistant.Core.UI.Model;
 using rad.ReplyAssistant.Core.UI.Settings;
-using rad.ReplyAssistant.Core.UI.Settings.Salutations;
 using rad.ReplyAssistant.Core.UI.Templating;
 
 namespace rad.ReplyAssistant.Core.UI.Settings

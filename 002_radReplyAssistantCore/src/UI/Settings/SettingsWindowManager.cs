@@ -1,5 +1,5 @@
 using Licensing;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 
 namespace rad.ReplyAssistant.Core.UI.Settings

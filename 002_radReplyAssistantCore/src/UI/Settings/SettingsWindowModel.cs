@@ -1,13 +1,9 @@
 using System.Diagnostics.CodeAnalysis;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
-using rad.ReplyAssistant.Core.Exceptions;
 using rad.ReplyAssistant.Core.Localization;
-using rad.ReplyAssistant.Core.Modules.OutlookModule;
-using rad.ReplyAssistant.Core.Resources;
 using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Model;
-using rad.ReplyAssistant.Core.UI.View;
 
 namespace rad.ReplyAssistant.Core.UI.Settings
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Components;

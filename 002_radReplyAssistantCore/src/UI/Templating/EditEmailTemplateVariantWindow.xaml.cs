@@ -5,7 +5,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     using System.Windows.Input;
     using Components;
     using Localization;
-    using Model;
+    using rad.ReplyAssistant.Core.Model;
 
     /// <summary>
     ///     Interaction logic for EditEmailTemplateVariantWindow.xaml

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Licensing;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace rad.ReplyAssistant.Core.UI.Templating
 {

@@ -9,7 +9,7 @@ using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.UI.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 using rad.ReplyAssistant.Core.Localization;
 
 namespace rad.ReplyAssistant.Core.UI.Templating

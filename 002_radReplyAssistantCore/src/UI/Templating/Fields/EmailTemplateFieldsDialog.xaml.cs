@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using rad.ReplyAssistant.Core.Enums;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.Templating.Fields;

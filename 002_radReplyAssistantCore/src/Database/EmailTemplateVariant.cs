@@ -1,10 +1,10 @@
 using System;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
-using zalnomex.ReplyAssistant.Core.Extensions;
-using zalnomex.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Extensions;
+using rad.ReplyAssistant.Core.Model;
 
-namespace zalnomex.ReplyAssistant.Core.Database
+namespace rad.ReplyAssistant.Core.Database
 {
     /// <summary>
     /// Mapped by LINQ to SQL to a table of the same name. Every property setter below raises

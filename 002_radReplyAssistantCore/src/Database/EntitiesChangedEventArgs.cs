@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace zalnomex.ReplyAssistant.Core.Database
+namespace rad.ReplyAssistant.Core.Database
 {
     public class EntitiesChangedEventArgs : EventArgs
     {

@@ -1,18 +1,18 @@
 using NLog;
-using zalnomex.ReplyAssistant.Core.Database;
-using zalnomex.ReplyAssistant.Core.Export;
-using zalnomex.ReplyAssistant.Core.Localization;
-using zalnomex.ReplyAssistant.Core.Logging;
-using zalnomex.ReplyAssistant.Core.UI.Model;
-using zalnomex.ReplyAssistant.Core.UI.Templating;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Export;
+using rad.ReplyAssistant.Core.Localization;
+using rad.ReplyAssistant.Core.Logging;
+using rad.ReplyAssistant.Core.UI.Model;
+using rad.ReplyAssistant.Core.UI.Templating;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Microsoft.Practices.Unity;
-using zalnomex.ReplyAssistant.Core.UI.Export.Nodes;
+using Unity;
+using rad.ReplyAssistant.Core.UI.Export.Nodes;
 
-namespace zalnomex.ReplyAssistant.Core.UI.Export
+namespace rad.ReplyAssistant.Core.UI.Export
 {
     public partial class ImportTemplatesWindowModel : ViewModel
     {

@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace ReplyAssistant.Tests
+{
+    public class SmokeTests
+    {
+        [Fact]
+        public void Runs() { Assert.Equal(2, 1 + 1); }
+    }
+}
