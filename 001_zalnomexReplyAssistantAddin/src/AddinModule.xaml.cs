@@ -1138,7 +1138,7 @@ namespace zalnomex.ReplyAssistant.Addin
             // The debug menu is hidden at design time. It appears only when the stored "Debug"
             // setting is exactly the string "true"; any other value, or no value at all, keeps it
             // hidden.
-            if (SettingsManager.Instance.GetSetting("Debug") == "true")
+            if (ApplicationManager.Current.SettingsService.GetSettingValue<string>("Debug") == "true")
             {
                 ExplorerDebugRibbonMenu.Visible = true;
             }

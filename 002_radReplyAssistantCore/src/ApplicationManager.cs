@@ -420,7 +420,7 @@ namespace rad.ReplyAssistant.Core {
         public void OnExplorerActivated(Explorer explorer) {
             ItemEvents itemEvents = null;
             IntPtr explorerWindowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-            if (!_itemEvents.Any(val => (IntPtr)val.Instance == explorerWindowHandle)) {
+            if (!_itemEvents.Any(val => (IntPtr)val.ExplorerHandle == explorerWindowHandle)) {
                 itemEvents = new ItemEvents(ADXAddinModule.CurrentInstance, explorerWindowHandle);
 
                 // Injects the [Dependency] members into an instance the container did not create.
@@ -436,11 +436,11 @@ namespace rad.ReplyAssistant.Core {
         public void OnExplorerClosed(Explorer explorer) {
             ItemEvents itemEvents = null;
             IntPtr explorerWindowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-            foreach (ItemEvents item in _itemEvents.Where(val => (IntPtr)val.Instance == explorerWindowHandle)) {
+            foreach (ItemEvents item in _itemEvents.Where(val => (IntPtr)val.ExplorerHandle == explorerWindowHandle)) {
                 itemEvents = item;
                 itemEvents.RemoveConnection();
             }
-            int num = _itemEvents.RemoveAll((ItemEvents val) => (IntPtr)val.Instance == explorerWindowHandle);
+            int num = _itemEvents.RemoveAll((ItemEvents val) => (IntPtr)val.ExplorerHandle == explorerWindowHandle);
         }
 
         public void OnExplorerSelectionChange(Explorer explorer) {
@@ -453,7 +453,7 @@ namespace rad.ReplyAssistant.Core {
             }
 
             IntPtr explorerWindowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-            itemEvents = _itemEvents.First(val => (IntPtr)val.Instance == explorerWindowHandle);
+            itemEvents = _itemEvents.First(val => (IntPtr)val.ExplorerHandle == explorerWindowHandle);
             // The previous connection is dropped so each explorer's ItemEvents follows only the
             // current selection.
             if (itemEvents.IsConnected) {
@@ -533,7 +533,7 @@ namespace rad.ReplyAssistant.Core {
         }
 
         public void OpenHelp() {
-            Help.ShowUserGuideToc();
+            HelpManager.ShowUserGuideToc();
         }
 
         public Dispatcher UiDispatcher {
@@ -654,8 +654,8 @@ namespace rad.ReplyAssistant.Core {
             ExplorerSettingsCommandBarButton.Click += ExplorerSettingsCommandBarButtonClick;
 
             locString = new LocString();
-            locString.ResourceName = "ribbonContextMenuLookUpFromSameSenderInAllFolders";
-            locString.FallbackResourceName = "ribbonContextMenuLookUpWithSameSubjectInAllFolders";
+            locString.Key = "ribbonContextMenuLookUpFromSameSenderInAllFolders";
+            locString.DefaultValue = "ribbonContextMenuLookUpWithSameSubjectInAllFolders";
             LocManager.Current = LocManager.Load(locString);
 
             // Set to the calling thread's dispatcher; EnsureWPFInitialized may later replace it.
@@ -663,7 +663,7 @@ namespace rad.ReplyAssistant.Core {
         }
 
         private void InlineComposeRibbonNoteRibbonButtonOnClick(object sender, IRibbonControl control, bool pressed) {
-            Help.ShowHelp("note");
+            HelpManager.ShowHelp("note");
         }
 
         /// <summary>
@@ -896,7 +896,7 @@ namespace rad.ReplyAssistant.Core {
         }
 
         public void OpenHelp(string topic) {
-            Help.ShowHelp(topic);
+            HelpManager.ShowHelp(topic);
         }
 
         public void CheckForUpdateExplicit() {

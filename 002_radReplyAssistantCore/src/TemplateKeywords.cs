@@ -100,19 +100,17 @@ namespace rad.ReplyAssistant.Core
 			{
 				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d =>
 				{
-					// For each row with a matching KeyEnglish, this finds the culture whose Id
-					// equals the selected language id and compares its Name with the row's
-					// LocaleName. If no supported culture has that id, FirstOrDefault yields null
-					// and reading Name throws a NullReferenceException.
+					// For each row with a matching KeyEnglish, this compares the row's LocaleName
+					// with the Name of the selected (current UI) culture.
 					if (d.KeyEnglish == keyword)
-						return d.LocaleName == SupportedCultures.GetInstance().Items.FirstOrDefault<CultureInfo>((Func<CultureInfo, bool>)(c => SelectedLanguageId.GetInstance().Value == c.Id)).Name;
+						return d.LocaleName == Localization.LocalizationManager.Current.CurrentCulture.Name;
 					return false;
 				}));
 				if (replacement == null)
 					replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d =>
 					{
 						if (d.KeyEnglish == keyword)
-							return d.LocaleName == SupportedCultures.GetInstance().Items.FirstOrDefault<CultureInfo>((Func<CultureInfo, bool>)(c => SelectedLanguageId.GetInstance().Value == c.Id)).Name;
+							return d.LocaleName == Localization.LocalizationManager.Current.CurrentCulture.Name;
 						return false;
 					}));
 				// This is reached when the keyword is not in the table, or when it has no row for

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using NLog;
 using rad.ReplyAssistant.Core.Tools;
+using Unity;
 
 namespace rad.ReplyAssistant.Core.Database
 {
@@ -227,7 +228,7 @@ namespace rad.ReplyAssistant.Core.Database
             // null connection.
             context = new DatabaseContext(_databaseConnection);
 
-            context.InitializeDataProvider(ServiceLocatorContainer.Instance.Resolve<ISettingsService>());
+            context.InitializeDataProvider(DependencyManager.Container.Resolve<ISettingsService>());
             return context;
         }
 

@@ -57,6 +57,14 @@ namespace rad.ReplyAssistant.Core.Database
 			{
 			    return this._DateTime;
 			}
+			set
+			{
+			    if ((this._DateTime != value))
+    			{
+    				this._DateTime = value;
+    				this.SendPropertyChanged("DateTime");
+    			}
+			}
 		}
 		
 		/// <summary>

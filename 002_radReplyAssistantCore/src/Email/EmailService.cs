@@ -556,7 +556,7 @@ namespace rad.ReplyAssistant.Core.Email
                 yield break;
             }
 
-            using (var dbContext = DependencyManager.I.Resolve<IDatabaseContext>())
+            using (var dbContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 var enabledTemplateIdCollections = (from template in dbContext.EmailTemplates
                                                     where template.SuggestionKeywords != null
@@ -945,7 +945,7 @@ namespace rad.ReplyAssistant.Core.Email
                 return null;
             }
 
-            using (var dbContext = DependencyManager.I.Resolve<IDatabaseContext>())
+            using (var dbContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // The address is lowercased before comparing, so a contact matches only if its
                 // stored address is lowercase.

@@ -6,6 +6,7 @@ namespace rad.ReplyAssistant.Core.Email
     using Unity;
 
     using Templating;
+    using Tools;
 
     public class GreetingHelper
     {
@@ -113,7 +114,7 @@ namespace rad.ReplyAssistant.Core.Email
             Greeting greeting = null;
 
             // Retrieve greeting information for language and sender knowledge:
-            databaseContext = Bootstrapper.GetContainer().Resolve<IDatabaseContext>();
+            databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>();
 
             // The finally disposes the context whether a lookup returns or throws, so each call
             // resolves a fresh context and releases it before returning.

@@ -6,6 +6,7 @@ namespace rad.ReplyAssistant.Core.Export
     using System.Xml;
     using System.Runtime.Serialization;
     using Database;
+    using Tools;
     using Licensing;
     using Unity;
     using System.Linq;
@@ -74,7 +75,7 @@ namespace rad.ReplyAssistant.Core.Export
         
         public void Import(Export export)
         {
-            IDatabaseContext dbContext = PartsCatalog.Container().
+            IDatabaseContext dbContext = DependencyManager.Container.
                 Resolve<IDatabaseContext>();
             try
             {
@@ -87,8 +88,8 @@ namespace rad.ReplyAssistant.Core.Export
                 // SubmitChanges writes it inside the transaction. If SubmitChanges throws, Commit
                 // is skipped.
                 this.ImportFolder(export.RootFolder, importRootFolder, dbContext);
-                // The second argument is true only when the configured constant is nonzero.
-                IDatabaseTransaction dbContextEmailtemplatefoldersTransaction = TransactionFactory.Transaction(dbContext, 
+                // The argument is true only when the configured constant is nonzero.
+                IDatabaseTransaction dbContextEmailtemplatefoldersTransaction = dbContext.BeginTransaction(
                         ConstantTable.GetInt(3140) != 0);
                 try
                 {

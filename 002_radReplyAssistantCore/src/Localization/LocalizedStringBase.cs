@@ -17,6 +17,16 @@ namespace rad.ReplyAssistant.Core.Localization
 
         #endregion Constructors
 
+        #region Properties
+
+        /// <summary>
+        /// The text returned when neither the current culture, its parent nor the fallback
+        /// culture gives a localized value.
+        /// </summary>
+        public string DefaultValue { get; set; }
+
+        #endregion Properties
+
         #region Methods
 
         /// <summary>
@@ -28,7 +38,7 @@ namespace rad.ReplyAssistant.Core.Localization
         {
             try
             {
-                return string.Format(StringConverter.Invoke(this), arg0);
+                return string.Format(this.GetLocalizedValue(), arg0);
             }
             catch (Exception ex)
             {
@@ -41,7 +51,7 @@ namespace rad.ReplyAssistant.Core.Localization
         {
             try
             {
-                return string.Format(StringConverter.Invoke(this), arg0, arg1);
+                return string.Format(this.GetLocalizedValue(), arg0, arg1);
             }
             catch (Exception ex)
             {
@@ -54,7 +64,7 @@ namespace rad.ReplyAssistant.Core.Localization
         {
             try
             {
-                return string.Format(StringConverter.Invoke(this), arg0, arg1, arg2);
+                return string.Format(this.GetLocalizedValue(), arg0, arg1, arg2);
             }
             catch (Exception ex)
             {
@@ -68,7 +78,7 @@ namespace rad.ReplyAssistant.Core.Localization
             try
             {
                 // A null array reaches string.Format and throws ArgumentNullException.
-                return string.Format(StringConverter.Invoke(this), arguments);
+                return string.Format(this.GetLocalizedValue(), arguments);
             }
             catch (Exception ex)
             {
@@ -81,7 +91,7 @@ namespace rad.ReplyAssistant.Core.Localization
         {
             try
             {
-                return string.Format(formatProvider, StringConverter.Invoke(this), arguments);
+                return string.Format(formatProvider, this.GetLocalizedValue(), arguments);
             }
             catch (Exception ex)
             {
@@ -104,7 +114,7 @@ namespace rad.ReplyAssistant.Core.Localization
 
             try
             {
-                currentCulture = InstanceHolder80.Invoke(SlateToken.Invoke());
+                currentCulture = LocalizationManager.Current.CurrentCulture;
 
                 // get localized value for current culture
                 localizedString = ManagedValue(currentCulture);
@@ -121,7 +131,7 @@ namespace rad.ReplyAssistant.Core.Localization
                 // no localized value found; try to get localized value for the fallback culture
                 if (localizedString == null)
                 {
-                    localizedString = ManagedValue(FallbackCultureResolver.Invoke(SlateToken.Invoke()));
+                    localizedString = ManagedValue(LocalizationManager.Current.FallbackCulture);
                 }
 
                 // as a last resort return the default value
@@ -129,7 +139,7 @@ namespace rad.ReplyAssistant.Core.Localization
                 {
                     // This is reached only after the current, parent and fallback cultures all
                     // gave null.
-                    return DefaultValueProvider.Invoke(SlateToken.Invoke());
+                    return this.DefaultValue;
                 }
 
                 // return localized value
@@ -146,7 +156,7 @@ namespace rad.ReplyAssistant.Core.Localization
         {
             try
             {
-                return StringConverter.Invoke(this);
+                return this.GetLocalizedValue();
             }
             catch (Exception ex)
             {
@@ -166,7 +176,7 @@ namespace rad.ReplyAssistant.Core.Localization
 
                 // The as cast turns a non-string result into null, which sends GetLocalizedValue
                 // on to the next fallback instead of throwing.
-                cultureManagedDictionary = MotionCurve.Invoke(this, dictionaryName) as string;
+                cultureManagedDictionary = ReflectionHelper.GetPropertyValue(this, dictionaryName) as string;
 
                 return cultureManagedDictionary;
             }
@@ -185,8 +195,8 @@ namespace rad.ReplyAssistant.Core.Localization
         {
             try
             {
-                // A null operand is passed on unchanged, so its result depends on StringConverter.
-                return StringConverter.Invoke(localizedString);
+                // A null operand throws NullReferenceException, which is reported and rethrown.
+                return localizedString.GetLocalizedValue();
             }
             catch (Exception ex)
             {

@@ -39,6 +39,16 @@ namespace rad.ReplyAssistant.Core.Tools
             }
         }
         UnityContainer container;
+
+        /// <summary>
+        /// The shared container itself, for callers that use Unity's own registration and
+        /// resolution methods. After Reset this returns the new, empty container.
+        /// </summary>
+        public static IUnityContainer Container
+        {
+            get { return Current.container; }
+        }
+
         private DependencyManager()
         {
             Reset();
@@ -62,19 +72,19 @@ namespace rad.ReplyAssistant.Core.Tools
             container.RegisterInstance<T>(instance);
         }
         public void RegisterType<T>(
-            LifetimeManager lifetimeManager,
+            ITypeLifetimeManager lifetimeManager,
             params InjectionMember[] injectionMembers)
         {
             container.RegisterType<T>(lifetimeManager, injectionMembers);
         }
         public void RegisterType<TFrom, TTo>(
-           LifetimeManager lifetimeManager,
+           ITypeLifetimeManager lifetimeManager,
            params InjectionMember[] injectionMembers
            )
         {
             // A null name makes this the default mapping for TFrom; registering TFrom again
             // replaces it.
-            var ret = container.RegisterType(typeof(TFrom), typeof(TTo), null, lifetimeManager, injectionMembers);
+            var ret = ((IUnityContainer)container).RegisterType(typeof(TFrom), typeof(TTo), null, lifetimeManager, injectionMembers);
         }
         public T Resolve<T>()
         {
@@ -82,7 +92,8 @@ namespace rad.ReplyAssistant.Core.Tools
         }
         public void Teardown(object o)
         {
-            container.Teardown(o);
+            // Unity 5 has no teardown step: BuildUp keeps no per-object state in the container,
+            // so there is nothing to release here.
         }
     }
 }

@@ -10,5 +10,10 @@ namespace rad.ReplyAssistant.Core.Tools
         T GetSettingValue<T>(string settingName);
         
         void SetSettingValue<T>(string settingName, T value);
+
+        /// <summary>
+        /// Whether template usage updates are committed with the change notification.
+        /// </summary>
+        bool VersioningFeature { get; }
     }
 }

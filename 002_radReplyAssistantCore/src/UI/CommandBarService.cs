@@ -12,6 +12,7 @@ using Microsoft.Office.Interop.Outlook;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Tools;
 using Application = Microsoft.Office.Interop.Outlook.Application;
 using Exception = System.Exception;
 using MailMessage = rad.ReplyAssistant.Core.Model.MailMessage;
@@ -60,7 +61,7 @@ namespace rad.ReplyAssistant.Core.UI
             InitializeExplorerNewMailFromTemplateCommandBarPopup();
 
             // The menus are rebuilt from now on whenever the store reports changes.
-            UnityContainerFactory.Default.Resolve<IDatabaseContext>().EntitiesChanged += EntitiesChanged;
+            DependencyManager.Container.Resolve<IDatabaseContext>().EntitiesChanged += EntitiesChanged;
         }
 
         private void EntitiesChanged(object sender, EntitiesChangedEventArgs e)
@@ -90,7 +91,7 @@ namespace rad.ReplyAssistant.Core.UI
 
             var transparentColor = Color.FromArgb(234, 255, 255, 255);
 
-            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // Distinct runs after the rows are loaded, in memory. It is required because
                 // _iconMap.Add throws on a repeated path.
@@ -130,7 +131,7 @@ namespace rad.ReplyAssistant.Core.UI
         {
             ((ADXBaseControlCollection)ExplorerReplyWithTemplateCommandBarPopup.Controls).Clear();
 
-            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // First throws when there is no folder without a parent, so a root folder must
                 // exist.
@@ -158,7 +159,7 @@ namespace rad.ReplyAssistant.Core.UI
         {
             ((ADXBaseControlCollection)ExplorerNewMailFromTemplateCommandBarPopup.Controls).Clear();
 
-            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 var rootFolder = databaseContext.WithTable<EmailTemplateFolder>().First(o => o.ParentFolderId == null);
 
@@ -192,7 +193,7 @@ namespace rad.ReplyAssistant.Core.UI
             item.Temporary = false;
             item.Visible = true;
 
-            using (var databaseContext = UnityContainerFactory.Default.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 var subFolders = databaseContext.WithTable<EmailTemplateFolder>().Where(o => o.ParentFolderId == folder.Id).OrderBy(o => o.Position).ToList();
                 var templates = databaseContext.WithTable<EmailTemplate>().Where(o => o.FolderId == folder.Id).OrderBy(o => o.Position).ToList();
@@ -255,7 +256,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private MailMessage CreateMailMessage(MailItem outlookMailItem)
         {
-            var mailMessage = UnityContainerFactory.Default.Resolve<MailMessage>();
+            var mailMessage = DependencyManager.Container.Resolve<MailMessage>();
 
             mailMessage.MessageSubject = outlookMailItem.Subject;
             mailMessage.MessageContent = outlookMailItem.Body;
@@ -367,7 +368,7 @@ namespace rad.ReplyAssistant.Core.UI
         public void Dispose()
         {
             // Detaches the handler attached in Initialize.
-            UnityContainerFactory.Default.Resolve<IDatabaseContext>().EntitiesChanged -= EntitiesChanged;
+            DependencyManager.Container.Resolve<IDatabaseContext>().EntitiesChanged -= EntitiesChanged;
         }
     }
 }

@@ -11,6 +11,7 @@ namespace rad.ReplyAssistant.Core.UI
     using Email;
     using global::Unity;
     using Localization;
+    using Tools;
     using rad.ReplyAssistant.Core.Model;
     using Office = global::Microsoft.Office.Interop.Outlook;
 
@@ -37,9 +38,9 @@ namespace rad.ReplyAssistant.Core.UI
             // controls from being added twice.
             createMenuEventArgs.Clear();
 
-            using (var databaseContext = Session.SessionContainer.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
-                var controlButtonMenuText = LocString.tabNewMailFromTemplate;
+                var controlButtonMenuText = LocalizationManager.Manager.GetString("tabNewMailFromTemplate");
                 controlButtonMenuText += ": ";
 
                 var customControlMenu =
@@ -105,14 +106,14 @@ namespace rad.ReplyAssistant.Core.UI
 
                 message = _buildMailMessageFromOutlook(selectedOutlookMessage);
 
-                using (var databaseContext = Session.SessionContainer.Resolve<IDatabaseContext>())
+                using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
                     var groupPersonIdsForCurrentUser = EmailService.GetGroupPersonIdsForCurrentUser(selectedOutlookMessage).ToList();
                     // The reply section appears only when this list has entries. The new-mail
                     // section below is always added.
                     if (groupPersonIdsForCurrentUser.Any())
                     {
-                        var controlButtonMenuText = LocString.tabReply;
+                        var controlButtonMenuText = LocalizationManager.Manager.GetString("tabReply");
                         controlButtonMenuText += ": ";
 
                         var customControlMenu =
@@ -138,7 +139,7 @@ namespace rad.ReplyAssistant.Core.UI
                         }
                     }
 
-                    var newMailMenuText = LocString.tabNewMailFromTemplate;
+                    var newMailMenuText = LocalizationManager.Manager.GetString("tabNewMailFromTemplate");
                     newMailMenuText += ": ";
 
                     createMenuEventArgs.AddControl(
@@ -286,7 +287,7 @@ namespace rad.ReplyAssistant.Core.UI
                             CreateControlMenuForTemplateFolder(childTemplateFolder, showCaption));
                 }
 
-                using (var databaseContext = Session.SessionContainer.Resolve<IDatabaseContext>())
+                using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
                     foreach (var template in folder.EmailTemplates.OrderBy(x => x.OrderingRank))
                     {
@@ -294,10 +295,10 @@ namespace rad.ReplyAssistant.Core.UI
                             template.Id))
                             continue;
 
-                        // Here the variant mark is checked against LocString.CurrentLanguageEn,
+                        // Here the variant mark is checked against the current UI culture,
                         // not against the language detected in a selected message.
                         var controlButtonExistingVariant =
-                            template.EmailTemplateVariants.Any(x => x.Language == LocString.CurrentLanguageEn.Name);
+                            template.EmailTemplateVariants.Any(x => x.Language == LocalizationManager.Current.CurrentCulture.Name);
 
                         var customControlMenuLocalizationVariant =
                             e.AddControl(

@@ -62,15 +62,15 @@ namespace rad.ReplyAssistant.Core.UI
             if (LicenseManager2.IsTestLicensedDateExpired)
             {
                 var locString = LocUtil.CreateKey();
-                locString.Key(StringTable.ReadString(87908));
-                locString.Text(StringTable.ReadString(87981));
+                locString.Key = StringTable.ReadString(87908);
+                locString.DefaultValue = StringTable.ReadString(87981);
 
                 // Remaining and total days are passed as format arguments, in that order.
                 RemainingDaysTextBlock.Text = LocUtil.GetLocalizedContent(locString, remainingTestDays, totalTestDays);
 
                 var noticeLocString = LocUtil.CreateKey();
-                noticeLocString.Key(StringTable.ReadString(88032));
-                noticeLocString.Text(StringTable.ReadString(88264));
+                noticeLocString.Key = StringTable.ReadString(88032);
+                noticeLocString.DefaultValue = StringTable.ReadString(88264);
 
                 NoticeTextBlock.Text = LocUtil.GetLocalizedContent(noticeLocString);
             }
@@ -79,14 +79,14 @@ namespace rad.ReplyAssistant.Core.UI
                 remainingTestDays = 10;
 
                 var locString = LocUtil.CreateKey();
-                locString.Key(StringTable.ReadString(88446));
-                locString.Text(StringTable.ReadString(88493));
+                locString.Key = StringTable.ReadString(88446);
+                locString.DefaultValue = StringTable.ReadString(88493);
 
                 RemainingDaysTextBlock.Text = LocUtil.GetLocalizedContent(locString);
 
                 var noticeLocString = LocUtil.CreateKey();
-                noticeLocString.Key(StringTable.ReadString(88520));
-                noticeLocString.Text(StringTable.ReadString(88760));
+                noticeLocString.Key = StringTable.ReadString(88520);
+                noticeLocString.DefaultValue = StringTable.ReadString(88760);
 
                 NoticeTextBlock.Text = LocUtil.GetLocalizedContent(noticeLocString);
             }

@@ -6,7 +6,9 @@ namespace rad.ReplyAssistant.Core.UI
     using System.Windows;
     using System.Windows.Markup;
 
+    using rad.ReplyAssistant.Core.Localization;
     using rad.ReplyAssistant.Core.Tools.Updates;
+    using rad.ReplyAssistant.Core.Tools;
 
     using Unity;
 
@@ -18,10 +20,10 @@ namespace rad.ReplyAssistant.Core.UI
         public UpdateWindow()
         {
             // This registration is undone in OnClosed.
-            AssemblyInfo.RegisterDependency(this);
+            DependencyManager.Current.BuildUp(this);
             // The culture is set before InitializeComponent so that bindings created from the XAML
             // format dates and numbers in it. Otherwise WPF would use en-US.
-            this.Language = XmlLanguage.GetLanguage(GenericNames.CurrentCulture.IetfLanguageTag);
+            this.Language = XmlLanguage.GetLanguage(LocalizationManager.Current.CurrentCulture.IetfLanguageTag);
             this.InitializeComponent();
         }
 
@@ -57,7 +59,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private void OnClosed(object sender, EventArgs e)
         {
-            AssemblyInfo.UnRegisterDependency(this);
+            DependencyManager.Current.Teardown(this);
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -75,7 +77,7 @@ namespace rad.ReplyAssistant.Core.UI
                 // Release notes are chosen in this order: the exact culture name (such as
                 // "de-DE"), then the default culture, then the first entry. First() throws if
                 // ProductChanges is empty.
-                var productChangeLog = productChanges.FirstOrDefault(d => d.LanguageCode == GenericNames.CurrentCulture.Name);
+                var productChangeLog = productChanges.FirstOrDefault(d => d.LanguageCode == LocalizationManager.Current.CurrentCulture.Name);
                 if (productChangeLog == null)
                 {
                     productChangeLog = productChanges.FirstOrDefault(d => d.LanguageCode == Constants.DefaultCulture.Name);

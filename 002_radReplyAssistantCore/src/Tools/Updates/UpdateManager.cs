@@ -80,8 +80,8 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
         public void CheckForUpdateExplicit()
         {
             LocString progressDescription = new LocString();
-            progressDescription.GetCachedOrLoad("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
-            progressDescription.SetStringID("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
+            progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
+            progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
             ProgressWindow progress =
                 ProgressWindow.InstantiateAsync2((string)progressDescription);
             bool queued =
@@ -260,7 +260,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             Action showUpdateWindowAction = delegate
             {
                 rad.ReplyAssistant.Core.UI.UpdateWindow updateWindow =
-                    ApplicationManager.Instance.Container.Resolve<rad.ReplyAssistant.Core.UI.UpdateWindow>();
+                    DependencyManager.Container.Resolve<rad.ReplyAssistant.Core.UI.UpdateWindow>();
                 updateWindow.CheckResult = updateCheckResult;
                 bool? dialogResult = updateWindow.ShowDialog();
             };

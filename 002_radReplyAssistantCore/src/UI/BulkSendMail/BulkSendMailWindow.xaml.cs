@@ -12,6 +12,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 	using rad.ReplyAssistant.Core.Export;
 	using rad.ReplyAssistant.Core.Localization;
 	using rad.ReplyAssistant.Core.Logging;
+	using rad.ReplyAssistant.Core.Tools;
 	using rad.ReplyAssistant.Core.UI.Components;
 	using rad.ReplyAssistant.Core.UI.Model;
 
@@ -34,7 +35,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 			this.InitializeComponent();
 			// The model is resolved here, not in OnLoaded, so MailItem can be set before the
 			// window is shown.
-			this.model = UnityResolver.Instance.Resolve<BulkSendMailWindowModel>();
+			this.model = DependencyManager.Container.Resolve<BulkSendMailWindowModel>();
 		}
 
 		/// <summary>
@@ -147,21 +148,21 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 					case BulkSendMailRecipientsSource.CommaSeparatedValuesFile:
 						this.fileChooser.FileFilter = new LocString();
 						this.fileChooser.FileFilter.SetKey( "CommaSeparatedValuesFileFilter" );
-						this.fileChooser.FileFilter.Content( LocStringType.CommaSeparatedValuesFileFilter );
+						this.fileChooser.FileFilter.DefaultValue = LocalizationManager.Manager.GetString( "CommaSeparatedValuesFileFilter" );
 						this.fileChooser.AllowedFileNameExtensions = this.model.RecipientsFileAllowedExtensions;
 						break;
 
 					case BulkSendMailRecipientsSource.ExcelFile:
 						this.fileChooser.FileFilter = new LocString();
 						this.fileChooser.FileFilter.SetKey( "ExcelFileFilter" );
-						this.fileChooser.FileFilter.Content( LocStringType.ExcelFileFilter );
+						this.fileChooser.FileFilter.DefaultValue = LocalizationManager.Manager.GetString( "ExcelFileFilter" );
 						this.fileChooser.AllowedFileNameExtensions = this.model.RecipientsFileAllowedExtensions;
 						break;
 
 					case BulkSendMailRecipientsSource.PlainTextFile:
 						this.fileChooser.FileFilter = new LocString();
 						this.fileChooser.FileFilter.SetKey( "PlainTextFileFilter" );
-						this.fileChooser.FileFilter.Content( LocStringType.PlainTextFileFilter );
+						this.fileChooser.FileFilter.DefaultValue = LocalizationManager.Manager.GetString( "PlainTextFileFilter" );
 						this.fileChooser.AllowedFileNameExtensions = this.model.RecipientsFileAllowedExtensions;
 						break;
 				}
@@ -178,7 +179,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 			try
 			{
 				// Releases what the container built up for this window once it has closed.
-				UnityResolver.Instance.TearDown( this );
+				DependencyManager.Current.Teardown( this );
 			}
 			catch ( Exception exception )
 			{

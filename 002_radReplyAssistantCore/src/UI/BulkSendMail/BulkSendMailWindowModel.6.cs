@@ -217,7 +217,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             sb = Localize.Caption();
             sb.German = StringTable.ReadString(20312);
             sb.English = StringTable.ReadString(20387);
-            var captionText = sb.Text;
+            var captionText = sb.Value;
             MessageBoxResult result = MessageBox.Show(
                 messageBoxText,
                 captionText,
@@ -235,7 +235,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 LocString ls = Localize.Caption();
                 ls.German = StringTable.ReadString(20448);
                 ls.English = StringTable.ReadString(20505);
-                this.EMailText = ls.Text;
+                this.EMailText = ls.Value;
 
                 return;
             }

@@ -4,6 +4,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
     using System.Globalization;
     using System.Linq;
     using System.Windows;
+    using rad.ReplyAssistant.Core.Localization;
 
     using Telerik.Windows.Controls;
 
@@ -110,7 +111,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private IEnumerable<CultureInfo> GetAvailableCultures()
         {
-            var settings = CultureSetting.Load();
+            var settings = LocalizationManager.Manager;
             var cultures = settings.GetAllCultures();
             var result = new List<CultureInfo>();
             result.Add(new CultureInfo("en-us"));

@@ -9,6 +9,7 @@ using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Localization;
+using rad.ReplyAssistant.Core.Tools;
 
 #endregion
 
@@ -54,8 +55,8 @@ namespace rad.ReplyAssistant.Core.UI.Components
       // Create the "none" option value.
       var emptyOptionTemplate = new EmailTemplate();
       var locString = new LocString();
-      locString.Set(Language.LOC.Message.CommandNone);
-      locString.Set(Language.LOC.Message.CommandSkip);
+      locString.Key = "CommandNone";
+      locString.Key = "CommandSkip";
       emptyOptionTemplate.SetLocTitle(locString);
       // The preview check accepts only items with an id, so the "none" item needs one. Choosing it
       // sets SelectedTemplateId to -1, not null.
@@ -181,7 +182,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       // The item model reads child folders and templates recursively in its constructor, so the
       // whole tree is built before the context is disposed. First throws when no folder lacks a
       // parent, so the database must hold a root folder.
-      using (db = IoC.Container.Resolve<IDatabaseContext>())
+      using (db = DependencyManager.Container.Resolve<IDatabaseContext>())
       {
         // Add the root folder to the _items collection.
         _emailTemplateFolder = db.EmailTemplateFolders.First(c => c.ParentFolderId == null); 

@@ -2,6 +2,7 @@ using Licensing;
 using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Extensions;
+using rad.ReplyAssistant.Core.Tools;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -168,7 +169,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         this.isInternalChange = ConstantTable.GetInt(2984) != 0;
         this.items = new List<EmailTemplateFolderComboBoxItemModel>();
-        databaseContext = PartsCatalog.Invoke().Resolve<IDatabaseContext>();
+        databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>();
         try
         {
           // First throws when no folder has a null ParentFolderId. The exception is reported and

@@ -54,12 +54,12 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         public TemplatesTreeView()
         {
-            var x = UnityProvider.Container.BuildUp(this);
+            var x = DependencyManager.Container.BuildUp(this);
             this.InitializeComponent();
 
             _canRefreshTreeView = true;
 
-            x = UnityProvider.Container.BuildUp(this);
+            x = DependencyManager.Container.BuildUp(this);
 
             _observableCollection = new ObservableCollection<TemplateTreeViewItem>();
             this.treeView.ItemsSource = _observableCollection;
@@ -128,7 +128,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private void SettingsServiceOnSettingChanged(object sender, SettingChangedEventArgs settingChangedEventArgs)
         {
-            if (settingChangedEventArgs.Name == "ShowTopTemplates")
+            if (settingChangedEventArgs.SettingName == "ShowTopTemplates")
             {
                 this.ShowTopTemplates = this.SettingsService.GetSettingValue<bool>("ShowTopTemplates");
             }
@@ -307,7 +307,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             // Duplicate act on SelectedItem only.
             var selectedItems = this.treeView.SelectedItems.OfType<TemplateTreeViewItem>().ToList();
 
-            using (var databaseContext = UnityProvider.Container.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // The root folder is the one with no parent. It is looked up so it can never be
                 // deleted below.
@@ -425,7 +425,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private void ExportTemplatesButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var exportTemplatesWindow = UnityProvider.Container.Resolve<ExportTemplatesWindow>();
+            var exportTemplatesWindow = DependencyManager.Container.Resolve<ExportTemplatesWindow>();
             exportTemplatesWindow.Owner = this.FindParentByType<Window>();
             exportTemplatesWindow.ShowDialog();
         }
@@ -465,7 +465,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private void ImportTemplatesButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var importTemplatesWindow = UnityProvider.Container.Resolve<ImportTemplatesWindow>();
+            var importTemplatesWindow = DependencyManager.Container.Resolve<ImportTemplatesWindow>();
             importTemplatesWindow.Owner = this.FindParentByType<Window>();
             importTemplatesWindow.ShowDialog();
         }
@@ -536,7 +536,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         /// </summary>
         private void SaveExpandedState()
         {
-            using (var databaseContext = UnityProvider.Container.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // Only folders whose shown state differs from the loaded entity are updated.
                 // Section headers have no folder and are skipped.
@@ -583,7 +583,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             // and refilled. It is set back to true at the end of this method.
             _canRefreshTreeView = false;
 
-            using (var databaseContext = UnityProvider.Container.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // Top-level order after the rebuild is Suggested templates, then Most used
                 // templates, then the root folder. Each section is added only when it has entries
@@ -745,7 +745,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private void TreeView_OnDragEnded(object sender, RadTreeViewDragEndedEventArgs e)
         {
-            using (var databaseContext = UnityProvider.Container.Resolve<IDatabaseContext>())
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 using (var transaction = databaseContext.BeginTransaction(true))
                 {
@@ -777,7 +777,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
             if (item.EmailTemplateFolder != null)
             {
-                using (var databaseContext = UnityProvider.Container.Resolve<IDatabaseContext>())
+                using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
                     using (var transaction = databaseContext.BeginTransaction(true))
                     {
@@ -795,7 +795,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
             if (item.EmailTemplate != null)
             {
-                using (var databaseContext = UnityProvider.Container.Resolve<IDatabaseContext>())
+                using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
                     using (var transaction = databaseContext.BeginTransaction(true))
                     {

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using Unity;
 using rad.ReplyAssistant.Core.Extensions;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Components;
 using rad.ReplyAssistant.Core.UI.Export.Nodes;
 
@@ -14,7 +15,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
         public ExportTemplatesWindow()
         {
             InitializeComponent();
-            Model = DI.Container.Resolve<ExportTemplatesWindowModel>();
+            Model = DependencyManager.Container.Resolve<ExportTemplatesWindowModel>();
         }
 
         private void ExportButton_OnClick( object sender, RoutedEventArgs e )

@@ -34,7 +34,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
             // The model comes from the container here rather than by injection, so it exists
             // before Loaded or any tree event can use it.
-            _model = ServiceProviderAccessor.DiContainer.Resolve<ImportTemplatesWindowModel>();
+            _model = DependencyManager.Container.Resolve<ImportTemplatesWindowModel>();
             _model.PropertyChanged += this.ModelOnPropertyChanged;
         }
 

@@ -3,6 +3,7 @@ using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Export;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Logging;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Model;
 using rad.ReplyAssistant.Core.UI.Templating;
 using System;
@@ -92,7 +93,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
         public void ImportTemplates()
         {
             IEnumerable<ImportNode> importNodesEnumerator = GetImportNodesEnumerator();
-            using (var dbContext = UnityFactory.Container.Resolve<IDatabaseContext>())
+            using (var dbContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // First throws if the target folder id no longer exists, and then nothing is
                 // imported.
@@ -113,7 +114,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
         public void Initialize()
         {
-            using (var dbContext = UnityFactory.Container.Resolve<IDatabaseContext>())
+            using (var dbContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // The default target is the folder with no parent. First throws if there is none.
                 // The field is set directly, so no change notification is raised.
@@ -144,9 +145,9 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 {
                     logger.Log(LogLevel.Error, "Failed to import templates: ${0}", new object[] { ex });
                 }
-                var loc = LocStringResolver.Resolve();
-                var message = loc.NewReplyAssistantTemplatesCouldNotBeImportedMessage();
-                var title = loc.NewReplyAssistantTemplatesCouldNotBeImportedTitle();
+                var loc = LocalizationManager.Manager;
+                var message = loc.GetString("NewReplyAssistantTemplatesCouldNotBeImportedMessage");
+                var title = loc.GetString("NewReplyAssistantTemplatesCouldNotBeImportedTitle");
 				MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
             }  
         }

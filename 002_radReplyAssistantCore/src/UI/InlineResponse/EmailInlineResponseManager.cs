@@ -449,7 +449,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 		{
 			e.Clear();
 
-			using (var db = MefProvider.Get().Resolve<IDatabaseContext>())
+			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
 				List<long> usedTemplateIds;
 				MailItem mailItem = null;
@@ -712,7 +712,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				args.Clear();
 
-				using (var db = MefProvider.Get().Resolve<IDatabaseContext>())
+				using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 				{
 					var subFolders = db.EmailTemplateFolders
 						.Where(folder => folder.ParentFolderId == emailTemplateFolder.Id)
@@ -798,7 +798,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 		private string GetTemplateName(long templateId)
 		{
-			using (var db = MefProvider.Get().Resolve<IDatabaseContext>())
+			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
 				return db.EmailTemplates.First(t => t.Id == templateId).Name;
 			}
@@ -806,7 +806,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 		private EmailTemplateVariant CreateResponse(long templateId, EmailTemplateModel emailTemplateModel)
 		{
-			using (var db = MefProvider.Get().Resolve<IDatabaseContext>())
+			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
 				var possibleTemplate = db.EmailTemplateVariants
 					.Where(v => v.EmailTemplateId == templateId)
@@ -823,8 +823,8 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 												t.SalutationFormId == emailTemplateModel.SalutationFormId) ??
 					   possibleTemplate.FirstOrDefault(t =>
 						   t.Language == emailTemplateModel.CultureId.Name && t.SalutationFormId == null) ??
-					   possibleTemplate.FirstOrDefault(t => t.Language == Localizer.Current.UICulture.Name) ??
-					   possibleTemplate.FirstOrDefault(t => t.Language == Localizer.Current.FallbackCulture.Name) ??
+					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.CurrentCulture.Name) ??
+					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.FallbackCulture.Name) ??
 					   possibleTemplate.First();
 			}
 		}
@@ -1003,7 +1003,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Recipient recipient = null;
 			try
 			{
-				using (var db = MefProvider.Get().Resolve<IDatabaseContext>())
+				using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 				using (var transaction = db.BeginTransaction(true))
 				{
 					string address = null;
@@ -1119,7 +1119,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 			// German and English always come first, with the add-in's UI language on top. The loop
 			// below skips both so they do not appear twice.
-			if (Localizer.Current.UICulture.Name == "de-DE")
+			if (LocalizationManager.Current.CurrentCulture.Name == "de-DE")
 			{
 				cultureMenu.Controls.Add(CreateCultureCheckBox(new CultureInfo("de-DE")));
 				cultureMenu.Controls.Add(CreateCultureCheckBox(new CultureInfo("en-US")));
@@ -1132,7 +1132,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 			cultureMenu.Controls.Add(CreateMenuSeparator(""));
 
-			foreach (var cultureInfo1 in CultureProvider.Default.GetCultures())
+			foreach (var cultureInfo1 in LocalizationManager.Manager.GetAllCultures())
 			{
 				if (cultureInfo1.Name != "de-DE" && cultureInfo1.Name != "en-US")
 				{
@@ -1216,7 +1216,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 		private void ShowTemplateById(long templateId)
 		{
-			using (var db = MefProvider.Get().Resolve<IDatabaseContext>())
+			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
 				// Existence is checked in a short-lived context before any COM object is acquired.
 				if (!db.EmailTemplateExists(templateId))
@@ -1408,7 +1408,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 		private void SaveLastSelectedTemplateById(long templateById)
 		{
-			using (var dbCtx = MefProvider.Get().Resolve<IDatabaseContext>())
+			using (var dbCtx = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
 				dbCtx.SaveLastSelectedTemplate(templateById);
 			}

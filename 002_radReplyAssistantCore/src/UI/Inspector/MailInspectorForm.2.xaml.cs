@@ -4,6 +4,7 @@ using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Logging;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Components;
 using System;
 using System.Diagnostics;
@@ -15,6 +16,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using Telerik.Windows.Documents.Model;
+using Unity;
 using Button = System.Windows.Controls.Button;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using TextBox = System.Windows.Controls.TextBox;
@@ -27,6 +29,11 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 	/// </summary>
 	public partial class MailInspectorForm
 	{
+		/// <summary>
+		/// Setting that keeps the pane's layout; ApplicationManager reads it back at start-up.
+		/// </summary>
+		private const string CONFIG_FormLocationString = SettingKeys.InspectorLayout;
+
 		/// <summary>
 		/// Save associated data
 		/// </summary>
@@ -50,8 +57,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 				}
 
 				// Save
-				using (IDatabaseContext context = rad.ReplyAssistant.Core.Application.Container.Resolve<IDatabaseContext>())
-				using (IDatabaseTransaction transaction = context.CreateTransaction(true))
+				using (IDatabaseContext context = DependencyManager.Container.Resolve<IDatabaseContext>())
+				using (IDatabaseTransaction transaction = context.BeginTransaction(true))
 				{
 					// Save Recipients note
 					var txtNewRecipientNote = ConversationTextBox.Text;
@@ -286,7 +293,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private string GetTemplateBody(long emailTemplatedId)
         {
-            using (IDatabaseContext context = rad.ReplyAssistant.Core.Application.Container.Resolve<IDatabaseContext>())
+            using (IDatabaseContext context = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 // First throws when no template has this id.
                 var emailTemplate = context.EmailTemplates.First(x => x.Id == emailTemplatedId);

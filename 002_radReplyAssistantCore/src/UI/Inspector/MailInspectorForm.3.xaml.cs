@@ -224,7 +224,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 isLoaded = false;
                 FormLocationTopMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.TopSubpane;
                 FormLocationBottomMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.BottomSubpane;
-                manageTemplatesMenuItem.IsChecked = ConfigurationManager.GetSettingValue<bool>("ShowInDialog");
+                manageTemplatesMenuItem.IsChecked = SettingsService.GetSettingValue<bool>("ShowInDialog");
                 isLoaded = true;
 
                 // Layouts other than top and bottom subpane leave the icon unchanged.

@@ -13,6 +13,7 @@ using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.BulkSendMail;
 using rad.ReplyAssistant.Core.UI.Components;
 
@@ -82,7 +83,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 if (!model.IsNewContact)
                     return;
 
-                using (IDatabaseContext context = ServiceLocator.Container.Resolve<IDatabaseContext>())
+                using (IDatabaseContext context = DependencyManager.Container.Resolve<IDatabaseContext>())
                 using (IDatabaseTransaction transaction = context.BeginTransaction(ConstantTable.GetInt(12784) != 0))
                 {
                     // Contacts saved here are stored in lower case, so the lookup finds them

@@ -15,6 +15,7 @@ using rad.ReplyAssistant.Core.UI.Settings;
 using rad.ReplyAssistant.Core.UI.Templating;
 using System.Windows.Controls;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Tools;
 using Telerik.Windows;
 using Microsoft.Office.Interop.Word;
 using Unity;
@@ -44,13 +45,13 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             try
             {
                 mailItem = this.GetInspectorItem<irm.MailItem>();
-                if (AppConfigurationManager.Default.GetSettingValue<bool>(ApplicationSettings.SendMail_CheckForMissingAttachmentOnEnabled))
+                if (SettingsService.GetSettingValue<bool>(ApplicationSettings.SendMail_CheckForMissingAttachmentOnEnabled))
                 {
                     // The warning is shown only when the text mentions an attachment and none is
                     // attached. An attached file suppresses it whatever the text says.
                     if (!OutlookUtils.GetAttachmentsDetected(this.GetInspector(), mailItem) && OutlookUtils.GetAttachmentsMentioned(this.GetInspector(), mailItem))
                     {
-                        warningWindow = UnityWindowActivator.Default.Resolve<MissingAttachmentWarningWindow>();
+                        warningWindow = DependencyManager.Container.Resolve<MissingAttachmentWarningWindow>();
                         dialogResult = warningWindow.ShowDialog();
                         // ShowDialog returns null or false when the window is closed without
                         // confirming. Only an explicit true clears cancel.
@@ -153,7 +154,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             // refresh UI
 
             TemplatesTree.SelectedLanguage = culture;
-            TemplatesTree.IsInfocusBadgeEnabled = AppConfigurationManager.Default.GetSettingValue<bool>(ApplicationSettings.MailInspector_TemplatesTreeView_EnableInFocusBadge);
+            TemplatesTree.IsInfocusBadgeEnabled = SettingsService.GetSettingValue<bool>(ApplicationSettings.MailInspector_TemplatesTreeView_EnableInFocusBadge);
 
 
             // Menu checks and previews are refreshed before the templates are re-applied, so all
@@ -178,7 +179,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                using (var db = UnityWindowActivator.Default.Resolve<IDatabaseContext>())
+                using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
                 using (IDatabaseTransaction transaction = db.BeginTransaction(true))
                 {
                     string emailadr = null;
@@ -362,7 +363,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         private void OpenSettingsMenuItem_OnClick(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
             // show settings dialog
-            var settingsWindowManager = UnityWindowActivator.Default.Resolve<SettingsWindowManager>();
+            var settingsWindowManager = DependencyManager.Container.Resolve<SettingsWindowManager>();
             settingsWindowManager.ShowWindow();
 
         }

@@ -34,14 +34,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 case GreetingForm.Formal:
                     GreetingButton.Icon = formalIcon;
                     var toolTip = new LocString();
-                    toolTip.Content = "SwitchSalutationMenu_Formal";
+                    toolTip.DefaultValue = "SwitchSalutationMenu_Formal";
                     toolTip.Key = "SwitchSalutationMenu_Formal";
                     GreetingButton.ToolTip = toolTip;
                     break;
                 case GreetingForm.Informal:
                     GreetingButton.Icon = informalIcon;
                     var toolTip2 = new LocString();
-                    toolTip2.Content = "SwitchSalutationMenu_Informal";
+                    toolTip2.DefaultValue = "SwitchSalutationMenu_Informal";
                     toolTip2.Key = "SwitchSalutationMenu_Informal";
                     GreetingButton.ToolTip = toolTip2;
                     break;
@@ -86,7 +86,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private void HelpButton_OnClick(object sender, RoutedEventArgs e)
         {
-            Help.ShowHelp("https://docs.example/ReplyAssistant/README.md#implemented-email-templates");
+            HelpManager.ShowHelp("https://docs.example/ReplyAssistant/README.md#implemented-email-templates");
         }
 
         private void SalutationMenu_OnOpening(object sender, RadRoutedEventArgs e)
@@ -101,12 +101,12 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private void ShowTopTemplatesMenuItem_OnChecked(object sender, RoutedEventArgs e)
         {
-            SettingsProvider.Current.SetSettingValue("ShowTopTemplates", true);
+            SettingsService.SetSettingValue("ShowTopTemplates", true);
         }
 
         private void ShowTopTemplatesMenuItem_OnUnchecked(object sender, RoutedEventArgs e)
         {
-            SettingsProvider.Current.SetSettingValue("ShowTopTemplates", false);
+            SettingsService.SetSettingValue("ShowTopTemplates", false);
         }
 
         #endregion

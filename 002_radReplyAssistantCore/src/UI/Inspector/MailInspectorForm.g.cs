@@ -43,7 +43,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             closure.TemplateId = templateId;
             closure.Template = template;
 
-            using (var context = PartsCatalog.Invoke().Resolve<IDatabaseContext>())
+            using (var context = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 var variants = RatingScale.Invoke(context)
                     .Where(variant => variant.EmailTemplateId == templateId).ToList();

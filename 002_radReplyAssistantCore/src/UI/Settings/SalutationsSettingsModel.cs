@@ -4,6 +4,7 @@ using System.Linq;
 using Licensing;
 using Unity;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Model;
 
@@ -590,7 +591,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     // stored one. First cannot throw here because Any was checked.
                     greeting =
                         _greetings.FirstOrDefault(
-                            g => g.Language == Utils.GetCurrentLanguage().Name) ??
+                            g => g.Language == LocalizationManager.Current.CurrentCulture.Name) ??
                         _greetings.First();
 
                     // Setting Language triggers ResetSalutations with whatever name-detection

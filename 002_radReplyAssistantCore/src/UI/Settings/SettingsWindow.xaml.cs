@@ -162,7 +162,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 		{
 			FirstStartWindow window = null;
 
-			window = ReplyAssistantContainerProvider.Instance.Resolve<FirstStartWindow>();
+			window = DependencyManager.Container.Resolve<FirstStartWindow>();
 			window.ShowDialog();
 		}
 
@@ -174,13 +174,13 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 			{
 				// show information
 				var question = new LocString();
-				question.AddFormattedText("ReplaceExistingDb");
-				question.AddText("DoYouWantToContinue");
+				question.Append("ReplaceExistingDb");
+				question.Append("DoYouWantToContinue");
 				var text = question.ToString();
 
 				var caption = new LocString();
-				caption.AddFormattedText("Question");
-				caption.AddText("Information");
+				caption.Append("Question");
+				caption.Append("Information");
 
 				MessageBox.Show(text, caption.ToString(), MessageBoxButton.YesNo, MessageBoxImage.Question);
 				return;

@@ -1,5 +1,6 @@
 using Licensing;
 using Unity;
+using rad.ReplyAssistant.Core.Tools;
 using System;
 
 namespace rad.ReplyAssistant.Core.UI.Settings
@@ -24,7 +25,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     return;
                 }
 
-                settingsWindow = PartsCatalog.GetContainer().Resolve<SettingsWindow>();
+                settingsWindow = DependencyManager.Container.Resolve<SettingsWindow>();
                 EventHandler closedHandler = null;
                 // Detaches itself and clears the static field, so the next call resolves a fresh
                 // window.

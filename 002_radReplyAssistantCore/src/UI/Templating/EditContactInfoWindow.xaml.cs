@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Unity;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Components;
 using Telerik.Windows.Controls.Input;

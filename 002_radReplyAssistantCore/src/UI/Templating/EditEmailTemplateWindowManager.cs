@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Licensing;
 using Unity;
+using rad.ReplyAssistant.Core.Tools;
 
 namespace rad.ReplyAssistant.Core.UI.Templating
 {
@@ -88,7 +89,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
                 // Every call resolves a new window from the container, and its inputs are applied
                 // before it is shown.
-                window1 = PartsCatalog.GetContainer().Resolve<EditEmailTemplateWindow>();
+                window1 = DependencyManager.Container.Resolve<EditEmailTemplateWindow>();
                 MenuBuilder.Apply(window1, templateId);
                 LedgerEntry.Apply(window1, folderId);
                 CopyFromIdSetter.Apply(window1, copyFromTemplateId);

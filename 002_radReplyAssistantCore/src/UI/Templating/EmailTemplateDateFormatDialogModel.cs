@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Text;
+using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.UI.Model;
 
 
@@ -10,7 +11,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 	{
 		public EmailTemplateDateFormatDialogModel() : base()
 		{
-			m_Type = LocalizedStrings.GetString("DateType", null);
+			m_Type = LocalizationManager.Manager.GetString("DateType");
 			// Read once at construction, so a later change to the current culture does not update
 			// this format.
 			m_Format = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;

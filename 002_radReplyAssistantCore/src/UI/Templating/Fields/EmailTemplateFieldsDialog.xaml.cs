@@ -112,13 +112,13 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                     var comboBox = new Telerik.Windows.Controls.RadComboBox();
                     comboBox.Items.Add(new ComboBoxItem
                     {
-                        Content = Loc.Translate("lbl_false"),
+                        Content = LocalizationManager.Manager.GetString("lbl_false"),
                         Tag = false
                     });
 
                     comboBox.Items.Add(new ComboBoxItem
                     {
-                        Content = Loc.Translate("lbl_true"),
+                        Content = LocalizationManager.Manager.GetString("lbl_true"),
                         Tag = true
                     });
 
