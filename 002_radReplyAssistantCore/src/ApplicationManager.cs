@@ -250,7 +250,7 @@ namespace rad.ReplyAssistant.Core {
 
                 CacheLogTarget targetTraceForm = new CacheLogTarget();
                 targetTraceForm.Layout = "${longdate}${level:upperCase=true}${logger}${message}${exception}";
-                targetTraceForm.MaxEntries = 10;
+                targetTraceForm.MaxmimumMessagesToCache = 10;
 
                 // This in-memory target takes every level from Trace up, whatever the configured
                 // level. It keeps only the last 10 entries.

@@ -15,7 +15,7 @@ namespace rad.ReplyAssistant.Core {
     /// the instance must be built up by the container before those events fire.
     /// </summary>
     public class ItemEvents : AddinExpress.MSO.ADXOutlookItemEvents {
-        private static readonly Logger Logger = Logger.GetLogger(Logging.Logger.LogType.AddIn);
+        private static readonly Logger Logger = LogManager.GetLogger("AddIn");
         private readonly IntPtr explorerHandle;
 
         public ItemEvents(AddinExpress.MSO.ADXAddinModule module, IntPtr explorerHandle) : base(module) {

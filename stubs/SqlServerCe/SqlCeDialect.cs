@@ -3,7 +3,8 @@
 // - everywhere: N'...' -> '...', 0x.. -> X'..', @@IDENTITY -> last_insert_rowid(), @@ROWCOUNT -> changes(),
 //   CONVERT(type, expr[, style]) -> CAST(expr AS type) (date and GUID types keep the value, binary types CAST AS BLOB,
 //   BIT -> expr <> 0), LEN -> length, ISNULL -> ifnull, GETDATE() -> the local time as text;
-// - SELECT [DISTINCT] TOP (n) / TOP n -> LIMIT n at the end of that SELECT;
+// - SELECT [DISTINCT] TOP (n) / TOP n -> LIMIT n at the end of that SELECT; CROSS/OUTER APPLY (query) -> CROSS/LEFT
+//   JOIN (query) (SQLite has no LATERAL: a query that refers to the tables before it fails);
 // - CREATE TABLE: a column with IDENTITY[(seed, step)] becomes INTEGER PRIMARY KEY AUTOINCREMENT (a seed other than 1
 //   is written into sqlite_sequence; the step is always 1) and a PRIMARY KEY constraint on it is dropped; a ROWVERSION
 //   or TIMESTAMP column gets a new random 8-byte value after every insert and update (two triggers); character columns
@@ -348,7 +349,7 @@ namespace System.Data.SqlServerCe
 
         private List<Step> Translate(List<Token> statement)
         {
-            var tokens = RewriteTop(RewriteExpressions(statement));
+            var tokens = RewriteApply(RewriteTop(RewriteExpressions(statement)));
             var steps = new List<Step>();
 
             if (tokens[0].Is("CREATE") && tokens.Count > 2 && tokens[1].Is("TABLE"))
@@ -497,6 +498,27 @@ namespace System.Data.SqlServerCe
             }
             AppendLimits(result, limits, 0);
             return result;
+        }
+
+        // CROSS APPLY (query) AS x -> CROSS JOIN (query) AS x; OUTER APPLY (query) AS x -> LEFT JOIN (query) AS x ON 1.
+        // SQLite has no LATERAL, so a query that refers to the tables before it fails there.
+        private static List<Token> RewriteApply(List<Token> tokens)
+        {
+            for (int i = 0; i + 2 < tokens.Count; i++)
+            {
+                if (!tokens[i + 1].Is("APPLY") || !tokens[i + 2].IsSymbol("(") || !(tokens[i].Is("CROSS") || tokens[i].Is("OUTER")))
+                    continue;
+                tokens[i + 1] = new Token(Kind.Word, "JOIN", true);
+                if (tokens[i].Is("OUTER"))
+                {
+                    tokens[i] = new Token(Kind.Word, "LEFT", tokens[i].SpaceBefore);
+                    int alias = Close(tokens, i + 2) + 1;
+                    if (alias < tokens.Count && tokens[alias].Is("AS"))
+                        alias++;
+                    tokens.InsertRange(Math.Min(alias + 1, tokens.Count), new[] { new Token(Kind.Word, "ON", true), new Token(Kind.Number, "1", true) });
+                }
+            }
+            return tokens;
         }
 
         private static void AppendLimits(List<Token> result, Stack<KeyValuePair<int, List<Token>>> limits, int depth)

@@ -15,7 +15,7 @@ namespace rad.ReplyAssistant.Core.Database
     public class BackupManager
     {
         /// <summary>Handles the logging for this class</summary>
-        private static readonly Logging.Logger Log = LogCreator.GetLogger();
+        private static readonly Logging.Logger Log = Logging.LogManager.GetLogger(typeof(BackupManager));
 
         /// <summary>
         ///   Backing variable for <see cref = "DatabaseManager" /> property.

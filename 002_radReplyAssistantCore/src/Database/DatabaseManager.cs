@@ -80,7 +80,7 @@ namespace rad.ReplyAssistant.Core.Database
             _databaseConnection.Open();
         }
 
-        private static readonly Logging.Logger Logger = LoggerService.GetLogger();
+        private static readonly Logging.Logger Logger = Logging.LogManager.GetLogger(typeof(DatabaseManager));
         private EventHandler _eventEventHandler;
 
         /// <summary>

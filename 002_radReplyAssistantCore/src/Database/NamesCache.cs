@@ -14,7 +14,7 @@ namespace rad.ReplyAssistant.Core.Database
   /// </summary>
   public class NamesCache
   {
-    private static readonly Logger _log = Logger.GetLogger(Tracing.Database);
+    private static readonly Logger _log = LogManager.GetLogger("Database");
     private readonly HashSet<string> _firstnames;
     private readonly Dictionary<string, Gender> _firstnamesToGenders;
     private HashSet<string> _lastnames;
@@ -72,7 +72,7 @@ namespace rad.ReplyAssistant.Core.Database
 
     private void InitCacheSynchronous()
     {
-      if (_log.Trace) _log.TraceCall();
+      if (_log.IsTraceEnabled) _log.Trace();
 
       string databaseVorbelegung =
         ReflectionHelper.GetManifestRersource<DatabaseManager>("_database_vorbelegung.sql");
@@ -99,7 +99,7 @@ namespace rad.ReplyAssistant.Core.Database
       // keys.
       _lastnames = new HashSet<string>(lastnamesTxt.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Select(d => d.ToLower()));
 
-      if (_log.Trace) _log.DebugX("DONE");
+      if (_log.IsTraceEnabled) _log.Debug("DONE");
 
       // This is set only after every collection is filled, so readers never see a partial cache.
       _wasInitialized = true;

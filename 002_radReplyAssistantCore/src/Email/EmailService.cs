@@ -21,7 +21,7 @@ namespace rad.ReplyAssistant.Core.Email
 
         #region /* ------ CONSTANTS AND STATIC FIELDS AND PROPERTIES -------------------------- */
 
-        private static readonly Logger _logger = LogFactory.GetLogger(typeof(EmailService).FullName);
+        private static readonly Logger _logger = LogManager.GetLogger(typeof(EmailService).FullName);
 
         #endregion
         #region /* ------ PRIVATE FIELDS AND PROPERTIES --------------------------------------- */

@@ -18,7 +18,7 @@ namespace rad.ReplyAssistant.Core.Templating
 {
    public partial class TemplateService
    {
-      private static readonly Logger mLog = LogHelper.GetCallingTypeLogger();
+      private static readonly Logger mLog = LogManager.GetLogger(typeof(TemplateService));
       private bool mNVelocityInitialized;
       private VelocityEngine mVelocityEngine;
       private readonly Regex mParagraphLineFeedRegex = new Regex(@"(<\/p>([\r\n])+)");

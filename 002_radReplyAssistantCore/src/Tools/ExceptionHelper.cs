@@ -17,7 +17,7 @@ namespace rad.ReplyAssistant.Core.Tools
         /// to another thread.
         /// </summary>
         private static volatile ExceptionHelper _exceptionHelper;
-        private static readonly Logger Logger = Logger.GetCurrentClassLogger();
+        private static readonly Logger Logger = LogManager.GetLogger(typeof(ExceptionHelper));
 
         /// <summary>
         /// A helper to help handle exceptions.

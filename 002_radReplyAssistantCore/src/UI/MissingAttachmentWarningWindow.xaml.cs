@@ -18,6 +18,8 @@ namespace rad.ReplyAssistant.Core.UI
     {
         #region Fields
 
+        private static readonly Logging.Logger Logger = Logging.LogManager.GetLogger(typeof(MissingAttachmentWarningWindow));
+
         private ISettingsService _settingsService;
 
         #endregion

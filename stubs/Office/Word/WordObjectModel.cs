@@ -1,6 +1,7 @@
 // Stand-in for Word's object model (Microsoft.Office.Interop.Word) as Outlook's mail editor exposes it: the document,
 // its ranges and words, and Find.Execute with named arguments. It defines no Application, _Application or Selection,
-// because files import the Outlook and Word namespaces together. The in-memory document is InMemory/InMemoryDocument.cs.
+// because files import the Outlook and Word namespaces together. The in-memory document is in
+// InMemory/InMemoryDocument.cs (namespace ...Word.InMemory).
 namespace Microsoft.Office.Interop.Word
 {
     public interface Document

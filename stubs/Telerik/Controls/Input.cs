@@ -190,7 +190,8 @@ namespace Telerik.Windows.Controls
         protected override void OnSelectedDateChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectedDateChanged(e);
-            if (_isSyncing)
+            // In TimePicker mode the DatePicker's own reading of the typed time as a date is ignored.
+            if (_isSyncing || InputMode == InputMode.TimePicker)
             {
                 return;
             }

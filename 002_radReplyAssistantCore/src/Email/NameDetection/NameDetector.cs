@@ -17,7 +17,7 @@ namespace rad.ReplyAssistant.Core.Email.NameDetection {
 		private readonly string[] IGNORED_WORDS;
 
 		static NameDetector() {
-			logger = LoggerFactory.CreateLogger(typeof (NameDetector));
+			logger = LogManager.GetLogger(typeof (NameDetector));
 		}
 
 		public NameDetector() {

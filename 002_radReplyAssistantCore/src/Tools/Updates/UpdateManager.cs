@@ -25,7 +25,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
         #region private members
 
         private static readonly Logger logger = 
-            LogFactory.GetLogFor(LogIndex.UpdateManager);
+            LogManager.GetLogger("UpdateManager");
 
         // Required services.
         private ISettingsService settingsService;

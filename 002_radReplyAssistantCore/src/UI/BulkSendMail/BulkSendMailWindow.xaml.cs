@@ -21,7 +21,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 	/// </summary>
 	public partial class BulkSendMailWindow
 	{
-		private static readonly Logger logger = LogService.GetLogger( typeof( BulkSendMailWindow ) );
+		private static readonly Logger logger = LogManager.GetLogger( typeof( BulkSendMailWindow ) );
 
 		private readonly BulkSendMailWindowModel model;
 		private ExportManager exportManager;

@@ -29,7 +29,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 {
     public partial class BulkSendMailWindowModel : ViewModel
     {
-        private static readonly Logger log = LogProvider.GetLogger(typeof(BulkSendMailWindowModel));
+        private static readonly Logger log = LogManager.GetLogger(typeof(BulkSendMailWindowModel));
 
         private readonly ObservableCollection<BulkSendMailRecipient> recipients;
 

@@ -21,7 +21,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 {
     public partial class TemplatesTreeView : UserControl
     {
-        private static readonly Logger logger = Logger.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly Logger logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
         /// Has no change callback, so a new Culture only shows after Refresh.

@@ -17,7 +17,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
 {
     public partial class ImportTemplatesWindowModel : ViewModel
     {
-        static readonly Logging.Logger logger = LogFactory.GetLogger(typeof (ImportTemplatesWindowModel));
+        static readonly Logging.Logger logger = Logging.LogManager.GetLogger(typeof (ImportTemplatesWindowModel));
 
         string exportFilePath;
         List<ImportNode> importNodes;

@@ -28,7 +28,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 {
 	public partial class EmailInlineResponseManager
 	{
-		private static readonly Logger Logger = Logger.Get();
+		private static readonly Logger Logger = LogManager.GetLogger(typeof(EmailInlineResponseManager));
 		private readonly List<EmailInlineResponseState> _openExplorers = new List<EmailInlineResponseState>();
 		private ADXRibbonMenu _insertTemplateMenu;
 		private ADXRibbonMenu _greetingMenu;

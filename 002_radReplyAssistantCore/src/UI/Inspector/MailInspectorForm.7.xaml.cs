@@ -75,14 +75,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
 		private static bool MatchesPrimaryTemplate(EmailTemplateVariant variant)
 		{
-			// SlateToken.Current() is read on every call, so the result follows the current value
+			// LocalizationManager.Current is read on every call, so the result follows the current value
 			// rather than a cached one.
-			return ListPager.Get(variant) == InstanceHolder027.Get(SlateToken.Current()).Name;
+			return ListPager.Get(variant) == LocalizationManager.Current.CurrentCulture.Name;
 		}
 
 		private static bool MatchesAlternateTemplate(EmailTemplateVariant variant)
 		{
-			return ListPager.Get(variant) == FallbackCultureResolver.Get(SlateToken.Current()).Name;
+			return ListPager.Get(variant) == LocalizationManager.Current.FallbackCulture.Name;
 		}
 
 		private static bool IsReplyFormCollectionItem(ADXOlFormsCollectionItem item)

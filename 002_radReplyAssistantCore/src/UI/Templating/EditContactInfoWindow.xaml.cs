@@ -19,6 +19,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     [SuppressMessage("ReSharper", "LocalizableElement")]
     public partial class EditContactInfoWindow : WindowBase
     {
+        private static readonly Logging.Logger log = Logging.LogManager.GetLogger(typeof(EditContactInfoWindow));
         private ContactInfo _ContactInfo;
 
         public CultureInfo Culture { get; set; }

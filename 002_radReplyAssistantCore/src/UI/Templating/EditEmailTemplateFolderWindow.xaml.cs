@@ -15,6 +15,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     {
         #region Fields
 
+        private static readonly Logging.Logger Logger = Logging.LogManager.GetLogger(typeof(EditEmailTemplateFolderWindow));
+
         private string _folderIcon;
 
         private long? _folderId;

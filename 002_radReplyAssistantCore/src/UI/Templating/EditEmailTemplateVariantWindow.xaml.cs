@@ -14,6 +14,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     {
         #region Fields
 
+        private static readonly Logging.Logger Logger = Logging.LogManager.GetLogger(typeof(EditEmailTemplateVariantWindow));
+
         private bool _isNewVariant;
 
         private string _selectedLanguage;

@@ -11,6 +11,7 @@ using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Tools;
+using ReflectionHelper = rad.ReplyAssistant.Core.Tools.ReflectionHelper;
 using rad.ReplyAssistant.Core.UI.Components;
 using rad.ReplyAssistant.Core.UI.Templating.Fields;
 using Telerik.Windows.Controls;

@@ -12,6 +12,7 @@ using NVelocity.Runtime.Parser.Node;
 using Microsoft.VisualBasic;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Tools;
+using ReflectionHelper = rad.ReplyAssistant.Core.Tools.ReflectionHelper;
 using System.Linq;
 
 namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives

@@ -22,6 +22,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
         /// </summary>
         private readonly EmailTemplateNumericFieldDialogModel model;
 
+        private static readonly Logging.Logger _logger = Logging.LogManager.GetLogger(typeof(EmailTemplateNumericFieldDialog));
+
         #endregion
 
         #region Constructors and Destructors
