@@ -1,8 +1,8 @@
 // Stand-in for NLangDetect: detects the language of the appended text from the factory's profiles. The text is cut
 // into words (runs of letters), and each word, with a space before and after it, into its n-grams of 1 to 3
-// characters. Each profile scores the sum of log((freq + 0.5) / (n_words[n-1] + 0.5 * distinct n-grams)) over the
-// n-grams that any profile knows (looked up as written, then in lower case); the best score wins. No letters, no
-// known n-gram or a winner whose name is no Language gives null.
+// characters. Each profile scores the sum of log((freq + 0.5) / (n_words[n-1] + 0.5 * V)) over the n-grams that any
+// profile knows (looked up as written, then in lower case; V: how many n-grams of that length the profiles know
+// together); the best score wins. No letters, no known n-gram or a winner whose name is no Language gives null.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +23,12 @@ namespace NLangDetect.Core
         internal Detector(List<LangProfile> profiles)
         {
             _profiles = profiles;
-            _totals = profiles.Select(p => Enumerable.Range(1, MaxGram).Select(n => Total(p, n)).ToArray()).ToArray();
+            // The smoothing counts every n-gram of that length any profile knows, so all profiles share one vocabulary.
+            var vocabulary = Enumerable.Range(1, MaxGram)
+                                       .Select(n => profiles.SelectMany(p => p.freq.Keys).Where(k => k.Length == n).Distinct().Count())
+                                       .ToArray();
+            _totals = profiles.Select(p => Enumerable.Range(1, MaxGram).Select(n => Total(p, n) + Smoothing * Math.Max(1, vocabulary[n - 1])).ToArray())
+                              .ToArray();
         }
 
         public void Append(string text)
@@ -80,10 +85,9 @@ namespace NLangDetect.Core
 
         private static double Total(LangProfile profile, int length)
         {
-            double total = profile.n_words != null && profile.n_words.Length >= length
-                               ? profile.n_words[length - 1]
-                               : profile.freq.Where(f => f.Key.Length == length).Sum(f => (double)f.Value);
-            return total + Smoothing * Math.Max(1, profile.freq.Count);
+            return profile.n_words != null && profile.n_words.Length >= length
+                       ? profile.n_words[length - 1]
+                       : profile.freq.Where(f => f.Key.Length == length).Sum(f => (double)f.Value);
         }
 
         private static Dictionary<string, int> CountGrams(string text)
