@@ -38,6 +38,11 @@ namespace System.Data.SqlServerCe
                 if (_inner != null && _inner.State != ConnectionState.Closed)
                     throw new InvalidOperationException("The connection string cannot be changed while the connection is open.");
                 _connectionString = value ?? string.Empty;
+                if (_inner != null)
+                {
+                    _inner.Dispose();
+                    _inner = null;
+                }
             }
         }
 

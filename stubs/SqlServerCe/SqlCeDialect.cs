@@ -17,7 +17,6 @@
 //   DROP INDEX t.ix -> DROP INDEX ix.
 // Statements it does not know are handed on as they are, and SQLite reports what it lacks.
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Globalization;
 using System.Linq;
 using System.Text;

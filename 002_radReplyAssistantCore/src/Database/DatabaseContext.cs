@@ -309,6 +309,40 @@ namespace rad.ReplyAssistant.Core.Database
         }
 
         /// <summary>
+        /// The template's share of all usages, weighted up to twice by how recently it was last
+        /// used: a template last used at the first recorded usage keeps its share, one used just now
+        /// counts double.
+        /// </summary>
+        private static double CalculateUsageFactor(TemplateUsage usage, DateTime? firstUsageDate, long totalUsages)
+        {
+            double factor = (double)usage.Usages / totalUsages;
+
+            if (usage.LastUsageTime.HasValue && firstUsageDate.HasValue)
+            {
+                double totalDays = (DateTime.UtcNow - firstUsageDate.Value).TotalDays;
+                if (totalDays > 0)
+                {
+                    double recency = (usage.LastUsageTime.Value - firstUsageDate.Value).TotalDays / totalDays;
+                    factor *= 1 + Math.Max(0, Math.Min(1, recency));
+                }
+            }
+
+            return factor;
+        }
+
+        /// <summary>
+        /// Checks if the template is one of the standard templates for new mails, replies and
+        /// forwards chosen in the settings.
+        /// </summary>
+        /// <param name="templateId">The template id.</param>
+        public virtual bool IsStandardTemplate(long templateId)
+        {
+            return SettingsService.GetSettingValue<long?>("StandardNewMailTemplateId") == templateId
+                || SettingsService.GetSettingValue<long?>(Constants.Settings.Persistent.Reply) == templateId
+                || SettingsService.GetSettingValue<long?>(Constants.Settings.Persistent.Forward) == templateId;
+        }
+
+        /// <summary>
         /// Saves changed entities to the database.
         /// NOTE: This method cannot be called in an transaction. 
         /// Use EmailTemplateDAOBase.BeginTransaction(), wrap your code inside a 
@@ -427,7 +461,7 @@ namespace rad.ReplyAssistant.Core.Database
             }
             else if (changeSet.Inserts.Contains(entity))
             {
-                return EntityState.New;
+                return EntityState.Added;
             }
             else if (changeSet.Updates.Contains(entity))
             {

@@ -228,7 +228,7 @@ namespace rad.ReplyAssistant.Core.Database
             // null connection.
             context = new DatabaseContext(_databaseConnection);
 
-            context.InitializeDataProvider(DependencyManager.Container.Resolve<ISettingsService>());
+            context.SettingsService = DependencyManager.Container.Resolve<ISettingsService>();
             return context;
         }
 
@@ -333,6 +333,49 @@ namespace rad.ReplyAssistant.Core.Database
         internal string BuildConnectionString(string databaseFilePath)
         {
             return string.Format("Data Source=\"{0}\";Password=true", databaseFilePath);
+        }
+
+        /// <summary>
+        /// Name of the embedded script that turns a version 1 database into a version 2 one.
+        /// </summary>
+        public const string MigrationV1ToV2Script = "Scripts.MigrationV1ToV2.sql";
+
+        /// <summary>
+        /// Name of the embedded script that adds to a version 2 database what version 3 has more.
+        /// </summary>
+        private const string MigrationV2ToV3Script = "Scripts.MigrationV2ToV3.sql";
+
+        private void MigrateFromDatabaseVersion1()
+        {
+            Migration.DatabaseMigratorV1ToV2.MigrateDatabase(this);
+        }
+
+        /// <summary>
+        /// Runs the version 2 to 3 script on a connection of its own, in one transaction, so a
+        /// failure leaves the file at version 2.
+        /// </summary>
+        private void MigrateFromDatabaseVersion2()
+        {
+            var script = ReflectionHelper.GetManifestRersource<DatabaseManager>(MigrationV2ToV3Script);
+            var sqlConnection = new SqlCeConnection(BuildConnectionString(GetDatabaseFilePath()));
+            try
+            {
+                sqlConnection.Open();
+                var transaction = sqlConnection.BeginTransaction();
+                try
+                {
+                    ExecuteScript(script, sqlConnection);
+                    transaction.Commit(CommitMode.Immediate);
+                }
+                finally
+                {
+                    transaction.Dispose();
+                }
+            }
+            finally
+            {
+                sqlConnection.Dispose();
+            }
         }
 
         private void MigrateDatabase(long oldDatabaseVersion)

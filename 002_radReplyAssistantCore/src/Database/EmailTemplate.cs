@@ -270,12 +270,12 @@ namespace rad.ReplyAssistant.Core.Database
 
         private void attach_Variants(EmailTemplateVariant entity)
         {
-            entity.Template = this;
+            entity.EmailTemplate = this;
         }
 
         private void detach_Variants(EmailTemplateVariant entity)
         {
-            entity.Template = null;
+            entity.EmailTemplate = null;
         }
 
         protected override void ValidateOverride()

@@ -270,7 +270,7 @@ namespace rad.ReplyAssistant.Core.Database
             // rejected, while BodyHtml, Subject and To are not checked.
             if (_body.IsNullOrWhiteSpace())
             {
-                Errors.Add(GetError("Body", "Property must not be empty!"));
+                ValidationErrors.Add(new ValidationError(this, "Body", "Property must not be empty!"));
             }
         }
     }

@@ -89,6 +89,34 @@ namespace rad.ReplyAssistant.Core.Database
         }
 
         /// <summary>
+        ///   Raises the property changed; the name the entities of the Setting, ContactInfo and
+        ///   Greeting tables call.
+        /// </summary>
+        /// <param name = "propertyName">Name of the property.</param>
+        protected void SendPropertyChanged(string propertyName)
+        {
+            this.OnPropertyChanged(propertyName);
+        }
+
+        /// <summary>
+        ///   Raises the property changed; the name the template and folder entities call.
+        /// </summary>
+        /// <param name = "propertyName">Name of the property.</param>
+        protected void NotifyPropertyChanged(string propertyName)
+        {
+            this.OnPropertyChanged(propertyName);
+        }
+
+        /// <summary>
+        ///   Raises the property changed; the name the variant entity calls.
+        /// </summary>
+        /// <param name = "propertyName">Name of the property.</param>
+        protected void Changed(string propertyName)
+        {
+            this.OnPropertyChanged(propertyName);
+        }
+
+        /// <summary>
         ///   Gets the self.
         /// </summary>
         /// <value>The self.</value>
@@ -113,7 +141,7 @@ namespace rad.ReplyAssistant.Core.Database
                 // Several errors for one property are joined with newlines. A property with none
                 // yields an empty string, which IDataErrorInfo reads as valid.
                 columnErrors =
-                    this.validationErrors.Where(d => d.PropertyName == columnName).Select(d => d.Message).ToList();
+                    this.validationErrors.Where(d => d.PropertyName == columnName).Select(d => d.ErrorMessage).ToList();
                 if (columnErrors.Any())
                 {
                     return string.Join(Environment.NewLine, columnErrors);
@@ -133,7 +161,7 @@ namespace rad.ReplyAssistant.Core.Database
             {
                 if (this.validationErrors.Any())
                 {
-                    return string.Join(Environment.NewLine, this.validationErrors.Select(d => d.Message));
+                    return string.Join(Environment.NewLine, this.validationErrors.Select(d => d.ErrorMessage));
                 }
 
                 return string.Empty;
@@ -163,6 +191,20 @@ namespace rad.ReplyAssistant.Core.Database
         public void ResetHasChanges()
         {
             this.hasChanges = false;
+        }
+
+        /// <summary>
+        ///   Names of the tables that were renamed from schema version 1 to version 2; the
+        ///   version 1 tables have the same columns as their version 2 successors.
+        /// </summary>
+        public static class PropertyNames
+        {
+            public const string EmailTableSchemaV1 = "Template";
+            public const string EmailTableSchemaV2 = "EmailTemplate";
+            public const string RecipientsTableSchemaV1 = "Recipient";
+            public const string RecipientsTableSchemaV2 = "ContactInfo";
+            public const string EmbeddedMessageTableSchemaV1 = "TemplateMessage";
+            public const string EmbeddedMessageTableSchemaV2 = "EmailTemplateVariant";
         }
     }
 }

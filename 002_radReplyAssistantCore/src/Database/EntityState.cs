@@ -8,6 +8,7 @@ namespace rad.ReplyAssistant.Core.Database
         Unknown,
         Deleted,
         Added,
-        Modified
+        Modified,
+        NotModified
     }
 }

@@ -46,7 +46,7 @@ namespace Telerik.Windows.Controls
             set { Title = value; }
         }
 
-        public ObservableCollection<RibbonContextualTabGroup> ContextualGroups
+        public Collection<RibbonContextualTabGroup> ContextualGroups
         {
             get { return ContextualTabGroups; }
         }

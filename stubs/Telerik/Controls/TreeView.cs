@@ -66,7 +66,7 @@ namespace Telerik.Windows.Controls
 
     public class RadTreeView : TreeView
     {
-        public new static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
+        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
             "SelectionChanged", RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(RadTreeView));
 
         public static readonly RoutedEvent ItemDoubleClickEvent = EventManager.RegisterRoutedEvent(
@@ -109,7 +109,7 @@ namespace Telerik.Windows.Controls
         private Point _dragStart;
         private RadTreeViewItem _dragItem;
 
-        public new event SelectionChangedEventHandler SelectionChanged
+        public event SelectionChangedEventHandler SelectionChanged
         {
             add { AddHandler(SelectionChangedEvent, value); }
             remove { RemoveHandler(SelectionChangedEvent, value); }

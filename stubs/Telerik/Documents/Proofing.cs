@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Telerik.Windows.Documents.Proofing
 {

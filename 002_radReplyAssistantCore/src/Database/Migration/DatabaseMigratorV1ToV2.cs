@@ -37,7 +37,7 @@ namespace rad.ReplyAssistant.Core.Database.Migration
                     _logger.Trace("MigrateDatabase()");
                 }
 
-                databaseFilePath = databaseManager.DatabaseFilePath;
+                databaseFilePath = databaseManager.GetDatabaseFilePath();
                 connectionString = databaseManager.BuildConnectionString(databaseFilePath);
                 databaseConnection = new SqlCeConnection(connectionString);
                 databaseConnection.Open();
@@ -118,9 +118,9 @@ namespace rad.ReplyAssistant.Core.Database.Migration
                 renameTableCommand = sqlConnection.CreateCommand();
                 try
                 {
-                    // The ID filter is the count plus one. For example, a count of 10 gives WHERE
-                    // ID > 11.
-                    renameTableCommand.CommandText = string.Format("INSERT INTO {0} SELECT * FROM {1} WHERE ID > {2}", oldTableName, newTableName, count + 1);
+                    // Rows of the old table whose ID is above the count are copied. For example, a
+                    // count of 10 gives WHERE ID > 10.
+                    renameTableCommand.CommandText = string.Format("INSERT INTO {0} SELECT * FROM {1} WHERE ID > {2}", newTableName, oldTableName, count);
                     renameTableCommand.ExecuteNonQuery();
 
                 }
