@@ -585,8 +585,8 @@ namespace rad.ReplyAssistant.Core {
             // ensured before the manager is registered, so every resolved consumer sees a created
             // model.
             DependencyManager.Container.RegisterUnityResolvers();
-            _databaseContext = DatabaseManager.CreateInstance();
-            _databaseContext.EnsureModelCreated();
+            _databaseContext = new DatabaseManager();
+            _databaseContext.ConnectToDatabase();
             namesCache = NamesCache.Create();
             namesCache.Initialize();
 
@@ -601,7 +601,7 @@ namespace rad.ReplyAssistant.Core {
             container.RegisterType<IDatabaseContext>(
                 new TransientLifetimeManager(), new InjectionMember[1]
                     {
-                        new InjectionFactory(x => _databaseContext.CreateContext())
+                        new InjectionFactory(x => _databaseContext.CreateDatabaseContext())
                     });
             // ContainerControlledLifetimeManager keeps one shared instance per container for each
             // of these services.

@@ -70,7 +70,7 @@ namespace rad.ReplyAssistant.Core.Database
 
             try
             {
-                databaseFilePath = this.DatabaseManager.DatabaseFilePath;
+                databaseFilePath = this.DatabaseManager.GetDatabaseFilePath();
                 if (Log.IsEnabled(LogLevel.Trace))
                 {
                     Log.Trace(
@@ -120,7 +120,7 @@ namespace rad.ReplyAssistant.Core.Database
                 Log.Trace("Attempting to restore database from backup {0}", backupFilePath);
             }
 
-            databaseFilePath = this.DatabaseManager.DatabaseFilePath;
+            databaseFilePath = this.DatabaseManager.GetDatabaseFilePath();
             // Two restores within the same second produce the same name, and the Move then throws.
             databaseFileBackupTemporaryName = string.Format("rar.{0:yyyyMMddHHmmss}.bac", DateTime.Now);
             databaseFileBackupTemporaryPath = Path.Combine(
@@ -130,7 +130,7 @@ namespace rad.ReplyAssistant.Core.Database
             {
                 // The database is released before any file is touched so its file can be moved.
                 // The finally block reopens it on every exit path.
-                this.DatabaseManager.ReleaseDatabase();
+                this.DatabaseManager.CloseDatabaseConnection();
                 if (!File.Exists(backupFilePath))
                 {
                     if (Log.IsEnabled(LogLevel.Error))
@@ -194,7 +194,7 @@ namespace rad.ReplyAssistant.Core.Database
             {
                 // Runs after success, exceptions, and the early returns for a missing or
                 // undersized backup.
-                this.DatabaseManager.InitializeDatabase();
+                this.DatabaseManager.ConnectToDatabase();
             }
         }
     }

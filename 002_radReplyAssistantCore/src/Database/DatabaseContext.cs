@@ -359,6 +359,15 @@ namespace rad.ReplyAssistant.Core.Database
             this.SubmitChanges();
         }
 
+        /// <summary>
+        /// Callers reach SaveChanges through the interface under this name; DataContext's own
+        /// SubmitChanges would skip recording the changes for the EntitiesChanged event.
+        /// </summary>
+        void IDatabaseContext.SubmitChanges()
+        {
+            this.SaveChanges();
+        }
+
         internal void ProcessPendingChanges()
         {
             if (this.changeSetToProcess == null)

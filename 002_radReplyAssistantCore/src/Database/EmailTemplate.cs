@@ -28,7 +28,7 @@ namespace rad.ReplyAssistant.Core.Database
         public EmailTemplate()
         {
             this._folder = default(EntityRef<EmailTemplateFolder>);
-            // The callbacks keep both ends linked. Adding a variant to Variants sets its Template
+            // The callbacks keep both ends linked. Adding a variant to EmailTemplateVariants sets its Template
             // to this template, and removing one sets Template to null.
             this._variants = new EntitySet<EmailTemplateVariant>(new Action<EmailTemplateVariant>(this.attach_Variants), new Action<EmailTemplateVariant>(this.detach_Variants));
         }
@@ -88,8 +88,8 @@ namespace rad.ReplyAssistant.Core.Database
         }
 
         /// <summary>
-        /// There is no setter here; LINQ to SQL fills the value through the _lastUsageTime storage
-        /// field when it loads the row.
+        /// LINQ to SQL fills the value through the _lastUsageTime storage field when it loads the
+        /// row; UpdateTemplateUsage sets it when the template is used.
         /// </summary>
         [global::System.Data.Linq.Mapping.ColumnAttribute(Storage="_lastUsageTime", DbType="datetime NULL", CanBeNull=true, UpdateCheck=UpdateCheck.Never)]
         public Nullable<System.DateTime> LastUsageTime
@@ -97,6 +97,14 @@ namespace rad.ReplyAssistant.Core.Database
             get
             {
                 return this._lastUsageTime;
+            }
+            set
+            {
+                if ((this._lastUsageTime != value))
+                {
+                    this._lastUsageTime = value;
+                    this.NotifyPropertyChanged("LastUsageTime");
+                }
             }
         }
 
@@ -192,7 +200,7 @@ namespace rad.ReplyAssistant.Core.Database
         /// reference its Id.
         /// </summary>
         [global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_EmailTemplateVariant_EmailTemplate", Storage="_variants", ThisKey="Id", OtherKey="EmailTemplateId", DeleteRule="NO ACTION")]
-        public EntitySet<EmailTemplateVariant> Variants
+        public EntitySet<EmailTemplateVariant> EmailTemplateVariants
         {
             get
             {

@@ -26,7 +26,7 @@ namespace rad.ReplyAssistant.Core.Database
         public EmailTemplateFolder()
         {
             this._emailTemplates = new EntitySet<EmailTemplate>(new Action<EmailTemplate>(this.attach_EmailTemplates), new Action<EmailTemplate>(this.detach_EmailTemplates));
-            // The callbacks keep both directions linked. Adding to ChildFolders or EmailTemplates
+            // The callbacks keep both directions linked. Adding to EmailTemplateFolders or EmailTemplates
             // sets the child's ParentFolder or Folder to this folder, and removing clears it.
             this._childFolders = new EntitySet<EmailTemplateFolder>(new Action<EmailTemplateFolder>(this.attach_childFolders), new Action<EmailTemplateFolder>(this.detach_childFolders));
 			this._parentFolder = default(EntityRef<EmailTemplateFolder>);
@@ -153,7 +153,7 @@ namespace rad.ReplyAssistant.Core.Database
         /// templates still reference its Id.
         /// </summary>
         [global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_EmailTemplateFolder_EmailTemplateFolder", Storage="_childFolders", ThisKey="Id", OtherKey="ParentFolderId", DeleteRule="NO ACTION")]
-        public EntitySet<EmailTemplateFolder> ChildFolders
+        public EntitySet<EmailTemplateFolder> EmailTemplateFolders
         {
             get
             {
@@ -213,14 +213,14 @@ namespace rad.ReplyAssistant.Core.Database
                         // parent's detach_childFolders, which sets ParentFolder to null, and that
                         // call finds the reference already null.
                         this._parentFolder.Entity = null;
-                        previousValue.ChildFolders.Remove(this);
+                        previousValue.EmailTemplateFolders.Remove(this);
                     }
                     // This has to be assigned before Add. Add runs attach_childFolders, which sets
                     // ParentFolder to the same folder again; that call sees no change and returns.
                     this._parentFolder.Entity = value;
                     if ((value != null))
                     {
-                        value.ChildFolders.Add(this);
+                        value.EmailTemplateFolders.Add(this);
                         // This goes through the property, so a ParentFolderId change is raised,
                         // but no ParentFolder change is raised. A parent that has not been
                         // inserted yet still has Id 0 here.

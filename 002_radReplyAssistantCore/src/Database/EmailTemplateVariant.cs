@@ -63,6 +63,15 @@ namespace rad.ReplyAssistant.Core.Database
             set { BodyFormat = value.ToString(); }
         }
 
+        /// <summary>
+        /// The name the template editor uses for BodyFormatAsEnum; not a column either.
+        /// </summary>
+        public TextFormat BodyTextFormat
+        {
+            get { return BodyFormatAsEnum; }
+            set { BodyFormatAsEnum = value; }
+        }
+
         private string _bodyHtml;
 
         [Column(DbType = "NText NOT NULL", Storage = "_bodyHtml", CanBeNull = false, UpdateCheck = UpdateCheck.Never)]
@@ -138,7 +147,7 @@ namespace rad.ReplyAssistant.Core.Database
             {
                 // A blank or whitespace-only stored value reads as no greeting instead of being
                 // parsed.
-                if (GreetingForm.IsNullOrWhiteSpace())
+                if (string.IsNullOrWhiteSpace(GreetingForm))
                     return null;
                 return GreetingForm.ToEnum<GreetingForm>();
             }
@@ -268,7 +277,7 @@ namespace rad.ReplyAssistant.Core.Database
         {
             // Only the plain body is checked here. A null, empty or whitespace-only body is
             // rejected, while BodyHtml, Subject and To are not checked.
-            if (_body.IsNullOrWhiteSpace())
+            if (string.IsNullOrWhiteSpace(_body))
             {
                 ValidationErrors.Add(new ValidationError(this, "Body", "Property must not be empty!"));
             }

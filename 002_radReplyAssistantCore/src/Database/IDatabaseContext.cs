@@ -85,6 +85,11 @@ namespace rad.ReplyAssistant.Core.Database
         /// </summary>
         void SaveChanges();
 
+        /// <summary>
+        /// The same as SaveChanges, under the name most callers use.
+        /// </summary>
+        void SubmitChanges();
+
         void UpdateTemplateUsage(long templateId);
 
         /// <summary>

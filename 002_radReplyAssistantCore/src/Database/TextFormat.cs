@@ -1,11 +1,12 @@
 namespace rad.ReplyAssistant.Core.Database
 {
     /// <summary>
-    /// Stored as short: PlainText is 0 and Html is 1.
+    /// Stored as short: PlainText is 0, Html is 1 and RichText is 2.
     /// </summary>
     public enum TextFormat : short
     {
         PlainText,
-        Html
+        Html,
+        RichText
     }
 }

@@ -126,7 +126,7 @@ namespace rad.ReplyAssistant.Core.Email
 
             if (contactInfo != null)
             {
-                return contactInfo.GetGender();
+                return contactInfo.GenderAsEnum;
             }
 
             if (NameHelper.IsFirstnameKnown(recipientFirstname))
@@ -158,17 +158,17 @@ namespace rad.ReplyAssistant.Core.Email
                     emailTemplateModel.IsNameKnown = true;
                     emailTemplateModel.Firstname = contactInfo.Firstname;
                     emailTemplateModel.Lastname = contactInfo.Lastname;
-                    emailTemplateModel.Fullname = contactInfo.GetFullname();
-                    emailTemplateModel.Gender = contactInfo.GetGender();
+                    emailTemplateModel.Fullname = contactInfo.Fullname;
+                    emailTemplateModel.Gender = contactInfo.GenderAsEnum;
                     // The address stored with the contact replaces the one from the mail.
                     emailTemplateModel.MailReceiverAddress = contactInfo.EmailAddress;
                     // A null or default GreetingForm counts as not given; only another value
                     // overrides the stored form.
-                    emailTemplateModel.GreetingForm = greetingForm.HasValue && greetingForm.Value != default(GreetingForm) ? greetingForm.Value : contactInfo.GetGreetingForm();
+                    emailTemplateModel.GreetingForm = greetingForm.HasValue && greetingForm.Value != default(GreetingForm) ? greetingForm.Value : contactInfo.GreetingFormAsEnum;
                     // A stored custom salutation or closing is kept, since the generators below
                     // run only when these are empty.
-                    emailTemplateModel.Salutation = contactInfo.CustomSalutation;
-                    emailTemplateModel.Closing = contactInfo.CustomClosing;
+                    emailTemplateModel.Salutation = contactInfo.Salutation;
+                    emailTemplateModel.Closing = contactInfo.Closing;
                     emailTemplateModel.IsContactKnown = true;
                 }
                 else
@@ -221,7 +221,7 @@ namespace rad.ReplyAssistant.Core.Email
                 return TextFormat.Html;
             }
 
-            return TextFormat.Text;
+            return TextFormat.PlainText;
         }
 
         public string GetBodyTextWithoutTextFromOriginalMail(MailItem mailItem)
@@ -400,19 +400,19 @@ namespace rad.ReplyAssistant.Core.Email
                 if (!ignoreContactInfo)
                 {
                     // Return custom salutation
-                    if (!string.IsNullOrEmpty(contactInfo.CustomSalutation))
+                    if (!string.IsNullOrEmpty(contactInfo.Salutation))
                     {
-                        return contactInfo.CustomSalutation;
+                        return contactInfo.Salutation;
                     }
                 }
 
                 // The contact's gender replaces the given one even when ignoreContactInfo is set;
                 // only the custom salutation and greeting form are skipped then.
-                toGender = contactInfo.GetGender();
+                toGender = contactInfo.GenderAsEnum;
 
                 if (!ignoreContactInfo)
                 {
-                    greetingForm = contactInfo.GetGreetingForm();
+                    greetingForm = contactInfo.GreetingFormAsEnum;
                 }
             }
 
@@ -453,13 +453,13 @@ namespace rad.ReplyAssistant.Core.Email
                 if (contactInfo != null)
                 {
                     // Return custom closing
-                    if (!string.IsNullOrEmpty(contactInfo.CustomClosing))
+                    if (!string.IsNullOrEmpty(contactInfo.Closing))
                     {
-                        return contactInfo.CustomClosing;
+                        return contactInfo.Closing;
                     }
 
-                    toGender = contactInfo.GetGender();
-                    greetingForm = contactInfo.GetGreetingForm();
+                    toGender = contactInfo.GenderAsEnum;
+                    greetingForm = contactInfo.GreetingFormAsEnum;
                 }
             }
 

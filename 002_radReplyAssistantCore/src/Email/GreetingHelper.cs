@@ -77,7 +77,7 @@ namespace rad.ReplyAssistant.Core.Email
                     // The fixed preferences override the detected form. The "like sender"
                     // preferences keep it and only replace Unknown. A preference value not listed
                     // here throws.
-                    switch (greeting.GreetingFormPreference)
+                    switch (greeting.GreetingFormPreferenceAsEnum)
                     {
                         case GreetingFormPreference.Formal:
                             result = GreetingForm.Formal;
@@ -121,7 +121,7 @@ namespace rad.ReplyAssistant.Core.Email
             try
             {
                 // Try to retrieve an entry for desired language
-                greeting = databaseContext.GetGreetingForLanguage(language, isNameKnown);
+                greeting = databaseContext.GetGreeting(language, isNameKnown);
 
                 // Try to get something in the current culture
                 if (greeting == null)
@@ -132,21 +132,21 @@ namespace rad.ReplyAssistant.Core.Email
                     // changes which greeting wins when entries exist for more than one of these
                     // languages.
                     language = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
-                    greeting = databaseContext.GetGreetingForLanguage(language, isNameKnown);
+                    greeting = databaseContext.GetGreeting(language, isNameKnown);
                 }
 
                 // Try to get something in the current UI culture
                 if (greeting == null)
                 {
                     language = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
-                    greeting = databaseContext.GetGreetingForLanguage(language, isNameKnown);
+                    greeting = databaseContext.GetGreeting(language, isNameKnown);
                 }
 
                 // Fallback to the default greeting
                 if (greeting == null)
                 {
                     // Reached only when all three language lookups returned null.
-                    greeting = databaseContext.GetGreetingDefault();
+                    greeting = databaseContext.GetFirstGreeting();
                 }
 
                 return greeting;

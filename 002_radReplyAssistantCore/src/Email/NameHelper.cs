@@ -27,18 +27,18 @@ namespace rad.ReplyAssistant.Core.Email
             // Null or empty input returns before the cache is read.
             if (String.IsNullOrEmpty(firstname))
             {
-                return Gender.Undefined;
+                return Gender.Unknown;
             }
 
             // ToLower uses the current culture, so cache keys must be lower-case to match.
             key = firstname.ToLower();
 
-            if (NamesCache.FirstnameGenderDictionary.TryGetValue(key, out gender))
+            if (NamesCache.FirstnamesToGenders.TryGetValue(key, out gender))
             {
                 return gender;
             }
 
-            return Gender.Undefined;
+            return Gender.Unknown;
         }
 
         public bool IsFirstname(String text)

@@ -26,15 +26,15 @@ namespace rad.ReplyAssistant.Core.Export
         }
         
         /// <summary>
-        /// Copies only the folder's own flags and name. ImportFolder fills in its templates and
-        /// subfolders.
+        /// Copies only the folder's own title, icon and position. ImportFolder fills in its
+        /// templates and subfolders.
         /// </summary>
         public Database.EmailTemplateFolder CreateFolder(PublicApi.Export.EmailTemplateFolder item)
         {
             Database.EmailTemplateFolder model = new Database.EmailTemplateFolder();
-            model.Name = item.Name;
-            model.IsOutlookConnectorFolder = item.IsOutlookConnectorFolder;
-            model.IsReadOnly = item.IsReadOnly;
+            model.Title = item.Title;
+            model.Icon = item.Icon;
+            model.Position = item.Position;
             return model;
         }
         
@@ -45,15 +45,15 @@ namespace rad.ReplyAssistant.Core.Export
         public Database.EmailTemplate CreateTemplate(PublicApi.Export.EmailTemplate item)
         {
             Database.EmailTemplate model = new Database.EmailTemplate();
-            model.IsDeleted = item.IsDeleted;
-            model.IsReadOnly = item.IsReadOnly;
-            model.DeletedAt = item.DeletedAt;
-            model.DeletedBy = item.DeletedBy;
-            model.CreatedBy = item.CreatedBy;
+            model.Title = item.Title;
+            model.Icon = item.Icon;
+            model.Position = item.Position;
+            model.ShortcutText = item.ShortcutText;
+            model.SuggestionKeywords = item.SuggestionKeywords;
             foreach (PublicApi.Export.EmailTemplateVariant subitem in item.Variants)
             {
                 Database.EmailTemplateVariant submodel = this.CreateVariant(subitem);
-                model.Variants.Add(submodel);
+                model.EmailTemplateVariants.Add(submodel);
             }
             return model;
         }
@@ -61,15 +61,15 @@ namespace rad.ReplyAssistant.Core.Export
         public Database.EmailTemplateVariant CreateVariant(PublicApi.Export.EmailTemplateVariant item)
         {
             Database.EmailTemplateVariant model = new Database.EmailTemplateVariant();
-            model.SenderAccountId = item.SenderAccountId;
-            model.SenderAddress = item.SenderAddress;
+            model.BodyFormatAsEnum = item.BodyFormat;
+            model.BodyHtml = item.BodyHtml;
             model.Language = item.Language;
             // A null body becomes empty. Each "\line" becomes a newline, so "a\lineb" is stored as
             // "a", NewLine, "b".
-            model.MailBodyRtf = (item.MailBodyRtf ?? String.Empty).
+            model.Body = (item.Body ?? String.Empty).
                 Replace("\\line", Environment.NewLine);
-            model.MailSubject = item.MailSubject;
-            model.IsDeleted = item.IsDeleted;
+            model.Subject = item.Subject;
+            model.To = item.To;
             return model;
         }
         
@@ -85,7 +85,7 @@ namespace rad.ReplyAssistant.Core.Export
                 Database.EmailTemplateFolder importRootFolder = dbContext.EmailTemplateFolders.
                     First(_ => _.ParentFolderId == null);
                 // The whole tree is added to the context before the transaction is opened, so
-                // SubmitChanges writes it inside the transaction. If SubmitChanges throws, Commit
+                // SaveChanges writes it inside the transaction. If SaveChanges throws, Commit
                 // is skipped.
                 this.ImportFolder(export.RootFolder, importRootFolder, dbContext);
                 // The argument is true only when the configured constant is nonzero.
@@ -93,7 +93,7 @@ namespace rad.ReplyAssistant.Core.Export
                         ConstantTable.GetInt(3140) != 0);
                 try
                 {
-                    dbContext.SubmitChanges();
+                    dbContext.SaveChanges();
                     dbContextEmailtemplatefoldersTransaction.Commit();
                 }
                 finally
@@ -118,14 +118,14 @@ namespace rad.ReplyAssistant.Core.Export
             foreach (PublicApi.Export.EmailTemplate itemTemplate in itemFolder.Templates)
             {
                 Database.EmailTemplate modelTemplate = this.CreateTemplate(itemTemplate);
-                folderModel.Templates.Add(modelTemplate);
-                dbContext.EmailTemplates.Add(modelTemplate);
+                folderModel.EmailTemplates.Add(modelTemplate);
+                dbContext.EmailTemplates.InsertOnSubmit(modelTemplate);
             }
-            foreach (PublicApi.Export.EmailTemplateFolder itemSubfolder in itemFolder.Folders)
+            foreach (PublicApi.Export.EmailTemplateFolder itemSubfolder in itemFolder.ChildFolders)
             {
                 Database.EmailTemplateFolder modelSubfolder = this.CreateFolder(itemSubfolder);
-                folderModel.Folders.Add(modelSubfolder);
-                dbContext.EmailTemplateFolders.Add(modelSubfolder);
+                folderModel.EmailTemplateFolders.Add(modelSubfolder);
+                dbContext.EmailTemplateFolders.InsertOnSubmit(modelSubfolder);
                 this.ImportFolder(itemSubfolder, modelSubfolder, dbContext);
             }
         }

@@ -336,13 +336,13 @@ namespace rad.ReplyAssistant.Core.Extensions
         {
             switch (value)
             {
-                // Exact, case-sensitive codes. "M", null or anything else gives NotSpecified.
+                // Exact, case-sensitive codes. "M", null or anything else gives Unknown.
                 case "m":
                     return Gender.Male;
                 case "f":
                     return Gender.Female;
                 default:
-                    return Gender.NotSpecified;
+                    return Gender.Unknown;
             }
         }
 
@@ -371,11 +371,11 @@ namespace rad.ReplyAssistant.Core.Extensions
             {
                 // The same one-letter codes as ToGender, mapped to a greeting form instead.
                 case "m":
-                    return GreetingForm.Polite;
+                    return GreetingForm.Formal;
                 case "f":
                     return GreetingForm.Informal;
                 default:
-                    return GreetingForm.NotSpecified;
+                    return GreetingForm.Unknown;
             }
         }
 

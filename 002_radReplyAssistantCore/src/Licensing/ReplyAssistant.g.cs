@@ -31,8 +31,15 @@ namespace Licensing {
 
 		static LicenseManager2()
 		{
-			ExpectedProductValue = StringTable.ReadString(39265);
-			_ProductText = StringTable.ReadString(39276);
+			// Without the string table both stay null. Every check reads the table again and fails
+			// there, so the members below answer "not licensed" instead of the type failing to load.
+			try {
+				ExpectedProductValue = StringTable.ReadString(39265);
+				_ProductText = StringTable.ReadString(39276);
+			}
+			catch (Exception e) {
+				ExceptionReporter.ReportFailure(e);
+			}
 		}
 
 		internal static int VerifyToken(string token)
@@ -42,7 +49,7 @@ namespace Licensing {
 
 			try {
 				license = new DataRecord((LicenseScope)ConstantTable.GetInt(4920), StringTable.ReadString(38534));
-				license.ProductKey = StringTable.ReadString(38696);
+				license.LicenseKey = StringTable.ReadString(38696);
 				license.Token = token;
 				licenseDetails = LicenseInfo.CreateFromRequest(license);
 
@@ -73,14 +80,83 @@ namespace Licensing {
 		internal static short RemainingDays
 		{
 			get {
-				return _License.RemainingDays;
+				return _License.RemainingValue;
 			}
 		}
 
 		internal static short UsedDays
 		{
 			get {
-				return _License.UsedDays;
+				return _License.UsedValue;
+			}
+		}
+
+		/// <summary>
+		/// The licence gate of ApplicationManager: IsLicensed, or false when the check cannot run
+		/// (no licence request, or the hidden tables missing).
+		/// </summary>
+		internal static bool IsResourcesVersionValid
+		{
+			get {
+				try {
+					return IsLicensed;
+				}
+				catch {}
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// The assembly version the licence was issued for (the AssemblyInfo it carries), compared
+		/// with VersionInfo.OldestCompatibleNativeResourceVersion; 0.0, older than any, when the
+		/// licence does not validate or cannot be read.
+		/// </summary>
+		internal static Version ResourcesVersion
+		{
+			get {
+				try {
+					if (_License.IsValid() && _License.AssemblyInfo != null) {
+						return _License.AssemblyInfo.Version;
+					}
+				}
+				catch {}
+				return new Version();
+			}
+		}
+
+		internal static short TestLicensedRemainingDays
+		{
+			get {
+				try {
+					return RemainingDays;
+				}
+				catch {}
+				return 0;
+			}
+		}
+
+		internal static short TestLicenseDays
+		{
+			get {
+				try {
+					return _License.TotalValue;
+				}
+				catch {}
+				return 0;
+			}
+		}
+
+		/// <summary>
+		/// Whether the licence date has passed; true when it cannot be read.
+		/// </summary>
+		internal static bool IsTestLicensedDateExpired
+		{
+			get {
+				try {
+					return _License.IsExpired();
+				}
+				catch {}
+				return true;
 			}
 		}
 
@@ -90,7 +166,7 @@ namespace Licensing {
 
 			try {
 				license = new DataRecord((LicenseScope)ConstantTable.GetInt(4936), StringTable.ReadString(38534));
-				license.ProductKey = StringTable.ReadString(38696);
+				license.LicenseKey = StringTable.ReadString(38696);
 				license.Token = token;
 				if (CheckLicenseStatus(token) == StateKind.Sp500Direct) {
 					license.SaveToken();
@@ -229,7 +305,7 @@ namespace Licensing {
 			int numberOfMachinesParsed = 0;
 
 			details = new LicenseInfo();
-			if (!licenseDataCollector.IsValid) {
+			if (!licenseDataCollector.IsValid()) {
 				throw new InvalidOperationException(StringTable.ReadString(39279));
 			}
 			hashtable = licenseDataCollector.GetValues(StringTable.ReadString(39318));

@@ -68,12 +68,12 @@ namespace rad.ReplyAssistant.Core.Templating
             string textTemplate;
             if (textFormat == TextFormat.Html)
             {
-               textTemplate = templateVariant.HtmlTemplate;
+               textTemplate = templateVariant.BodyHtml;
                textTemplate = DeHtmlTemplateCode(textTemplate);
             }
             else if (textFormat == TextFormat.PlainText)
             {
-               textTemplate = templateVariant.TextTemplate;
+               textTemplate = templateVariant.Body;
             }
             else
             {
@@ -82,7 +82,7 @@ namespace rad.ReplyAssistant.Core.Templating
             // Body, header and subject are joined only to detect fields across all three; the
             // parts are still rendered separately below.
             var code = textTemplate + Environment.NewLine +
-                       templateVariant.Header + Environment.NewLine +
+                       templateVariant.Subject + Environment.NewLine +
                        templateVariant.Subject;
             code = FixMissingSubPropertyFieldNamesInTokens(code);
             code = ReplaceTokensWithPropertyValue(code);
@@ -109,7 +109,7 @@ namespace rad.ReplyAssistant.Core.Templating
 
                // Only the body render may call TryReadTemplateSpecification; header and subject
                // never do.
-               var headerResult = RenderTemplate(templateVariant.Header, model, showFielsDialog: false);
+               var headerResult = RenderTemplate(templateVariant.Subject, model, showFielsDialog: false);
                result.RenderedHeaderTemplates = headerResult.ParsedTemplate;
                result.HasFields = headerResult.HasFields;
                result.RenderedErrors.AddRange(headerResult.Errors);

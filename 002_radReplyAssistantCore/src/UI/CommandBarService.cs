@@ -61,14 +61,14 @@ namespace rad.ReplyAssistant.Core.UI
             InitializeExplorerNewMailFromTemplateCommandBarPopup();
 
             // The menus are rebuilt from now on whenever the store reports changes.
-            DependencyManager.Container.Resolve<IDatabaseContext>().EntitiesChanged += EntitiesChanged;
+            DatabaseContext.EntitiesChanged += EntitiesChanged;
         }
 
         private void EntitiesChanged(object sender, EntitiesChangedEventArgs e)
         {
             // Only template, folder and variant changes touch the menus, so other changes skip the
             // rebuild.
-            var anyRelevantChanges = e.Changes().Any(o => o.Entity is EmailTemplateFolder || o.Entity is EmailTemplate || o.Entity is EmailTemplateVariant);
+            var anyRelevantChanges = e.Changes.Any(o => o.Entity is EmailTemplateFolder || o.Entity is EmailTemplate || o.Entity is EmailTemplateVariant);
 
             if (anyRelevantChanges)
             {
@@ -95,7 +95,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 // Distinct runs after the rows are loaded, in memory. It is required because
                 // _iconMap.Add throws on a repeated path.
-                var iconFilePaths = databaseContext.WithTable<EmailTemplate>().Select(o => o.Icon).ToList().Distinct().ToList();
+                var iconFilePaths = databaseContext.EmailTemplates.Select(o => o.Icon).ToList().Distinct().ToList();
                 var indexCounter = 0;
 
                 foreach (var iconFilePath in iconFilePaths)
@@ -135,7 +135,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 // First throws when there is no folder without a parent, so a root folder must
                 // exist.
-                var rootFolder = databaseContext.WithTable<EmailTemplateFolder>().First(o => o.ParentFolderId == null);
+                var rootFolder = databaseContext.EmailTemplateFolders.First(o => o.ParentFolderId == null);
 
                 foreach (var folder in rootFolder.SubFolders.OrderBy(o => o.Position))
                 {
@@ -161,7 +161,7 @@ namespace rad.ReplyAssistant.Core.UI
 
             using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
-                var rootFolder = databaseContext.WithTable<EmailTemplateFolder>().First(o => o.ParentFolderId == null);
+                var rootFolder = databaseContext.EmailTemplateFolders.First(o => o.ParentFolderId == null);
 
                 foreach (var folder in rootFolder.SubFolders.OrderBy(o => o.Position))
                 {
@@ -188,15 +188,15 @@ namespace rad.ReplyAssistant.Core.UI
         private void CreateExplorerCommandBarButtonsForEmailTemplateFolder(ADXBaseControlCollection controls, EmailTemplateFolder folder, bool isReply)
         {
             var item = (ADXCommandBarPopup)controls.Add(typeof(ADXCommandBarPopup), GenerateControlTag(), -1, -1, false);
-            item.Caption = folder.Name;
+            item.Caption = folder.Title;
             item.ControlTag = GenerateControlTag();
             item.Temporary = false;
             item.Visible = true;
 
             using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
-                var subFolders = databaseContext.WithTable<EmailTemplateFolder>().Where(o => o.ParentFolderId == folder.Id).OrderBy(o => o.Position).ToList();
-                var templates = databaseContext.WithTable<EmailTemplate>().Where(o => o.FolderId == folder.Id).OrderBy(o => o.Position).ToList();
+                var subFolders = databaseContext.EmailTemplateFolders.Where(o => o.ParentFolderId == folder.Id).OrderBy(o => o.Position).ToList();
+                var templates = databaseContext.EmailTemplates.Where(o => o.FolderId == folder.Id).OrderBy(o => o.Position).ToList();
 
                 // Iteration über subfolders und Rekursion
                 foreach (var x in subFolders)
@@ -219,7 +219,7 @@ namespace rad.ReplyAssistant.Core.UI
         private ADXCommandBarButton CreateExplorerCommandBarButtonForEmailTemplate(ADXBaseControlCollection controls, EmailTemplate template, bool isReply)
         {
             var item = (ADXCommandBarButton)controls.Add(typeof(ADXCommandBarButton), GenerateControlTag(), -1, -1, false);
-            item.Caption = template.Name;
+            item.Caption = template.Title;
             item.ControlTag = GenerateControlTag();
             item.ImageTransparentColor = Color.Green;
             item.ImageList = _iconImageList;
@@ -362,13 +362,13 @@ namespace rad.ReplyAssistant.Core.UI
         /// </summary>
         private bool TryGetControlFactoryForEmailTemplateFolder(EmailTemplateFolder folder)
         {
-            return folder.Templates.Any() || folder.SubFolders.Any(TryGetControlFactoryForEmailTemplateFolder);
+            return folder.EmailTemplates.Any() || folder.EmailTemplateFolders.Any(TryGetControlFactoryForEmailTemplateFolder);
         }
 
         public void Dispose()
         {
             // Detaches the handler attached in Initialize.
-            DependencyManager.Container.Resolve<IDatabaseContext>().EntitiesChanged -= EntitiesChanged;
+            DatabaseContext.EntitiesChanged -= EntitiesChanged;
         }
     }
 }

@@ -35,28 +35,25 @@ namespace rad.ReplyAssistant.Core.UI
 
                 switch (tokenState)
                 {
-                    case StateKind.Done:
-                        // Only a token whose state is Done is registered. The days shown come from
-                        // verifying the same text afterwards.
+                    // The answers of CheckLicenseStatus: only a full licence of this product is
+                    // registered (RegisterToken keeps no other).
+                    case StateKind.Sp500Direct:
+                        // The days shown come from verifying the same text afterwards.
                         LicenseManager2.RegisterToken(TokenTextBox.Text);
                         daysLeft = LicenseManager2.VerifyToken(TokenTextBox.Text);
 
                         NotesTextBlock.Text = Localizer.Get("UI_EnterToken_YouHave").Replace(@"{days}", daysLeft.ToString());
                         this.GotoStep("Step2");
                         break;
-                    case StateKind.Unset:
+                    case StateKind.WrongLicense:
                         this.ShowInvalidTokenMessageBox(Localizer.Get("UI_EnterToken_InvalidTokenReason_Invalid"));
                         break;
-                    case StateKind.Pending:
-                        this.ShowInvalidTokenMessageBox(Localizer.Get("UI_EnterToken_InvalidTokenReason_Empty"));
-                        break;
-                    case StateKind.Running:
+                    case StateKind.Sp500Direct05:
+                        // This product, but not a full licence.
                         this.ShowInvalidTokenMessageBox(Localizer.Get("UI_EnterToken_InvalidTokenReason_Expired"));
                         break;
-                    case StateKind.Paused:
-                        this.ShowInvalidTokenMessageBox(Localizer.Get("UI_EnterToken_InvalidTokenReason_SeatsExceeded"));
-                        break;
-                    case StateKind.Stopped:
+                    case StateKind.NoLicense:
+                        // The check itself failed (no answer, or a failure on the way).
                         this.ShowInvalidTokenMessageBox(Localizer.Get("UI_EnterToken_InvalidTokenReason_UnableToConnectToServer"));
                         break;
                     default:

@@ -49,11 +49,11 @@ namespace rad.ReplyAssistant.Core.UI
 
                 // First throws InvalidOperationException if no folder has a null ParentFolderId.
                 // If several match, whichever comes first is used.
-                var rootTemplate = databaseContext.EmailTemplateFolder.First(x => x.ParentFolderId == null);
+                var rootTemplate = databaseContext.EmailTemplateFolders.First(x => x.ParentFolderId == null);
 
-                // Folders come before loose templates, and both are sorted by OrderingRank.
+                // Folders come before loose templates, and both are sorted by Position.
                 // Folders with no template anywhere below them are left out.
-                foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.OrderingRank))
+                foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.Position))
                 {
                     if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
                         continue;
@@ -62,9 +62,9 @@ namespace rad.ReplyAssistant.Core.UI
                         CreateControlMenuForTemplateFolder(templateFolder, true));
                 }
 
-                foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.OrderingRank))
+                foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.Position))
                 {
-                    if (databaseContext.IsVariantOfTemplateInCurrentLanguage(
+                    if (databaseContext.IsStandardTemplate(
                         template.Id))
                         continue;
 
@@ -124,7 +124,7 @@ namespace rad.ReplyAssistant.Core.UI
                         {
                             // First throws if no template has this id.
                             var emailTemplate =
-                               databaseContext.EmailTemplate.First(x => x.Id == templateId);
+                               databaseContext.EmailTemplates.First(x => x.Id == templateId);
 
                             var controlButtonExistingVariant =
                                 emailTemplate.EmailTemplateVariants.Any(
@@ -145,9 +145,9 @@ namespace rad.ReplyAssistant.Core.UI
                     createMenuEventArgs.AddControl(
                         CreateCustomControlMenu(newMailMenuText));
 
-                    var rootTemplate = databaseContext.EmailTemplateFolder.First(x => x.ParentFolderId == null);
+                    var rootTemplate = databaseContext.EmailTemplateFolders.First(x => x.ParentFolderId == null);
 
-                    foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.OrderingRank))
+                    foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.Position))
                     {
                         if (!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
                             continue;
@@ -156,9 +156,9 @@ namespace rad.ReplyAssistant.Core.UI
                            CreateControlMenuForTemplateFolder(templateFolder, true));
                     }
 
-                    foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.OrderingRank))
+                    foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.Position))
                     {
-                        if (databaseContext.IsVariantOfTemplateInCurrentLanguage(
+                        if (databaseContext.IsStandardTemplate(
                             template.Id))
                             continue;
 
@@ -196,7 +196,7 @@ namespace rad.ReplyAssistant.Core.UI
             var button = new ADXRibbonButton
                         {
                             Ribbons = ADXRibbons.msrOutlookMailRead,
-                            Caption = template.Name,
+                            Caption = template.Title,
                             Id = CreateId(),
                             ImageTransparentColor = Color.Transparent,
                             ShowCaption = true,
@@ -210,7 +210,7 @@ namespace rad.ReplyAssistant.Core.UI
                 {
                     if (e.PropertyType == ADXRibbonControlPropertyType.Image)
                     {
-                        var fileName = template.PreviewImageFile;
+                        var fileName = template.Icon;
 
                         if (!string.IsNullOrWhiteSpace(fileName))
                         {
@@ -249,7 +249,7 @@ namespace rad.ReplyAssistant.Core.UI
                        {
                            Ribbons = ADXRibbons.msrOutlookMailRead,
                            Dynamic = true,
-                           Caption = folder.Name,
+                           Caption = folder.Title,
                            Id = CreateId(),
                            ImageTransparentColor = Color.Transparent,
                            ShowCaption = true,
@@ -261,7 +261,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 if (e.PropertyType == ADXRibbonControlPropertyType.Image)
                 {
-                    var fileName = folder.PreviewImageFile;
+                    var fileName = folder.Icon;
 
                     if (!string.IsNullOrWhiteSpace(fileName))
                     {
@@ -277,7 +277,7 @@ namespace rad.ReplyAssistant.Core.UI
             // same way when opened.
             menu.OnCreate += (sender, e) =>
             {
-                foreach (var childTemplateFolder in folder.EmailTemplateFolders.OrderBy(x => x.OrderingRank))
+                foreach (var childTemplateFolder in folder.EmailTemplateFolders.OrderBy(x => x.Position))
                 {
                     if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(childTemplateFolder))
                         continue;
@@ -289,9 +289,9 @@ namespace rad.ReplyAssistant.Core.UI
 
                 using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
-                    foreach (var template in folder.EmailTemplates.OrderBy(x => x.OrderingRank))
+                    foreach (var template in folder.EmailTemplates.OrderBy(x => x.Position))
                     {
-                        if (databaseContext.IsVariantOfTemplateInCurrentLanguage(
+                        if (databaseContext.IsStandardTemplate(
                             template.Id))
                             continue;
 

@@ -46,6 +46,9 @@ namespace rad.ReplyAssistant.Core.UI
             // Process.Start hands the URL string to the shell, which opens it in the default
             // browser.
             Process.Start( Constants.Url_Purchase.ToString());
+            // The order brings a licence key, entered in the activation window before the notice
+            // closes; ApplicationManager reads the licence gate again after the notice.
+            bool? activated = new EnterTokenWindow().ShowDialog();
             DialogResult = true;
         }
 

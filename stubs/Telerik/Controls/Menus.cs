@@ -9,10 +9,6 @@ namespace Telerik.Windows.Controls
 {
     public class RadMenu : Menu
     {
-        protected override DependencyObject GetContainerForItemOverride()
-        {
-            return new RadMenuItem();
-        }
     }
 
     /// <summary>
@@ -34,11 +30,6 @@ namespace Telerik.Windows.Controls
         {
             base.OnClick();
             RaiseEvent(new RadRoutedEventArgs(ClickEvent, this));
-        }
-
-        protected override DependencyObject GetContainerForItemOverride()
-        {
-            return new RadMenuItem();
         }
     }
 
@@ -82,11 +73,6 @@ namespace Telerik.Windows.Controls
         public static void SetContextMenu(UIElement element, RadContextMenu value)
         {
             element.SetValue(ContextMenuProperty, value);
-        }
-
-        protected override DependencyObject GetContainerForItemOverride()
-        {
-            return new RadMenuItem();
         }
 
         private static void OnContextMenuChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -5,15 +5,6 @@ namespace Telerik.Windows.Controls
 {
     public class RadComboBox : ComboBox
     {
-        protected override System.Windows.DependencyObject GetContainerForItemOverride()
-        {
-            return new RadComboBoxItem();
-        }
-
-        protected override bool IsItemItsOwnContainerOverride(object item)
-        {
-            return item is ComboBoxItem;
-        }
     }
 
     public class RadComboBoxItem : ComboBoxItem

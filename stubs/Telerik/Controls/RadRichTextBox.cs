@@ -218,9 +218,9 @@ namespace Telerik.Windows.Controls
             ToggleUnderlineCommand = new EditorCommand(EditingCommands.ToggleUnderline, owner);
             ToggleBulletsCommand = new EditorCommand(EditingCommands.ToggleBullets, owner);
             ToggleNumberedCommand = new EditorCommand(EditingCommands.ToggleNumbering, owner);
-            ShowInsertHyperlinkDialogCommand = new PromptCommand(owner, "RadRichTextBox_InsertHyperlink", "RadRichTextBox_Address",
+            ShowInsertHyperlinkDialogCommand = new PromptCommand(owner, "Insert hyperlink", "Address:",
                 address => owner.InsertHyperlink(address));
-            ShowFindReplaceDialogCommand = new PromptCommand(owner, "RadRichTextBox_Find", "RadRichTextBox_FindWhat",
+            ShowFindReplaceDialogCommand = new PromptCommand(owner, "Find", "Find what:",
                 text => owner.Find(text));
         }
 
@@ -274,15 +274,15 @@ namespace Telerik.Windows.Controls
         private sealed class PromptCommand : ICommand
         {
             private readonly RadRichTextBox _owner;
-            private readonly string _headerKey;
-            private readonly string _contentKey;
+            private readonly string _header;
+            private readonly string _content;
             private readonly Action<string> _action;
 
-            public PromptCommand(RadRichTextBox owner, string headerKey, string contentKey, Action<string> action)
+            public PromptCommand(RadRichTextBox owner, string header, string content, Action<string> action)
             {
                 _owner = owner;
-                _headerKey = headerKey;
-                _contentKey = contentKey;
+                _header = header;
+                _content = content;
                 _action = action;
             }
 
@@ -301,8 +301,8 @@ namespace Telerik.Windows.Controls
             {
                 var parameters = new DialogParameters
                 {
-                    Header = LocalizationManager.GetString(_headerKey),
-                    Content = LocalizationManager.GetString(_contentKey)
+                    Header = _header,
+                    Content = _content
                 };
                 parameters.Closed += (s, e) =>
                 {

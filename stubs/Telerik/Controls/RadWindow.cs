@@ -63,7 +63,7 @@ namespace Telerik.Windows.Controls
             var textBox = new TextBox { MinWidth = 300, Margin = new Thickness(0, 8, 0, 8) };
             var okButton = new RadButton
             {
-                Content = LocalizationManager.GetString("RadWindow_Ok"),
+                Content = "OK",
                 IsDefault = true,
                 MinWidth = 80,
                 Margin = new Thickness(0, 0, 8, 0)
@@ -71,7 +71,7 @@ namespace Telerik.Windows.Controls
             okButton.Click += (s, e) => window.DialogResult = true;
             var cancelButton = new RadButton
             {
-                Content = LocalizationManager.GetString("RadWindow_Cancel"),
+                Content = "Cancel",
                 IsCancel = true,
                 MinWidth = 80
             };

@@ -27,7 +27,7 @@ namespace Telerik.Windows.Controls
             var helpButton = new RibbonButton
             {
                 Label = "?",
-                ToolTip = LocalizationManager.GetString("RadRibbon_Help")
+                ToolTip = "Help"
             };
             helpButton.Click += (s, e) => RaiseHelpRequested();
             HelpPaneContent = helpButton;

@@ -55,11 +55,6 @@ namespace Telerik.Windows.Controls
             remove { RemoveHandler(SelectionChangedEvent, value); }
         }
 
-        protected override DependencyObject GetContainerForItemOverride()
-        {
-            return new RadTabItem();
-        }
-
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);

@@ -104,15 +104,24 @@ namespace Telerik.Windows.Documents.FormatProviders.Html
                 Blocks = blocks;
             }
 
-            public BlockCollection Blocks { get; set; }
+            public BlockCollection Blocks { get; }
 
             public InlineCollection Inlines { get; set; }
 
+            /// <summary>The alignment of the block element being read, for the paragraph it starts.</summary>
+            public TextAlignment? Alignment { get; set; }
+
+            /// <summary>Paragraphs are started by their first content, so empty blocks leave none.</summary>
             public InlineCollection EnsureInlines()
             {
                 if (Inlines == null)
                 {
                     var paragraph = new Paragraph();
+                    if (Alignment.HasValue)
+                    {
+                        paragraph.TextAlignment = Alignment.Value;
+                    }
+
                     Blocks.Add(paragraph);
                     Inlines = paragraph.Inlines;
                 }
@@ -134,10 +143,15 @@ namespace Telerik.Windows.Documents.FormatProviders.Html
         {
             if (node.NodeType == HtmlNodeType.Text)
             {
-                var text = Regex.Replace(HtmlEntity.DeEntitize(node.InnerText), @"\s+", " ");
-                if (state.Inlines == null && string.IsNullOrWhiteSpace(text))
+                // Only HTML white space collapses; a non-breaking space stays (it keeps a blank line).
+                var text = Regex.Replace(HtmlEntity.DeEntitize(node.InnerText), @"[ \t\r\n\f]+", " ");
+                if (state.Inlines == null)
                 {
-                    return;
+                    text = text.TrimStart(' ');
+                    if (text.Length == 0)
+                    {
+                        return;
+                    }
                 }
 
                 var run = new Run(text);
@@ -188,19 +202,28 @@ namespace Telerik.Windows.Documents.FormatProviders.Html
             var childFormat = ChildFormat(node, format);
             if (IsBlock(name))
             {
-                state.Inlines = null;
-                var paragraph = new Paragraph();
-                state.Blocks.Add(paragraph);
-                var align = StyleValue(node, "text-align");
-                if (align == "center" || align == "right" || align == "justify")
+                var outerAlignment = state.Alignment;
+                var align = StyleValue(node, "text-align") ?? node.GetAttributeValue("align", null)?.ToLowerInvariant();
+                switch (align)
                 {
-                    paragraph.TextAlignment = align == "center" ? TextAlignment.Center
-                        : align == "right" ? TextAlignment.Right : TextAlignment.Justify;
+                    case "left":
+                        state.Alignment = TextAlignment.Left;
+                        break;
+                    case "center":
+                        state.Alignment = TextAlignment.Center;
+                        break;
+                    case "right":
+                        state.Alignment = TextAlignment.Right;
+                        break;
+                    case "justify":
+                        state.Alignment = TextAlignment.Justify;
+                        break;
                 }
 
-                state.Inlines = paragraph.Inlines;
+                state.Inlines = null;
                 ImportNodes(node, state, childFormat);
                 state.Inlines = null;
+                state.Alignment = outerAlignment;
                 return;
             }
 

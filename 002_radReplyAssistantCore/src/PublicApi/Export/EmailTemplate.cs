@@ -37,9 +37,16 @@ namespace rad.ReplyAssistant.Core.PublicApi.Export
         /// </summary>
         public EmailTemplate()
         {
-            // DataContractSerializer does not run this constructor, so after import Variants is
-            // null when the file holds no Variants element.
+            // DataContractSerializer does not run this constructor; OnDeserialized gives Variants
+            // a list when the file holds no Variants element.
             Variants = new List<EmailTemplateVariant>();
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (Variants == null)
+                Variants = new List<EmailTemplateVariant>();
         }
 
         #endregion

@@ -37,10 +37,19 @@ namespace rad.ReplyAssistant.Core.PublicApi.Export
         /// </summary>
         public EmailTemplateFolder()
         {
-            // DataContractSerializer skips this constructor, so imported folders have null
-            // ChildFolders or Templates when the file omits them.
+            // DataContractSerializer skips this constructor; OnDeserialized gives imported folders
+            // lists for ChildFolders and Templates when the file omits them.
             ChildFolders = new List<EmailTemplateFolder>();
             Templates = new List<EmailTemplate>();
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (ChildFolders == null)
+                ChildFolders = new List<EmailTemplateFolder>();
+            if (Templates == null)
+                Templates = new List<EmailTemplate>();
         }
 
         #endregion

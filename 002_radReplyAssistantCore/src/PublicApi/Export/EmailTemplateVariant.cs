@@ -6,9 +6,10 @@ namespace rad.ReplyAssistant.Core.PublicApi.Export
 {
   /// <summary>
   /// The contract name and namespace are part of the export format; changing them stops previously
-  /// exported data from deserializing.
+  /// exported data from deserializing. The namespace is the export's one, as for the folders and
+  /// templates.
   /// </summary>
-  [DataContract(Namespace = "http://schemas.replyassistant.example/ReplyAssistant/Export/V1", Name = "TemplateVariant")]
+  [DataContract(Namespace = "http://schemas.example/ReplyAssistant/Export/V1", Name = "TemplateVariant")]
   public class EmailTemplateVariant
   {
     #region ctor

@@ -9,15 +9,16 @@ namespace rad.ReplyAssistant.Core.PublicApi.Export
     /// <summary>
     /// Represents an export.
     /// </summary>
-    [DataContract( Namespace = "http://schemas.vendor.example/ReplyAssistant/Export/V1", Name = "Export")]
+    [DataContract( Namespace = "http://schemas.example/ReplyAssistant/Export/V1", Name = "Export")]
     [KnownType( typeof (EmailTemplateFolder))]
     [KnownType( typeof (EmailTemplate))]
     public class Export
     {
         /// <summary>
         /// The contract namespace and the names "Export" and "RootFolder" fix the file format, and
-        /// renaming any of them stops existing exports from reading. A file without RootFolder
-        /// yields null here.
+        /// renaming any of them stops existing exports from reading. The namespace is the one
+        /// ExportManager checks at the root, shared by every contract of the export. A file without
+        /// RootFolder yields null here.
         /// </summary>
         private EmailTemplateFolder _rootFolder;
 

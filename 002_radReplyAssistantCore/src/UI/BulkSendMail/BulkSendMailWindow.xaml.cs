@@ -8,7 +8,6 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 	using System.Windows;
 	using Unity;
 	using Telerik.Windows.Controls;
-	using Telerik.Windows.Controls.GridView;
 	using rad.ReplyAssistant.Core.Export;
 	using rad.ReplyAssistant.Core.Localization;
 	using rad.ReplyAssistant.Core.Logging;

@@ -57,10 +57,10 @@ namespace rad.ReplyAssistant.Core.UI.Components
       var locString = new LocString();
       locString.Key = "CommandNone";
       locString.Key = "CommandSkip";
-      emptyOptionTemplate.SetLocTitle(locString);
+      emptyOptionTemplate.Title = locString.Value;
       // The preview check accepts only items with an id, so the "none" item needs one. Choosing it
       // sets SelectedTemplateId to -1, not null.
-      emptyOptionTemplate.TemplateId = -1;
+      emptyOptionTemplate.Id = -1;
       // Built once per instance and reused on every UpdateItems call.
       _emptyComboBoxItem = new EmailTemplateComboBoxItemModel(emptyOptionTemplate);
     }

@@ -19,12 +19,12 @@ namespace rad.ReplyAssistant.Core.UI.Components
     public EmailTemplateComboBoxItemModel(EmailTemplate template)
     {
       // Only templates with an id can be picked.
-      Selectable = template.TemplateId.HasValue;
-      _templateId = template.TemplateId;
+      Selectable = template.Id != 0;
+      _templateId = template.Id;
       // A blank title gives a null caption.
-      Caption = string.IsNullOrWhiteSpace(template.Title.Current)
+      Caption = string.IsNullOrWhiteSpace(template.Title)
         ? null
-        : template.Title.Current;
+        : template.Title;
     }
 
     public EmailTemplateComboBoxItemModel(EmailTemplateFolder folder)
@@ -33,23 +33,23 @@ namespace rad.ReplyAssistant.Core.UI.Components
       // reports a null TemplateId.
       Selectable = folder.ParentFolderId.HasValue;
 
-      Caption = string.IsNullOrWhiteSpace(folder.Title.Current)
+      Caption = string.IsNullOrWhiteSpace(folder.Title)
         ? null
-        : folder.Title.Current;
+        : folder.Title;
 
 
       // And add all child folders.
       foreach (var childFolder in from child in folder.EmailTemplateFolders
-                                  orderby child.SortOrder
+                                  orderby child.Position
                                   select child)
       {
-        // Child folders come before templates, and each group is ordered by SortOrder.
+        // Child folders come before templates, and each group is ordered by Position.
         Items.Add(new EmailTemplateComboBoxItemModel(childFolder));
       }
 
       // And all child templates.
       foreach (var template in from item in folder.EmailTemplates
-                               orderby item.SortOrder
+                               orderby item.Position
                                select item)
       {
         Items.Add(new EmailTemplateComboBoxItemModel(template));

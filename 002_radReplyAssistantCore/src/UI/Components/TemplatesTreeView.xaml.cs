@@ -185,8 +185,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         {
             var item = new TemplateTreeViewItem(templateFolder);
 
-            item.Header = templateFolder.Name;
-            item.ToolTip = Convert.ToString(templateFolder.Description);
+            item.Header = templateFolder.Title;
             item.CanOpen = false;
             item.CanDropInside = true;
             item.CanDrag = true;
@@ -224,8 +223,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         {
             var item = new TemplateTreeViewItem(template);
 
-            item.Header = template.Name;
-            item.ToolTip = Convert.ToString(template.Description);
+            item.Header = template.Title;
             item.CanOpen = true;
             item.CanDropInside = false;
             item.CanDrag = true;
@@ -242,7 +240,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 // The wrong-culture icon shows when the template has no variant whose Culture
                 // equals Culture.Name, for example "nl-NL". When Culture is null, the icon is
                 // never set.
-                if (template.EmailTemplateVariants.None(x => x.Culture == this.Culture.Name))
+                if (template.EmailTemplateVariants.None(x => x.Language == this.Culture.Name))
                 {
                     item.IcoWrongCultureVisible = true;
                 }
@@ -276,7 +274,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             // second full rebuild.
             if (_canRefreshTreeView)
             {
-                if (args.AllChanges.Any(x => x.Entity is EmailTemplateFolder || x.Entity is EmailTemplate || x.Entity is EmailTemplateVariant))
+                if (args.Changes.Any(x => x.Entity is EmailTemplateFolder || x.Entity is EmailTemplate || x.Entity is EmailTemplateVariant))
                 {
                     // CreateTreeItem takes IsExpanded from the stored folder, so the current
                     // expansion is written first. Otherwise the rebuild would reopen or close
@@ -332,7 +330,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                             {
                                 // Ids are collected before the folder is deleted, so the windows
                                 // of every template inside it can still be closed.
-                                var templateIds = databaseContext.GetEmailTemplateIds(item.EmailTemplateFolder.Id).ToList();
+                                var templateIds = databaseContext.GetTemplatesIdsContainedInFolder(item.EmailTemplateFolder.Id).ToList();
                                 foreach (var templateId in templateIds)
                                 {
                                     EditEmailTemplateWindowManager.CloseTemplateWindow(templateId);
@@ -607,7 +605,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                             // ids.
                             foreach (var templateId in this.SuggestedTemplatesIds)
                             {
-                                var template = databaseContext.GetEmailTemplate(templateId);
+                                var template = databaseContext.GetEmailTemplateById(templateId);
                                 var templateItem = this.CreateTreeItem(template);
                                 // Section entries can be opened, edited and duplicated. They can't
                                 // be dragged, renamed, deleted or used as drop targets, so a drag
@@ -625,7 +623,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
                                 if (this.Culture != null)
                                 {
-                                    if (template.EmailTemplateVariants.None(x => x.Culture == this.Culture.Name))
+                                    if (template.EmailTemplateVariants.None(x => x.Language == this.Culture.Name))
                                     {
                                         templateItem.IcoWrongCultureVisible = true;
                                     }
@@ -645,7 +643,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                     if (!this.IsSearchActive)
                     {
                         // At most 10 entries, in the order GetMostUsedTemplateIds returns them.
-                        var topTemplateIds = databaseContext.GetMostUsedTemplateIds().Take(10).ToList();
+                        var topTemplateIds = databaseContext.GetMostFrequentUsedTemplateIds().Take(10).ToList();
                         if (topTemplateIds.Any())
                         {
                             var topTemplatesItem = new TemplateTreeViewItem();
@@ -658,7 +656,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
                             foreach (var templateId in topTemplateIds)
                             {
-                                var template = databaseContext.GetEmailTemplate(templateId);
+                                var template = databaseContext.GetEmailTemplateById(templateId);
                                 var templateItem = this.CreateTreeItem(template);
                                 templateItem.CanOpen = true;
                                 templateItem.CanDropInside = false;
@@ -678,7 +676,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                     }
                 }
 
-                var rootFolder = databaseContext.GetRootFolder();
+                var rootFolder = databaseContext.GetRootEmailTemplateFolder();
                 var rootItem = this.CreateTreeItem(rootFolder);
                 rootItem.Header = rootFolder.Name;
                 // The root can't be moved, renamed, deleted or edited. It keeps CanDropInside from
@@ -724,7 +722,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 {
                     // Recomputed both ways, so an icon clears once a matching variant exists or
                     // Culture becomes null.
-                    item.IcoWrongCultureVisible = !item.EmailTemplate.EmailTemplateVariants.Any(x => x.Culture == this.Culture.Name);
+                    item.IcoWrongCultureVisible = !item.EmailTemplate.EmailTemplateVariants.Any(x => x.Language == this.Culture.Name);
                 }
                 else
                 {
@@ -784,7 +782,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                         // The entity is reloaded in this context for the same reason as in
                         // SavePositions.
                         var folder = databaseContext.EmailTemplateFolders.First(x => x.Id == item.EmailTemplateFolder.Id);
-                        folder.Name = item.Header;
+                        folder.Title = item.Header;
                         _canRefreshTreeView = false;
                         databaseContext.SubmitChanges();
                         transaction.Commit();
@@ -800,7 +798,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                     using (var transaction = databaseContext.BeginTransaction(true))
                     {
                         var template = databaseContext.EmailTemplates.First(x => x.Id == item.EmailTemplate.Id);
-                        template.Name = item.Header;
+                        template.Title = item.Header;
                         _canRefreshTreeView = false;
                         databaseContext.SubmitChanges();
                         transaction.Commit();
@@ -937,14 +935,14 @@ namespace rad.ReplyAssistant.Core.UI.Components
                     // Only rows whose position or parent changed are loaded and updated. A child
                     // moved into this folder at the same index still counts as changed because its
                     // folder id differs.
-                    var changed = childTemplate.Position != position || childTemplate.EmailTemplateFolderId != folder.Id;
+                    var changed = childTemplate.Position != position || childTemplate.FolderId != folder.Id;
                     if (changed)
                     {
                         // The tree holds entities from a context that is already disposed. The row
                         // is loaded again in this context so SubmitChanges sees the update.
                         var template = databaseContext.EmailTemplates.First(x => x.Id == childTemplate.Id);
                         template.Position = position;
-                        template.EmailTemplateFolderId = folder.Id;
+                        template.FolderId = folder.Id;
                     }
                 }
                 else if (child.EmailTemplateFolder != null)

@@ -83,9 +83,9 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                         }
                     }
 
-                    // A null or unknown CultureName throws from the CultureInfo constructor and is
+                    // A null or unknown Language throws from the CultureInfo constructor and is
                     // logged and rethrown. It never falls back to the raw name.
-                    cultureNameNative = new CultureInfo(valueEmailTemplateVariant.CultureName).NativeName;
+                    cultureNameNative = new CultureInfo(valueEmailTemplateVariant.Language).NativeName;
                     return $"{cultureNameNative}, {greetingFormLocString}";
                 }
                 // Values that are not an EmailTemplateVariant, null included, pass through

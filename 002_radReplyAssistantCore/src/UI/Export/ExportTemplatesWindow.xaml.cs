@@ -21,7 +21,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
         private void ExportButton_OnClick( object sender, RoutedEventArgs e )
         {
             // The dialog stays open when Export reports failure, so the selection is kept.
-            if ( Model.Export() )
+            if ( Model.ExportTemplates() )
             {
                 DialogResult = true;
             }
@@ -36,13 +36,13 @@ namespace rad.ReplyAssistant.Core.UI.Export
         {
             // Export is enabled only while some node at any depth is ticked; a partly ticked
             // (null) node does not count.
-            ExportButton.IsEnabled = Model.Root.FlattenHierarchy(( ExportNode e ) => e.Nodes).Any(( ExportNode n ) => n.IsChecked == true);
+            ExportButton.IsEnabled = Model.ExportNodes.FlattenHierarchy(( ExportNode e ) => e.Children).Any(( ExportNode n ) => n.IsChecked == true);
         }
 
         private void OnLoaded( object sender, RoutedEventArgs e )
         {
-            // Load must run before UpdateControls, which walks Model.Root.
-            Model.Load();
+            // Initialize must run before UpdateControls, which walks Model.ExportNodes.
+            Model.Initialize();
             DataContext = Model;
             UpdateControls();
         }

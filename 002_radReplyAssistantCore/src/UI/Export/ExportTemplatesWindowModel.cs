@@ -124,11 +124,11 @@ namespace rad.ReplyAssistant.Core.UI.Export
             var export = new PublicApi.Export.Export();
 
             var templates = new PublicApi.Export.EmailTemplateFolder();
-            templates.Name = Strings.ExportWindow_EmailTemplates_Title;
-            templates.EmailTemplateFolders = new List<PublicApi.Export.EmailTemplateFolder>();
-            templates.EmailTemplates = new List<PublicApi.Export.EmailTemplate>();
+            templates.Title = Strings.ExportWindow_EmailTemplates_Title;
+            templates.ChildFolders = new List<PublicApi.Export.EmailTemplateFolder>();
+            templates.Templates = new List<PublicApi.Export.EmailTemplate>();
 
-            export.EmailTemplateFolder = templates;
+            export.RootFolder = templates;
 
             // Evaluated lazily while the loop below runs, so the node tree must not change until
             // the loop ends.
@@ -140,16 +140,16 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 if (exportNode is EmailTemplateFolderExportNode)
                 {
                     var folder = ConvertEmailTemplateFolderExportNodeToEmailTemplateFolder((EmailTemplateFolderExportNode)exportNode);
-                    templates.EmailTemplateFolders.Add(folder);
+                    templates.ChildFolders.Add(folder);
                 }
                 else if (exportNode is EmailTemplateExportNode)
                 {
                     var template = ConvertEmailTemplateExportNodeToEmailTemplate((EmailTemplateExportNode)exportNode);
-                    templates.EmailTemplates.Add(template);
+                    templates.Templates.Add(template);
                 }
             }
 
-            ExportManager.SaveSerialized(export, dialog.FileName);
+            ExportManager.SaveExport(export, dialog.FileName);
 
             // Once a file was chosen the result is always true. A failure in conversion or saving
             // leaves this method as an exception instead.
@@ -170,7 +170,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             rootNode = GenerateRootNodesForTemplateFolderRecursive(templateFolder);
 
             // The root is always enabled and shown expanded, whatever the conversion set.
-            rootNode.IsEnabled = true;
+            rootNode.IsChecked = true;
             rootNode.IsExpanded = true;
 
             rootNodes = new List<ExportNode>();
@@ -185,7 +185,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             EmailTemplateFolderExportNode templateFolderExportNode = null;
 
             // Init basic node stuff
-            templateFolderExportNode = (EmailTemplateFolderExportNode)templateFolder;
+            templateFolderExportNode = new EmailTemplateFolderExportNode(templateFolder);
 
             // Cycle all folders
             foreach (var childTemplateFolder in templateFolder.EmailTemplateFolders)
@@ -196,7 +196,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             // Cycle all templates
             foreach (var template in templateFolder.EmailTemplates)
             {
-                templateFolderExportNode.Children.Add((EmailTemplateExportNode)template);
+                templateFolderExportNode.Children.Add(new EmailTemplateExportNode(template));
             }
 
             return templateFolderExportNode;
@@ -205,6 +205,34 @@ namespace rad.ReplyAssistant.Core.UI.Export
         #endregion Normal methods
 
         #region Private methods
+
+        /// <summary>
+        /// Converts the folder with the tree beneath it, by the rule of ExportNodesRecursive:
+        /// subfolders always, templates only when ticked.
+        /// </summary>
+        private PublicApi.Export.EmailTemplateFolder ConvertEmailTemplateFolderExportNodeToEmailTemplateFolder(EmailTemplateFolderExportNode exportNode)
+        {
+            EmailTemplateFolder emailTemplateFolder = exportNode.EmailTemplateFolder;
+            var folder = new PublicApi.Export.EmailTemplateFolder();
+
+            folder.Title = emailTemplateFolder.Title;
+            folder.Icon = emailTemplateFolder.Icon;
+            folder.Position = emailTemplateFolder.Position;
+
+            foreach (var childNode in exportNode.Children)
+            {
+                if (childNode is EmailTemplateFolderExportNode)
+                {
+                    folder.ChildFolders.Add(ConvertEmailTemplateFolderExportNodeToEmailTemplateFolder((EmailTemplateFolderExportNode)childNode));
+                }
+                else if (childNode is EmailTemplateExportNode && childNode.IsChecked == true)
+                {
+                    folder.Templates.Add(ConvertEmailTemplateExportNodeToEmailTemplate((EmailTemplateExportNode)childNode));
+                }
+            }
+
+            return folder;
+        }
 
         private PublicApi.Export.EmailTemplate ConvertEmailTemplateExportNodeToEmailTemplate(EmailTemplateExportNode exportNode)
         {
@@ -216,21 +244,21 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
             template = new PublicApi.Export.EmailTemplate();
 
-            // Database ids are copied unchanged, so the file keeps folder and template links by
-            // id.
-            template.Id = emailTemplate.Id;
-            template.EmailTemplateFolderId = emailTemplate.EmailTemplateFolderId;
-            template.Name = emailTemplate.Name;
-            template.Description = emailTemplate.Description;
-            template.CreatedFromEmailSubject = emailTemplate.CreatedFromEmailSubject;
-            template.EmailTemplateVariants = new List<PublicApi.Export.EmailTemplateVariant>();
+            // Database ids are not written: the file keeps folder and template links by nesting
+            // only.
+            template.Title = emailTemplate.Title;
+            template.Icon = emailTemplate.Icon;
+            template.Position = emailTemplate.Position;
+            template.ShortcutText = emailTemplate.ShortcutText;
+            template.SuggestionKeywords = emailTemplate.SuggestionKeywords;
+            template.Variants = new List<PublicApi.Export.EmailTemplateVariant>();
 
             // Every variant is exported; there is no per-language selection.
             foreach (var variant in emailTemplate.EmailTemplateVariants)
             {
                 exportTemplateVariant = ConvertEmailTemplateVariantToExportEmailTemplateVariant(variant);
 
-                template.EmailTemplateVariants.Add(exportTemplateVariant);
+                template.Variants.Add(exportTemplateVariant);
             }
 
             return template;
@@ -242,11 +270,11 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
             templateVariant = new PublicApi.Export.EmailTemplateVariant();
 
-            templateVariant.Id = variant.Id;
-            templateVariant.EmailTemplateId = variant.EmailTemplateId;
+            templateVariant.BodyFormat = variant.BodyFormatAsEnum;
+            templateVariant.BodyHtml = variant.BodyHtml;
             templateVariant.Body = variant.Body;
             templateVariant.Language = variant.Language;
-            templateVariant.ReplyOrForward = variant.ReplyOrForward;
+            templateVariant.To = variant.To;
             templateVariant.Subject = variant.Subject;
 
             return templateVariant;
@@ -262,14 +290,15 @@ namespace rad.ReplyAssistant.Core.UI.Export
             if (currentNode == null)
             {
                 // With no node given, only the first top-level node is yielded and the tree is not
-                // descended, so the loop in ExportTemplates sees just that root. Because this is
-                // an iterator, an unfilled ExportNodes only throws once enumeration starts.
+                // descended, so the loop in ExportTemplates sees just that root; its conversion
+                // takes the tree beneath it. Because this is an iterator, an unfilled ExportNodes
+                // only throws once enumeration starts.
                 yield return ExportNodes.First();
             }
             else
             {
                 // The given node is not yielded itself, only its descendants. Folders are yielded
-                // whether enabled or not, but templates only when IsEnabled is true, so unticked
+                // whether ticked or not, but templates only when IsChecked is true, so unticked
                 // templates drop out while their folders stay.
                 if (currentNode is EmailTemplateFolderExportNode)
                 {
@@ -286,7 +315,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                         }
                         else if (childNode is EmailTemplateExportNode)
                         {
-                            if (((EmailTemplateExportNode)childNode).IsEnabled == true)
+                            if (((EmailTemplateExportNode)childNode).IsChecked == true)
                             {
                                 yield return childNode;
                             }

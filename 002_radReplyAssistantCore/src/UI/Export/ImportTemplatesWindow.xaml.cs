@@ -2,7 +2,9 @@ namespace rad.ReplyAssistant.Core.UI.Export
 {
     #region Using Directives
 
+    using System.Linq;
     using Unity;
+    using rad.ReplyAssistant.Core.Extensions;
     using rad.ReplyAssistant.Core.Tools;
     using rad.ReplyAssistant.Core.UI.Export.Nodes;
     using System.ComponentModel;
@@ -61,19 +63,19 @@ namespace rad.ReplyAssistant.Core.UI.Export
         {
             // Import runs first; if it throws, DialogResult is never set and the dialog stays
             // open.
-            _model.ImportSelectedTemplates();
+            _model.ImportTemplates();
 
             this.DialogResult = true;
         }
 
         private void ModelOnPropertyChanged( object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
-            // Templates load only when FileName changes to an existing file; a missing path loads
-            // nothing and raises no error here.
-            if ( propertyChangedEventArgs.PropertyName == "FileName" &&
-                 File.Exists( _model.FileName))
+            // Templates load only when ExportFilePath changes to an existing file; a missing path
+            // loads nothing and raises no error here.
+            if ( propertyChangedEventArgs.PropertyName == "ExportFilePath" &&
+                 File.Exists( _model.ExportFilePath))
             {
-                _model.LoadTemplates();
+                _model.LoadExport();
             }
             // Runs after every model property change, not only FileName.
             this.SetIsChecked();
@@ -86,9 +88,9 @@ namespace rad.ReplyAssistant.Core.UI.Export
         /// <param name="e">The <see cref="CancelEventArgs"/> instance containing the event data.</param>
         private void OnClosing( object sender, CancelEventArgs e)
         {
-            // Runs on every close, including Cancel, so settings are saved whether or not anything
-            // was imported.
-            _model.SaveSettings();
+            // Runs on every close, including Cancel, so the model is disposed whether or not
+            // anything was imported.
+            _model.Dispose();
         }
 
         /// <summary>
@@ -98,12 +100,21 @@ namespace rad.ReplyAssistant.Core.UI.Export
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
         private void OnLoaded( object sender, RoutedEventArgs e)
         {
-            // Settings load before DataContext is set, so bindings first read the loaded values. A
-            // FileName change raised here already reaches ModelOnPropertyChanged.
-            _model.LoadSettings();
+            // The model is initialized before DataContext is set, so bindings first read the
+            // target folder it chose.
+            _model.Initialize();
             this.DataContext = _model;
 
             this.SetIsChecked();
+        }
+
+        /// <summary>
+        /// Enables the ImportButton only while some loaded node, at any depth, is ticked.
+        /// </summary>
+        private void SetIsChecked()
+        {
+            this.ImportButton.IsEnabled = _model.ImportNodes != null &&
+                _model.ImportNodes.FlattenHierarchy( n => n.Children).Any( n => n.IsChecked == true);
         }
 
         private void TemplatesTreeView_OnChecked( object sender, RadRoutedEventArgs e)

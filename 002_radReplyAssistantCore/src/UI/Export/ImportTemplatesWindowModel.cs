@@ -97,7 +97,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             {
                 // First throws if the target folder id no longer exists, and then nothing is
                 // imported.
-                var folder = dbContext.GetDatabaseTable<EmailTemplateFolder>().Where(f => f.Id == targetTemplateFolderId).First();
+                var folder = dbContext.EmailTemplateFolders.Where(f => f.Id == targetTemplateFolderId).First();
                 foreach(ImportNode importNode in importNodesEnumerator)
                 {
                     AssimilateImportNode(dbContext, importNode, folder);
@@ -106,7 +106,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 // transaction at the end, so if any node fails, no changes are submitted.
                 using(var transaction = dbContext.BeginTransaction(true))
                 {
-                    dbContext.SubmitChanges();
+                    dbContext.SaveChanges();
                     transaction.Commit();
                 }
             }
@@ -118,7 +118,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             {
                 // The default target is the folder with no parent. First throws if there is none.
                 // The field is set directly, so no change notification is raised.
-                targetTemplateFolderId = dbContext.GetDatabaseTable<EmailTemplateFolder>().Where(f => f.ParentFolderId == null).First().Id;
+                targetTemplateFolderId = dbContext.EmailTemplateFolders.Where(f => f.ParentFolderId == null).First().Id;
             }
         }
 
@@ -131,12 +131,12 @@ namespace rad.ReplyAssistant.Core.UI.Export
             PublicApi.Export.Export export = null;
             try
             {
-                export = ExportManager.DeserializeFromFile(exportFilePath);
+                export = ExportManager.LoadExportFromFile(exportFilePath);
                 var rootImportNode = GetImportNodeFromExportFolder(export.RootFolder);
                 // The root is expanded and selected, so the whole library is offered for import by
                 // default.
                 rootImportNode.IsExpanded = true;
-                rootImportNode.IsSelected = true;
+                rootImportNode.IsChecked = true;
                 ImportNodes = new List<ImportNode> { rootImportNode };
             }
             catch(Exception ex)
@@ -159,13 +159,13 @@ namespace rad.ReplyAssistant.Core.UI.Export
         private ImportNode GetImportNodeFromExportFolder(PublicApi.Export.EmailTemplateFolder folder)
         {
             var folderNode = new EmailTemplateFolderImportNode(folder);
-            foreach (var subFolder in folder.Folders)
+            foreach (var subFolder in folder.ChildFolders)
             {
-                folderNode.Nodes.Add(GetImportNodeFromExportFolder(subFolder));
+                folderNode.Children.Add(GetImportNodeFromExportFolder(subFolder));
             }
             foreach (var template in folder.Templates)
             {
-                folderNode.Nodes.Add(new EmailTemplateImportNode(template));
+                folderNode.Children.Add(new EmailTemplateImportNode(template));
             }
             return folderNode;
         }
@@ -180,24 +180,24 @@ namespace rad.ReplyAssistant.Core.UI.Export
             if(importNode is EmailTemplateImportNode)
             {
                 var templateImportNode = (EmailTemplateImportNode)importNode;
-                var translatedTemplate = ExportManager.ToEmailTemplate(templateImportNode.Template);
-                var otherTemplate = parentFolder.Templates.FirstOrDefault(t => t.Title == templateImportNode.Template.Title);
+                var translatedTemplate = ExportManager.CreateTemplate(templateImportNode.EmailTemplate);
+                var otherTemplate = parentFolder.EmailTemplates.FirstOrDefault(t => t.Title == templateImportNode.EmailTemplate.Title);
                 if (otherTemplate != null)
                 {
                     if (OverrideExistingTemplates)
                     {
                         // The editor window for the old template is closed before the template is
                         // deleted.
-                        EditEmailTemplateWindowManager.CloseWindow(otherTemplate.Id);
+                        EditEmailTemplateWindowManager.CloseEditWindow(otherTemplate.Id);
                         dbContext.DeleteEmailTemplate(otherTemplate.Id);
-                        parentFolder.Templates.Add(translatedTemplate);
-                        dbContext.GetDatabaseTable<EmailTemplate>().Attach(translatedTemplate);
+                        parentFolder.EmailTemplates.Add(translatedTemplate);
+                        dbContext.EmailTemplates.Attach(translatedTemplate);
                     }
                 }
                 else
                 {
-                    parentFolder.Templates.Add(translatedTemplate);
-                    dbContext.GetDatabaseTable<EmailTemplate>().Attach(translatedTemplate);
+                    parentFolder.EmailTemplates.Add(translatedTemplate);
+                    dbContext.EmailTemplates.Attach(translatedTemplate);
                 }
             }
             if(importNode is EmailTemplateFolderImportNode)
@@ -205,19 +205,19 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 var folderImportNode = (EmailTemplateFolderImportNode)importNode;
                 // Folders are merged by title: an existing folder of the same name is reused and
                 // its children are imported into it, so no duplicate folder is created.
-                var folder = parentFolder.Folders.FirstOrDefault(f => f.Title == folderImportNode.Folder.Title);
+                var folder = parentFolder.EmailTemplateFolders.FirstOrDefault(f => f.Title == folderImportNode.EmailTemplateFolder.Title);
                 if (folder != null)
                 {
-                    foreach (ImportNode folderSubNode in folderImportNode.Nodes)
+                    foreach (ImportNode folderSubNode in folderImportNode.Children)
                     {
                         AssimilateImportNode(dbContext, folderSubNode, folder);
                     }
                     return;
                 }
-                var translatedFolder = ExportManager.ToEmailTemplateFolder(folderImportNode.Folder);
-                parentFolder.Folders.Add(translatedFolder);
-                dbContext.GetDatabaseTable<EmailTemplateFolder>().Attach(translatedFolder);
-                foreach (ImportNode folderSubNode in folderImportNode.Nodes)
+                var translatedFolder = ExportManager.CreateFolder(folderImportNode.EmailTemplateFolder);
+                parentFolder.EmailTemplateFolders.Add(translatedFolder);
+                dbContext.EmailTemplateFolders.Attach(translatedFolder);
+                foreach (ImportNode folderSubNode in folderImportNode.Children)
                 {
                     AssimilateImportNode(dbContext, folderSubNode, translatedFolder);
                 }
@@ -229,7 +229,33 @@ namespace rad.ReplyAssistant.Core.UI.Export
         /// </summary>
         static bool DefaultIfInvisible(EmailTemplateImportNode node)
         {
-            return node.IsVisible == true;
+            return node.IsChecked == true;
+        }
+
+        /// <summary>
+        /// The export's root folder stands for the target folder and is not imported itself; its
+        /// subfolders and templates are, a subfolder unless unticked, a template only when ticked.
+        /// </summary>
+        IEnumerable<ImportNode> GetImportNodesEnumerator()
+        {
+            foreach (ImportNode rootNode in importNodes)
+            {
+                foreach (ImportNode node in rootNode.Children)
+                {
+                    if (node is EmailTemplateImportNode ? DefaultIfInvisible((EmailTemplateImportNode)node) : node.IsChecked != false)
+                    {
+                        yield return node;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression reads, e.g. () => ExportFilePath.
+        /// </summary>
+        void NotifyOfPropertyChange<TProperty>(System.Linq.Expressions.Expression<Func<TProperty>> property)
+        {
+            OnPropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
         }
     }
 }

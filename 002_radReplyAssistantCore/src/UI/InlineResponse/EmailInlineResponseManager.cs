@@ -479,7 +479,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 						// Templates without a variant in the current reply language stay visible
 						// but disabled.
-						if (template.Variants.None(t => t.Language == UICulture.Name))
+						if (template.EmailTemplateVariants.None(t => t.Language == UICulture.Name))
 						{
 							templateButton.Enabled = false;
 						}
@@ -493,7 +493,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				// The root is the folder without a parent. First throws if none exists.
 				var rootFolder = db.EmailTemplateFolders.First(folder => folder.ParentFolderId == null);
 
-				foreach (var category in rootFolder.SubFolders.OrderBy(folder => folder.Position))
+				foreach (var category in rootFolder.EmailTemplateFolders.OrderBy(folder => folder.Position))
 				{
 					// Folders are listed only when they hold a template at any depth, so empty
 					// branches do not appear.
@@ -503,14 +503,14 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					}
 				}
 
-				foreach (var template in rootFolder.Templates.OrderBy(node => node.Position))
+				foreach (var template in rootFolder.EmailTemplates.OrderBy(node => node.Position))
 				{
-					if (!db.IsTemplateHidden(template.Id))
+					if (!db.IsStandardTemplate(template.Id))
 					{
 						var templateButton = CreateButton(template);
 						_ = e.AddControl(templateButton);
 
-						if (template.Variants.None(t => t.Language == UICulture.Name))
+						if (template.EmailTemplateVariants.None(t => t.Language == UICulture.Name))
 						{
 							templateButton.Enabled = false;
 						}
@@ -649,7 +649,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			var emailTemplateButton = new ADXRibbonButton();
 
 			emailTemplateButton.Ribbons = ADXRibbons.Inspector;
-			emailTemplateButton.Caption = emailTemplate.Name;
+			emailTemplateButton.Caption = emailTemplate.Title;
 			emailTemplateButton.Id = GetAutoId();
 			emailTemplateButton.ImageTransparentColor = Color.Transparent;
 			emailTemplateButton.ShowCaption = true;
@@ -662,7 +662,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (e.PropertyType == ADXRibbonControlPropertyType.Image)
 				{
-					var filename = emailTemplate.IconFile.ResolvePath();
+					var filename = emailTemplate.Icon.ResolvePath();
 					if (!filename.IsUnset())
 					{
 						var iconImage = Image.FromFile(filename);
@@ -688,7 +688,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				Ribbons = ADXRibbons.Inspector,
 				Dynamic = true,
-				Caption = emailTemplateFolder.Name,
+				Caption = emailTemplateFolder.Title,
 				Id = GetAutoId(),
 				ImageTransparentColor = Color.Transparent,
 				ShowCaption = true,
@@ -699,7 +699,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (e.PropertyType == ADXRibbonControlPropertyType.Image)
 				{
-					var filename = emailTemplateFolder.IconFile.ResolvePath();
+					var filename = emailTemplateFolder.Icon.ResolvePath();
 					if (!filename.IsUnset())
 					{
 						var iconImage = Image.FromFile(filename);
@@ -736,13 +736,13 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 					foreach (var template in templates)
 					{
-						if (!db.IsTemplateHidden(template.Id))
+						if (!db.IsStandardTemplate(template.Id))
 						{
 							var templateButton = CreateButton(template);
 
 							if (enableForCurrentCulture)
 							{
-								if (template.Variants.None(t => t.Language == UICulture.Name))
+								if (template.EmailTemplateVariants.None(t => t.Language == UICulture.Name))
 								{
 									templateButton.Enabled = false;
 								}
@@ -800,7 +800,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 		{
 			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
-				return db.EmailTemplates.First(t => t.Id == templateId).Name;
+				return db.EmailTemplates.First(t => t.Id == templateId).Title;
 			}
 		}
 
@@ -820,9 +820,9 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				// no variants.
 				return possibleTemplate
 						   .FirstOrDefault(t => t.Language == emailTemplateModel.CultureId.Name &&
-												t.SalutationFormId == emailTemplateModel.SalutationFormId) ??
+												t.GreetingFormAsEnum == emailTemplateModel.SalutationFormId) ??
 					   possibleTemplate.FirstOrDefault(t =>
-						   t.Language == emailTemplateModel.CultureId.Name && t.SalutationFormId == null) ??
+						   t.Language == emailTemplateModel.CultureId.Name && t.GreetingFormAsEnum == null) ??
 					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.CurrentCulture.Name) ??
 					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.FallbackCulture.Name) ??
 					   possibleTemplate.First();
@@ -993,7 +993,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 		private bool HasAnyTemplates(EmailTemplateFolder node)
 		{
-			return node.Templates.Any() || node.SubFolders.Any(HasAnyTemplates);
+			return node.EmailTemplates.Any() || node.EmailTemplateFolders.Any(HasAnyTemplates);
 		}
 
 		private void UpdateContactInfo(string cultureName = null, GreetingForm? greetingForm = null)
@@ -1033,12 +1033,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 							var mailMessage = GetMessageFromOutlookItem(true);
 							contactInfo = new ContactInfo();
 							contactInfo.EmailAddress = emailAddress;
-							contactInfo.GreetingForm = EmailAnalyzer.DetectGreetingForm(mailMessage);
+							contactInfo.GreetingFormAsEnum = EmailAnalyzer.DetectGreetingForm(mailMessage);
 							// The enum default counts as not detected and becomes
 							// GreetingForm.Default.
-							if (contactInfo.GreetingForm == default(GreetingForm))
+							if (contactInfo.GreetingFormAsEnum == default(GreetingForm))
 							{
-								contactInfo.GreetingForm = GreetingForm.Default;
+								contactInfo.GreetingFormAsEnum = GreetingForm.Default;
 							}
 
 							contactInfo.Language = UICulture.Name;
@@ -1048,8 +1048,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 							{
 								contactInfo.Firstname = contact.Firstname;
 								contactInfo.Lastname = contact.Lastname;
-								contactInfo.Sex = contact.Sex;
-								contactInfo.Title = contact.Title;
+								contactInfo.GenderAsEnum = contact.Sex;
 							}
 
 							db.ContactInfos.InsertOnSubmit(contactInfo);
@@ -1064,7 +1063,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 						if (greetingForm.HasValue)
 						{
-							contactInfo.GreetingForm = greetingForm.Value;
+							contactInfo.GreetingFormAsEnum = greetingForm.Value;
 						}
 
 						db.SubmitChanges();
@@ -1219,7 +1218,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
 				// Existence is checked in a short-lived context before any COM object is acquired.
-				if (!db.EmailTemplateExists(templateId))
+				if (!db.ExistsEmailTemplate(templateId))
 				{
 					return;
 				}
@@ -1410,7 +1409,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 		{
 			using (var dbCtx = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
-				dbCtx.SaveLastSelectedTemplate(templateById);
+				SettingsService.SetSettingValue<long?>(SettingsConstants.LastSelectedTemplateByIdSetting, templateById);
 			}
 		}
 	}

@@ -75,7 +75,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 							{
 								recipientNote = new ConversationNote();
 								recipientNote.ConversationId = recipientConversationId;
-								context.ConversationNotes.Insert(recipientNote);
+								context.ConversationNotes.InsertOnSubmit(recipientNote);
 							}
 
 							recipientNote.Note = txtNewRecipientNote;
@@ -116,7 +116,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 							{
 								note = new ContactNote();
 								note.ContactEmailAddress = addr;
-								context.ContactNotes.Insert(note);
+								context.ContactNotes.InsertOnSubmit(note);
 							}
 
 							note.Note = txtNewSenderNote;
@@ -297,7 +297,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             {
                 // First throws when no template has this id.
                 var emailTemplate = context.EmailTemplates.First(x => x.Id == emailTemplatedId);
-                return emailTemplate.RawText;
+                return emailTemplate.EmailTemplateVariants.Select(v => v.Body).FirstOrDefault();
             }
         }
     }

@@ -97,17 +97,15 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     {
                         contact = new ContactInfo();
                         contact.EmailAddress = emailAddress;
-                        contact.GreetingForm = model.GreetingForm;
+                        contact.GreetingFormAsEnum = model.GreetingForm;
                         // An unset greeting form falls back to Formal.
-                        if (contact.GreetingForm == default(GreetingForm))
-                            contact.GreetingForm = GreetingForm.Formal;
+                        if (contact.GreetingFormAsEnum == default(GreetingForm))
+                            contact.GreetingFormAsEnum = GreetingForm.Formal;
                         contact.Language = culture.Name;
-                        contact.FirstName = model.FirstName;
-                        contact.LastName = model.LastName;
-                        contact.Title = model.Title;
-                        contact.Company = model.Company;
+                        contact.Firstname = model.FirstName;
+                        contact.Lastname = model.LastName;
                         contact.Language = culture.Name;
-                        context.ContactInfos.Add(contact);
+                        context.ContactInfos.InsertOnSubmit(contact);
                         context.SubmitChanges();
                         transaction.Commit();
                     }

@@ -119,7 +119,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     // Lowercased because UpdateContactRecord stores addresses in lowercase.
                     // Without it a mixed-case address would never match an existing contact.
                     var emailAddress = emailadr.ToLower();
-                    var contact = db.ContactTable.FirstOrDefault(c => c.EmailAddress == emailAddress);
+                    var contact = db.ContactInfos.FirstOrDefault(c => c.EmailAddress == emailAddress);
                     if (contact != null)
                     {
                         // contact was found, return it
@@ -207,7 +207,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     if (emailadr != null)
                     {
                         var emailAddress = emailadr.ToLower();
-                        var contact = db.ContactTable.FirstOrDefault(c => c.EmailAddress == emailAddress);
+                        var contact = db.ContactInfos.FirstOrDefault(c => c.EmailAddress == emailAddress);
                         // First contact with this address: defaults are derived from the first
                         // mail sent to the first recipient.
                         if (contact == null)
@@ -217,27 +217,26 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                             contact.EmailAddress = emailAddress;
 
                             // try get gender and name from email titles
-                            contact.LatestGreetingForm = MailIdentifier.GetGreetingForm(this.GetInspector(), firstSentMail);
-                            if (contact.LatestGreetingForm == GreetingForm.Unknown)
+                            contact.GreetingFormAsEnum = MailIdentifier.GetGreetingForm(this.GetInspector(), firstSentMail);
+                            if (contact.GreetingFormAsEnum == GreetingForm.Unknown)
                             {
                                 // An undetermined greeting form is stored as Formal, so a new
                                 // record never holds Unknown.
-                                contact.LatestGreetingForm = GreetingForm.Formal;
+                                contact.GreetingFormAsEnum = GreetingForm.Formal;
                             }
                             contact.Language = this.culture.Name;
                             // Male is the default until MailIdentifier finds a message that
                             // supplies name and gender.
-                            contact.Gender = Gender.Male;
+                            contact.GenderAsEnum = Gender.Male;
 
                             var mailMessage = MailIdentifier.GetMailMessage(this.GetInspector(), firstSentMail);
                             if (mailMessage != null)
                             {
-                                contact.Name = mailMessage.Name;
-                                contact.Gender = mailMessage.Gender;
-                                contact.FriendlyName = mailMessage.FriendlyName;
+                                contact.Fullname = mailMessage.Name;
+                                contact.GenderAsEnum = mailMessage.Gender;
                             }
 
-                            db.ContactTable.InsertOnSubmit(contact);
+                            db.ContactInfos.InsertOnSubmit(contact);
                         }
 
                         // Applied after creation, so a passed language overrides the culture-based
@@ -251,7 +250,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                         if (contactGreetingForm != null)
                         {
-                            contact.LatestGreetingForm = contactGreetingForm.Value;
+                            contact.GreetingFormAsEnum = contactGreetingForm.Value;
                         }
 
                         db.SubmitChanges();
@@ -318,7 +317,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                 if (variant != null)
                 {
-                    TemplatePreview.Text = variant.Content;
+                    TemplatePreview.Text = variant.Body;
                     TemplatePreview.IsEnabled = true;
                 }
 

@@ -22,7 +22,6 @@ using ComboBox = System.Windows.Controls.ComboBox;
 using Control = System.Windows.Controls.Control;
 using DataFormats = System.Windows.DataFormats;
 using DragDropEffects = System.Windows.DragDropEffects;
-using FormatConvertedEventArgs = Telerik.Windows.Controls.FormatConvertedEventArgs;
 using RadWindow = Telerik.Windows.Controls.RadWindow;
 using Rectangle = System.Drawing.Rectangle;
 

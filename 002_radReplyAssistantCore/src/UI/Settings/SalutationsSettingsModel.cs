@@ -490,7 +490,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                 {
                     // The stored short is cast back to the enum. SerializeSalutations does the
                     // reverse cast.
-                    GreetingFormPreference = (GreetingFormPreference)greeting.GreetingFormPreference;
+                    GreetingFormPreference = greeting.GreetingFormPreferenceAsEnum;
                     SalutationFormalFemale = greeting.SalutationFormalFemale;
                     SalutationFormalMale = greeting.SalutationFormalMale;
                     SalutationInformalFemale = greeting.SalutationInformalFemale;
@@ -546,7 +546,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                 // edit for that pair updates that same object.
                 if (greeting == null)
                 {
-                    greeting = DatabaseManager.CreateGreeting();
+                    greeting = new Greeting();
                     greeting.Language = _language;
                     greeting.IsNameDetected = _isNameDetected;
 
@@ -557,7 +557,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 
                 // All fields are copied on every edit, not just the one that changed, so the
                 // greeting always mirrors the form.
-                greeting.GreetingFormPreference = (short)GreetingFormPreference;
+                greeting.GreetingFormPreferenceAsEnum = GreetingFormPreference;
                 greeting.SalutationFormalFemale = SalutationFormalFemale;
                 greeting.SalutationFormalMale = SalutationFormalMale;
                 greeting.SalutationInformalFemale = SalutationInformalFemale;
@@ -583,7 +583,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
             try
             {
                 // The list is appended to, not replaced. It starts empty from the constructor.
-                _greetings.AddRange(DatabaseManager.GetGreetings(DatabaseContext).ToList());
+                _greetings.AddRange(DatabaseContext.Greetings.ToList());
 
                 if (_greetings.Any())
                 {
@@ -602,7 +602,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     IsNameDetected = greeting.IsNameDetected;
                     // A no-op when the reset above already loaded this pair's stored form, because
                     // the setter ignores equal values.
-                    GreetingFormPreference = (GreetingFormPreference)greeting.GreetingFormPreference;
+                    GreetingFormPreference = greeting.GreetingFormPreferenceAsEnum;
                 }
             }
 
@@ -628,20 +628,20 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     greeting = g;
 
                     // Only greetings created in this session are registered with the context.
-                    // Already stored ones are handled by UpdateGreetings.
-                    if (greeting.RecordState == (short)RecordState.New)
+                    // Already stored ones are written by SaveChanges.
+                    if (greeting.Id == 0)
                     {
-                        DatabaseManager.CreateGreeting(DatabaseContext, greeting);
+                        DatabaseContext.Greetings.InsertOnSubmit(greeting);
                     }
                 }
 
                 // New records are registered before the transaction is opened. The update and
                 // commit then run inside it, so all sets are written together.
-                transaction = DatabaseManager.GetDatabaseTransaction(DatabaseContext, IsInWizardMode);
+                transaction = DatabaseContext.BeginTransaction(IsInWizardMode);
 
                 try
                 {
-                    DatabaseManager.UpdateGreetings(DatabaseContext);
+                    DatabaseContext.SaveChanges();
 
                     transaction.Commit();
                 }

@@ -12,7 +12,6 @@ using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Components;
-using Telerik.Windows.Controls.Input;
 
 namespace rad.ReplyAssistant.Core.UI.Templating
 {
@@ -50,9 +49,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
         private void ContactInfoOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
-            if (propertyChangedEventArgs.PropertyName == "Forename" || propertyChangedEventArgs.PropertyName == "Surname")
+            if (propertyChangedEventArgs.PropertyName == "Firstname" || propertyChangedEventArgs.PropertyName == "Lastname")
             {
-                this._ContactInfo.Name = string.Format("{0} {1}", this._ContactInfo.Forename, this._ContactInfo.Surname);
+                this._ContactInfo.Fullname = string.Format("{0} {1}", this._ContactInfo.Firstname, this._ContactInfo.Lastname);
             }
         }
 
@@ -60,7 +59,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         {
             if (this._ContactInfo.Id == 0)
             {
-                this.DatabaseContext.GetTable<ContactInfo>().Add(this._ContactInfo);
+                this.DatabaseContext.ContactInfos.InsertOnSubmit(this._ContactInfo);
             }
 
             this.SaveContactInfo();
@@ -86,7 +85,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
             string emailAddress = this.EmailAddress.ToLower();
 
             this._ContactInfo =
-                this.DatabaseContext.GetTable<ContactInfo>()
+                this.DatabaseContext.ContactInfos
                     .FirstOrDefault(contactInformation => contactInformation.EmailAddress == emailAddress);
 
             if (this._ContactInfo == null)
@@ -100,22 +99,22 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                 {
                     this._ContactInfo.Language = Strings.Greeting_Form_Hello;
                 }
-                this._ContactInfo.Gender = Gender.Unknown;
-                this._ContactInfo.GreetingForm = GreetingForm.Forename;
+                this._ContactInfo.GenderAsEnum = Gender.Unknown;
+                this._ContactInfo.GreetingFormAsEnum = GreetingForm.Informal;
                 this._ContactInfo.EmailAddress = emailAddress;
                 this._ContactInfo.Language = this.Culture.Name;
 
                 if (this.SuggestedContact != null)
                 {
-                    this._ContactInfo.Forename = this.SuggestedContact.FirstName;
-                    this._ContactInfo.Surname = this.SuggestedContact.LastName;
-                    this._ContactInfo.Name = string.Format("{0} {1}", this.SuggestedContact.FirstName,
+                    this._ContactInfo.Firstname = this.SuggestedContact.FirstName;
+                    this._ContactInfo.Lastname = this.SuggestedContact.LastName;
+                    this._ContactInfo.Fullname = string.Format("{0} {1}", this.SuggestedContact.FirstName,
                                                             this.SuggestedContact.LastName);
-                    this._ContactInfo.Gender = this.SuggestedContact.Gender;
+                    this._ContactInfo.GenderAsEnum = this.SuggestedContact.Gender;
 
                     if (this.SuggestedGreetingForm != GreetingForm.Unknown)
                     {
-                        this._ContactInfo.GreetingForm = this.SuggestedGreetingForm;
+                        this._ContactInfo.GreetingFormAsEnum = this.SuggestedGreetingForm;
                     }
                 }
             }

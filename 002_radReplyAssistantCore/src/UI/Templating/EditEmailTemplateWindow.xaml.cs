@@ -319,8 +319,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         // or null plain body becomes an empty string, not HTML.
         if ( !_dontCheckTextBoxes )
         {
-          string plainText = Model.SelectedVariant.PlainBodyText;
-          Model.SelectedVariant.BodyText = string.IsNullOrEmpty( plainText ) ? string.Empty : plainText.ToHtml();
+          string plainText = Model.SelectedVariant.Body;
+          Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( plainText ) ? string.Empty : plainText.ToHtml();
         }
 
         // A user switch applies the editor font to the whole converted document. A programmatic
@@ -334,8 +334,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         // the plain editor, and the HTML form is kept in BodyText.
         if ( !_dontCheckTextBoxes && _bodyRichTextBox != null )
         {
-          Model.SelectedVariant.PlainBodyText = _txtFormatProvider.Export( _bodyRichTextBox.Document );
-          Model.SelectedVariant.BodyText = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
+          Model.SelectedVariant.Body = _txtFormatProvider.Export( _bodyRichTextBox.Document );
+          Model.SelectedVariant.BodyHtml = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
         }
 
         InitializeRibbon();
@@ -1043,15 +1043,15 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         // get the crnt value of body text
         if (Model.SelectedVariant.BodyTextFormat == TextFormat.PlainText )
         {
-          string plainText = Model.SelectedVariant.PlainBodyText;
-          Model.SelectedVariant.BodyText = string.IsNullOrEmpty( plainText ) ? string.Empty : plainText.ToHtml();
+          string plainText = Model.SelectedVariant.Body;
+          Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( plainText ) ? string.Empty : plainText.ToHtml();
         }
         else if (Model.SelectedVariant.BodyTextFormat == TextFormat.Html )
         {
           if ( _bodyRichTextBox != null )
           {
-            Model.SelectedVariant.PlainBodyText = _txtFormatProvider.Export( _bodyRichTextBox.Document );
-            Model.SelectedVariant.BodyText = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
+            Model.SelectedVariant.Body = _txtFormatProvider.Export( _bodyRichTextBox.Document );
+            Model.SelectedVariant.BodyHtml = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
           }
         }
       }
@@ -1070,13 +1070,13 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
       if ( !saved )
       {
-        ValidationTextBox.Text = string.Join( Environment.NewLine, Model.ValidationErrors.Select( x => x.Message ) );
+        ValidationTextBox.Text = string.Join( Environment.NewLine, Model.ValidationErrors.Select( x => x.ErrorMessage ) );
         // Selects the first variant that has an error. Changing the selection stores the current
         // editor content and loads that variant.
-        var validationError = Model.ValidationErrors.FirstOrDefault( x => x.Source is EmailTemplateVariant );
+        var validationError = Model.ValidationErrors.FirstOrDefault( x => x.Item is EmailTemplateVariant );
         if ( validationError != null )
         {
-          Model.SelectedVariant = validationError.Source as EmailTemplateVariant;
+          Model.SelectedVariant = validationError.Item as EmailTemplateVariant;
         }
 
         // StateAlternate makes the validation message box visible. StateDefault, on success, uses
@@ -1119,7 +1119,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       _dontCheckRichTextBoxes = true;
       // Precondition: _bodyRichTextBox and SelectedVariant are both non-null. A null BodyText
       // imports as an empty document.
-      _bodyRichTextBox.Document = _htmlFormatProvider.Import( Model.SelectedVariant.BodyText ?? string.Empty );
+      _bodyRichTextBox.Document = _htmlFormatProvider.Import( Model.SelectedVariant.BodyHtml ?? string.Empty );
       _bodyRichTextBox.Document.ParagraphDefaultSpacingAfter = 0;
       _bodyRichTextBox.Document.ParagraphDefaultSpacingBefore = 0;
       // Select all so the font changes below reach every run. The selection is cleared afterwards
@@ -1172,8 +1172,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       {
         // In plain mode the HTML body is derived from the plain text. An empty or null text gives
         // an empty string.
-        string text = Model.SelectedVariant.PlainBodyText;
-        Model.SelectedVariant.BodyText = string.IsNullOrEmpty( text ) ? string.Empty : text.ToHtml();
+        string text = Model.SelectedVariant.Body;
+        Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( text ) ? string.Empty : text.ToHtml();
       }
       else if (Model.SelectedVariant.BodyTextFormat == TextFormat.Html )
       {
@@ -1181,8 +1181,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         {
           // In rich mode both stored forms are exported from the live document. If the editor was
           // never created, the variant keeps its values.
-          Model.SelectedVariant.PlainBodyText = _txtFormatProvider.Export( _bodyRichTextBox.Document );
-          Model.SelectedVariant.BodyText = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
+          Model.SelectedVariant.Body = _txtFormatProvider.Export( _bodyRichTextBox.Document );
+          Model.SelectedVariant.BodyHtml = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
         }
       }
     }

@@ -90,35 +90,31 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 			{
 				//	create default object model
 				this.EmailTemplate=new EmailTemplate();
-				this.EmailTemplate.Name=string.Empty;
-				this.EmailTemplate.MacroName=string.Empty;
-				this.EmailTemplate.Prefix=string.Empty;
-				this.EmailTemplate.Suffix=string.Empty;
+				this.EmailTemplate.Title=string.Empty;
+				this.EmailTemplate.ShortcutText=string.Empty;
 				this.EmailTemplate.FolderId=rootFolder.Id;
 				// Accepting the defaults marks the blank template as unchanged, so HasChanges
 				// stays false until the user edits something.
-				this.EmailTemplate.AcceptChanges();
+				this.EmailTemplate.ResetHasChanges();
 
 				EmailTemplateVariant emptyVariantRtf=new EmailTemplateVariant();
-				emptyVariantRtf.Title=string.Empty;
 				emptyVariantRtf.Subject=string.Empty;
-				emptyVariantRtf.ContentType=TextFormat.Html;
+				emptyVariantRtf.BodyFormatAsEnum=TextFormat.Html;
 
 				if (this.ApplicationSettings.GreetingEnabled)
 				{
 					emptyVariantRtf.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_DEFAULT_GREETING));
-					emptyVariantRtf.HtmlBody=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT));
+					emptyVariantRtf.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT));
 				}
 				else
 				{
 					emptyVariantRtf.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3),this.ApplicationSettings);
-					emptyVariantRtf.HtmlBody=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT),this.ApplicationSettings.UserDisplayName);
+					emptyVariantRtf.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT),this.ApplicationSettings.UserDisplayName);
 				}
 
 				emptyVariantRtf.Language=System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture.Name;
-				emptyVariantRtf.Signature=null;
 				emptyVariantRtf.EmailTemplate=this.EmailTemplate;
-				emptyVariantRtf.AcceptChanges();
+				emptyVariantRtf.ResetHasChanges();
 			}
 			else if(this.TemplateId.HasValue)				// do an update
 			{
@@ -129,21 +125,19 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				EmailTemplate emailTemplate=this.DatabaseContext.EmailTemplates.First(e => e.Id==this.CopyFromTemplateId.Value);
 
 				this.EmailTemplate=new EmailTemplate();
-				this.EmailTemplate.Name=emailTemplate.Name;
-				this.EmailTemplate.MacroName=emailTemplate.MacroName;
-				this.EmailTemplate.Prefix=emailTemplate.Prefix;
-				this.EmailTemplate.Suffix=emailTemplate.Suffix;
+				this.EmailTemplate.Title=emailTemplate.Title;
+				this.EmailTemplate.ShortcutText=emailTemplate.ShortcutText;
 				this.EmailTemplate.FolderId=emailTemplate.FolderId;
 				foreach (var variant in emailTemplate.EmailTemplateVariants)
 				{
 					var copyOfVariant=new EmailTemplateVariant();
 					copyOfVariant.Body=variant.Body;
-					copyOfVariant.Position=variant.Position;
-					copyOfVariant.HtmlBody=variant.HtmlBody;
+					copyOfVariant.BodyFormat=variant.BodyFormat;
+					copyOfVariant.BodyHtml=variant.BodyHtml;
 					copyOfVariant.Language=variant.Language;
-					copyOfVariant.Signature=variant.Signature;
+					copyOfVariant.GreetingForm=variant.GreetingForm;
 					copyOfVariant.Subject=variant.Subject;
-					copyOfVariant.Title=variant.Title;
+					copyOfVariant.To=variant.To;
 					copyOfVariant.EmailTemplate=this.EmailTemplate;
 				}
 			}
@@ -153,7 +147,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 			if(this.FolderId.HasValue)
 			{
 				this.EmailTemplate.FolderId=this.FolderId.Value;
-				this.EmailTemplate.AcceptChanges();
+				this.EmailTemplate.ResetHasChanges();
 			}
 
 			this.EmailTemplate.PropertyChanged+=this.EmailTemplatePropertyChangedHandler;
@@ -202,11 +196,11 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
 			emailTemplateModel.SetGreetingTimeNight(LOC.Get(new LocString(Localization.Localization.TEXT_NIGHT)));
 
-			emailTemplateModel.SetGender(Gender.None);
+			emailTemplateModel.SetGender(Gender.Unknown);
 
 			emailTemplateModel.SetOrganisation(LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_ORGANISATION)));
 
-			emailTemplateModel.SetGreetingForm(GreetingForm.F_2_4);
+			emailTemplateModel.SetGreetingForm(GreetingForm.Formal);
 
 			emailTemplateModel.SetCulture(System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture);
 			return emailTemplateModel;
@@ -261,18 +255,18 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				this.ValidationErrors.Add(new ValidationError(null,null,LOC.Get(locstring)));
 				return false;
 			}
-			if (!this.EmailTemplate.IsValid)
+			if (!this.EmailTemplate.Validate())
 			{
-				this.ValidationErrors.AddRange(this.EmailTemplate.GetErrors());
+				this.ValidationErrors.AddRange(this.EmailTemplate.ValidationErrors);
 				return false;
 			}
 			// Once any variant is invalid, errors from every variant are collected, not just the
 			// first.
-			if (this.Variants.Any(d => !d.IsValid))
+			if (this.Variants.Any(d => !d.Validate()))
 			{
 				foreach (var emailTemplateVariant in this.Variants)
 				{
-					this.ValidationErrors.AddRange(emailTemplateVariant.GetErrors());
+					this.ValidationErrors.AddRange(emailTemplateVariant.ValidationErrors);
 				}
 				return false;
 			}
@@ -281,13 +275,13 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 			foreach (var variant in this.EmailTemplate.EmailTemplateVariants)
 			{
 				string txt;
-				switch (variant.ContentType)
+				switch (variant.BodyFormatAsEnum)
 				{
 					case TextFormat.PlainText:
 						txt=variant.Body;
 						break;
 					case TextFormat.Html:
-						txt=this.TemplateService.ConvertHtmlToText(variant.HtmlBody);
+						txt=this.TemplateService.ConvertHtmlToText(variant.BodyHtml);
 						break;
 					// Only plain text and HTML can be checked; any other content type ends the
 					// save with an exception.
@@ -354,11 +348,11 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				this.DatabaseContext.SubmitChanges();
 				databaseTransaction.Commit();
 				this.hasChanges=false;
-				this.EmailTemplate.AcceptChanges();
+				this.EmailTemplate.ResetHasChanges();
 
 				foreach (var emailTemplateVariant in this.Variants)
 				{
-					emailTemplateVariant.AcceptChanges();
+					emailTemplateVariant.ResetHasChanges();
 				}
 
 				// Recording the id makes the next Save take the update path instead of inserting
@@ -496,8 +490,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 			get
 			{
 				if (this.hasChanges==false)
-					if (!this.EmailTemplate.IsDirty)
-						if (this.EmailTemplate.EmailTemplateVariants.Any(d => d.IsDirty)==false && this.deletedEmailTemplateVariants.Any()==false)
+					if (!this.EmailTemplate.HasChanges)
+						if (this.EmailTemplate.EmailTemplateVariants.Any(d => d.HasChanges)==false && this.deletedEmailTemplateVariants.Any()==false)
 							return this.newEmailTemplateVariants.Any();
 				return true;
 			}

@@ -11,8 +11,8 @@ namespace rad.ReplyAssistant.Core.UI.Export.Nodes
         #region Fields
 
         /// <summary>
-        /// Holds the folder as read from the export file; its ChildFolders and Templates may be
-        /// null.
+        /// Holds the folder as read from the export file; its ChildFolders and Templates are
+        /// empty lists when the file has none.
         /// </summary>
         private readonly EmailTemplateFolder _emailTemplateFolder;
 

@@ -11,7 +11,7 @@ namespace rad.ReplyAssistant.Core.UI.Export.Nodes
         #region Fields
 
         /// <summary>
-        /// Holds the deserialized template; Variants may be null if the file had none.
+        /// Holds the deserialized template; Variants is an empty list if the file had none.
         /// </summary>
         private readonly EmailTemplate _emailTemplate;
 

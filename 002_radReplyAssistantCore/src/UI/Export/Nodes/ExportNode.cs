@@ -52,11 +52,16 @@ namespace rad.ReplyAssistant.Core.UI.Export.Nodes
         public abstract Uri IconUri { get; }
 
         /// <summary>
-        ///   Returns whether node is checked.
+        ///   Gets or sets whether node is checked.
         /// </summary>
         public bool? IsChecked
         {
             get { return _isChecked; }
+            set
+            {
+                _isChecked = value;
+                OnPropertyChanged("IsChecked");
+            }
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace rad.ReplyAssistant.Core.UI.Export.Nodes
         /// children.
         /// </summary>
         public List<ImportNode> Children { get { return _children; } }
-        public bool? IsChecked { get { return _isChecked; } }
+        public bool? IsChecked { get { return _isChecked; } set { this.SetIsChecked( value); } }
 
         public bool IsRootNode
         {
@@ -56,6 +56,15 @@ namespace rad.ReplyAssistant.Core.UI.Export.Nodes
         {
             get { return _isExpanded; }
             set { _isExpanded = value; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public void SetIsChecked( bool? isChecked)
+        {
+            _isChecked = isChecked;
         }
 
         #endregion
