@@ -137,7 +137,7 @@ namespace rad.ReplyAssistant.Core.UI
                 // exist.
                 var rootFolder = databaseContext.EmailTemplateFolders.First(o => o.ParentFolderId == null);
 
-                foreach (var folder in rootFolder.SubFolders.OrderBy(o => o.Position))
+                foreach (var folder in rootFolder.EmailTemplateFolders.OrderBy(o => o.Position))
                 {
                     if (TryGetControlFactoryForEmailTemplateFolder(folder))
                     {
@@ -145,10 +145,10 @@ namespace rad.ReplyAssistant.Core.UI
                     }
                 }
 
-                foreach (var template in rootFolder.Templates.OrderBy(o => o.Position))
+                foreach (var template in rootFolder.EmailTemplates.OrderBy(o => o.Position))
                 {
                     // Templates flagged as potential duplicates get no button, at any depth.
-                    if (template.IsPotentialDuplicateTemplate(databaseContext)) continue;
+                    if (databaseContext.IsStandardTemplate(template.Id)) continue;
 
                     CreateExplorerCommandBarButtonForEmailTemplate(ExplorerReplyWithTemplateCommandBarPopup.Controls, template, true);
                 }
@@ -163,7 +163,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 var rootFolder = databaseContext.EmailTemplateFolders.First(o => o.ParentFolderId == null);
 
-                foreach (var folder in rootFolder.SubFolders.OrderBy(o => o.Position))
+                foreach (var folder in rootFolder.EmailTemplateFolders.OrderBy(o => o.Position))
                 {
                     if (TryGetControlFactoryForEmailTemplateFolder(folder))
                     {
@@ -171,9 +171,9 @@ namespace rad.ReplyAssistant.Core.UI
                     }
                 }
 
-                foreach (var template in rootFolder.Templates.OrderBy(o => o.Position))
+                foreach (var template in rootFolder.EmailTemplates.OrderBy(o => o.Position))
                 {
-                    if (template.IsPotentialDuplicateTemplate(databaseContext)) continue;
+                    if (databaseContext.IsStandardTemplate(template.Id)) continue;
 
                     CreateExplorerCommandBarButtonForEmailTemplate(ExplorerNewMailFromTemplateCommandBarPopup.Controls, template, false);
                 }
@@ -209,7 +209,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                 foreach (var x in templates)
                 {
-                    if (x.IsPotentialDuplicateTemplate(databaseContext)) continue;
+                    if (databaseContext.IsStandardTemplate(x.Id)) continue;
 
                     CreateExplorerCommandBarButtonForEmailTemplate(item.Controls, x, isReply);
                 }

@@ -678,7 +678,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
                 var rootFolder = databaseContext.GetRootEmailTemplateFolder();
                 var rootItem = this.CreateTreeItem(rootFolder);
-                rootItem.Header = rootFolder.Name;
+                rootItem.Header = rootFolder.Title;
                 // The root can't be moved, renamed, deleted or edited. It keeps CanDropInside from
                 // CreateTreeItem so items can still be dropped into it.
                 rootItem.CanDropAfter = false;

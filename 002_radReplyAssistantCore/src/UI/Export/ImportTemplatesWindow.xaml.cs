@@ -6,6 +6,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
     using Unity;
     using rad.ReplyAssistant.Core.Extensions;
     using rad.ReplyAssistant.Core.Tools;
+    using rad.ReplyAssistant.Core.UI.Components;
     using rad.ReplyAssistant.Core.UI.Export.Nodes;
     using System.ComponentModel;
     using System.IO;
@@ -17,7 +18,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
     /// <summary>
     /// Represents the import templates window.
     /// </summary>
-    public partial class ImportTemplatesWindow
+    public partial class ImportTemplatesWindow : WindowBase
     {
         #region Fields
 
