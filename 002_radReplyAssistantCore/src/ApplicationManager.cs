@@ -587,8 +587,8 @@ namespace rad.ReplyAssistant.Core {
             DependencyManager.Container.RegisterUnityResolvers();
             _databaseContext = new DatabaseManager();
             _databaseContext.ConnectToDatabase();
-            namesCache = NamesCache.Create();
-            namesCache.Initialize();
+            namesCache = new NamesCache();
+            namesCache.LoadCache();
 
             var container = DependencyManager.Container;
             container.RegisterInstance(OutlookApplication);

@@ -29,7 +29,14 @@ namespace NVelocity.App
                 if (type == null || !typeof(DirectiveBase).IsAssignableFrom(type)) {
                     throw new InvalidOperationException("userdirective: no directive type " + name);
                 }
-                _userDirectives[((DirectiveBase)Activator.CreateInstance(type)).Name] = type;
+                string directiveName;
+                try {
+                    directiveName = ((DirectiveBase)Activator.CreateInstance(type)).Name;
+                }
+                catch (System.Exception) {
+                    continue; // a directive that cannot be made or named is left out: its #name( stays unknown
+                }
+                _userDirectives[directiveName] = type;
             }
         }
 

@@ -77,7 +77,7 @@ namespace rad.ReplyAssistant.Core.Database
       string databaseVorbelegung =
         ReflectionHelper.GetManifestRersource<DatabaseManager>("_database_vorbelegung.sql");
 
-      string[] lines = databaseVorbelegung.Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries);
+      string[] lines = databaseVorbelegung.Split(new[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
 
       foreach (string line in lines)
       {
@@ -97,7 +97,7 @@ namespace rad.ReplyAssistant.Core.Database
 
       // Last names are lower-cased but first names are not, so last-name lookups need lower-case
       // keys.
-      _lastnames = new HashSet<string>(lastnamesTxt.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Select(d => d.ToLower()));
+      _lastnames = new HashSet<string>(lastnamesTxt.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Select(d => d.ToLower()));
 
       if (_log.IsTraceEnabled) _log.Debug("DONE");
 

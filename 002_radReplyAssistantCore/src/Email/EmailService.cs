@@ -149,7 +149,7 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 emailTemplateModel.MailBody = mailMessage.MailBody;
                 emailTemplateModel.MailSubject = mailMessage.MailSubject;
-                emailTemplateModel.ReceivedTime = mailMessage.ReceivedTime;
+                emailTemplateModel.ReceivedDate = mailMessage.ReceivedTime;
                 emailTemplateModel.MailReceiverAddress = mailMessage.ReceiverAddress;
 
                 var contactInfo = string.IsNullOrEmpty(mailMessage.ReceiverAddress) ? null : GetContactInfo(mailMessage.ReceiverAddress);
@@ -191,11 +191,11 @@ namespace rad.ReplyAssistant.Core.Email
             else
             {
                 // Prepare dummy model
-                emailTemplateModel.ReceivedTime = DateTime.Now.Date;
+                emailTemplateModel.ReceivedDate = DateTime.Now.Date;
             }
 
             // This runs after the fields are filled because the templates render from this model.
-            // Without a message, only ReceivedTime (today at midnight) is set before rendering.
+            // Without a message, only ReceivedDate (today at midnight) is set before rendering.
             if (createSalutationAndClosing)
             {
                 if (string.IsNullOrEmpty(emailTemplateModel.Salutation))
@@ -263,8 +263,8 @@ namespace rad.ReplyAssistant.Core.Email
             closingTemplateText = GreetingHelper.GetClosingTemplateName(
                 templateModel.Type.Name, templateModel.TemplateName, templateModel.Fullname, templateModel.Lastname, templateModel.Firstname);
 
-            closingRenderResult = TemplateService.RenderTemplateFromFile(closingTemplateText, templateModel, true);
-            return closingRenderResult.Text;
+            closingRenderResult = TemplateService.RenderTemplate(closingTemplateText, templateModel, true);
+            return closingRenderResult.RenderedTemplate;
         }
 
         public string GetConversationId(MailItem mailItem)
@@ -376,8 +376,8 @@ namespace rad.ReplyAssistant.Core.Email
             salutationTemplateText = GreetingHelper.GetSalutationTemplateName(
                 templateModel.Type.Name, templateModel.TemplateName, templateModel.Fullname, templateModel.Lastname, templateModel.Firstname);
 
-            salutationRenderResult = TemplateService.RenderTemplateFromFile(salutationTemplateText, templateModel, true);
-            return salutationRenderResult.Text;
+            salutationRenderResult = TemplateService.RenderTemplate(salutationTemplateText, templateModel, true);
+            return salutationRenderResult.RenderedTemplate;
         }
 
         public string GetSalutationText(
@@ -427,9 +427,9 @@ namespace rad.ReplyAssistant.Core.Email
                 Gender = toGender
             };
 
-            var renderResult = TemplateService.RenderTemplateFromFile(salutationTemplateName, templateModel, true);
+            var renderResult = TemplateService.RenderTemplate(salutationTemplateName, templateModel, true);
 
-            return renderResult.Text;
+            return renderResult.RenderedTemplate;
         }
 
         public string GetClosingText(
@@ -474,9 +474,9 @@ namespace rad.ReplyAssistant.Core.Email
                 Gender = toGender
             };
 
-            var renderResult = TemplateService.RenderTemplateFromFile(closingTemplateName, templateModel, true);
+            var renderResult = TemplateService.RenderTemplate(closingTemplateName, templateModel, true);
 
-            return renderResult.Text;
+            return renderResult.RenderedTemplate;
         }
 
         public MailItem GetSelectedMail()

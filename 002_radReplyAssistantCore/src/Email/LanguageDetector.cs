@@ -36,7 +36,7 @@ namespace rad.ReplyAssistant.Core.Email
                 return;
 
             // Field numbers 1 to 3 must match those used to write the embedded profile resource.
-            RuntimeTypeModel.Default.Add(typeof(SerializeableLangProfile), true).Add(1, "name").Add(2, "n_word").Add(3, "freq").CompileInPlace();
+            RuntimeTypeModel.Default.Add(typeof(SerializeableLangProfile), true).Add(1, "name").Add(2, "n_words").Add(3, "freq").CompileInPlace();
 
             using (var profilesStream = ReflectionHelper.GetManifestRersourceStream<LanguageDetector>("cld-0.6-profiles-binary.bin"))
             {

@@ -144,7 +144,7 @@ namespace rad.ReplyAssistant.Core.Export
             String ns = xml.Name.
                 NamespaceName;
             if (ns != ReplyAssistantExportV1NamespaceName)
-                throw new InvalidOperationException("The specified file is no\r" + 
+                throw new InvalidOperationException("The specified file is no Re" + 
                     "plyAssistant export file");
             StringReader strReader = new StringReader(exportXml);
             try

@@ -44,6 +44,76 @@ namespace rad.ReplyAssistant.Core.Templating
 
         public Dictionary<string, object> AdditionalValues { get { return _additionalValues; } }
 
+        /// <summary>
+        /// The addressee as a contact, made anew from the name fields on every read, so it is
+        /// never null. A full name set on the model wins over the one the contact composes.
+        /// </summary>
+        public Contact ActiveContact
+        {
+            get
+            {
+                var contact = new Contact(Title, Firstname, Lastname, Gender) { EmailAddress = MailReceiverAddress };
+                if (!string.IsNullOrEmpty(Fullname))
+                    contact.Fullname = Fullname;
+                return contact;
+            }
+        }
+
+        /// <summary>
+        /// The greeting added to the body and the greeting inserted at the cursor; a caller
+        /// clears them when the mail already holds them.
+        /// </summary>
+        public string AppendedGreeting { get; set; }
+
+        public string Greeting { get; set; }
+
+        /// <summary>
+        /// Whether templates greet by the time of day, and the texts for it: the current one and
+        /// those for the morning, the evening and the night.
+        /// </summary>
+        public bool GreetingEnabled { get; set; }
+        public string GreetingTime { get; set; }
+        public string GreetingTimeMorning { get; set; }
+        public string GreetingTimeEvening { get; set; }
+        public string GreetingTimeNight { get; set; }
+
+        public string Company { get; set; }
+
+        /// <summary>
+        /// The date templates see as $date: the time the model was made, unless set otherwise.
+        /// </summary>
+        public DateTime CurrentDate { get; set; } = DateTime.Now;
+
+        public bool IsContactKnown { get; set; }
+
+        /// <summary>
+        /// A read-only model (such as the sample model the template editor checks with) adds no
+        /// attachments, and the template directives leave the mail alone.
+        /// </summary>
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// The body of the mail that is answered.
+        /// </summary>
+        public string MailBody { get; set; }
+
+        public string Title { get; set; }
+
+        #region Context objects
+
+        // Further objects the template context holds: $response, $reply, _response and _mail
+        // (Replies), _outlook, $html, $esc and $list. Whoever builds the model sets them; an
+        // unset one renders blank.
+        public object EscTool { get; set; }
+        public object Html { get; set; }
+        public object Outlook { get; set; }
+        public object Replies { get; set; }
+        public object Reply { get; set; }
+        public object Response { get; set; }
+        public object ValuesByList { get; set; }
+
+        #endregion
+
         public string Closing
         {
             get { return _closing; }
@@ -51,7 +121,7 @@ namespace rad.ReplyAssistant.Core.Templating
             set { _closing = value; }
         }
 
-        public CultureInfo Culture
+        public CultureInfo CultureId
         {
             get { return _culture; }
 
@@ -78,7 +148,7 @@ namespace rad.ReplyAssistant.Core.Templating
             set { _isInDesignMode = value; }
         }
 
-        public bool IsToNameDetected
+        public bool IsNameKnown
         {
             get { return _isToNameDetected; }
             set { _isToNameDetected = value; }
@@ -104,36 +174,36 @@ namespace rad.ReplyAssistant.Core.Templating
             set { _salutation = value; }
         }
 
-        public string Subject { get { return _subject; } set { _subject = value; } }
+        public string MailSubject { get { return _subject; } set { _subject = value; } }
 
-        public string ToEmailAddress
+        public string MailReceiverAddress
         {
             get { return _toEmailAddress; }
 
             set { _toEmailAddress = value; }
         }
 
-        public string ToFirstname
+        public string Firstname
         {
             get { return _toFirstname; }
 
             set { _toFirstname = value; }
         }
 
-        public string ToFullname
+        public string Fullname
         {
             get { return _toFullname; }
 
             set { _toFullname = value; }
         }
 
-        public Gender ToGender
+        public Gender Gender
         {
             get { return _toGender; }
             set { _toGender = value; }
         }
 
-        public string ToLastname
+        public string Lastname
         {
             get { return _toLastname; }
 

@@ -34,6 +34,11 @@ namespace rad.ReplyAssistant.Core.Templating
 
         public bool HasErrors { get { return _errors.Any(); } }
 
+        /// <summary>
+        /// True when the body, the recipients or the subject has field or property markers.
+        /// </summary>
+        public bool HasFields { get; set; }
+
         public bool IsCanceled
         {
             get { return _isCanceled; }
@@ -56,6 +61,14 @@ namespace rad.ReplyAssistant.Core.Templating
         {
             get { return _to; }
             set { _to = value; }
+        }
+
+        /// <summary>
+        /// Pairs the result with the model it is rendered from, before any part is rendered.
+        /// </summary>
+        internal void InitVariant(EmailTemplateModel model)
+        {
+            _model = model;
         }
     }
 }

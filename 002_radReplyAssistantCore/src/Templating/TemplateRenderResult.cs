@@ -7,6 +7,11 @@ namespace rad.ReplyAssistant.Core.Templating
     {
         public bool IsCanceled { get; set; }
 
+        /// <summary>
+        /// True when the template has field or property markers and went through the engine.
+        /// </summary>
+        public bool HasFields { get; set; }
+
         public string RenderedTemplate { get; set; }
 
         public string Template { get; private set; }

@@ -12,6 +12,9 @@ using NVelocity.App;
 using NVelocity.Exception;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Logging;
+using rad.ReplyAssistant.Core.PublicApi.Templating;
+using rad.ReplyAssistant.Core.PublicApi.Templating.Directives;
+using rad.ReplyAssistant.Core.Templating.Fields;
 using rad.ReplyAssistant.Core.Tools;
 
 namespace rad.ReplyAssistant.Core.Templating
@@ -43,11 +46,11 @@ namespace rad.ReplyAssistant.Core.Templating
          InitNVelocityIfNeeded();
          // The lookbehind skips [$ field tokens; only $names directly followed by an encoded "<"
          // are passed through DeHtmlEncode.
-         template = Regex.Replace(template, @"(?<!\[)\$[0-9a-zA-Z_\-\.]+(?=&lt;)", match => match.Value.DeHtmlEncode(), RegexOptions.IgnoreCase | RegexOptions.Compiled);
-         template = Regex.Replace(template, @"[0-9a-zA-Z_\-]+\.[0-9a-zA-Z_\-]+(?=&lt;)", match => match.Value.DeHtmlEncode(), RegexOptions.Compiled);
+         template = Regex.Replace(template, @"(?<!\[)\$[0-9a-zA-Z_\-\.]+(?=&lt;)", match => HtmlTools.DeEntitizeHtml(match.Value), RegexOptions.IgnoreCase | RegexOptions.Compiled);
+         template = Regex.Replace(template, @"[0-9a-zA-Z_\-]+\.[0-9a-zA-Z_\-]+(?=&lt;)", match => HtmlTools.DeEntitizeHtml(match.Value), RegexOptions.Compiled);
          // Covers ${name and !{name; the closing brace is only looked ahead at, so it is not part
          // of the match.
-         template = Regex.Replace(template, @"[\$\!][\{][0-9a-zA-Z_\-\.]+(?=[\}])", match => match.Value.DeHtmlEncode(), RegexOptions.Compiled);
+         template = Regex.Replace(template, @"[\$\!][\{][0-9a-zA-Z_\-\.]+(?=[\}])", match => HtmlTools.DeEntitizeHtml(match.Value), RegexOptions.Compiled);
          return template;
       }
       public RenderedEmailTemplate RenderEmailTemplate(EmailTemplateVariant templateVariant,
@@ -82,7 +85,7 @@ namespace rad.ReplyAssistant.Core.Templating
             // Body, header and subject are joined only to detect fields across all three; the
             // parts are still rendered separately below.
             var code = textTemplate + Environment.NewLine +
-                       templateVariant.Subject + Environment.NewLine +
+                       templateVariant.To + Environment.NewLine +
                        templateVariant.Subject;
             code = FixMissingSubPropertyFieldNamesInTokens(code);
             code = ReplaceTokensWithPropertyValue(code);
@@ -103,21 +106,22 @@ namespace rad.ReplyAssistant.Core.Templating
             if (!result.HasFields)
             {
                var bodyResult = RenderTemplate(textTemplate, model);
-               result.RenderedTextTemplates = bodyResult.ParsedTemplate;
+               result.Body = bodyResult.RenderedTemplate;
                result.HasFields = bodyResult.HasFields;
-               result.RenderedErrors.AddRange(bodyResult.Errors);
+               result.Errors.AddRange(bodyResult.Errors);
 
                // Only the body render may call TryReadTemplateSpecification; header and subject
-               // never do.
-               var headerResult = RenderTemplate(templateVariant.Subject, model, showFielsDialog: false);
-               result.RenderedHeaderTemplates = headerResult.ParsedTemplate;
-               result.HasFields = headerResult.HasFields;
-               result.RenderedErrors.AddRange(headerResult.Errors);
+               // never do. HasFields is kept when any of the three parts has fields, so a body
+               // with fields still counts when the header and subject have none.
+               var headerResult = RenderTemplate(templateVariant.To, model, showFielsDialog: false);
+               result.To = headerResult.RenderedTemplate;
+               result.HasFields |= headerResult.HasFields;
+               result.Errors.AddRange(headerResult.Errors);
 
                var subjectResult = RenderTemplate(templateVariant.Subject, model, showFielsDialog: false);
-               result.RenderedSubjectTemplates = subjectResult.ParsedTemplate;
-               result.HasFields = subjectResult.HasFields;
-               result.RenderedErrors.AddRange(subjectResult.Errors);
+               result.Subject = subjectResult.RenderedTemplate;
+               result.HasFields |= subjectResult.HasFields;
+               result.Errors.AddRange(subjectResult.Errors);
             }
          }
          finally
@@ -127,10 +131,10 @@ namespace rad.ReplyAssistant.Core.Templating
          }
 
          // Errors from all three parts are logged once, after the thread cultures are back.
-         if (result.RenderedErrors.Any() && mLog.IsWarnEnabled)
+         if (result.Errors.Any() && mLog.IsWarnEnabled)
          {
             mLog.Warn("Errors in active Email-Template: {0}", templateVariant);
-            foreach (var error in result.RenderedErrors)
+            foreach (var error in result.Errors)
             {
                mLog.Warn(error);
             }
@@ -147,7 +151,7 @@ namespace rad.ReplyAssistant.Core.Templating
          // Null or empty input gives an empty string without touching the engine.
          if (string.IsNullOrEmpty(template))
          {
-            result.ParsedTemplate = string.Empty;
+            result.RenderedTemplate = string.Empty;
          }
          else
          {
@@ -156,6 +160,7 @@ namespace rad.ReplyAssistant.Core.Templating
             // after the sub-property fix only.
             if (HasFields(template))
             {
+               result.HasFields = true;
                template = ReplaceTokensWithPropertyValue(template);
                if (showFielsDialog)
                {
@@ -165,12 +170,12 @@ namespace rad.ReplyAssistant.Core.Templating
                   }
                }
                var t = ProcessTemplate(template, model);
-               result.Errors.AddRange(t.ErrorMessages);
-               result.ParsedTemplate = t.ResultHtml;
+               result.Errors.AddRange(t.Errors);
+               result.RenderedTemplate = t.Result;
             }
             else
             {
-               result.ParsedTemplate = template;
+               result.RenderedTemplate = template;
             }
          }
 
@@ -216,11 +221,11 @@ namespace rad.ReplyAssistant.Core.Templating
       private NVelocity.Context.IContext CreateNewContext(EmailTemplateModel model)
       {
          var context = new TemplateContext();
-         context.Put(Constants.TemplateModelRepresentation, model.Model);
+         context.Put(Constants.TemplateModelRepresentation, model);
          context.Put(Constants.TemplateResponseRepresentation, model.Response);
          context.Put(Constants.TemplateReplyRepresentation, model.Reply);
-         context.Put(Constants.TemplateMailRepresentation, model.Mail);
-         context.Put(Constants.TemplateRepresentation, model.Template);
+         context.Put(Constants.TemplateMailRepresentation, model.MailItem);
+         context.Put(Constants.TemplateRepresentation, new TemplateApi(model));
 
          context.Put("date", model.CurrentDate);
          context.Put("html", model.Html);
@@ -230,7 +235,7 @@ namespace rad.ReplyAssistant.Core.Templating
          context.Put("fullname", SettingsService.GetSettingValue<string>(Constants.SettingFullname));
          context.Put("list", model.ValuesByList);
          // ActiveContact must be non-null, or building the context throws.
-         context.Put("currentcontact", model.ActiveContact.Name);
+         context.Put("currentcontact", model.ActiveContact.Fullname);
          context.Put("_outlook", model.Outlook);
          context.Put("_response", model.Replies);
 
@@ -238,7 +243,7 @@ namespace rad.ReplyAssistant.Core.Templating
 
          context.Put("_reply", new ReplySections(model));
          // Additional properties are put last, after the fixed entries.
-         foreach (var pair in model.AdditionalProperties)
+         foreach (var pair in model.AdditionalValues)
          {
             context.Put(pair.Key, pair.Value);
          }
@@ -280,6 +285,12 @@ namespace rad.ReplyAssistant.Core.Templating
          tempList.Add(Constants.TemplateRepresentation);
          var tt = tempList;
          runtimeProperties.SetProperty("velocimacro.library", tt);
+         // The template directives, by type name separated by ';'.
+         runtimeProperties.SetProperty("userdirective", string.Join(";", new[]
+         {
+            typeof(AddAttachmentDirective), typeof(AddToDirective), typeof(ChangeSubjectDirective),
+            typeof(ChangeToDirective), typeof(VisualBasicCodeDirective)
+         }.Select(type => type.AssemblyQualifiedName)));
          mVelocityEngine.Init(runtimeProperties);
          mNVelocityInitialized = true;
       }
@@ -301,12 +312,12 @@ namespace rad.ReplyAssistant.Core.Templating
                // "template.vm" is only the log name NVelocity uses in its messages; no file is
                // loaded.
                var result2 = mVelocityEngine.Evaluate(context, sw, "template.vm", template);
-               result.ResultHtml = sw.ToString();
+               result.Result = sw.ToString();
             }
          }
          catch (ParseErrorException ex)
          {
-            result.ErrorMessages.Add(ex.Message);
+            result.Errors.Add(ex.Message);
             if (mLog.IsErrorEnabled)
             {
                mLog.Warn("Error parsing template: ", ex);
@@ -314,6 +325,48 @@ namespace rad.ReplyAssistant.Core.Templating
          }
 
          return result;
+      }
+
+      /// <summary>
+      /// Reads the fields the template asks for: every [$name] token names a text field of the
+      /// model, unless the model already has a field of that name. Tokens whose name starts with
+      /// an underscore, such as the [$_list.] markers, are no fields. Fields of the template that
+      /// are not filled yet are asked for in the fields dialog, which marks them filled when it
+      /// closes, so later calls for the same model do not ask again. Returns whether the template
+      /// required content from the user.
+      /// </summary>
+      private bool TryReadTemplateSpecification(string template, EmailTemplateModel model)
+      {
+         var contentRequired = false;
+         foreach (var name in mTemplateFieldListRegex.Matches(template).Cast<Match>().Select(match => match.Groups[1].Value).Distinct())
+         {
+            if (name.StartsWith("_", StringComparison.Ordinal))
+            {
+               continue;
+            }
+            var field = model.Fields.FirstOrDefault(existing => existing.Name == name);
+            if (field == null)
+            {
+               field = new TextTemplateField(name);
+               model.Fields.Add(field);
+            }
+            contentRequired |= !field.IsFilled;
+         }
+         if (contentRequired)
+         {
+            ShowFieldsDialog(model);
+         }
+         return contentRequired;
+      }
+
+      /// <summary>
+      /// Kept apart from TryReadTemplateSpecification, so that only a render that really asks
+      /// for fields needs WPF.
+      /// </summary>
+      private static void ShowFieldsDialog(EmailTemplateModel model)
+      {
+         var dialog = new UI.Templating.Fields.EmailTemplateFieldsDialog { EmailTemplateModel = model };
+         dialog.ShowDialog();
       }
 
       /// <summary>

@@ -48,7 +48,7 @@ namespace rad.ReplyAssistant.Core.UI
         /// </summary>
         private void IgnoreUpdateButton_OnClick(object sender, RoutedEventArgs e)
         {
-            this.UpdateManager.CancelUpdate(this.UpdateCheckResult.OnlineVersion);
+            this.UpdateManager.IgnoreUpdate(this.UpdateCheckResult.AvailableUpdate.PublicVersion);
             this.DialogResult = true;
         }
 
@@ -66,14 +66,14 @@ namespace rad.ReplyAssistant.Core.UI
         {
             // UpdateCheckResult must be set before the window loads. An error takes precedence
             // over an available update.
-            if (this.UpdateCheckResult.UpdateError)
+            if (this.UpdateCheckResult.CheckFailed)
             {
                 VisualStateManager.GoToElementState(RootGrid, "updateerr", true);
                 return;
             }
-            if (this.UpdateCheckResult.UpdateAvailable)
+            if (this.UpdateCheckResult.IsUpdateAvailable)
             {
-                var productChanges = this.UpdateCheckResult.ProductChanges;
+                var productChanges = this.UpdateCheckResult.AvailableUpdate.ProductChanges;
                 // Release notes are chosen in this order: the exact culture name (such as
                 // "de-DE"), then the default culture, then the first entry. First() throws if
                 // ProductChanges is empty.

@@ -20,9 +20,33 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating
 
         public Microsoft.Office.Interop.Outlook.MailItem MailItem => _model.MailItem;
 
+        /// <summary>
+        /// The template directives change the mail, so on a read-only model they do nothing.
+        /// </summary>
+        public bool DirectivesDisabled => IsReadOnly;
+
         public string AddAttachment(string fileDialogTitle)
         {
             return AddAttachment(fileDialogTitle, null);
+        }
+
+        /// <summary>
+        /// Lets the user pick a file and attaches it. Gives the attachment's display name, so
+        /// the template can name it; "" when the model is read-only or the user cancels.
+        /// </summary>
+        public string AddAttachment(string fileDialogTitle, string attachmentDisplayName)
+        {
+            if (IsReadOnly)
+                return string.Empty;
+
+            using (var dialog = new System.Windows.Forms.OpenFileDialog { Title = fileDialogTitle })
+            {
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return string.Empty;
+
+                AddAttachmentFromFile(dialog.FileName, attachmentDisplayName);
+                return attachmentDisplayName ?? System.IO.Path.GetFileName(dialog.FileName);
+            }
         }
 
         public void AddAttachmentFromFile(string filePath)

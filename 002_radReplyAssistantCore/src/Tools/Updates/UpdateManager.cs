@@ -83,18 +83,19 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
             progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
             ProgressWindow progress =
-                ProgressWindow.InstantiateAsync2((string)progressDescription);
+                ProgressWindow.ShowWindow((string)progressDescription);
             bool queued =
                 ThreadPool.QueueUserWorkItem(
                     new WaitCallback(delegate(object state)
                     {
                         AssemblyBuildInfo appInfo =
-                            AppUtilities.GetBuildInfo(typeof(ApplicationManager));
+                            AssemblyBuildInfo.GetBuildInfo(typeof(ApplicationManager));
                         UpdateCheckResult updateCheckResult = this.CheckUpdate(Constants.Url_UpdateCheck.ToString(), "v1",
-                            appInfo.Version);
+                            appInfo.BuildVersion);
                         if (progress != null)
                         {
-                            progress.Close();
+                            // CloseWindow closes the window on its own dispatcher thread.
+                            progress.CloseWindow();
                             progress = null;
                         }
                         // Unlike the startup path, the result is always shown, including failures
@@ -121,6 +122,33 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
 
             this.SettingsService.SetSettingValue<string>(
                 Constants.Setting_PublicVersionsOfIgnoredUpdates, ignoredPublicVersions);
+        }
+
+        /// <summary>
+        /// Removes the update packages an earlier update left in the user's application data
+        /// folder (%APPDATA%\ReplyAssistant\UpdatePackages, beside the log file). A folder that
+        /// cannot be removed now is left for the next start.
+        /// </summary>
+        public void FlushUpdatePackagesAppDataDirectory()
+        {
+            string updatePackagesDirectory = Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                "ReplyAssistant", "UpdatePackages");
+            try
+            {
+                if (Directory.Exists(updatePackagesDirectory))
+                    Directory.Delete(updatePackagesDirectory, true);
+            }
+            catch (IOException ex)
+            {
+                if (UpdateManager.logger.IsWarnEnabled)
+                    UpdateManager.logger.Warn("Update packages directory [{0}] not removed: {1}", updatePackagesDirectory, ex);
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                if (UpdateManager.logger.IsWarnEnabled)
+                    UpdateManager.logger.Warn("Update packages directory [{0}] not removed: {1}", updatePackagesDirectory, ex);
+            }
         }
 
         /// <summary>
@@ -171,7 +199,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
         /// <param name="updateVersion">The update version requested.</param>
         /// <param name="currentVersion">The currently installed version.</param>
         /// <returns>Update info.</returns>
-        private UpdateCheckResult CheckUpdate(String productId, String updateVersion,
+        internal UpdateCheckResult CheckUpdate(String productId, String updateVersion,
             Version currentVersion)
         {
             UpdateCheckResult updateCheckResult = new UpdateCheckResult();
@@ -261,14 +289,14 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             {
                 rad.ReplyAssistant.Core.UI.UpdateWindow updateWindow =
                     DependencyManager.Container.Resolve<rad.ReplyAssistant.Core.UI.UpdateWindow>();
-                updateWindow.CheckResult = updateCheckResult;
+                updateWindow.UpdateCheckResult = updateCheckResult;
                 bool? dialogResult = updateWindow.ShowDialog();
             };
 
             // BeginInvoke queues the window onto the main dispatcher so it is created on the UI
             // thread; the worker thread does not wait for it to close.
             DispatcherOperation dispOp =
-                ApplicationManager.Instance.DispatchMain.BeginInvoke(showUpdateWindowAction);
+                ApplicationManager.Current.UiDispatcher.BeginInvoke(showUpdateWindowAction);
         }
 
         private void ThredProcCheckForUpdate(object state)
@@ -277,11 +305,11 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             UpdateCheckResult appUpdateInfo = null;
 
             appInfo =
-                AppUtilities.GetBuildInfo(typeof(ApplicationManager));
+                AssemblyBuildInfo.GetBuildInfo(typeof(ApplicationManager));
             appUpdateInfo = this.CheckUpdate(Constants.Url_UpdateCheck.ToString(), "v1",
-                appInfo.Version);
+                appInfo.BuildVersion);
 
-            if (!ObjectExtensions.IsNull(appUpdateInfo))
+            if (appUpdateInfo != null)
             {
                 // The startup path shows a window only for an available, non-ignored update; a
                 // failed check stays silent.

@@ -17,7 +17,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
     {
         private BulkSendMailMessage BuildRecipientMessage(BulkSendMailRecipient bulkSendMailRecipient)
         {
-            var bulkSendMailMessage = DatabaseContext.Instance.BulkSendMailMessage.CreateNewMessage();
+            var bulkSendMailMessage = new BulkSendMailMessage();
             bulkSendMailMessage.To = bulkSendMailRecipient.EmailAddress;
             bulkSendMailMessage.Subject = ((MailItem) MasterMailItem).Subject;
 
@@ -31,7 +31,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             bulkSendMailMessage.OriginalBodyText = ((MailItem) MasterMailItem).Body;
             bulkSendMailMessage.OriginalBodyHtml = ((MailItem) MasterMailItem).HTMLBody;
 
-            var emailTemplateModel = DatabaseContext.Instance.EmailTemplate.CreateModel();
+            var emailTemplateModel = new EmailTemplateModel();
             emailTemplateModel.SetCulture(new CultureInfo(language));
 
             // A signature is wanted when the recipient has a price proposal name or a tone other
@@ -149,8 +149,8 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             // from this already-filled plain text.
             if (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyText))
             {
-                bulkSendMailMessage.OriginalBodyText = Outlook.Globals.ThisAddIn.Application.DataAccess
-                    .ReplaceBodyTextPlaceHolder(bulkSendMailMessage.OriginalBodyText, emailTemplateModel, false);
+                bulkSendMailMessage.OriginalBodyText = TemplateService
+                    .RenderTemplate(bulkSendMailMessage.OriginalBodyText, emailTemplateModel, false).RenderedTemplate;
             }
 
             if (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyHtml))
@@ -160,8 +160,8 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 // placeholders replaced in their own HTML.
                 if (((MailItem) MasterMailItem).BodyFormat == OlBodyFormat.olFormatHTML)
                 {
-                    string bodyHtml = Outlook.Globals.ThisAddIn.Application.DataAccess
-                        .ReplaceBodyTextPlaceHolder(bulkSendMailMessage.OriginalBodyText, emailTemplateModel, false);
+                    string bodyHtml = TemplateService
+                        .RenderTemplate(bulkSendMailMessage.OriginalBodyText, emailTemplateModel, false).RenderedTemplate;
                     bodyHtml = HtmlUtil.ConvertDoubleSpaceToHtmlSpace(bodyHtml);
                     string htmlHeader = SelectedLayout.HtmlHeader;
                     if (!string.IsNullOrEmpty(htmlHeader))
@@ -170,16 +170,16 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 }
                 else
                 {
-                    bulkSendMailMessage.OriginalBodyHtml = Outlook.Globals.ThisAddIn.Application.DataAccess
-                        .ReplaceBodyTextPlaceHolder(bulkSendMailMessage.OriginalBodyHtml, emailTemplateModel, false);
+                    bulkSendMailMessage.OriginalBodyHtml = TemplateService
+                        .RenderTemplate(bulkSendMailMessage.OriginalBodyHtml, emailTemplateModel, false).RenderedTemplate;
                 }
             }
 
             // A null or empty subject is kept as it is.
             if (!string.IsNullOrEmpty(bulkSendMailMessage.Subject))
             {
-                bulkSendMailMessage.Subject = Outlook.Globals.ThisAddIn.Application.DataAccess.ReplaceBodyTextPlaceHolder(
-                    bulkSendMailMessage.Subject, emailTemplateModel, false);
+                bulkSendMailMessage.Subject = TemplateService.RenderTemplate(
+                    bulkSendMailMessage.Subject, emailTemplateModel, false).RenderedTemplate;
             }
 
             return bulkSendMailMessage;

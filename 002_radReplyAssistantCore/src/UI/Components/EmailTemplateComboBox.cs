@@ -218,7 +218,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       // Determine which item should be selected.
       if (!SelectedTemplateId.HasValue)
       {
-        SelectedItemModel = null;
+        SelectedItem = null;
       }
       else
       {
@@ -227,7 +227,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         selectedItem =
           _items.FlattenHierarchy(item => item.Items.OfType<EmailTemplateComboBoxItemModel>())
             .FirstOrDefault(item => item.TemplateId == SelectedTemplateId);
-        SelectedItemModel = selectedItem;
+        SelectedItem = selectedItem;
       }
 
       _indesilence = false;
@@ -288,7 +288,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
 
       // Check if a valid item was selected.
-      selectedItem = SelectedItemModel as EmailTemplateComboBoxItemModel;
+      selectedItem = SelectedItem as EmailTemplateComboBoxItemModel;
       if (selectedItem != null)
       {
         // Update the control's selection value.

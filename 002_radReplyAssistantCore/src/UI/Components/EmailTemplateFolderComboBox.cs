@@ -175,8 +175,8 @@ namespace rad.ReplyAssistant.Core.UI.Components
           // First throws when no folder has a null ParentFolderId. The exception is reported and
           // rethrown, leaving items as the new empty list while ItemsSource keeps the old one.
           // Only the first root folder found becomes the single top item.
-          parentFolder = SlotHolder084.Invoke(databaseContext).First<EmailTemplateFolder>(arg => arg.ParentFolderId == null);
-          this.items.Add(InstanceHolder088.Invoke(parentFolder, this.ExcludedFoldersIds));
+          parentFolder = databaseContext.EmailTemplateFolders.First<EmailTemplateFolder>(arg => arg.ParentFolderId == null);
+          this.items.Add(new EmailTemplateFolderComboBoxItemModel(parentFolder, this.ExcludedFoldersIds));
         }
         finally
         {
@@ -238,7 +238,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         // Anything that is not a folder model, including null, clears the id.
         boxItemModel = this.SelectedItem as EmailTemplateFolderComboBoxItemModel;
         if (boxItemModel != null)
-          this.SelectedTemplateFolderId = new long?(InstanceHolder50.Invoke(boxItemModel));
+          this.SelectedTemplateFolderId = new long?(boxItemModel.Id);
         else
           this.SelectedTemplateFolderId = new long?();
       }
@@ -254,7 +254,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       try
       {
         // Children that are not folder models are dropped and never searched.
-        return TransferQueue.Invoke(item).OfType<EmailTemplateFolderComboBoxItemModel>();
+        return item.Items.OfType<EmailTemplateFolderComboBoxItemModel>();
       }
       catch (Exception ex)
       {
@@ -267,7 +267,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
     {
       try
       {
-        long folderId = InstanceHolder50.Invoke(item);
+        long folderId = item.Id;
         long? selectedFolderId = this.SelectedTemplateFolderId;
         // Comparing against GetValueOrDefault alone would let a null selection match a folder with
         // id 0. Returning HasValue on a match rules that out.

@@ -84,9 +84,8 @@ namespace rad.ReplyAssistant.Core.UI.Components
             // here, so nothing is tested yet.
             itemsView.Filter += item => { return this.MatchesFilter((TemplateTreeViewItem)item); };
 
-            // The starting opacity comes from configuration. Later changes go through IconOpacity
-            // and notify.
-            _iconOpacity = AppEnvironment.UIConfig.ListViewIconOpacityBase;
+            // Icons start fully opaque. Later changes go through IconOpacity and notify.
+            _iconOpacity = 1.0;
         }
 
         public TemplateTreeViewItem(EmailTemplate emailTemplate)
@@ -669,6 +668,83 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         #endregion
 
+        #region Names used by TemplatesTreeView
+
+        public string Header
+        {
+            get { return this.Title; }
+            set { this.Title = value; }
+        }
+
+        public string ToolTip { get; set; }
+
+        public bool CanOpen
+        {
+            get { return this.AllowDoubleClick; }
+            set { this.AllowDoubleClick = value; }
+        }
+
+        public bool CanDrag
+        {
+            get { return this.AllowDrag; }
+            set { this.AllowDrag = value; }
+        }
+
+        public bool CanDropInside
+        {
+            get { return this.AllowDropInside; }
+            set { this.AllowDropInside = value; }
+        }
+
+        public bool CanDropBefore
+        {
+            get { return this.AllowDropBefore; }
+            set { this.AllowDropBefore = value; }
+        }
+
+        public bool CanDropAfter
+        {
+            get { return this.AllowDropAfter; }
+            set { this.AllowDropAfter = value; }
+        }
+
+        public bool CanDelete
+        {
+            get { return this.AllowDelete; }
+            set { this.AllowDelete = value; }
+        }
+
+        public bool CanRename
+        {
+            get { return this.AllowRename; }
+            set { this.AllowRename = value; }
+        }
+
+        public bool CanEdit
+        {
+            get { return this.AllowEdit; }
+            set { this.AllowEdit = value; }
+        }
+
+        public bool CanDuplicate { get; set; }
+
+        public bool HasContextMenu { get; set; }
+
+        /// <summary>
+        /// Set when the template has no variant in the tree's culture.
+        /// </summary>
+        public bool IcoWrongCultureVisible { get; set; }
+
+        /// <summary>
+        /// Filters this node's children by the term (see UpdateFiltering).
+        /// </summary>
+        public string SearchTerm
+        {
+            set { this.UpdateFiltering(value); }
+        }
+
+        #endregion
+
         #region Public Events
 
         /// <summary>
@@ -799,16 +875,16 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         /// <summary>
         /// This is an ordinal, case-sensitive substring test of the child's Title against this
-        /// node's search text. A null search text, which is the state until UpdateFiltering is
-        /// called, throws ArgumentNullException. A null Title throws NullReferenceException. Both
-        /// are logged and rethrown. An empty search text matches every title. Example: "Re" matches
-        /// "Reply" but not "reply".
+        /// node's search text. A null or empty search text, the state until UpdateFiltering is
+        /// called, matches every child (otherwise no child could be added before a search). A null
+        /// Title throws NullReferenceException, which is logged and rethrown. Example: "Re"
+        /// matches "Reply" but not "reply".
         /// </summary>
         private bool MatchesFilter(TemplateTreeViewItem obj)
         {
             try
             {
-                return obj.Title.Contains(_searchFilterText);
+                return string.IsNullOrEmpty(_searchFilterText) || obj.Title.Contains(_searchFilterText);
             }
             catch (Exception ex)
             {

@@ -165,17 +165,17 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private void AddCreateTemplateListeners(EmailTemplateFolder folder)
         {
-            EditEmailTemplateWindowManager.ShowCreateTemplateWindow
+            EditEmailTemplateWindowManager.OpenEditWindow
                 (
                     null, null, folder != null ? folder.Id : (Int64?) null, null,
                     dialogWindow =>
                     {
-                        if (dialogWindow.IsSaved)
+                        if (dialogWindow.IsTemplateSaved)
                         {
                             // Prefers the folder chosen in the dialog and falls back to the folder
                             // the dialog was opened for.
                             this.ExpandItem
-                                (dialogWindow.EmailTemplateFolderId.HasValue ? dialogWindow.EmailTemplateFolderId.Value : folder.Id);
+                                (dialogWindow.FolderId.HasValue ? dialogWindow.FolderId.Value : folder.Id);
                         }
                     }
                 );
@@ -206,14 +206,14 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 // item's SearchTerm.
                 if (!this.IsSearchActive || childItem.Children.Any())
                 {
-                    item.Children.Add(childItem);
+                    item.AddChild(childItem);
                 }
             }
 
             foreach (var childTemplate in templateFolder.EmailTemplates.OrderBy(x => x.Position).ToList())
             {
                 var childItem = this.CreateTreeItem(childTemplate);
-                item.Children.Add(childItem);
+                item.AddChild(childItem);
             }
 
             return item;
@@ -257,12 +257,198 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 return;
             }
 
-            EditEmailTemplateWindowManager.ShowCreateTemplateWindow(null, null, null, Clipboard.GetText(), null);
+            EditEmailTemplateWindowManager.OpenEditWindow(null, null, null, Clipboard.GetText(), null);
         }
 
         private void CreateTemplateFromSelectionMenuItem_OnClick(object sender, RadRoutedEventArgs e)
         {
             this.OnCreateTemplateFromSelection();
+        }
+
+        private void CollapseAllButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            this.treeView.CollapseAll();
+        }
+
+        private void ExpandAllButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            this.treeView.ExpandAll();
+        }
+
+        /// <summary>
+        /// Asks for the new folder's title, icon and parent (preset to the given folder) and stores
+        /// it as the last child of that parent. The commit's EntitiesChanged rebuilds the tree.
+        /// </summary>
+        private void CreateFolder(EmailTemplateFolder parentFolder)
+        {
+            var window = DependencyManager.Container.Resolve<EditEmailTemplateFolderWindow>();
+            window.Owner = this.FindParentByType<Window>();
+            window.FolderParentFolderId = parentFolder != null ? parentFolder.Id : (Int64?) null;
+            if (window.ShowDialog() != true)
+            {
+                return;
+            }
+
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
+            {
+                // Without a chosen parent the folder goes into the root folder.
+                var parentFolderId = window.FolderParentFolderId ?? databaseContext.GetRootEmailTemplateFolder().Id;
+
+                var folder = new EmailTemplateFolder();
+                folder.Title = window.FolderTitle;
+                folder.Icon = window.FolderIcon;
+                folder.ParentFolderId = parentFolderId;
+                folder.Position = this.GetNextPosition(databaseContext, parentFolderId);
+                databaseContext.EmailTemplateFolders.InsertOnSubmit(folder);
+
+                using (var transaction = databaseContext.BeginTransaction(true))
+                {
+                    databaseContext.SubmitChanges();
+                    transaction.Commit();
+                }
+
+                this.ExpandItem(parentFolderId);
+            }
+        }
+
+        /// <summary>
+        /// Copies the folder with its subfolders, templates and variants into the same parent, as
+        /// its last child.
+        /// </summary>
+        private void DuplicateEmailTemplateFolder(EmailTemplateFolder folder)
+        {
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
+            {
+                var sourceFolder = databaseContext.EmailTemplateFolders.First(x => x.Id == folder.Id);
+                var copy = CopyFolder(sourceFolder);
+                copy.ParentFolderId = sourceFolder.ParentFolderId;
+                copy.Position = this.GetNextPosition(databaseContext, sourceFolder.ParentFolderId.Value);
+                databaseContext.EmailTemplateFolders.InsertOnSubmit(copy);
+
+                using (var transaction = databaseContext.BeginTransaction(true))
+                {
+                    databaseContext.SubmitChanges();
+                    transaction.Commit();
+                }
+            }
+        }
+
+        private static EmailTemplateFolder CopyFolder(EmailTemplateFolder sourceFolder)
+        {
+            var copy = new EmailTemplateFolder();
+            copy.Title = sourceFolder.Title;
+            copy.Icon = sourceFolder.Icon;
+            copy.Position = sourceFolder.Position;
+            copy.IsExpanded = sourceFolder.IsExpanded;
+
+            foreach (var childFolder in sourceFolder.EmailTemplateFolders)
+            {
+                copy.EmailTemplateFolders.Add(CopyFolder(childFolder));
+            }
+
+            foreach (var template in sourceFolder.EmailTemplates)
+            {
+                var templateCopy = new EmailTemplate();
+                templateCopy.Title = template.Title;
+                templateCopy.Icon = template.Icon;
+                templateCopy.Position = template.Position;
+                templateCopy.ShortcutText = template.ShortcutText;
+                templateCopy.SuggestionKeywords = template.SuggestionKeywords;
+                foreach (var variant in template.EmailTemplateVariants)
+                {
+                    var variantCopy = new EmailTemplateVariant();
+                    variantCopy.Body = variant.Body;
+                    variantCopy.BodyHtml = variant.BodyHtml;
+                    variantCopy.BodyFormat = variant.BodyFormat;
+                    variantCopy.Language = variant.Language;
+                    variantCopy.GreetingForm = variant.GreetingForm;
+                    variantCopy.Subject = variant.Subject;
+                    variantCopy.To = variant.To;
+                    templateCopy.EmailTemplateVariants.Add(variantCopy);
+                }
+
+                copy.EmailTemplates.Add(templateCopy);
+            }
+
+            return copy;
+        }
+
+        /// <summary>
+        /// Edits the folder's title, icon and parent; the folder and its subfolders are left out of
+        /// the parent choices.
+        /// </summary>
+        private void EditEmailTemplateFolder(EmailTemplateFolder folder)
+        {
+            var window = DependencyManager.Container.Resolve<EditEmailTemplateFolderWindow>();
+            window.Owner = this.FindParentByType<Window>();
+            window.FolderId = folder.Id;
+            window.FolderTitle = folder.Title;
+            window.FolderIcon = folder.Icon;
+            window.FolderParentFolderId = folder.ParentFolderId;
+            window.ParentFolderComboBox.ExcludedFoldersIds = new List<long> { folder.Id };
+            if (window.ShowDialog() != true)
+            {
+                return;
+            }
+
+            using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
+            {
+                var storedFolder = databaseContext.EmailTemplateFolders.First(x => x.Id == folder.Id);
+                storedFolder.Title = window.FolderTitle;
+                storedFolder.Icon = window.FolderIcon;
+                if (window.FolderParentFolderId.HasValue && window.FolderParentFolderId != storedFolder.ParentFolderId)
+                {
+                    storedFolder.ParentFolderId = window.FolderParentFolderId;
+                    storedFolder.Position = this.GetNextPosition(databaseContext, window.FolderParentFolderId.Value);
+                }
+
+                using (var transaction = databaseContext.BeginTransaction(true))
+                {
+                    databaseContext.SubmitChanges();
+                    transaction.Commit();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Folders and templates share one position counter within a folder (see SavePositions),
+        /// so the next position is their count.
+        /// </summary>
+        private int GetNextPosition(IDatabaseContext databaseContext, long folderId)
+        {
+            return databaseContext.EmailTemplateFolders.Count(x => x.ParentFolderId == folderId)
+                   + databaseContext.EmailTemplates.Count(x => x.FolderId == folderId);
+        }
+
+        /// <summary>
+        /// Called by the hosting window when it has loaded: follows the settings and the stored
+        /// templates from now on and fills the tree. Disconnect (OnClosed) undoes it.
+        /// </summary>
+        public void OnLoaded()
+        {
+            this.SettingsService.SettingChanged += this.SettingsServiceOnSettingChanged;
+            DatabaseContext.EntitiesChanged += this.DatabaseContextOnEntitiesChanged;
+            this.ShowTopTemplates = this.SettingsService.GetSettingValue<bool>("ShowTopTemplates");
+            _doRefresh = true;
+            this.Refresh(true);
+        }
+
+        /// <summary>
+        /// Called by the hosting window when it has closed.
+        /// </summary>
+        public void OnClosed()
+        {
+            this.Disconnect();
+        }
+
+        /// <summary>
+        /// Edit needs one editable item selected; delete needs a deletable one among the selection.
+        /// </summary>
+        private void UpdateButtonStates()
+        {
+            var selectedItem = this.SelectedItem;
+            this.editItemButton.IsEnabled = selectedItem != null && selectedItem.CanEdit;
+            this.deleteItemsButton.IsEnabled = this.treeView.SelectedItems.OfType<TemplateTreeViewItem>().Any(x => x.CanDelete);
         }
 
         /// <summary>
@@ -319,7 +505,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                         if (item.EmailTemplate != null)
                         {
                             // The open editor window is closed before its template row is deleted.
-                            EditEmailTemplateWindowManager.CloseTemplateWindow(item.EmailTemplate.Id);
+                            EditEmailTemplateWindowManager.CloseEditWindow(item.EmailTemplate.Id);
                             databaseContext.DeleteEmailTemplate(item.EmailTemplate.Id);
                         }
                         // is selected item a folder
@@ -333,7 +519,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                                 var templateIds = databaseContext.GetTemplatesIdsContainedInFolder(item.EmailTemplateFolder.Id).ToList();
                                 foreach (var templateId in templateIds)
                                 {
-                                    EditEmailTemplateWindowManager.CloseTemplateWindow(templateId);
+                                    EditEmailTemplateWindowManager.CloseEditWindow(templateId);
                                 }
 
                                 databaseContext.DeleteEmailTemplateFolder(item.EmailTemplateFolder.Id);
@@ -374,12 +560,12 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private void DuplicateEmailTemplate(EmailTemplate template)
         {
-            EditEmailTemplateWindowManager.ShowCreateTemplateWindow(null, template.Id, null, null, null);
+            EditEmailTemplateWindowManager.OpenEditWindow(null, template.Id, null, null, null);
         }
 
         private void EditEmailTemplateItem(EmailTemplate item)
         {
-            EditEmailTemplateWindowManager.ShowCreateTemplateWindow(item.Id, null, null, null, null);
+            EditEmailTemplateWindowManager.OpenEditWindow(item.Id, null, null, null, null);
         }
 
         private void EditItemButton_OnClick(object sender, RoutedEventArgs e)

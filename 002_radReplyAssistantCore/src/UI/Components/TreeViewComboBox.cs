@@ -200,7 +200,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         // ExpandSelectedItemParents collapses the whole tree again, so this full expand is not the
         // final state.
         this.treeView.ExpandAll();
-        DebugOverlay.Invoke((object) this, new Action(this.ExpandSelectedItemParentsDeferred));
+        this.Dispatcher.BeginInvoke(new Action(this.ExpandSelectedItemParentsDeferred));
         this.isInternalChange = ConstantTable.GetInt(2960) != 0;
       }
       catch (Exception ex)

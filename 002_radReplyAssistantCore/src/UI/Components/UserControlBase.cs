@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Licensing;
 
 namespace rad.ReplyAssistant.Core.UI.Components
 {
@@ -12,7 +11,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         /// </summary>
         public UserControlBase()
         {
-            InstanceHolder25.Apply(DefaultContext.GetInstance());
+            ApplicationManager.Current.EnsureWPFInitialized();
         }
 
         #endregion

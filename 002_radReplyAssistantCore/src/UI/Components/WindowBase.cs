@@ -9,8 +9,13 @@ namespace rad.ReplyAssistant.Core.UI.Components
     {
         #region Ctor
 
+        /// <summary>
+        /// The WPF application (its resources and theme) is made ready before any window is built,
+        /// as UserControlBase does for the controls.
+        /// </summary>
         public WindowBase()
         {
+            ApplicationManager.Current.EnsureWPFInitialized();
         }
 
         /// <summary>

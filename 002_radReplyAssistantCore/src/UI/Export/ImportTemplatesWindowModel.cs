@@ -44,7 +44,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 if(value != exportFilePath)
                 {
                     exportFilePath = value;
-                    NotifyOfPropertyChange(() => ExportFilePath);
+                    OnPropertyChanged(() => ExportFilePath);
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 if(value != importNodes)
                 {
                     importNodes = value;
-                    NotifyOfPropertyChange(() => ImportNodes);
+                    OnPropertyChanged(() => ImportNodes);
                 }
             }
         }
@@ -85,7 +85,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 if(value != targetTemplateFolderId)
                 {
                     targetTemplateFolderId = value;
-                    NotifyOfPropertyChange(() => TargetTemplateFolderId);
+                    OnPropertyChanged(() => TargetTemplateFolderId);
                 }
             }
         }
@@ -188,16 +188,16 @@ namespace rad.ReplyAssistant.Core.UI.Export
                     {
                         // The editor window for the old template is closed before the template is
                         // deleted.
-                        EditEmailTemplateWindowManager.CloseEditWindow(otherTemplate.Id);
+                        CloseEditWindow(otherTemplate.Id);
                         dbContext.DeleteEmailTemplate(otherTemplate.Id);
                         parentFolder.EmailTemplates.Add(translatedTemplate);
-                        dbContext.EmailTemplates.Attach(translatedTemplate);
+                        dbContext.EmailTemplates.InsertOnSubmit(translatedTemplate);
                     }
                 }
                 else
                 {
                     parentFolder.EmailTemplates.Add(translatedTemplate);
-                    dbContext.EmailTemplates.Attach(translatedTemplate);
+                    dbContext.EmailTemplates.InsertOnSubmit(translatedTemplate);
                 }
             }
             if(importNode is EmailTemplateFolderImportNode)
@@ -216,7 +216,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 }
                 var translatedFolder = ExportManager.CreateFolder(folderImportNode.EmailTemplateFolder);
                 parentFolder.EmailTemplateFolders.Add(translatedFolder);
-                dbContext.EmailTemplateFolders.Attach(translatedFolder);
+                dbContext.EmailTemplateFolders.InsertOnSubmit(translatedFolder);
                 foreach (ImportNode folderSubNode in folderImportNode.Children)
                 {
                     AssimilateImportNode(dbContext, folderSubNode, translatedFolder);
@@ -225,7 +225,16 @@ namespace rad.ReplyAssistant.Core.UI.Export
         }
 
         /// <summary>
-        /// Only an IsVisible of exactly true passes.
+        /// Kept out of AssimilateImportNode: the editor windows are WPF, so only this method, not
+        /// the whole merge, needs PresentationFramework when it is compiled.
+        /// </summary>
+        void CloseEditWindow(long templateId)
+        {
+            EditEmailTemplateWindowManager.CloseEditWindow(templateId);
+        }
+
+        /// <summary>
+        /// Only an IsChecked of exactly true passes.
         /// </summary>
         static bool DefaultIfInvisible(EmailTemplateImportNode node)
         {
@@ -248,14 +257,6 @@ namespace rad.ReplyAssistant.Core.UI.Export
                     }
                 }
             }
-        }
-
-        /// <summary>
-        /// Raises PropertyChanged for the property the expression reads, e.g. () => ExportFilePath.
-        /// </summary>
-        void NotifyOfPropertyChange<TProperty>(System.Linq.Expressions.Expression<Func<TProperty>> property)
-        {
-            OnPropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
         }
     }
 }

@@ -206,11 +206,11 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					emailTemplateModel.CultureId.Name,
 					greetingForm,
 					emailTemplateModel.Lastname,
-					emailTemplateModel.Sex,
+					emailTemplateModel.Gender,
 					true
 				);
 
-				greetingName = TemplateService.ReplaceFields(greetingName, emailTemplateModel, true).Text;
+				greetingName = TemplateService.RenderTemplate(greetingName, emailTemplateModel, true).RenderedTemplate;
 			}
 
 			if (string.IsNullOrEmpty(greetingName))
@@ -279,11 +279,11 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					emailTemplateModel.CultureId.Name,
 					greetingForm,
 					emailTemplateModel.Lastname,
-					emailTemplateModel.Sex,
+					emailTemplateModel.Gender,
 					true
 				);
 
-				greetingText = TemplateService.ReplaceFields(greetingText, emailTemplateModel, true).Text;
+				greetingText = TemplateService.RenderTemplate(greetingText, emailTemplateModel, true).RenderedTemplate;
 			}
 
 			if (string.IsNullOrEmpty(greetingText))
@@ -610,18 +610,18 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			using (var textOnlyGreetingModel = GetModel(true))
 			{
 				var formalSalutation = GreetingHelper.CreateAppendedGreeting(textOnlyGreetingModel.CultureId.Name,
-					GreetingForm.FullDefault, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Sex, false);
+					GreetingForm.FullDefault, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Gender, false);
 				var defaultSalutation = GreetingHelper.CreateAppendedGreeting(textOnlyGreetingModel.CultureId.Name,
-					GreetingForm.Default, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Sex, false);
+					GreetingForm.Default, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Gender, false);
 				var titleDefaultSalutation = GreetingHelper.CreateGreeting(textOnlyGreetingModel.CultureId.Name,
-					GreetingForm.FullTitleDefault, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Sex, false);
+					GreetingForm.FullTitleDefault, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Gender, false);
 				var customSalutation = GreetingHelper.CreateGreeting(textOnlyGreetingModel.CultureId.Name,
-					GreetingForm.Custom, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Sex, false);
+					GreetingForm.Custom, textOnlyGreetingModel.Lastname, textOnlyGreetingModel.Gender, false);
 
-				formalSalutation = TemplateService.ReplaceFields(formalSalutation, textOnlyGreetingModel, false).Text;
-				defaultSalutation = TemplateService.ReplaceFields(defaultSalutation, textOnlyGreetingModel, false).Text;
-				titleDefaultSalutation = TemplateService.ReplaceFields(titleDefaultSalutation, textOnlyGreetingModel, false).Text;
-				customSalutation = TemplateService.ReplaceFields(customSalutation, textOnlyGreetingModel, false).Text;
+				formalSalutation = TemplateService.RenderTemplate(formalSalutation, textOnlyGreetingModel, false).RenderedTemplate;
+				defaultSalutation = TemplateService.RenderTemplate(defaultSalutation, textOnlyGreetingModel, false).RenderedTemplate;
+				titleDefaultSalutation = TemplateService.RenderTemplate(titleDefaultSalutation, textOnlyGreetingModel, false).RenderedTemplate;
+				customSalutation = TemplateService.RenderTemplate(customSalutation, textOnlyGreetingModel, false).RenderedTemplate;
 
 				// The buttons were added earlier; setting captions here changes the same objects
 				// already in the menu.
@@ -820,7 +820,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				// no variants.
 				return possibleTemplate
 						   .FirstOrDefault(t => t.Language == emailTemplateModel.CultureId.Name &&
-												t.GreetingFormAsEnum == emailTemplateModel.SalutationFormId) ??
+												t.GreetingFormAsEnum == emailTemplateModel.GreetingForm) ??
 					   possibleTemplate.FirstOrDefault(t =>
 						   t.Language == emailTemplateModel.CultureId.Name && t.GreetingFormAsEnum == null) ??
 					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.CurrentCulture.Name) ??
@@ -1268,7 +1268,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 					// Formatting uses the thread's current culture, while the variant was chosen
 					// by the message culture.
-					var renderedTemplate = TemplateService.Render(
+					var renderedTemplate = TemplateService.RenderEmailTemplate(
 						templateVariant,
 						emailTemplateModel,
 						format,
@@ -1276,18 +1276,18 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 					// Aborted or incomplete renders leave the mail item untouched and do not
 					// record the template as last selected.
-					if (renderedTemplate.Aborted)
+					if (renderedTemplate.IsCanceled)
 					{
 						return;
 					}
 
-					if (renderedTemplate.HasMissingTags)
+					if (renderedTemplate.HasErrors)
 					{
 						var templateName = GetTemplateName(templateId);
 						var message = string.Format(
 							ResourcesUi.MessageForUnreplacedTags,
 							templateName,
-							string.Join(Environment.NewLine, renderedTemplate.ExistingMissingTags));
+							string.Join(Environment.NewLine, renderedTemplate.Errors));
 
 						_ = System.Windows.MessageBox.Show(message, ResourcesUi.MessageForUnreplacedTagsTitle, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
 						return;

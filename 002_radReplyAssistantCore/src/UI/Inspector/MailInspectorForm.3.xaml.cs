@@ -40,7 +40,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         using (var templateModel = BuildEmailTemplateModel(true))
                         {
                             replacedContent = MailTemplateService.ParseTemplate(templateModel);
-                            DetectedLanguage = templateModel.Language;
+                            DetectedLanguage = templateModel.CultureId;
                         }
                         
                         if (!string.IsNullOrEmpty(replacedContent))
@@ -86,7 +86,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     using (var templateModel = BuildEmailTemplateModel(true))
                     {
                         replacedContent = MailTemplateService.ParseBodyTemplate(templateModel);
-                        DetectedLanguage = templateModel.Language;
+                        DetectedLanguage = templateModel.CultureId;
                     }
 
                     if (logger.IsTraceEnabled)
@@ -155,15 +155,15 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         {
             using (var templateModel = BuildEmailTemplateModel(true))
             {
-                string firstGreeting = SalutationProvider.GetGreeting(templateModel.Language.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
-                string secondGreeting = SalutationProvider.GetGreeting(templateModel.Language.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
-                string firstClosing = SalutationProvider.GetClosing(templateModel.Language.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
-                string secondClosing = SalutationProvider.GetClosing(templateModel.Language.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
+                string firstGreeting = SalutationProvider.GetGreeting(templateModel.CultureId.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
+                string secondGreeting = SalutationProvider.GetGreeting(templateModel.CultureId.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
+                string firstClosing = SalutationProvider.GetClosing(templateModel.CultureId.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
+                string secondClosing = SalutationProvider.GetClosing(templateModel.CultureId.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
 
-                firstGreeting = TemplateManager.GetContentAsText(TemplateEngine.Render(firstGreeting, templateModel, false));
-                secondGreeting = TemplateManager.GetContentAsText(TemplateEngine.Render(secondGreeting, templateModel, false));
-                firstClosing = TemplateManager.GetContentAsText(TemplateEngine.Render(firstClosing, templateModel, false));
-                secondClosing = TemplateManager.GetContentAsText(TemplateEngine.Render(secondClosing, templateModel, false));
+                firstGreeting = TemplateService.RenderTemplate(firstGreeting, templateModel, false).RenderedTemplate;
+                secondGreeting = TemplateService.RenderTemplate(secondGreeting, templateModel, false).RenderedTemplate;
+                firstClosing = TemplateService.RenderTemplate(firstClosing, templateModel, false).RenderedTemplate;
+                secondClosing = TemplateService.RenderTemplate(secondClosing, templateModel, false).RenderedTemplate;
 
                 // Newlines are removed before cutting the header to 50 characters so it fits on
                 // one line; the tooltip keeps the full text.

@@ -78,9 +78,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             using (EmailTemplateModel model = BuildEmailTemplateModel(ConstantTable.GetInt(12780) != 0))
             {
                 // No address or an already known contact means there is nothing to save.
-                if (string.IsNullOrEmpty(model.EmailAddress))
+                if (string.IsNullOrEmpty(model.MailReceiverAddress))
                     return;
-                if (!model.IsNewContact)
+                if (model.IsContactKnown)
                     return;
 
                 using (IDatabaseContext context = DependencyManager.Container.Resolve<IDatabaseContext>())
@@ -88,7 +88,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 {
                     // Contacts saved here are stored in lower case, so the lookup finds them
                     // whatever case the sender's address used.
-                    string emailAddress = model.EmailAddress.ToLower();
+                    string emailAddress = model.MailReceiverAddress.ToLower();
                     ContactInfo contact = context.ContactInfos.FirstOrDefault(c => c.EmailAddress == emailAddress);
                     // Only an unknown address is added. Commit happens only in this branch, so for
                     // an existing contact the transaction is disposed uncommitted and nothing
@@ -102,8 +102,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         if (contact.GreetingFormAsEnum == default(GreetingForm))
                             contact.GreetingFormAsEnum = GreetingForm.Formal;
                         contact.Language = culture.Name;
-                        contact.Firstname = model.FirstName;
-                        contact.Lastname = model.LastName;
+                        contact.Firstname = model.Firstname;
+                        contact.Lastname = model.Lastname;
                         contact.Language = culture.Name;
                         context.ContactInfos.InsertOnSubmit(contact);
                         context.SubmitChanges();

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Threading;
 
 namespace rad.ReplyAssistant.Core.UI.Model
@@ -50,7 +51,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
       EventHandler<ViewModelActionRequestEventArgs> eventHandler = this.actionRequested;
       if (eventHandler == null)
         return;
-      eventHandler((object) this, Licensing.SlotHolder092.CreateActionArgs(actionName));
+      eventHandler((object) this, new ViewModelActionRequestEventArgs(actionName));
     }
 
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
@@ -88,6 +89,14 @@ namespace rad.ReplyAssistant.Core.UI.Model
         return;
       // WPF treats a null or empty name as every property changing.
       changedEventHandler((object) this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    /// <summary>
+    /// The same notification, naming the property by an expression such as () => Name.
+    /// </summary>
+    protected void OnPropertyChanged<T>(Expression<Func<T>> property)
+    {
+      this.OnPropertyChanged(((MemberExpression) property.Body).Member.Name);
     }
 
     public virtual void Dispose()

@@ -463,6 +463,31 @@ namespace rad.ReplyAssistant.Core.UI.Settings
             }
         }
 
+        /// <summary>
+        ///     Set while the first-start wizard shows these settings; passed to the transaction
+        ///     Save opens.
+        /// </summary>
+        public bool IsInWizardMode { get; set; }
+
+        private ProfileCategory _activeProfileCategory;
+
+        /// <summary>
+        ///     The kind of salutation profile in use; the settings window locks the fixed salutation
+        ///     and sign-off texts for a Temporal (time-of-day) profile.
+        /// </summary>
+        public ProfileCategory ActiveProfileCategory
+        {
+            get { return _activeProfileCategory; }
+            set
+            {
+                if (value != _activeProfileCategory)
+                {
+                    _activeProfileCategory = value;
+                    OnPropertyChanged(() => ActiveProfileCategory);
+                }
+            }
+        }
+
         #endregion
 
         #region Methods

@@ -55,7 +55,11 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 			// Saves pending edits first so the backup includes them.
 			var result = this.Save();
 
-			this.Model.BackupSettingsAndTemplates();
+			var dialog = new Microsoft.Win32.SaveFileDialog();
+			dialog.FileName = System.IO.Path.GetFileName(this.Model.DatabaseFilePath);
+			if (dialog.ShowDialog(this) != true) { return; }
+
+			this.Model.BackupSettingsAndTemplates(dialog.FileName);
 		}
 
 
@@ -75,15 +79,15 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 		{
 			if (this.isOpeningLocation) { return; }
 
-			this.ReplyTemplateComboBox.SetEntities();
-			this.FollowUpTemplateComboBox.SetEntities();
-			this.ClosingTemplateComboBox.SetEntities();
+			this.ReplyTemplateComboBox.UpdateItems();
+			this.FollowUpTemplateComboBox.UpdateItems();
+			this.ClosingTemplateComboBox.UpdateItems();
 		}
 
 
 		private void ModelOnActionRequested(object sender, ViewModelActionRequestEventArgs viewModelActionRequestEventArgs)
 		{
-			switch (viewModelActionRequestEventArgs.ActionType)
+			switch (viewModelActionRequestEventArgs.ActionName)
 			{
 				case ViewModelActionType.GoBack:
 					// Marshals Close onto the window's thread in case the model raises the request
@@ -136,7 +140,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 			// proxy model actions
 			this.Model.ActionRequested += this.ModelOnActionRequested;
 
-			this.Model.AdvancedSettingsModel.PropertyChanged += this.SalutationsSettingsModelOnPropertyChanged;
+			this.Model.SalutationsSettingsModel.PropertyChanged += this.SalutationsSettingsModelOnPropertyChanged;
 			this.Model.PropertyChanged += this.ModelOnPropertyChanged;
 
 			// Handlers are attached before bootstrapping, so property changes raised during it
@@ -182,15 +186,21 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 				caption.Append("Question");
 				caption.Append("Information");
 
-				MessageBox.Show(text, caption.ToString(), MessageBoxButton.YesNo, MessageBoxImage.Question);
-				return;
+				if (MessageBox.Show(text, caption.ToString(), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+				{
+					return;
+				}
 			}
+
+			var dialog = new Microsoft.Win32.OpenFileDialog();
+			dialog.CheckFileExists = true;
+			if (dialog.ShowDialog(this) != true) { return; }
 
 			// Pending edits are saved and the window closed before the restore replaces data.
 			var result = this.Save();
 			Close();
 
-			this.Model.RestoreSettingsAndTemplates();
+			this.Model.RestoreSettingsAndTemplates(dialog.FileName);
 		}
 
 
@@ -207,14 +217,14 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 
 		private bool Save()
 		{
-			this.Model.TrySave();
+			this.Model.Save();
 			return true;
 		}
 
 
 		private void TemplatesTreeView_OnTemplateDoubleClicked(object sender, TemplateEventArgs e)
 		{
-			this.EditEmailTemplateWindowManager.EditEmailTemplate(e.FilterByTemplateID);
+			this.EditEmailTemplateWindowManager.OpenEditWindow(e.TemplateId, null, null, null);
 		}
 
 
@@ -222,7 +232,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 		{
 			// Only the Temporal category disables both text boxes; every other category enables
 			// them.
-			if (this.Model.AdvancedSettingsModel.ActiveProfileCategory == ProfileCategory.Temporal)
+			if (this.Model.SalutationsSettingsModel.ActiveProfileCategory == ProfileCategory.Temporal)
 			{
 				SalutationTextBox.IsEnabled = false;
 				SignOffTextBox.IsEnabled = false;

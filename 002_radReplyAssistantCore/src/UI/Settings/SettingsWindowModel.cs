@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
 using Unity;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Localization;
@@ -198,6 +199,94 @@ namespace rad.ReplyAssistant.Core.UI.Settings
          ShowMissingAttachmentWarning = SettingsService.GetSettingValue<bool>("ShowMissingAttachmentWarning");
 
          RemoveRedundantReplyPrefixes=SettingsService.GetSettingValue<bool>("RemoveRedundantReplyPrefixes");
+      }
+
+      private string _databaseEntry;
+
+      /// <summary>
+      /// The database file shown in the window; set by BootstrapSettings.
+      /// </summary>
+      public string DatabaseEntry
+      {
+         get { return _databaseEntry; }
+         set
+         {
+            if (value != _databaseEntry)
+            {
+               _databaseEntry = value;
+               OnPropertyChanged(() => DatabaseEntry);
+            }
+         }
+      }
+
+      private string _databaseFileSize;
+
+      /// <summary>
+      /// The size of the database file, for example "12 KB"; set by BootstrapSettings.
+      /// </summary>
+      public string DatabaseFileSize
+      {
+         get { return _databaseFileSize; }
+         set
+         {
+            if (value != _databaseFileSize)
+            {
+               _databaseFileSize = value;
+               OnPropertyChanged(() => DatabaseFileSize);
+            }
+         }
+      }
+
+      private string _databasePath;
+
+      /// <summary>
+      /// The text the window shows for the database; the window composes it from DatabaseEntry and
+      /// DatabaseFileSize.
+      /// </summary>
+      public string DatabasePath
+      {
+         get { return _databasePath; }
+         set
+         {
+            if (value != _databasePath)
+            {
+               _databasePath = value;
+               OnPropertyChanged(() => DatabasePath);
+            }
+         }
+      }
+
+      /// <summary>
+      /// Loads the settings and describes the database file (its path and size).
+      /// </summary>
+      public void BootstrapSettings()
+      {
+         Load();
+
+         string filepath = DatabaseFilePath;
+         DatabaseEntry = filepath;
+         DatabaseFileSize = File.Exists(filepath)
+            ? string.Format("{0} KB", (new FileInfo(filepath).Length + 1023) / 1024)
+            : string.Empty;
+      }
+
+      /// <summary>
+      /// Copies the database, with the settings and templates, to the given file.
+      /// </summary>
+      public bool BackupSettingsAndTemplates(string backupFilePath)
+      {
+         return BackupManager.BackupDatabase(backupFilePath);
+      }
+
+      /// <summary>
+      /// Replaces the database with the given backup (BackupManager keeps the current file beside
+      /// it). Cached settings are dropped, so they are read again from the restored database.
+      /// </summary>
+      public bool RestoreSettingsAndTemplates(string backupFilePath)
+      {
+         bool restored = BackupManager.RestoreDatabase(backupFilePath);
+         SettingsService.ResetCache();
+         return restored;
       }
 
       public void OpenDatabaseLocation()

@@ -112,7 +112,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
             // Without a parent id, the combo box keeps its own default selection.
             if (FolderParentFolderId != null)
             {
-                ParentFolderComboBox.SelectedIds = new List<long> { FolderParentFolderId.Value };
+                ParentFolderComboBox.SelectedTemplateFolderId = FolderParentFolderId.Value;
             }
 
             // Applies the blank-title rule to whatever text is present at load, so OK starts
@@ -127,7 +127,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
             {
                 // Enter accepts only with a non-blank title, matching the OK button. Otherwise it
                 // stays unhandled and reaches the focused control.
-                if (!MiscHelper.IsNullOrWhiteSpace(TitleTextBox.Text))
+                if (!string.IsNullOrWhiteSpace(TitleTextBox.Text))
                 {
                     e.Handled = true;
                     DialogResult = true;
@@ -149,7 +149,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
         private void UpdateOkayButton()
         {
-            OkayButton.IsEnabled = MiscHelper.IsNullOrWhiteSpace(TitleTextBox.Text) == false;
+            OkayButton.IsEnabled = string.IsNullOrWhiteSpace(TitleTextBox.Text) == false;
         }
 
         #endregion Methods

@@ -779,7 +779,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       // window instance.
       if ( TemplateId.HasValue )
       {
-        EditEmailTemplateWindowManager.UnregisterWindow( TemplateId.Value );
+        EditEmailTemplateWindowManager.UnregisterEditWindow( TemplateId.Value );
       }
 
       if ( Model != null )
@@ -836,7 +836,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     {
       if ( TemplateId.HasValue )
       {
-        EditEmailTemplateWindowManager.RegisterWindow( TemplateId.Value, this );
+        EditEmailTemplateWindowManager.RegisterEditWindow( TemplateId.Value, this );
       }
 
       // The rich-text-only ribbon groups start hidden. The body editor is chosen later, when
@@ -1064,7 +1064,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       {
         if ( TemplateId.HasValue )
         {
-          EditEmailTemplateWindowManager.RegisterWindow( TemplateId.Value, this );
+          EditEmailTemplateWindowManager.RegisterEditWindow( TemplateId.Value, this );
         }
       }
 

@@ -27,9 +27,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                 // An unknown id does nothing.
                 if (editWindows.TryGetValue(templateId, out window))
                 {
-                    WindowCloser.Apply(
-                            window,
-                            true);
+                    window.Close(true);
                 }
             }
             catch (Exception e)
@@ -84,16 +82,20 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                             // to call.
                             existingWindow.Closed += closedHandler;
                         }
+
+                        // The open window is the editor of this template; a second one would
+                        // register the same id again.
+                        return;
                     }
                 }
 
-                // Every call resolves a new window from the container, and its inputs are applied
+                // Otherwise a new window is resolved from the container, and its inputs are applied
                 // before it is shown.
                 window1 = DependencyManager.Container.Resolve<EditEmailTemplateWindow>();
-                MenuBuilder.Apply(window1, templateId);
-                LedgerEntry.Apply(window1, folderId);
-                CopyFromIdSetter.Apply(window1, copyFromTemplateId);
-                SingletonSlot47.Apply(window1, templateBody);
+                window1.TemplateId = templateId;
+                window1.FolderId = folderId;
+                window1.CopyFromTemplateId = copyFromTemplateId;
+                window1.TemplateBody = templateBody;
                 // ShowDialog blocks until the window closes, so the action below runs after the
                 // close.
                 window1.ShowDialog();

@@ -180,29 +180,29 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 		{
 			EmailTemplateModel emailTemplateModel = new EmailTemplateModel();
 
-			emailTemplateModel.SetPreview(true);
+			emailTemplateModel.IsReadOnly = true;
 
-			emailTemplateModel.AddAddressies(LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_EMAIL)));
+			emailTemplateModel.MailReceiverAddress = LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_EMAIL));
 
-			emailTemplateModel.SetCurrentDate(DateTime.Now);
+			emailTemplateModel.CurrentDate = DateTime.Now;
 
-			emailTemplateModel.SetGreetingEnabled(true);
+			emailTemplateModel.GreetingEnabled = true;
 
-			emailTemplateModel.SetGreetingTime(LOC.Get(new LocString(Localization.Localization.TEXT_MORNING)));
+			emailTemplateModel.GreetingTime = LOC.Get(new LocString(Localization.Localization.TEXT_MORNING));
 
-			emailTemplateModel.SetGreetingTimeMorning(LOC.Get(new LocString(Localization.Localization.TEXT_MORNING)));
+			emailTemplateModel.GreetingTimeMorning = LOC.Get(new LocString(Localization.Localization.TEXT_MORNING));
 
-			emailTemplateModel.SetGreetingTimeEvening(LOC.Get(new LocString(Localization.Localization.TEXT_EVENING)));
+			emailTemplateModel.GreetingTimeEvening = LOC.Get(new LocString(Localization.Localization.TEXT_EVENING));
 
-			emailTemplateModel.SetGreetingTimeNight(LOC.Get(new LocString(Localization.Localization.TEXT_NIGHT)));
+			emailTemplateModel.GreetingTimeNight = LOC.Get(new LocString(Localization.Localization.TEXT_NIGHT));
 
-			emailTemplateModel.SetGender(Gender.Unknown);
+			emailTemplateModel.Gender = Gender.Unknown;
 
-			emailTemplateModel.SetOrganisation(LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_ORGANISATION)));
+			emailTemplateModel.Company = LOC.Get(new LocString(Localization.Localization.TEXT_EXAMPLE_ORGANISATION));
 
-			emailTemplateModel.SetGreetingForm(GreetingForm.Formal);
+			emailTemplateModel.GreetingForm = GreetingForm.Formal;
 
-			emailTemplateModel.SetCulture(System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture);
+			emailTemplateModel.CultureId = System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture;
 			return emailTemplateModel;
 		}
 
@@ -281,7 +281,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 						txt=variant.Body;
 						break;
 					case TextFormat.Html:
-						txt=this.TemplateService.ConvertHtmlToText(variant.BodyHtml);
+						txt=Tools.HtmlTools.ConvertHtmlToText(variant.BodyHtml);
 						break;
 					// Only plain text and HTML can be checked; any other content type ends the
 					// save with an exception.
@@ -294,7 +294,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				// variant's Title with the renderer's errors one per line.
 				TemplateRenderResult templateRenderResult=this.TemplateService.RenderTemplate(txt,setting,true);
 
-				if (templateRenderResult.HasError)
+				if (templateRenderResult.HasErrors)
 				{
 					LocString locstring=new LocString(Localization.Localization.TEXT_SYNTAX_ERROR_NARRATIVE);
 					string message=LOC.Get(locstring)+Environment.NewLine+string.Join(Environment.NewLine,templateRenderResult.Errors);

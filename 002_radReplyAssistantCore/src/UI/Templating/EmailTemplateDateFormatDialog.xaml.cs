@@ -17,9 +17,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating {
         private readonly EmailTemplateDateFormatDialogModel _model;
 
         public EmailTemplateDateFormatDialog() {
-            // The layout state is restored before the controls are built. OnClosed saves it under
-            // the same key.
-            WindowStateManager.Current.LoadState(StateKey);
+            // Counted as open under StateKey before the controls are built. OnClosed counts it
+            // closed under the same key.
+            WindowManager.Current.OnWindowOpenened(StateKey);
             this.InitializeComponent();
             _model = new EmailTemplateDateFormatDialogModel();
             _model.PropertyChanged += ModelOnPropertyChanged;
@@ -51,7 +51,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating {
         }
 
         private void OnClosed(object sender, EventArgs e) {
-            WindowStateManager.Current.SaveState(StateKey);
+            WindowManager.Current.OnWindowClosed(StateKey);
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e) {

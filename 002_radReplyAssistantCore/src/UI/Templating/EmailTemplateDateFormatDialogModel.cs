@@ -32,7 +32,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				{
 					m_Type = value;
 
-					NotifyPropertyChanged("Type");
+					OnPropertyChanged("Type");
 				}
 			}
 		}
@@ -50,7 +50,28 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				{
 					m_Format = value;
 					
-					NotifyPropertyChanged("Format");
+					OnPropertyChanged("Format");
+				}
+			}
+		}
+
+
+		/// <summary>
+		/// The date-format preset ("US", "EU" or "ISO8601") whose formats the dialog lists.
+		/// </summary>
+		public string SelectedTimeZoneId
+		{
+			get
+			{
+				return m_SelectedTimeZoneId;
+			}
+			set
+			{
+				if ( value != m_SelectedTimeZoneId )
+				{
+					m_SelectedTimeZoneId = value;
+
+					OnPropertyChanged("SelectedTimeZoneId");
 				}
 			}
 		}
@@ -58,6 +79,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
 		private string m_Type;
 		private string m_Format;
+		private string m_SelectedTimeZoneId;
 
 
 	}

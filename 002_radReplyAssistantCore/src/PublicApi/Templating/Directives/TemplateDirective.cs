@@ -24,6 +24,14 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
             get { return _templateApi; }
         }
 
+        /// <summary>
+        /// The mail the directives change: the one of the template API in the context.
+        /// </summary>
+        protected Microsoft.Office.Interop.Outlook.MailItem MailItem
+        {
+            get { return _templateApi.MailItem; }
+        }
+
         public override void Init(IRuntimeServices rs, IInternalContextAdapter context, INode node) {
             base.Init(rs, context, node);
 

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Licensing;
+using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.UI.Components;
 using Telerik.Windows.Controls;
 
@@ -26,7 +27,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
         private FieldChoice _focusedChoice;
 
         public EmailTemplateChoiceFieldDialog() {
-            JuniperCache.Read(InstanceHolder044.Current2(), StringTable.ReadString(101368));
+            WindowManager.Current.OnWindowOpenened(StringTable.ReadString(101368));
 
             InitializeComponent();
 
@@ -93,7 +94,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
         }
 
         private void OnClosed(object sender, EventArgs e) {
-            StaticHolder002.Write(InstanceHolder044.Current2(), StringTable.ReadString(101368));
+            WindowManager.Current.OnWindowClosed(StringTable.ReadString(101368));
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e) {

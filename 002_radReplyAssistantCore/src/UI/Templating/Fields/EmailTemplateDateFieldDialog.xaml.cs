@@ -23,7 +23,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
 		/// class.
 		/// </summary>
 		public EmailTemplateDateFieldDialog() {
-			JuniperCache.Read(InstanceHolder044.Current2(), StringTable.ReadString(80842));
+			WindowManager.Current.OnWindowOpenened(StringTable.ReadString(80842));
 			InitializeComponent();
 
 			_model = new EmailTemplateDateFieldDialogModel();
@@ -95,7 +95,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
 		/// <param name="sender">The window being closed.</param>
 		/// <param name="e">EventArgs</param>
 		private void OnClosed(object sender, EventArgs e) {
-			StaticHolder002.Write(InstanceHolder044.Current2(), StringTable.ReadString(80842));
+			WindowManager.Current.OnWindowClosed(StringTable.ReadString(80842));
 		}
 
 		/// <summary>
@@ -166,9 +166,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
 		/// <param name="text">The default text.</param>
 		/// <returns>The localized string.</returns>
 		private static LocString CreateLocString(string key, string text) {
-			LocString locString = StaticHolder019.Current2();
-			SlotHolder013.Write(locString, key);
-			InstanceHolder12.Write(locString, text);
+			LocString locString = new LocString();
+			locString.Key = key;
+			locString.DefaultValue = text;
 			return locString;
 		}
 
@@ -293,7 +293,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
 			} catch (Exception) {
 				// An invalid custom pattern makes DateTime.ToString throw a FormatException. The
 				// preview then shows a localized message, and Format keeps the bad value.
-				previewTextBlock.Text = EventRelay.Current2(CreateLocString("Rad_TemplateEditor_DateFormat_ErrorBadFormat", StringTable.ReadString(76975)));
+				previewTextBlock.Text = CreateLocString("Rad_TemplateEditor_DateFormat_ErrorBadFormat", StringTable.ReadString(76975)).ToString();
 			}
 		}
 

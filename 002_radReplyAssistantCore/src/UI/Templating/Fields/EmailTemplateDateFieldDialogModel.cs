@@ -28,7 +28,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 if (value != this.fieldName)
                 {
                     this.fieldName = value;
-                    this.RaisePropertyChanged(LambdaUtility.GetPropertyName(() => this.FieldName));
+                    this.OnPropertyChanged(() => this.FieldName);
                 }
             }
         }
@@ -45,7 +45,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 if (value != this.fieldType)
                 {
                     this.fieldType = value;
-                    this.RaisePropertyChanged(LambdaUtility.GetPropertyName(() => this.FieldType));
+                    this.OnPropertyChanged(() => this.FieldType);
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 if (value != this.format)
                 {
                     this.format = value;
-                    this.RaisePropertyChanged(LambdaUtility.GetPropertyName(() => this.Format));
+                    this.OnPropertyChanged(() => this.Format);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
             // rows 6 and 7.
             var rowIndex = 3;
 
-            foreach (var field in EmailTemplateModel.TemplateFields)
+            foreach (var field in EmailTemplateModel.Fields)
             {
                 var textBlock = new TextBlock {Text = field.Name, Margin = new Thickness(5), TextWrapping = TextWrapping.NoWrap};
 
@@ -62,7 +62,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 {
                     // This overwrites any existing value with the current time on every load, so
                     // the picker never opens empty.
-                    field.SetValue(DateTime.Now);
+                    field.Value = DateTime.Now;
                     var dateTimePicker = new Telerik.Windows.Controls.RadDatePicker();
                     dateTimePicker.InputMode = Telerik.Windows.Controls.InputMode.DatePicker;
                     dateTimePicker.SetBinding(Telerik.Windows.Controls.RadDateTimePicker.SelectedDateProperty,
@@ -76,7 +76,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 }
                 else if (field is TimeTemplateField)
                 {
-                    field.SetValue(DateTime.Now);
+                    field.Value = DateTime.Now;
 
                     var dateTimePicker = new Telerik.Windows.Controls.RadDatePicker();
                     dateTimePicker.InputMode = Telerik.Windows.Controls.InputMode.TimePicker;
@@ -92,7 +92,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 }
                 else if (field is DateTimeTemplateField)
                 {
-                    field.SetValue(DateTime.Now);
+                    field.Value = DateTime.Now;
                     var dateTimePicker = new Telerik.Windows.Controls.RadDatePicker();
                     dateTimePicker.InputMode = Telerik.Windows.Controls.InputMode.DateTimePicker;
                     dateTimePicker.SetBinding(Telerik.Windows.Controls.RadDateTimePicker.SelectedValueProperty,
@@ -107,7 +107,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 else if (field is YesNoTemplateField)
                 {
                     // False is preset so the first item is selected before any input.
-                    field.SetValue(false);
+                    field.Value = false;
 
                     var comboBox = new Telerik.Windows.Controls.RadComboBox();
                     comboBox.Items.Add(new ComboBoxItem
@@ -150,8 +150,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
 
                     textBox.MaskType = Telerik.Windows.Controls.MaskType.RegEx;
                     // A null or empty NumericType falls back to a digits-only pattern.
-                    textBox.Mask = !string.IsNullOrEmpty(numericTemplateField.NumericType)
-                        ? numericTemplateField.NumericType
+                    textBox.Mask = !string.IsNullOrEmpty(numericTemplateField.Mask)
+                        ? numericTemplateField.Mask
                         : @"\d+";
 
                     control = textBox;
@@ -160,16 +160,16 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 {
                     var choiceField = (ChoiceTemplateField) field;
                     var comboBox = new Telerik.Windows.Controls.RadComboBox();
-                    if (choiceField.Choice != null)
+                    if (choiceField.Choices != null)
                     {
                         // A null or empty choice list leaves Value unchanged and the list empty.
                         // The combo stays editable, so text can still be typed.
-                        if (choiceField.Choice.Length > 0)
+                        if (choiceField.Choices.Length > 0)
                         {
                             // The first choice becomes the preselected value.
-                            field.SetValue(choiceField.Choice[0]);
+                            field.Value = choiceField.Choices[0];
 
-                            foreach (var choice in choiceField.Choice)
+                            foreach (var choice in choiceField.Choices)
                             {
                                 comboBox.Items.Add(new Telerik.Windows.Controls.RadComboBoxItem()
                                 {
@@ -263,7 +263,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
         /// </summary>
         private void CloseWindow(bool validateInput)
         {
-            foreach (var field in EmailTemplateModel.TemplateFields)
+            foreach (var field in EmailTemplateModel.Fields)
             {
                 field.Validate(true);
             }

@@ -32,9 +32,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
         /// Initializes a new instance of the <see cref="EmailTemplateNumericFieldDialog"/> class.
         /// </summary>
         public EmailTemplateNumericFieldDialog() {
-            // The position is restored before the controls are built, and OnClosed saves it under
-            // the same WindowPositionKind, so both calls must keep using the same kind.
-            WindowPositioningService.SetWindowPosition(this, WindowPositionKind.EmailTemplateNumericFieldDialog);
+            // Counted as open before the controls are built, and OnClosed counts it closed under
+            // the same name, so both calls must keep using the same name.
+            WindowManager.Current.OnWindowOpenened(nameof(EmailTemplateNumericFieldDialog));
             this.InitializeComponent();
 
             this.model = new EmailTemplateNumericFieldDialogModel();
@@ -161,8 +161,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void OnClosed(object sender, EventArgs e) {
             try {
-                // Saved under the same kind that the constructor restores.
-                WindowPositioningService.SaveWindowPosition(this, WindowPositionKind.EmailTemplateNumericFieldDialog);
+                // Closed under the same name that the constructor opened.
+                WindowManager.Current.OnWindowClosed(nameof(EmailTemplateNumericFieldDialog));
             }
             catch (Exception ex) {
                 _logger.Fatal(ex, this, sender, e);
@@ -277,7 +277,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
                 try {
                     // Formatting uses the current culture; with "0.000" it gives 1234.560, with
                     // "(0)" (1235), with "0.0" 1234.6, and a blank Format gives 1234.56.
-                    var example = this.model.Format.IsNotNullEmptyOrWhiteSpace() ? 1234.56.ToString(this.model.Format) : 1234.56.ToString();
+                    var example = !string.IsNullOrWhiteSpace(this.model.Format) ? 1234.56.ToString(this.model.Format) : 1234.56.ToString();
 
                     this.previewTextBlock.Text = example;
                 }
@@ -347,7 +347,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
             try {
                 // OK is enabled only while FieldName holds a non-blank value, and it is recomputed
                 // on every model property change.
-                this.okayButton.IsEnabled = this.model.FieldName.IsNotNullEmptyOrWhiteSpace() ? true : false;
+                this.okayButton.IsEnabled = !string.IsNullOrWhiteSpace(this.model.FieldName) ? true : false;
             }
             catch (Exception ex) {
                 _logger.Fatal(ex, this);

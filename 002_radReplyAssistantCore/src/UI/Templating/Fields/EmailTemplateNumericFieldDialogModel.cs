@@ -27,7 +27,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
 				if (value != this.fieidName)
 				{
 					this.fieidName = value;
-					this.RaisePropertyChanged(nameof(this.FieldName));
+					this.OnPropertyChanged(nameof(this.FieldName));
 				}
 			}
 		}
@@ -40,7 +40,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
 				if (value != this.mask)
 				{
 					this.mask = value;
-					this.RaisePropertyChanged(nameof(this.Mask));
+					this.OnPropertyChanged(nameof(this.Mask));
 				}
 			}
 		}
@@ -53,7 +53,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
 				if (value != this.format)
 				{
 					this.format = value;
-					this.RaisePropertyChanged(nameof(this.Format));
+					this.OnPropertyChanged(nameof(this.Format));
 				}
 			}
 		}
