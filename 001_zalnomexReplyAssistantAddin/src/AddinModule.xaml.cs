@@ -252,6 +252,7 @@ namespace zalnomex.ReplyAssistant.Addin
             ExplorerSearchRibbonMenu.Controls.Add(ExplorerSearchEmailsFromSameSenderInAllFoldersRibbonButton);
             ExplorerSearchRibbonMenu.Controls.Add(ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton);
             ExplorerSearchRibbonMenu.Controls.Add(ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton);
+            ExplorerSearchRibbonMenu.Controls.Add(ExplorerSearchEmailsOfSameConversationRibbonButton);
             ExplorerSearchRibbonMenu.Enabled = false;
             ExplorerSearchRibbonMenu.Id = "adxRibbonMenu_90eec73cb9914dfbae33af52195cd5e3";
             ExplorerSearchRibbonMenu.Image = 5;
@@ -895,6 +896,7 @@ namespace zalnomex.ReplyAssistant.Addin
             ExplorerSearchEmailsFromSameSenderInAllFoldersRibbonButton.Caption = new LocString { De = "E-Mails vom selben Absendern (in allen Ordnern)", En = "Emails from same Sender (in all Folders)" };
             ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton.Caption = new LocString { De = "E-Mails mit dem gleichen Betreff", En = "Emails with same Subject" };
             ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton.Caption = new LocString { De = "E-Mails mit dem gleichen Betreff (in allen Ordnern)", En = "Emails with same Subject (in all Folders)" };            
+            ExplorerSearchEmailsOfSameConversationRibbonButton.Caption = new LocString { De = "E-Mails derselben Unterhaltung", En = "Emails of same Conversation" };
             ExplorerHelpRibbonMenu.Caption = new LocString { De = "Hilfe", En = "Help" };
             ExplorerHelpOpenRibbonButton.Caption = new LocString { De = "Hilfe öffnen", En = "Open Help" };
             ExplorerHelpOpenSupportCenterButton.Caption = new LocString { De = "Supportcenter", En = "Support Center" };
@@ -1105,6 +1107,7 @@ namespace zalnomex.ReplyAssistant.Addin
             ApplicationManager.Current.ExplorerSearchEmailsFromSameSenderInAllFoldersRibbonButton = ExplorerSearchEmailsFromSameSenderInAllFoldersRibbonButton;
             ApplicationManager.Current.ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton = ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton;
             ApplicationManager.Current.ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton = ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton;
+            ApplicationManager.Current.ExplorerSearchEmailsOfSameConversationRibbonButton = ExplorerSearchEmailsOfSameConversationRibbonButton;
             ApplicationManager.Current.ExplorerSearchRibbonMenu = ExplorerSearchRibbonMenu;
             ApplicationManager.Current.InlineComposeRibbonInsertTemplateRibbonMenu = InlineComposeRibbonInsertTemplateRibbonMenu;
             ApplicationManager.Current.InlineComposeRibbonGreetingRibbonMenu = InlineComposeRibbonGreetingRibbonMenu;

@@ -37,6 +37,7 @@ using Unity.Injection;
 using Microsoft.Office.Interop.Outlook;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Animation;
+using LocalizationManager = rad.ReplyAssistant.Core.Localization.LocalizationManager;
 
 namespace rad.ReplyAssistant.Core {
     /// <summary>
@@ -52,10 +53,14 @@ namespace rad.ReplyAssistant.Core {
         private static volatile ApplicationManager _instance;
         private static bool _loggingInitialized;
         private static RemoteCertificateValidationCallback _certificateValidationCallback;
+        // Keyed by object, not Window, for the same reason as _wpfApplicationInstance.
+        private static readonly Dictionary<object, string> _windowInstances = new Dictionary<object, string>();
 
         private readonly List<ItemEvents> _itemEvents;
 
-        private System.Windows.Application _wpfApplication;
+        // Held as object so that the class also loads where WPF is missing (Mono); the property
+        // _wpfApplication below gives it as the WPF Application.
+        private object _wpfApplicationInstance;
         private DatabaseManager _databaseContext;
 
         private readonly MailInspectorRibbonControls _mailInspectorRibbonControls;
@@ -81,6 +86,11 @@ namespace rad.ReplyAssistant.Core {
         private static readonly object _syncRootApplicationManager = new object();
         
         #region Properties
+
+        private System.Windows.Application _wpfApplication {
+            get { return (System.Windows.Application)_wpfApplicationInstance; }
+            set { _wpfApplicationInstance = value; }
+        }
 
         public MailInspectorRibbonControls MailInspectorRibbonControls {
             get { return _mailInspectorRibbonControls; }
@@ -143,6 +153,8 @@ namespace rad.ReplyAssistant.Core {
         public ADXRibbonButton ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton { get; set; }
 
         public ADXRibbonButton ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton { get; set; }
+
+        public ADXRibbonButton ExplorerSearchEmailsOfSameConversationRibbonButton { get; set; }
 
         public ADXRibbonMenu ExplorerSearchRibbonMenu { get; set; }
 
@@ -281,13 +293,13 @@ namespace rad.ReplyAssistant.Core {
             int outlookVersion = ADXAddinModule.CurrentInstance.HostMajorVersion;
             if (outlookVersion < 12) {
                 var window = new OutlookVersionNotSupportedWindow();
-                window.IsOutlookVersionNotSupportedMode = true;
+                window.IsOutlookToOld = true;
                 window.ShowDialog();
                 return false;
             }
             else if (outlookVersion > 16) {
                 var window = new OutlookVersionNotSupportedWindow();
-                window.IsOutlookVersionNotTestedMode = true;
+                window.IsOutlookToNew = true;
                 bool? showDialog = window.ShowDialog();
                 return false;
             }
@@ -338,7 +350,8 @@ namespace rad.ReplyAssistant.Core {
                     DisplayFirstStart();
                 }
                 UpdateManager.FlushUpdatePackagesAppDataDirectory();
-                EmailInlineResponseManager.Initialize(InlineComposeRibbonInsertTemplateRibbonMenu, InlineComposeRibbonGreetingRibbonMenu);
+                UpdateManager.CheckForUpdateAtStartup();
+                EmailInlineResponseManager.Connect(InlineComposeRibbonInsertTemplateRibbonMenu, InlineComposeRibbonGreetingRibbonMenu);
             }
 
             // This has to be set before the explorer calls below. OnExplorerSelectionChange
@@ -356,7 +369,7 @@ namespace rad.ReplyAssistant.Core {
             }
             finally {
                 if (activeExplorer != null) {
-                    Marshal.ReleaseComObject(activeExplorer);
+                    ComObject.Release(activeExplorer);
                 }
             }
 
@@ -390,6 +403,7 @@ namespace rad.ReplyAssistant.Core {
             this.ExplorerSearchEmailsFromSameSenderInCurrentFolderRibbonButton.Enabled = this.IsActive;
             this.ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton.Enabled = this.IsActive;
             this.ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton.Enabled = this.IsActive;
+            this.ExplorerSearchEmailsOfSameConversationRibbonButton.Enabled = this.IsActive;
             this.ExplorerSearchRibbonMenu.Enabled = this.IsActive;
             this.InlineComposeRibbonInsertTemplateRibbonMenu.Enabled = this.IsActive;
             this.InlineComposeRibbonGreetingRibbonMenu.Enabled = this.IsActive;
@@ -402,14 +416,14 @@ namespace rad.ReplyAssistant.Core {
             this.ExplorerSearchEmailsFromSameSenderInCurrentFolderCommandBarButton.Enabled = this.IsActive;
             this.ExplorerSearchEmailsWithSameSubjectInAllFoldersCommandBarButton.Enabled = this.IsActive;
             this.ExplorerSearchEmailsWithSameSubjectInCurrentFolderCommandBarButton.Enabled = this.IsActive;
-            this._mailInspectorRibbonControls.InsertTemplateRibbonButton.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.InsertTemplateRibbonDropDown.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.ReplyWithTemplateRibbonDropDown.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.NewMailFromTemplateRibbonDropDown.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.GreetingRibbonDropDown.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.ByeRibbonDropDown.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.SettingsRibbonButton.Enabled = this.IsActive;
-            this.MailInspectorRibbonControls.NoteRibbonButton.Enabled = this.IsActive;
+            this._mailInspectorRibbonControls.InsertTemplateRibbonButton?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.InsertTemplateRibbonDropDown?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.ReplyWithTemplateRibbonDropDown?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.NewMailFromTemplateRibbonDropDown?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.GreetingRibbonDropDown?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.ByeRibbonDropDown?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.SettingsRibbonButton?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.NoteRibbonButton?.Enabled = this.IsActive;
             this.ExplorerSettingsCommandBarButton.Enabled = this.IsActive;
         }
 
@@ -645,6 +659,7 @@ namespace rad.ReplyAssistant.Core {
             ExplorerSearchEmailsFromSameSenderInCurrentFolderRibbonButton.OnClick += ExplorerSearchEmailsFromSameSenderInCurrentFolderRibbonButtonOnClick;
             ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton.OnClick += ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButtonOnClick;
             ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton.OnClick += ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButtonOnClick;
+            ExplorerSearchEmailsOfSameConversationRibbonButton.OnClick += ExplorerSearchEmailsOfSameConversationRibbonButtonOnClick;
             InlineComposeRibbonNoteRibbonButton.OnClick += InlineComposeRibbonNoteRibbonButtonOnClick;
 
             ExplorerSearchEmailsFromSameSenderInAllFoldersCommandBarButton.Click += ExplorerSearchEmailsFromSameSenderInAllFoldersCommandBarButtonClick;
@@ -693,7 +708,7 @@ namespace rad.ReplyAssistant.Core {
                 return;
             }
 
-            RibbonService.CreateNewMailFromTemplateMenu(args);
+            RibbonService.UpdateNewMailFromTemplateRibbonMenu(args);
         }
 
         private void OnCreateReplyWithTemplateRibbonMenu(object sender, ADXRibbonCreateMenuEventArgs args) {
@@ -701,7 +716,7 @@ namespace rad.ReplyAssistant.Core {
                 return;
             }
 
-            RibbonService.CreateReplyWithTemplateMenu(args);
+            RibbonService.UpdateReplyWithTemplateRibbonMenu(args);
         }
 
         /// <summary>
@@ -718,7 +733,7 @@ namespace rad.ReplyAssistant.Core {
                 mailItem = EmailService.GetSelectedMail();
                 if (mailItem != null && !String.IsNullOrWhiteSpace(mailItem.SenderEmailAddress)) {
                     string searchKeyword = mailItem.SenderEmailAddress;
-                    string query = string.Format("urn:schemas:calendar:location:%3C{0}%3E", searchKeyword);
+                    string query = string.Format("from:\"{0}\"", searchKeyword);
                     SearchEmails(query, OlSearchScope.olSearchScopeAllFolders);
                 }
             }
@@ -726,7 +741,7 @@ namespace rad.ReplyAssistant.Core {
                 // The selected MailItem is a COM object and is released here on every path,
                 // including exceptions.
                 if (mailItem != null) {
-                    Marshal.ReleaseComObject(mailItem);
+                    ComObject.Release(mailItem);
                 }
             }
         }
@@ -741,13 +756,13 @@ namespace rad.ReplyAssistant.Core {
                 mailItem = EmailService.GetSelectedMail();
                 if (mailItem != null && !String.IsNullOrWhiteSpace(mailItem.SenderEmailAddress)) {
                     string searchKeyword = mailItem.SenderEmailAddress;
-                    string query = string.Format("urn:schemas:calendar:location:%3C{0}%3E", searchKeyword);
+                    string query = string.Format("from:\"{0}\"", searchKeyword);
                     SearchEmails(query, OlSearchScope.olSearchScopeCurrentFolder);
                 }
             }
             finally {
                 if (mailItem != null) {
-                    Marshal.ReleaseComObject(mailItem);
+                    ComObject.Release(mailItem);
                 }
             }
         }
@@ -771,10 +786,10 @@ namespace rad.ReplyAssistant.Core {
                 inspectorMailItem = EmailService.GetMailItemFromInspector(mailItem);
                 string query;
                 if (inspectorMailItem != null) {
-                    query = string.Format("subject:{0}", inspectorMailItem.Subject);
+                    query = string.Format("subject:\"{0}\"", inspectorMailItem.Subject.Replace("\"", ""));
                 }
                 else {
-                    query = string.Format("subject:{0}", mailItem.Subject);
+                    query = string.Format("subject:\"{0}\"", mailItem.Subject.Replace("\"", ""));
                 }
                 SearchEmails(query, OlSearchScope.olSearchScopeAllFolders);
             }
@@ -782,11 +797,11 @@ namespace rad.ReplyAssistant.Core {
                 // Both COM references are released, the inspector item first, whether or not the
                 // search ran.
                 if (inspectorMailItem != null) {
-                    Marshal.ReleaseComObject(inspectorMailItem);
+                    ComObject.Release(inspectorMailItem);
                 }
 
                 if (mailItem != null) {
-                    Marshal.ReleaseComObject(mailItem);
+                    ComObject.Release(mailItem);
                 }
             }
         }
@@ -806,20 +821,56 @@ namespace rad.ReplyAssistant.Core {
                 inspectorMailItem = EmailService.GetMailItemFromInspector(mailItem);
                 string query;
                 if (inspectorMailItem != null) {
-                    query = string.Format("subject:{0}", inspectorMailItem.Subject);
+                    query = string.Format("subject:\"{0}\"", inspectorMailItem.Subject.Replace("\"", ""));
                 }
                 else {
-                    query = string.Format("subject:{0}", mailItem.Subject);
+                    query = string.Format("subject:\"{0}\"", mailItem.Subject.Replace("\"", ""));
                 }
                 SearchEmails(query, OlSearchScope.olSearchScopeCurrentFolder);
             }
             finally {
                 if (inspectorMailItem != null) {
-                    Marshal.ReleaseComObject(inspectorMailItem);
+                    ComObject.Release(inspectorMailItem);
                 }
 
                 if (mailItem != null) {
-                    Marshal.ReleaseComObject(mailItem);
+                    ComObject.Release(mailItem);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Searches all folders for the conversation of the selected mail: the topic of its first
+        /// mail (EmailService.GetConversationRoot), which replies and forwards of it share.
+        /// </summary>
+        private void SearchEmailsOfSameConversation() {
+            MailItem mailItem = null, rootMailItem = null;
+            if (!IsActive) {
+                return;
+            }
+
+            try {
+                mailItem = EmailService.GetSelectedMail();
+                if (mailItem == null) {
+                    return;
+                }
+
+                rootMailItem = EmailService.GetConversationRoot(mailItem);
+                string topic = (rootMailItem ?? mailItem).ConversationTopic;
+                if (String.IsNullOrWhiteSpace(topic)) {
+                    topic = mailItem.Subject;
+                }
+                string query = string.Format("subject:\"{0}\"", topic.Replace("\"", ""));
+                SearchEmails(query, OlSearchScope.olSearchScopeAllFolders);
+            }
+            finally {
+                // GetConversationRoot may answer the selected mail itself, which is released once.
+                if (rootMailItem != null && !ReferenceEquals(rootMailItem, mailItem)) {
+                    ComObject.Release(rootMailItem);
+                }
+
+                if (mailItem != null) {
+                    ComObject.Release(mailItem);
                 }
             }
         }
@@ -833,7 +884,7 @@ namespace rad.ReplyAssistant.Core {
                 return;
             }
 
-            DependencyManager.Container.Resolve<SettingsWindowManager>().ShowSettingsWindowInDefaultTab();
+            DependencyManager.Container.Resolve<SettingsWindowManager>().OpenSettingsWindow();
         }
 
         private void InsertTemplateKeyboardShortcutAction(object sender) {
@@ -866,7 +917,7 @@ namespace rad.ReplyAssistant.Core {
             }
             finally {
                 if (activeExplorer != null) {
-                    Marshal.ReleaseComObject(activeExplorer);
+                    ComObject.Release(activeExplorer);
                 }
             }
         }
@@ -882,6 +933,7 @@ namespace rad.ReplyAssistant.Core {
             this.ExplorerSearchEmailsFromSameSenderInCurrentFolderRibbonButton.Enabled = true;
             this.ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton.Enabled = true;
             this.ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton.Enabled = true;
+            this.ExplorerSearchEmailsOfSameConversationRibbonButton.Enabled = true;
 
             item = EmailService.GetSelectedMail();
             if (item != null) {
@@ -891,8 +943,36 @@ namespace rad.ReplyAssistant.Core {
                     this.ExplorerSearchEmailsFromSameSenderInCurrentFolderRibbonButton.Enabled = false;
                     this.ExplorerSearchEmailsWithSameSubjectInAllFoldersRibbonButton.Enabled = false;
                     this.ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButton.Enabled = false;
+                    this.ExplorerSearchEmailsOfSameConversationRibbonButton.Enabled = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// Called by a window before its InitializeComponent: the WPF application with the shared
+        /// resources must exist first. The window is counted as open under its id until
+        /// DisposeWindowInstance.
+        /// </summary>
+        public static void InitializeWindowInstance(Window window, string windowId) {
+            Current.EnsureWPFInitialized();
+            lock (_windowInstances) {
+                _windowInstances[window] = windowId;
+            }
+            WindowManager.Current.OnWindowOpenened(windowId);
+        }
+
+        /// <summary>
+        /// Called when a window closes; a window that was not initialized here is ignored.
+        /// </summary>
+        public static void DisposeWindowInstance(Window window) {
+            string windowId;
+            lock (_windowInstances) {
+                if (!_windowInstances.TryGetValue(window, out windowId)) {
+                    return;
+                }
+                _windowInstances.Remove(window);
+            }
+            WindowManager.Current.OnWindowClosed(windowId);
         }
 
         public void OpenHelp(string topic) {
@@ -900,7 +980,7 @@ namespace rad.ReplyAssistant.Core {
         }
 
         public void CheckForUpdateExplicit() {
-            UpdateManager.CheckForUpdateWinSparkle();
+            UpdateManager.CheckForUpdateExplicit();
         }
 
         private void ExplorerSettingsRibbonButtonOnClick(object sender, IRibbonControl control, bool pressed) {
@@ -921,6 +1001,10 @@ namespace rad.ReplyAssistant.Core {
 
         private void ExplorerSearchEmailsWithSameSubjectInCurrentFolderRibbonButtonOnClick(object sender, IRibbonControl control, bool pressed) {
             SearchEmailsWithSameSubjectInCurrentFolder();
+        }
+
+        private void ExplorerSearchEmailsOfSameConversationRibbonButtonOnClick(object sender, IRibbonControl control, bool pressed) {
+            SearchEmailsOfSameConversation();
         }
 
         private void ExplorerSearchEmailsFromSameSenderInAllFoldersCommandBarButtonClick(object sender) {

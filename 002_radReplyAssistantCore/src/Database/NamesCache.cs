@@ -84,7 +84,8 @@ namespace rad.ReplyAssistant.Core.Database
         // Each line reads "name,number"; for example, "Anna,1" maps Anna to the Gender with value
         // 1. A repeated first name makes Add throw.
         string[] splittings = line.Split(new[] {','});
-        string firstname = splittings[0];
+        // Stored lower-cased, as NameHelper looks first names up lower-cased.
+        string firstname = splittings[0].ToLower();
         var gender = (Gender) int.Parse(splittings[1]);
 
 
@@ -95,8 +96,7 @@ namespace rad.ReplyAssistant.Core.Database
       string lastnamesTxt =
         ReflectionHelper.GetManifestRersource<DatabaseManager>("lastnames.txt");
 
-      // Last names are lower-cased but first names are not, so last-name lookups need lower-case
-      // keys.
+      // Last names are lower-cased like first names, so lookups need lower-case keys.
       _lastnames = new HashSet<string>(lastnamesTxt.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Select(d => d.ToLower()));
 
       if (_log.IsTraceEnabled) _log.Debug("DONE");

@@ -66,8 +66,8 @@ namespace rad.ReplyAssistant.Core.Email
             var result = GreetingForm.Unknown;
 
             // With a null greeting or ignoreGreetingFormPreference set, the detected form is
-            // returned unchanged, so the result can still be Unknown.
-            result = detectedGreetingForm;
+            // returned as its basic form, so the result can still be Unknown.
+            result = GetBasicGreetingForm(detectedGreetingForm);
 
             // Respect user greeting form setting
             if (greeting != null)
@@ -217,6 +217,55 @@ namespace rad.ReplyAssistant.Core.Email
 
             // Returns an empty string, not null, when no greeting was found.
             return string.Empty;
+        }
+
+        /// <summary>
+        /// Gets the salutation template for a recipient of whom only the last name may be known
+        /// (the inline response's greeting menu).
+        /// </summary>
+        /// <param name="language">The language.</param>
+        /// <param name="greetingForm">The greeting form.</param>
+        /// <param name="lastname">The last name; the name counts as known when it is set.</param>
+        /// <param name="gender">The gender.</param>
+        /// <param name="ignoreGreetingFormPreference">if set to <c>true</c> [ignore greeting form preference].</param>
+        /// <returns></returns>
+        public string CreateGreeting(string language, GreetingForm greetingForm, string lastname, Gender gender, bool ignoreGreetingFormPreference)
+        {
+            return this.GetSalutationTemplate(language, greetingForm, gender, !string.IsNullOrEmpty(lastname), ignoreGreetingFormPreference);
+        }
+
+        /// <summary>
+        /// Gets the closing template that is appended to the mail, for a recipient of whom only
+        /// the last name may be known.
+        /// </summary>
+        /// <param name="language">The language.</param>
+        /// <param name="greetingForm">The greeting form.</param>
+        /// <param name="lastname">The last name; the name counts as known when it is set.</param>
+        /// <param name="gender">The gender.</param>
+        /// <param name="ignoreGreetingFormPreference">if set to <c>true</c> [ignore greeting form preference].</param>
+        /// <returns></returns>
+        public string CreateAppendedGreeting(string language, GreetingForm greetingForm, string lastname, Gender gender, bool ignoreGreetingFormPreference)
+        {
+            return this.GetClosingTemplate(language, greetingForm, gender, !string.IsNullOrEmpty(lastname), ignoreGreetingFormPreference);
+        }
+
+        /// <summary>
+        /// The menu and language forms (FullDefault, Custom, FrenchFormal, ...) as Formal or
+        /// Informal; Default stays Unknown, so the user's preference decides.
+        /// </summary>
+        private static GreetingForm GetBasicGreetingForm(GreetingForm greetingForm)
+        {
+            if ((greetingForm & (GreetingForm.Formal | GreetingForm.FullDefault | GreetingForm.FullTitleDefault | GreetingForm.FrenchFormal | GreetingForm.ItalianFormal)) != 0)
+            {
+                return GreetingForm.Formal;
+            }
+
+            if ((greetingForm & (GreetingForm.Informal | GreetingForm.Custom | GreetingForm.InformalGerman | GreetingForm.Hola)) != 0)
+            {
+                return GreetingForm.Informal;
+            }
+
+            return GreetingForm.Unknown;
         }
     }
 }

@@ -21,12 +21,12 @@ namespace rad.ReplyAssistant.Core.Email
 
         public bool ExistsReplyTracking(string replyMailItemConversationIndex)
         {
-            return _trackedMailItems.Any(d => d.SentMailItemConversationIndex == replyMailItemConversationIndex);
+            return _trackedMailItems.Any(d => d.ReplyMailItemConversationIndex == replyMailItemConversationIndex);
         }
 
         public string GetOriginalMailItemEntryId(string replyMailItemConversationIndex)
         {
-            MailItemReplyTracking replyTracking = _trackedMailItems.FirstOrDefault(d => d.SentMailItemConversationIndex == replyMailItemConversationIndex);
+            MailItemReplyTracking replyTracking = _trackedMailItems.FirstOrDefault(d => d.ReplyMailItemConversationIndex == replyMailItemConversationIndex);
             // Null means the reply is not tracked.
             return replyTracking != null ? replyTracking.OriginalMailItemEntryId : null;
         }
@@ -34,7 +34,7 @@ namespace rad.ReplyAssistant.Core.Email
         public void RemoveReplyTracking(string replyMailItemConversationIndex)
         {
             // Removes every pairing with this index at once; an unknown index changes nothing.
-            _trackedMailItems.RemoveAll(d => d.SentMailItemConversationIndex == replyMailItemConversationIndex);
+            _trackedMailItems.RemoveAll(d => d.ReplyMailItemConversationIndex == replyMailItemConversationIndex);
         }
     }
 }

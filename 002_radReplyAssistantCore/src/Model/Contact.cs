@@ -55,6 +55,10 @@ namespace rad.ReplyAssistant.Core.Model
         public string EmailAddress { get; set; }
         public string Source { get; set; }
         public int Rating { get; set; }		
+        /// <summary>
+        /// A lower-case name particle such as "van" in "Hans van Berg", as NameDetector finds it.
+        /// </summary>
+        public string Predicate { get; set; }
 
         public override string ToString()
         {

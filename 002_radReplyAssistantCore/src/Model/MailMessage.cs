@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace rad.ReplyAssistant.Core.Model
@@ -18,5 +19,13 @@ namespace rad.ReplyAssistant.Core.Model
         /// Null when the received date is not known.
         /// </summary>
         public DateTime? ReceivedDate { get; set; }
+        /// <summary>
+        /// Set by EmailAnalyzer.GetMessageIdFromMailMessage from the fields above.
+        /// </summary>
+        public string MessageId { get; set; }
+        /// <summary>
+        /// The addresses a reply goes to, as EmailAnalyzer.GetRecipients gives them.
+        /// </summary>
+        public List<string> Recipients { get; set; }
     }
 }

@@ -41,5 +41,18 @@ namespace rad.ReplyAssistant.Core.Tools
 
         [DllImport("user32.dll")]
         public static extern int GetDlgCtrlID(IntPtr hwndCtl);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetForegroundWindow();
+
+        /// <summary>
+        /// Gives the path of the module that created the window; only windows of the calling
+        /// process are answered. The result is the number of characters copied, 0 on failure.
+        /// </summary>
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern uint GetWindowModuleFileName(IntPtr hwnd, System.Text.StringBuilder lpszFileName, int cchFileNameMax);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetActiveWindow(IntPtr hWnd);
     }
 }

@@ -12,7 +12,7 @@ namespace rad.ReplyAssistant.Core.UI
   {
     public AboutWindow()
     {
-      WindowManager.GetWindow(WindowIdentifiers.MainWindow);
+      WindowManager.Current.OnWindowOpenened(WindowIdentifiers.MainWindow);
       InitializeComponent();
     }
 
@@ -24,12 +24,12 @@ namespace rad.ReplyAssistant.Core.UI
     }
     private void OnClosed(object sender, System.EventArgs e)
     {
-      WindowManager.RemoveWindow(WindowIdentifiers.MainWindow);
+      WindowManager.Current.OnWindowClosed(WindowIdentifiers.MainWindow);
     }
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
-      var assemblyBuildInfo = AssemblyHelper.GetBuildInfo(typeof (AboutWindow));
-      VersionTextBlock.Text = assemblyBuildInfo.Version.ToString();
+      var assemblyBuildInfo = AssemblyBuildInfo.GetBuildInfo(typeof (AboutWindow));
+      VersionTextBlock.Text = assemblyBuildInfo.BuildVersion.ToString();
       BuildDateTextBlock.Text = assemblyBuildInfo.BuildDate.ToShortDateString();
 
       // The edition and token issuer rows are always hidden here; nothing fills their values.

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
+using Unity;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI;
 using rad.ReplyAssistant.Core.UI.Model;
 
@@ -71,6 +73,35 @@ namespace rad.ReplyAssistant.Core.UI
           OnPropertyChanged("UserLastname");
         }
       }
+    }
+    /// <summary>
+    /// Unity fills this by property injection; Load and Save need it.
+    /// </summary>
+    [Dependency]
+    public ISettingsService SettingsService { get; set; }
+    #endregion
+
+    #region Methods
+    /// <summary>
+    /// Reads the user's names under the keys the settings window uses.
+    /// </summary>
+    public void Load()
+    {
+      UserFirstname = SettingsService.GetSettingValue<string>("User.Firstname");
+      UserLastname = SettingsService.GetSettingValue<string>("User.Lastname");
+      UserFullname = SettingsService.GetSettingValue<string>("User.Fullname");
+    }
+
+    /// <summary>
+    /// Stores the user's names and marks the first start as done, so the window is not shown at
+    /// the next start.
+    /// </summary>
+    public void Save()
+    {
+      SettingsService.SetSettingValue("User.Firstname", UserFirstname);
+      SettingsService.SetSettingValue("User.Lastname", UserLastname);
+      SettingsService.SetSettingValue("User.Fullname", UserFullname);
+      SettingsService.SetSettingValue(SettingKeys.DisplayFirstStartWindow, false);
     }
     #endregion
   }

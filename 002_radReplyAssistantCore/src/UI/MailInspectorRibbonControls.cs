@@ -18,6 +18,14 @@ namespace rad.ReplyAssistant.Core.UI
         private AddinExpress.MSO.ADXRibbonButton insertSalutationButton;
         private AddinExpress.MSO.ADXRibbonButton insertClosingButton;
         private AddinExpress.MSO.ADXRibbonButton startBulkSendMailAssistantButton;
+        private AddinExpress.MSO.ADXRibbonButton insertTemplateRibbonButton;
+        private AddinExpress.MSO.ADXRibbonMenu insertTemplateRibbonDropDown;
+        private AddinExpress.MSO.ADXRibbonMenu replyWithTemplateRibbonDropDown;
+        private AddinExpress.MSO.ADXRibbonMenu newMailFromTemplateRibbonDropDown;
+        private AddinExpress.MSO.ADXRibbonMenu greetingRibbonDropDown;
+        private AddinExpress.MSO.ADXRibbonMenu byeRibbonDropDown;
+        private AddinExpress.MSO.ADXRibbonButton settingsRibbonButton;
+        private AddinExpress.MSO.ADXRibbonButton noteRibbonButton;
         
         /// <summary>
         /// Creates no controls. Every property stays null until a caller assigns it, so readers
@@ -136,6 +144,102 @@ namespace rad.ReplyAssistant.Core.UI
             set
             {
                 startBulkSendMailAssistantButton = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonButton InsertTemplateRibbonButton
+        {
+            get
+            {
+                return insertTemplateRibbonButton;
+            }
+            set
+            {
+                insertTemplateRibbonButton = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonMenu InsertTemplateRibbonDropDown
+        {
+            get
+            {
+                return insertTemplateRibbonDropDown;
+            }
+            set
+            {
+                insertTemplateRibbonDropDown = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonMenu ReplyWithTemplateRibbonDropDown
+        {
+            get
+            {
+                return replyWithTemplateRibbonDropDown;
+            }
+            set
+            {
+                replyWithTemplateRibbonDropDown = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonMenu NewMailFromTemplateRibbonDropDown
+        {
+            get
+            {
+                return newMailFromTemplateRibbonDropDown;
+            }
+            set
+            {
+                newMailFromTemplateRibbonDropDown = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonMenu GreetingRibbonDropDown
+        {
+            get
+            {
+                return greetingRibbonDropDown;
+            }
+            set
+            {
+                greetingRibbonDropDown = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonMenu ByeRibbonDropDown
+        {
+            get
+            {
+                return byeRibbonDropDown;
+            }
+            set
+            {
+                byeRibbonDropDown = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonButton SettingsRibbonButton
+        {
+            get
+            {
+                return settingsRibbonButton;
+            }
+            set
+            {
+                settingsRibbonButton = value;
+            }
+        }
+        
+        public AddinExpress.MSO.ADXRibbonButton NoteRibbonButton
+        {
+            get
+            {
+                return noteRibbonButton;
+            }
+            set
+            {
+                noteRibbonButton = value;
             }
         }
     }

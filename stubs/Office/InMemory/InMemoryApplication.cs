@@ -156,6 +156,7 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
             mailItem.ConversationIndex = conversationIndex ?? ConversationIndexes.NewRoot(mailItem.ReceivedTime);
             mailItem.ConversationTopic = MailText.NormalizeSubject(subject);
             mailItem.UnRead = true;
+            mailItem.Sent = true;
             Inbox.Add(mailItem);
             return mailItem;
         }

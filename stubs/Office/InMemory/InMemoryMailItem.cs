@@ -55,7 +55,7 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
 
         public bool UnRead { get; set; }
 
-        public bool Sent { get; private set; }
+        public bool Sent { get; internal set; }
 
         public InMemoryRecipients Recipients { get; }
 

@@ -101,6 +101,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         string SenderName { get; }
 
+        /// <summary>True once the mail has been sent or received; false while it is composed.</summary>
+        bool Sent { get; }
+
         string Subject { get; set; }
 
         string To { get; set; }

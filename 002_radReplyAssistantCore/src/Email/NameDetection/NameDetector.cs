@@ -61,12 +61,9 @@ namespace rad.ReplyAssistant.Core.Email.NameDetection {
 
 					// NameHelper is set by Unity property injection and is needed before
 					// enumeration.
-					gender = NameHelper.GetGender(first, last);
+					gender = NameHelper.GetGender(first);
 
-					Contact contact = ContactFactory.CreateContact();
-					contact.Firstname = first;
-					contact.Lastname = last;
-					contact.Gender = gender;
+					Contact contact = new Contact(first, last, gender);
 					contact.Predicate = particle;
 					yield return contact;
 				}

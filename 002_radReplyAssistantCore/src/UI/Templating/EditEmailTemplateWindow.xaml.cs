@@ -988,7 +988,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     /// </summary>
     private void UpdateWindowName()
     {
-      Title = string.Format( LocManager.GetStringByKey("LID_EditTemplateAbbreviation"), Model.Template.Name );
+      Title = string.Format( LocManager.GetStringByKey("LID_EditTemplateAbbreviation"), Model.Template.Title );
 
       RibbonView.ApplicationName = Title;
     }

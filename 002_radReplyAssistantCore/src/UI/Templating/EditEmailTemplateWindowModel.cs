@@ -8,6 +8,7 @@ using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Model;
 using Unity;
 using rad.ReplyAssistant.Core.Localization;
@@ -443,6 +444,20 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				this.copyFromTemplateId=value;
 			}
 		}
+
+		/// <summary>
+		/// The user settings the sample text of a new template depends on.
+		/// </summary>
+		public TemplateSampleSettings ApplicationSettings
+		{
+			get
+			{
+				return new TemplateSampleSettings(this.SettingsService);
+			}
+		}
+
+		[Dependency]
+		public ISettingsService SettingsService { get; set; }
 
 		[Dependency]
 		public IDatabaseContext DatabaseContext
