@@ -311,6 +311,9 @@ namespace rad.ReplyAssistant.Core {
         /// check passes. A failed Outlook version check leaves them off and skips all later setup.
         /// </summary>
         public void Initialize() {
+            // The WPF application with the shared resources comes first: the notices below and
+            // every later window need it, and OnOutlookExit shuts it down.
+            EnsureWPFInitialized();
             if (!ShouldContinueInitializationAfterOutlookVersionCheck()) {
                 _isEnabled = false;
                 SetEnabledCheckboxes();
@@ -424,6 +427,7 @@ namespace rad.ReplyAssistant.Core {
             this.MailInspectorRibbonControls.ByeRibbonDropDown?.Enabled = this.IsActive;
             this.MailInspectorRibbonControls.SettingsRibbonButton?.Enabled = this.IsActive;
             this.MailInspectorRibbonControls.NoteRibbonButton?.Enabled = this.IsActive;
+            this.MailInspectorRibbonControls.StartBulkSendMailAssistantButton?.Enabled = this.IsActive;
             this.ExplorerSettingsCommandBarButton.Enabled = this.IsActive;
         }
 
@@ -786,10 +790,10 @@ namespace rad.ReplyAssistant.Core {
                 inspectorMailItem = EmailService.GetMailItemFromInspector(mailItem);
                 string query;
                 if (inspectorMailItem != null) {
-                    query = string.Format("subject:\"{0}\"", inspectorMailItem.Subject.Replace("\"", ""));
+                    query = string.Format("subject:\"{0}\"", inspectorMailItem.Subject);
                 }
                 else {
-                    query = string.Format("subject:\"{0}\"", mailItem.Subject.Replace("\"", ""));
+                    query = string.Format("subject:\"{0}\"", mailItem.Subject);
                 }
                 SearchEmails(query, OlSearchScope.olSearchScopeAllFolders);
             }
@@ -821,10 +825,10 @@ namespace rad.ReplyAssistant.Core {
                 inspectorMailItem = EmailService.GetMailItemFromInspector(mailItem);
                 string query;
                 if (inspectorMailItem != null) {
-                    query = string.Format("subject:\"{0}\"", inspectorMailItem.Subject.Replace("\"", ""));
+                    query = string.Format("subject:\"{0}\"", inspectorMailItem.Subject);
                 }
                 else {
-                    query = string.Format("subject:\"{0}\"", mailItem.Subject.Replace("\"", ""));
+                    query = string.Format("subject:\"{0}\"", mailItem.Subject);
                 }
                 SearchEmails(query, OlSearchScope.olSearchScopeCurrentFolder);
             }
@@ -860,7 +864,7 @@ namespace rad.ReplyAssistant.Core {
                 if (String.IsNullOrWhiteSpace(topic)) {
                     topic = mailItem.Subject;
                 }
-                string query = string.Format("subject:\"{0}\"", topic.Replace("\"", ""));
+                string query = string.Format("subject:\"{0}\"", topic);
                 SearchEmails(query, OlSearchScope.olSearchScopeAllFolders);
             }
             finally {

@@ -148,7 +148,8 @@ namespace rad.ReplyAssistant.Core {
                 if (Logger.IsTraceEnabled) Logger.Trace("Setting actionqueue activeid");
                 var emailTemplateId = SettingsService.GetSettingValue<long?>(Constants.Settings.Persistent.Forward);
                 if (emailTemplateId.HasValue) {
-                    ActionQueue.SetActiveExplorerElementId(emailTemplateId.Value);
+                    // The part that inserts templates takes it from the queue when the forward opens.
+                    ActionQueue.Enqueue(new InsertTemplateAction(emailTemplateId.Value));
                 }
             }
         }
@@ -185,7 +186,7 @@ namespace rad.ReplyAssistant.Core {
                 // The original's EntryID is stored under the reply's ConversationIndex. If either
                 // item is not a MailItem, nothing is stored, but the template selection below
                 // still runs.
-                MailItemTracker.StoreEmailId(originalMail.EntryID, replyMail.ConversationIndex);
+                MailItemTracker.AddReplyTracking(originalMail.EntryID, replyMail.ConversationIndex);
             } else if (Logger.IsWarnEnabled)
                 Logger.Warn("ProcessReply: original or reply email null. Skipping store operation.");
             // Only the Reply setting is read here, and only while no InsertTemplateAction is
@@ -196,7 +197,7 @@ namespace rad.ReplyAssistant.Core {
                 if (Logger.IsTraceEnabled) Logger.Trace("Setting actionqueue activeid");
                 emailTemplateId = SettingsService.GetSettingValue<long?>(Constants.Settings.Persistent.Reply);
                 if (emailTemplateId.HasValue) {
-                    ActionQueue.SetActiveExplorerElementId(emailTemplateId.Value);
+                    ActionQueue.Enqueue(new InsertTemplateAction(emailTemplateId.Value));
                 }
             }
         }

@@ -28,6 +28,8 @@ namespace rad.ReplyAssistant.Core
 			this._templateKeywords.Add(new TemplateKeyword("%LastName%", "DE", "%Nachname%"));
 			this._templateKeywords.Add(new TemplateKeyword("%FullName%", "NAME", "%FullName%"));
 			this._templateKeywords.Add(new TemplateKeyword("%FullName%", "DE", "%VollerName%"));
+			this._templateKeywords.Add(new TemplateKeyword("%EmailAddress%", "NAME", "%EmailAddress%"));
+			this._templateKeywords.Add(new TemplateKeyword("%EmailAddress%", "DE", "%EMailAdresse%"));
 			this._templateKeywords.Add(new TemplateKeyword("%CompanyName%", "NAME", "%CompanyName%"));
 			this._templateKeywords.Add(new TemplateKeyword("%CompanyName%", "DE", "%Firmenname%"));
 			this._templateKeywords.Add(new TemplateKeyword("%MailDate%", "NAME", "%MailDate%"));
@@ -100,24 +102,24 @@ namespace rad.ReplyAssistant.Core
 			{
 				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d =>
 				{
-					// For each row with a matching KeyEnglish, this compares the row's LocaleName
-					// with the Name of the selected (current UI) culture.
-					if (d.KeyEnglish == keyword)
-						return d.LocaleName == Localization.LocalizationManager.Current.CurrentCulture.Name;
+					// For each row with a matching Keyword, this compares the row's Language with
+					// the language of the selected (current UI) culture, such as "DE".
+					if (d.Keyword == keyword)
+						return d.Language == Localization.LocalizationManager.Current.CurrentCulture.TwoLetterISOLanguageName.ToUpperInvariant();
 					return false;
 				}));
+				// Otherwise the English row ("NAME") is taken.
 				if (replacement == null)
 					replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d =>
 					{
-						if (d.KeyEnglish == keyword)
-							return d.LocaleName == Localization.LocalizationManager.Current.CurrentCulture.Name;
+						if (d.Keyword == keyword)
+							return d.Language == "NAME";
 						return false;
 					}));
-				// This is reached when the keyword is not in the table, or when it has no row for
-				// the selected culture's Name.
+				// This is reached only when the keyword is not in the table.
 				if (replacement == null)
 					throw new ArgumentOutOfRangeException("keyword", string.Format("Could not find localized keyword for {0}", (object)keyword));
-				return replacement.KeyLocal;
+				return replacement.LocalizedKeyword;
 			}
 			catch (Exception ex)
 			{
@@ -138,10 +140,10 @@ namespace rad.ReplyAssistant.Core
 				// Matching is ordinal and case-sensitive against every row, English and German
 				// alike. For example, "%Vorname%" and "%FirstName%" both return "%FirstName%",
 				// while "%vorname%" is not found. The first match in list order wins.
-				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d => d.KeyLocal == localizedKeyword));
+				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d => d.LocalizedKeyword == localizedKeyword));
 				if (replacement == null)
 					throw new ArgumentOutOfRangeException("localizedKeyword", string.Format("Could not find true keyword for {0}", (object)localizedKeyword));
-				return replacement.KeyEnglish;
+				return replacement.Keyword;
 			}
 			catch (Exception ex)
 			{
@@ -155,7 +157,7 @@ namespace rad.ReplyAssistant.Core
 			{
 				// This uses the same test as GetKeyword, so it returns true exactly for the inputs
 				// GetKeyword can resolve without throwing.
-				return this._templateKeywords.Any<TemplateKeyword>((Func<TemplateKeyword, bool>)(d => d.KeyLocal == localizedKeyword));
+				return this._templateKeywords.Any<TemplateKeyword>((Func<TemplateKeyword, bool>)(d => d.LocalizedKeyword == localizedKeyword));
 			}
 			catch (Exception ex)
 			{

@@ -35,9 +35,12 @@ namespace rad.ReplyAssistant.Core.Email
 
         private static readonly Regex _attachmentIdentifierRegEx = new Regex(@"\b(anbei|angehängt|beigefügt|beiliegend|im anhang|in der anlage|attached|attachments?|enclosed)\b", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
-        // Salutations, closings and titles of the formal form; the polite pronouns count apart,
-        // being capitalized only in that form.
-        private static readonly Regex _formalRegEx = new Regex(@"\b(sehr geehrte[rs]?|sehr verehrte[rs]?|mit freundlichen grüßen|hochachtungsvoll|yours (sincerely|faithfully)|kind regards|dear (sir|madam)|(frau|herr|mrs?|ms|miss)\b\.?\s+(?-i:\p{Lu}))", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        // Salutations and closings of the formal form; titles and the polite pronouns (capitalized
+        // only in that form) count apart.
+        private static readonly Regex _formalRegEx = new Regex(@"\b(sehr geehrte[rs]?|sehr verehrte[rs]?|mit freundlichen grüßen|hochachtungsvoll|yours (sincerely|faithfully)|kind regards|dear (sir|madam))", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        // A title with a name: "Frau Müller", "Herr Peter Schmidt", "Mr. Smith".
+        private static readonly Regex _titleNameRegEx = new Regex(@"\b(?<title>Frau|Herr|Mrs?|Ms|Miss)\b\.?[ \t]+((?<first>\p{Lu}\p{L}+)[ \t]+)?(?<last>\p{Lu}\p{L}+)", RegexOptions.Compiled);
 
         private static readonly Regex _formalPronounRegEx = new Regex(@"\b(Sie|Ihnen|Ihre?[mnrs]?)\b", RegexOptions.Compiled);
 
@@ -124,8 +127,9 @@ namespace rad.ReplyAssistant.Core.Email
                 return GreetingForm.Unknown;
             }
 
-            // A salutation, closing or title weighs twice a pronoun.
-            var formal = 2 * _formalRegEx.Matches(text).Count + _formalPronounRegEx.Matches(text).Count;
+            // A salutation or closing weighs twice a pronoun, a title thrice: "Hallo Herr Schmidt"
+            // is formal.
+            var formal = 2 * _formalRegEx.Matches(text).Count + 3 * _titleNameRegEx.Matches(text).Count + _formalPronounRegEx.Matches(text).Count;
             var informal = 2 * _informalRegEx.Matches(text).Count;
 
             if (formal == informal)
@@ -137,10 +141,10 @@ namespace rad.ReplyAssistant.Core.Email
         }
 
         /// <summary>
-        /// The person the mail addresses: a name NameDetector finds in the salutation (the first
-        /// two lines of the new text), else elsewhere in the new text, that has a title or a known
-        /// first or last name; else the message's FromName. Null when none is found. Without
-        /// detectNameInBody only FromName is read.
+        /// The person the mail addresses: a title with a name in the salutation (the first two
+        /// lines of the new text), else a name NameDetector finds there, else elsewhere in the new
+        /// text, that has a known first or last name; else the message's FromName. Null when none
+        /// is found. Without detectNameInBody only FromName is read.
         /// </summary>
         public Contact DetectToNameInBody(MailMessage mailMessage, bool detectNameInBody)
         {
@@ -154,6 +158,14 @@ namespace rad.ReplyAssistant.Core.Email
                 {
                     var lines = text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(line => line.Trim().Length > 0);
                     var salutation = string.Join(Environment.NewLine, lines.Take(2));
+
+                    var titleName = _titleNameRegEx.Match(salutation);
+                    if (titleName.Success)
+                    {
+                        var title = titleName.Groups["title"].Value;
+                        var firstname = titleName.Groups["first"].Success ? titleName.Groups["first"].Value : null;
+                        return CreateContact(title, firstname, titleName.Groups["last"].Value, _titles[title]);
+                    }
 
                     contact = NameDetector.FindNamesInText(salutation, MaximumNumberOfWordsToProcess)
                                           .Concat(NameDetector.FindNamesInText(text, MaximumNumberOfWordsToProcess))
@@ -200,9 +212,8 @@ namespace rad.ReplyAssistant.Core.Email
         /// <summary>
         /// A contact from a name pair as NameDetector finds it, or null when it is no name: a
         /// title with a last name ("Frau Müller"), or a known first name with an optional last
-        /// name, or an unknown first name with a known last name. "Müller, Anna" is turned round.
-        /// A first name ending in punctuation ("John,") ends the name, and a word in lower case
-        /// is no name.
+        /// name, or an unknown first name with a known last name. A first name ending in
+        /// punctuation ("John,") ends the name, and a word in lower case is no name.
         /// </summary>
         private Contact CreateAddressee(string firstname, string lastname)
         {
@@ -230,13 +241,6 @@ namespace rad.ReplyAssistant.Core.Email
             }
             else
             {
-                if (!NameHelper.IsFirstname(firstname) && lastname != null && NameHelper.IsFirstname(lastname))
-                {
-                    var swap = firstname;
-                    firstname = lastname;
-                    lastname = swap;
-                }
-
                 if (!NameHelper.IsFirstname(firstname) && !(lastname != null && NameHelper.IsLastname(lastname)))
                 {
                     return null;
@@ -245,8 +249,13 @@ namespace rad.ReplyAssistant.Core.Email
                 gender = NameHelper.GetGender(firstname);
             }
 
+            return CreateContact(title, firstname, lastname, gender);
+        }
+
+        private static Contact CreateContact(string title, string firstname, string lastname, Gender gender)
+        {
             var contact = new Contact(title, firstname, lastname, gender);
-            contact.Fullname = string.Join(" ", new[] { title, firstname, lastname }.Where(part => part != null));
+            contact.Fullname = string.Join(" ", new[] { title, firstname, lastname }.Where(part => !string.IsNullOrEmpty(part)));
             return contact;
         }
 

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using Unity;
 using Microsoft.Office.Interop.Outlook;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Logging;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
@@ -129,9 +132,9 @@ namespace rad.ReplyAssistant.Core.Email
                 return contactInfo.GenderAsEnum;
             }
 
-            if (NameHelper.IsFirstnameKnown(recipientFirstname))
+            if (NameHelper.IsFirstname(recipientFirstname))
             {
-                return NameHelper.GetFirstnameGender(recipientFirstname);
+                return NameHelper.GetGender(recipientFirstname);
             }
 
             return Gender.Unknown;
@@ -147,12 +150,14 @@ namespace rad.ReplyAssistant.Core.Email
 
             if (mailMessage != null)
             {
-                emailTemplateModel.MailBody = mailMessage.MailBody;
-                emailTemplateModel.MailSubject = mailMessage.MailSubject;
-                emailTemplateModel.ReceivedDate = mailMessage.ReceivedTime;
-                emailTemplateModel.MailReceiverAddress = mailMessage.ReceiverAddress;
+                emailTemplateModel.MailBody = mailMessage.Body;
+                emailTemplateModel.MailSubject = mailMessage.Subject;
+                emailTemplateModel.ReceivedDate = mailMessage.ReceivedDate;
+                emailTemplateModel.MailReceiverAddress = mailMessage.FromEmailAddress;
+                // A language chosen for the message wins over the detected one.
+                emailTemplateModel.CultureId = mailMessage.Culture ?? EmailAnalyzer.AnalyzeEmail(mailMessage);
 
-                var contactInfo = string.IsNullOrEmpty(mailMessage.ReceiverAddress) ? null : GetContactInfo(mailMessage.ReceiverAddress);
+                var contactInfo = string.IsNullOrEmpty(mailMessage.FromEmailAddress) ? null : GetContactInfo(mailMessage.FromEmailAddress);
                 if (contactInfo != null)
                 {
                     emailTemplateModel.IsNameKnown = true;
@@ -182,7 +187,7 @@ namespace rad.ReplyAssistant.Core.Email
                         emailTemplateModel.Lastname = toName.Lastname;
                         emailTemplateModel.Fullname = toName.Fullname;
                         emailTemplateModel.Gender = toName.Gender;
-                        emailTemplateModel.MailReceiverAddress = mailMessage.ReceiverAddress;
+                        emailTemplateModel.MailReceiverAddress = mailMessage.FromEmailAddress;
                     }
 
                     emailTemplateModel.GreetingForm = greetingForm.HasValue && greetingForm.Value != default(GreetingForm) ? greetingForm.Value : EmailAnalyzer.DetectFormOfGreeting(mailMessage);
@@ -212,6 +217,69 @@ namespace rad.ReplyAssistant.Core.Email
             return emailTemplateModel;
         }
 
+        /// <summary>
+        /// True when the mail lies in one of the mailbox's special folders for the user's own
+        /// mails, Drafts or Sent Items, which are not answered with a template. A failure is
+        /// logged and gives false.
+        /// </summary>
+        public bool DoesMailboxHaveSpecialFolders(MailItem mailItem)
+        {
+            NameSpace session = null;
+            MAPIFolder specialFolder = null,
+                       mailItemParentFolder = null;
+
+            try
+            {
+                session = OutlookApplication.Session;
+
+                mailItemParentFolder = mailItem.Parent as MAPIFolder;
+
+                if (mailItemParentFolder != null)
+                {
+                    foreach (var specialFolderType in new[] { OlDefaultFolders.olFolderDrafts, OlDefaultFolders.olFolderSentMail })
+                    {
+                        specialFolder = session.GetDefaultFolder(specialFolderType);
+
+                        if (mailItemParentFolder.EntryID == specialFolder.EntryID)
+                        {
+                            return true;
+                        }
+
+                        ComObject.Release(specialFolder);
+                        specialFolder = null;
+                    }
+                }
+
+                return false;
+            }
+            catch (System.Exception ex)
+            {
+                if (_logger.IsEnabled(NLog.LogLevel.Warn))
+                {
+                    _logger.Log(NLog.LogLevel.Warn, "Failed to determine mail item folder: {0}", ex);
+                }
+
+                return false;
+            }
+            finally
+            {
+                if (specialFolder != null)
+                {
+                    ComObject.Release(specialFolder);
+                }
+
+                if (mailItemParentFolder != null)
+                {
+                    ComObject.Release(mailItemParentFolder);
+                }
+
+                if (session != null)
+                {
+                    ComObject.Release(session);
+                }
+            }
+        }
+
         public TextFormat GetBodyFormat(MailItem mailItem)
         {
             // Rich text bodies are handled as HTML, and every other format as plain text.
@@ -233,10 +301,10 @@ namespace rad.ReplyAssistant.Core.Email
                 return body;
             }
 
-            // Dividers are tried in the order of OutlookUtils.DividerTexts, not by position. The
+            // Dividers are tried in the order of EmailAnalyzer.DividerTexts, not by position. The
             // first divider in that list that occurs anywhere cuts the body, case-insensitively,
             // even if another divider appears earlier in the text.
-            foreach (var dividerText in OutlookUtils.DividerTexts)
+            foreach (var dividerText in EmailAnalyzer.DividerTexts)
             {
                 int dividerTextIndex = body.IndexOf(dividerText, StringComparison.OrdinalIgnoreCase);
 
@@ -260,8 +328,8 @@ namespace rad.ReplyAssistant.Core.Email
             }
 
             // templateModel.Type must be set, because its Name goes into the template lookup.
-            closingTemplateText = GreetingHelper.GetClosingTemplateName(
-                templateModel.Type.Name, templateModel.TemplateName, templateModel.Fullname, templateModel.Lastname, templateModel.Firstname);
+            closingTemplateText = GreetingHelper.GetClosingTemplate(
+                templateModel.CultureId?.Name, templateModel.GreetingForm, templateModel.Gender, templateModel.IsNameKnown, templateModel.IgnoreGreetingFormPreference);
 
             closingRenderResult = TemplateService.RenderTemplate(closingTemplateText, templateModel, true);
             return closingRenderResult.RenderedTemplate;
@@ -363,6 +431,45 @@ namespace rad.ReplyAssistant.Core.Email
             }
         }
 
+        /// <summary>
+        /// The mail of the active inspector when that inspector shows the given mail (by EntryID),
+        /// else null. A returned mail item is the caller's to release.
+        /// </summary>
+        public MailItem GetMailItemFromInspector(MailItem mailItem)
+        {
+            Inspector inspector = null;
+            MailItem inspectorMailItem = null;
+
+            try
+            {
+                inspector = OutlookApplication.ActiveInspector();
+
+                if (inspector != null)
+                {
+                    inspectorMailItem = inspector.CurrentItem as MailItem;
+
+                    if (inspectorMailItem != null && inspectorMailItem.EntryID == mailItem.EntryID)
+                    {
+                        return inspectorMailItem;
+                    }
+
+                    if (inspectorMailItem != null)
+                    {
+                        ComObject.Release(inspectorMailItem);
+                    }
+                }
+
+                return null;
+            }
+            finally
+            {
+                if (inspector != null)
+                {
+                    ComObject.Release(inspector);
+                }
+            }
+        }
+
         public string GetSalutationText(EmailTemplateModel templateModel)
         {
             string salutationTemplateText = null;
@@ -373,8 +480,8 @@ namespace rad.ReplyAssistant.Core.Email
                 return templateModel.Salutation;
             }
 
-            salutationTemplateText = GreetingHelper.GetSalutationTemplateName(
-                templateModel.Type.Name, templateModel.TemplateName, templateModel.Fullname, templateModel.Lastname, templateModel.Firstname);
+            salutationTemplateText = GreetingHelper.GetSalutationTemplate(
+                templateModel.CultureId?.Name, templateModel.GreetingForm, templateModel.Gender, templateModel.IsNameKnown, templateModel.IgnoreGreetingFormPreference);
 
             salutationRenderResult = TemplateService.RenderTemplate(salutationTemplateText, templateModel, true);
             return salutationRenderResult.RenderedTemplate;
@@ -416,7 +523,7 @@ namespace rad.ReplyAssistant.Core.Email
                 }
             }
 
-            var salutationTemplateName = GreetingHelper.GetSalutationTemplateName(culture.Name, greetingForm, toGender, isNameKnown, false);
+            var salutationTemplateName = GreetingHelper.GetSalutationTemplate(culture.Name, greetingForm, toGender, isNameKnown, false);
             var templateModel = new EmailTemplateModel
             {
                 IsNameKnown = false,
@@ -463,7 +570,7 @@ namespace rad.ReplyAssistant.Core.Email
                 }
             }
 
-            var closingTemplateName = GreetingHelper.GetClosingTemplateName(culture.Name, greetingForm, toGender, isNameKnown, true);
+            var closingTemplateName = GreetingHelper.GetClosingTemplate(culture.Name, greetingForm, toGender, isNameKnown, true);
             var templateModel = new EmailTemplateModel
             {
                 IsNameKnown = false,
@@ -670,6 +777,50 @@ namespace rad.ReplyAssistant.Core.Email
             }
         }
 
+        /// <summary>
+        /// Inserts the HTML at the cursor, replacing the selection, and puts the cursor behind it.
+        /// Word converts the HTML when it inserts it as a file. Any exception yields false.
+        /// </summary>
+        public bool InsertHtmlToMailBody(Microsoft.Office.Interop.Word.Document document, string html)
+        {
+            Microsoft.Office.Interop.Word.Range range = null;
+            string htmlFile = null;
+
+            try
+            {
+                htmlFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".htm");
+                File.WriteAllText(htmlFile, html, Encoding.UTF8);
+
+                range = GetCursorRange(document);
+                range.InsertFile(htmlFile);
+                range.Collapse(Microsoft.Office.Interop.Word.WdCollapseDirection.wdCollapseEnd);
+                range.Select();
+
+                return true;
+            }
+            catch (System.Exception ex)
+            {
+                if (_logger.IsEnabled(NLog.LogLevel.Warn))
+                {
+                    _logger.Log(NLog.LogLevel.Warn, "Failed to insert HTML into the mail body: {0}", ex);
+                }
+
+                return false;
+            }
+            finally
+            {
+                if (range != null)
+                {
+                    ComObject.Release(range);
+                }
+
+                if (htmlFile != null && File.Exists(htmlFile))
+                {
+                    File.Delete(htmlFile);
+                }
+            }
+        }
+
         public bool InsertTextToMailBody(Microsoft.Office.Interop.Outlook.Inspector inspector, string text)
         {
             Microsoft.Office.Interop.Word.Document document = null;
@@ -690,6 +841,41 @@ namespace rad.ReplyAssistant.Core.Email
                 if (document != null)
                 {
                     Marshal.ReleaseComObject(document);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Inserts the text at the cursor, replacing the selection, and puts the cursor behind it.
+        /// Any exception yields false.
+        /// </summary>
+        public bool InsertTextToMailBody(Microsoft.Office.Interop.Word.Document document, string text)
+        {
+            Microsoft.Office.Interop.Word.Range range = null;
+
+            try
+            {
+                range = GetCursorRange(document);
+                range.Text = text;
+                range.Collapse(Microsoft.Office.Interop.Word.WdCollapseDirection.wdCollapseEnd);
+                range.Select();
+
+                return true;
+            }
+            catch (System.Exception ex)
+            {
+                if (_logger.IsEnabled(NLog.LogLevel.Warn))
+                {
+                    _logger.Log(NLog.LogLevel.Warn, "Failed to insert text into the mail body: {0}", ex);
+                }
+
+                return false;
+            }
+            finally
+            {
+                if (range != null)
+                {
+                    ComObject.Release(range);
                 }
             }
         }
@@ -771,7 +957,7 @@ namespace rad.ReplyAssistant.Core.Email
                 return subject;
             }
 
-            if (!subject.StartsWith(_replyPrefixes))
+            if (!subject.StartsWithAnyOf(_replyPrefixes))
             {
                 return subject;
             }
@@ -791,7 +977,7 @@ namespace rad.ReplyAssistant.Core.Email
                 {
                     subjectWithoutPrefix = subject.Substring(subjectPrefix.Length);
                     
-                    if (!subjectWithoutPrefix.StartsWith(_replyPrefixes))
+                    if (!subjectWithoutPrefix.StartsWithAnyOf(_replyPrefixes))
                     {
                         break;
                     }
@@ -932,8 +1118,71 @@ namespace rad.ReplyAssistant.Core.Email
             }
         }
 
+        /// <summary>
+        /// Removes the first cursor marker a template left in the document and puts the cursor
+        /// where it stood. Without a marker nothing changes.
+        /// </summary>
+        public void UpdateCursorPosition(Microsoft.Office.Interop.Word.Document document)
+        {
+            Microsoft.Office.Interop.Word.Range documentRange = null;
+            Microsoft.Office.Interop.Word.Find find = null;
+
+            try
+            {
+                documentRange = document.Content;
+                find = documentRange.Find;
+
+                // Without Replace, Execute moves the range to the text found.
+                if (find.Execute(FindText: Constants.CursorMarker))
+                {
+                    documentRange.Text = string.Empty;
+                    documentRange.Select();
+                }
+            }
+            finally
+            {
+                if (find != null)
+                {
+                    ComObject.Release(find);
+                }
+
+                if (documentRange != null)
+                {
+                    ComObject.Release(documentRange);
+                }
+            }
+        }
+
         #endregion
         #region /* ------ PRIVATE FUNCTIONS -------------------------------------------------- */
+
+        /// <summary>
+        /// The selection, through Word's predefined bookmark "\Sel". The caller releases the range.
+        /// </summary>
+        private Microsoft.Office.Interop.Word.Range GetCursorRange(Microsoft.Office.Interop.Word.Document document)
+        {
+            Microsoft.Office.Interop.Word.Bookmarks bookmarks = null;
+            Microsoft.Office.Interop.Word.Bookmark selectionBookmark = null;
+
+            try
+            {
+                bookmarks = document.Bookmarks;
+                selectionBookmark = bookmarks[@"\Sel"];
+                return selectionBookmark.Range;
+            }
+            finally
+            {
+                if (selectionBookmark != null)
+                {
+                    ComObject.Release(selectionBookmark);
+                }
+
+                if (bookmarks != null)
+                {
+                    ComObject.Release(bookmarks);
+                }
+            }
+        }
 
         public ContactInfo GetContactInfo(string receiverEmailAddress)
         {

@@ -291,6 +291,27 @@ namespace rad.ReplyAssistant.Core.Extensions
             return result.ToString();
         }
 
+        /// <summary>
+        /// Keeps the first occurrence of pattern and removes every later one: "a,b,c,d" with ","
+        /// gives "a,bcd". Text without the pattern is returned unchanged.
+        /// </summary>
+        public static string KeepFirst(this string text, string pattern)
+        {
+            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(pattern))
+            {
+                return text;
+            }
+
+            int offsetOfFirst = text.IndexOf(pattern, StringComparison.Ordinal);
+            if (offsetOfFirst < 0)
+            {
+                return text;
+            }
+
+            int restStart = offsetOfFirst + pattern.Length;
+            return text.Substring(0, restStart) + text.Substring(restStart).Replace(pattern, string.Empty);
+        }
+
         public static string RemoveAtEnd(this string value, string pattern)
         {
             if (String.IsNullOrEmpty(value))

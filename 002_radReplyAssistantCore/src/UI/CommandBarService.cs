@@ -64,6 +64,48 @@ namespace rad.ReplyAssistant.Core.UI
             DatabaseContext.EntitiesChanged += EntitiesChanged;
         }
 
+        /// <summary>
+        /// Called on every explorer activation: the first call initializes the service, later
+        /// calls rebuild the icons and both popups, since the command bar controls belong to each
+        /// explorer window.
+        /// </summary>
+        public void ResetAllStandardItems()
+        {
+            if (!_initialized)
+            {
+                Initialize();
+                return;
+            }
+
+            Initialize_();
+            InitializeExplorerReplyWithTemplateCommandBarPopup();
+            InitializeExplorerNewMailFromTemplateCommandBarPopup();
+        }
+
+        /// <summary>
+        /// Takes the popup the reply buttons go into. Once the service is initialized, the
+        /// buttons are rebuilt in it at once; before that, Initialize builds them.
+        /// </summary>
+        public void RefreshReplyWithTemplatePopup(ADXCommandBarPopup popup)
+        {
+            ExplorerReplyWithTemplateCommandBarPopup = popup;
+
+            if (_initialized)
+            {
+                InitializeExplorerReplyWithTemplateCommandBarPopup();
+            }
+        }
+
+        public void RefreshNewMailFromTemplatePopup(ADXCommandBarPopup popup)
+        {
+            ExplorerNewMailFromTemplateCommandBarPopup = popup;
+
+            if (_initialized)
+            {
+                InitializeExplorerNewMailFromTemplateCommandBarPopup();
+            }
+        }
+
         private void EntitiesChanged(object sender, EntitiesChangedEventArgs e)
         {
             // Only template, folder and variant changes touch the menus, so other changes skip the
@@ -100,6 +142,9 @@ namespace rad.ReplyAssistant.Core.UI
 
                 foreach (var iconFilePath in iconFilePaths)
                 {
+                    // A template need not have an icon (the column is nullable); it gets none.
+                    if (string.IsNullOrEmpty(iconFilePath)) continue;
+
                     var img = (Bitmap)Image.FromFile(iconFilePath);
 
                     for (var x = 0; x < img.Width; x++)
@@ -224,8 +269,8 @@ namespace rad.ReplyAssistant.Core.UI
             item.ImageTransparentColor = Color.Green;
             item.ImageList = _iconImageList;
             // Throws if the template's icon path was not loaded by Initialize_, which is why icons
-            // are loaded before the menus are built.
-            item.Image = _iconMap[template.Icon];
+            // are loaded before the menus are built. A template without an icon keeps none (-1).
+            if (!string.IsNullOrEmpty(template.Icon)) item.Image = _iconMap[template.Icon];
             item.Style = ADXMsoButtonStyle.adxMsoButtonIconAndCaption;
             item.Temporary = false;
             item.Visible = true;
@@ -258,11 +303,11 @@ namespace rad.ReplyAssistant.Core.UI
         {
             var mailMessage = DependencyManager.Container.Resolve<MailMessage>();
 
-            mailMessage.MessageSubject = outlookMailItem.Subject;
-            mailMessage.MessageContent = outlookMailItem.Body;
-            mailMessage.EmailAddress = outlookMailItem.SenderEmailAddress;
-            mailMessage.DisplayName = outlookMailItem.SenderName;
-            mailMessage.ReceivedAt = outlookMailItem.ReceivedTime;
+            mailMessage.Subject = outlookMailItem.Subject;
+            mailMessage.Body = outlookMailItem.Body;
+            mailMessage.FromEmailAddress = outlookMailItem.SenderEmailAddress;
+            mailMessage.FromName = outlookMailItem.SenderName;
+            mailMessage.ReceivedDate = outlookMailItem.ReceivedTime;
             // Must run last, because the analyzer reads the message whose fields were set above.
             mailMessage.MessageId = EmailAnalyzer.GetMessageIdFromMailMessage(mailMessage);
 
@@ -281,7 +326,7 @@ namespace rad.ReplyAssistant.Core.UI
                 {
                     // The template is queued only when a mail item was actually created, and
                     // before its window opens.
-                    ActionQueue.Enqueue(emailTemplateId);
+                    ActionQueue.Enqueue(new CreateReplyFromTemplateAction(emailTemplateId));
                     newMailItem.Display();
                 }
 
@@ -290,7 +335,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 if (newMailItem != null)
                 {
-                    Marshal.ReleaseComObject(newMailItem);
+                    ComObject.Release(newMailItem);
                 }
             }
         }
@@ -323,7 +368,7 @@ namespace rad.ReplyAssistant.Core.UI
                         {
                             // Queued before the reply is created and shown, as in
                             // CreateEmailFromTemplate.
-                            ActionQueue.Enqueue(emailTemplateId);
+                            ActionQueue.Enqueue(new CreateReplyFromTemplateAction(emailTemplateId));
                             replyMailItem = originalMailItem.Reply();
                             replyMailItem.Display();
                             originalMailItem.UnRead = false;
@@ -336,22 +381,22 @@ namespace rad.ReplyAssistant.Core.UI
                 // Every COM reference taken is released, even when a step throws.
                 if (replyMailItem != null)
                 {
-                    Marshal.ReleaseComObject(replyMailItem);
+                    ComObject.Release(replyMailItem);
                 }
 
                 if (selection != null)
                 {
-                    Marshal.ReleaseComObject(selection);
+                    ComObject.Release(selection);
                 }
 
                 if (originalMailItem != null)
                 {
-                    Marshal.ReleaseComObject(originalMailItem);
+                    ComObject.Release(originalMailItem);
                 }
 
                 if (explorer != null)
                 {
-                    Marshal.ReleaseComObject(explorer);
+                    ComObject.Release(explorer);
                 }
             }
         }

@@ -144,11 +144,11 @@ namespace rad.ReplyAssistant.Core.UI
             try
             {
                 versionString = "v";
-                VersionTextBlock.Text = string.Format("v{0}", ReplyAssistant.Util.GetApplicationVersion());
+                VersionTextBlock.Text = string.Format("v{0}", Tools.AssemblyBuildInfo.GetBuildInfo(typeof(EnterTokenWindow)).BuildVersion);
                 
                 HeaderTextBlock.Text =
                     Localizer.Get("UI_EnterToken_HeaderTextBlock_Text")
-                    .Replace(@"{productName}", ReplyAssistant.Util.GetApplicationVersion().Major + versionString);
+                    .Replace(@"{productName}", Tools.AssemblyBuildInfo.GetBuildInfo(typeof(EnterTokenWindow)).BuildVersion.Major + versionString);
             }
             catch (Exception ex)
             {

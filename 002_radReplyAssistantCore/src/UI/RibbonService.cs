@@ -58,8 +58,9 @@ namespace rad.ReplyAssistant.Core.UI
                     if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
                         continue;
 
+                    // The new-mail menu's buttons open a new mail, not a reply.
                     createMenuEventArgs.AddControl(
-                        CreateControlMenuForTemplateFolder(templateFolder, true));
+                        CreateControlMenuForTemplateFolder(templateFolder, false));
                 }
 
                 foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.Position))
@@ -69,7 +70,7 @@ namespace rad.ReplyAssistant.Core.UI
                         continue;
 
                     createMenuEventArgs.AddControl(
-                       CreateControlButtonForTemplate(template, true, true));
+                       CreateControlButtonForTemplate(template, false, true));
                 }
             }
         }
@@ -97,7 +98,7 @@ namespace rad.ReplyAssistant.Core.UI
 
             try
             {
-                selectedOutlookMessage = EmailService.GetSelectedOutlookMessage();
+                selectedOutlookMessage = EmailService.GetSelectedMail();
 
                 // With no mail item selected the menu stays empty, and the finally block still
                 // runs.
@@ -108,7 +109,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                 using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
-                    var groupPersonIdsForCurrentUser = EmailService.GetGroupPersonIdsForCurrentUser(selectedOutlookMessage).ToList();
+                    var groupPersonIdsForCurrentUser = EmailService.GetSuggestedTemplateIds(selectedOutlookMessage).ToList();
                     // The reply section appears only when this list has entries. The new-mail
                     // section below is always added.
                     if (groupPersonIdsForCurrentUser.Any())
@@ -176,7 +177,7 @@ namespace rad.ReplyAssistant.Core.UI
                 // The COM object is released on every path, including an early return or an
                 // exception. The MailMessage keeps the values read from it before the release.
                 if (selectedOutlookMessage != null)
-                    Marshal.ReleaseComObject(selectedOutlookMessage);
+                    ComObject.Release(selectedOutlookMessage);
             }
         }
 
@@ -243,7 +244,7 @@ namespace rad.ReplyAssistant.Core.UI
             return button;
         }
 
-        private ADXRibbonMenu CreateControlMenuForTemplateFolder(EmailTemplateFolder folder, bool showCaption)
+        private ADXRibbonMenu CreateControlMenuForTemplateFolder(EmailTemplateFolder folder, bool isReply)
         {
             var menu = new ADXRibbonMenu
                        {
@@ -284,7 +285,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                     var customControlMenu =
                         e.AddControl(
-                            CreateControlMenuForTemplateFolder(childTemplateFolder, showCaption));
+                            CreateControlMenuForTemplateFolder(childTemplateFolder, isReply));
                 }
 
                 using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
@@ -304,7 +305,7 @@ namespace rad.ReplyAssistant.Core.UI
                             e.AddControl(
                                 CreateControlButtonForTemplate(
                                     template,
-                                    showCaption,
+                                    isReply,
                                     controlButtonExistingVariant));
                     }
                 }
@@ -370,16 +371,16 @@ namespace rad.ReplyAssistant.Core.UI
                 // Each object is released only if it was obtained, because any step above may have
                 // stopped early.
                 if (reply != null)
-                    Marshal.ReleaseComObject(reply);
+                    ComObject.Release(reply);
 
                 if (selection != null)
-                    Marshal.ReleaseComObject(selection);
+                    ComObject.Release(selection);
 
                 if (mailItem != null)
-                    Marshal.ReleaseComObject(mailItem);
+                    ComObject.Release(mailItem);
 
                 if (explorer != null)
-                    Marshal.ReleaseComObject(explorer);
+                    ComObject.Release(explorer);
             }
         }
 
@@ -403,7 +404,7 @@ namespace rad.ReplyAssistant.Core.UI
             finally
             {
                 if (mailItem != null)
-                    Marshal.ReleaseComObject(mailItem);
+                    ComObject.Release(mailItem);
             }
         }
 
@@ -412,9 +413,9 @@ namespace rad.ReplyAssistant.Core.UI
             var mailMessage = new MailMessage();
             mailMessage.Subject = selectedOutlookMessage.Subject;
             mailMessage.Body = selectedOutlookMessage.Body;
-            mailMessage.SenderEmailAddress = selectedOutlookMessage.SenderEmailAddress;
-            mailMessage.SenderName = selectedOutlookMessage.SenderName;
-            mailMessage.ReceivedTime = selectedOutlookMessage.ReceivedTime;
+            mailMessage.FromEmailAddress = selectedOutlookMessage.SenderEmailAddress;
+            mailMessage.FromName = selectedOutlookMessage.SenderName;
+            mailMessage.ReceivedDate = selectedOutlookMessage.ReceivedTime;
             // GetRecipients receives the message built so far, so this call must stay after the
             // fields above are set.
             mailMessage.Recipients = EmailAnalyzer.GetRecipients(mailMessage);

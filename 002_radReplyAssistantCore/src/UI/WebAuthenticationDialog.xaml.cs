@@ -8,7 +8,7 @@ namespace rad.ReplyAssistant.Core.UI
     {
         public WebAuthenticationDialog()
         {
-            Settings.TryToRestoreSettings(this);
+            WindowManager.Current.OnWindowOpenened(nameof(WebAuthenticationDialog));
             InitializeComponent();
         }
 
@@ -18,8 +18,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private void CancelButton_OnClick(object sender, RoutedEventArgs e)
         {
-            // Setting DialogResult closes a window shown with ShowDialog, which then raises Closed
-            // and saves settings.
+            // Setting DialogResult closes a window shown with ShowDialog, which then raises Closed.
             DialogResult = false;
         }
 
@@ -30,7 +29,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private void OnClosed(object sender, EventArgs e)
         {
-            Settings.TryToSaveSettings(this);
+            WindowManager.Current.OnWindowClosed(nameof(WebAuthenticationDialog));
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)

@@ -1,9 +1,12 @@
 // Stand-in for Word's object model: an in-memory document over a mail body, as Outlook's mail editor (WordEditor,
 // ActiveInlineResponseWordEditor) exposes it. The document text is the body with a paragraph mark (\r) for each line break
-// and one at the end, as in Word; replacements made through Find.Execute are written back to the mail.
+// and one at the end, as in Word; replacements made through Find.Execute and text set or inserted through a range are
+// written back to the mail. The selection (the cursor) starts at the beginning of the document.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -36,6 +39,33 @@ namespace Microsoft.Office.Interop.Word.InMemory
 
         /// <summary>Words as Word counts them: a word with its trailing spaces, each punctuation mark, each paragraph mark.</summary>
         public Words Words => new InMemoryWords(this, _wordRegex.Matches(Text));
+
+        public Bookmarks Bookmarks => new InMemoryBookmarks(this);
+
+        /// <summary>Where the selection starts and ends in Text (kept inside the text).</summary>
+        public int SelectionStart { get; internal set; }
+
+        public int SelectionEnd { get; internal set; }
+
+        /// <summary>Replaces Text[start, end) by text (line breaks as paragraph marks); the selection moves with the text after it.</summary>
+        internal int Edit(int start, int end, string text)
+        {
+            var current = Text;
+            start = Math.Min(start, current.Length - 1);
+            end = Math.Max(start, Math.Min(end, current.Length - 1));
+            text = (text ?? "").Replace("\r\n", "\r").Replace('\n', '\r');
+            var edited = current.Substring(0, start) + text + current.Substring(end);
+            var shift = text.Length - (end - start);
+            SelectionStart = Shift(SelectionStart, start, end, shift);
+            SelectionEnd = Shift(SelectionEnd, start, end, shift);
+            Replace(edited, current.Substring(start, end - start), text, false);
+            return start + text.Length;
+        }
+
+        private static int Shift(int position, int start, int end, int shift)
+        {
+            return position >= end ? position + shift : Math.Min(position, start);
+        }
 
         internal void Replace(string editedText, string oldText, string newText, bool all)
         {
@@ -79,6 +109,79 @@ namespace Microsoft.Office.Interop.Word.InMemory
         }
 
         public Find Find => new InMemoryFind(this);
+
+        string Range.Text
+        {
+            get { return Text; }
+            set { End = Document.Edit(Start, End, value); }
+        }
+
+        public void Select()
+        {
+            var length = Document.Text.Length - 1;
+            Document.SelectionStart = Math.Min(Start, length);
+            Document.SelectionEnd = Math.Min(End, length);
+        }
+
+        public void Collapse(object Direction = null)
+        {
+            if (Direction != null && !(Direction is System.Reflection.Missing) &&
+                Convert.ToInt32(Direction, CultureInfo.InvariantCulture) == (int)WdCollapseDirection.wdCollapseEnd)
+            {
+                Start = End;
+            }
+            else
+            {
+                End = Start;
+            }
+        }
+
+        public void InsertFile(string FileName)
+        {
+            var content = File.ReadAllText(FileName);
+            var extension = Path.GetExtension(FileName).ToLowerInvariant();
+            if (extension == ".htm" || extension == ".html" || content.TrimStart().StartsWith("<", StringComparison.Ordinal))
+            {
+                content = Microsoft.Office.Interop.Outlook.InMemory.MailText.HtmlToText(content);
+            }
+
+            End = Document.Edit(Start, End, content);
+        }
+    }
+
+    /// <summary>Only Word's predefined bookmark "\Sel", the selection, exists.</summary>
+    public class InMemoryBookmarks : Bookmarks
+    {
+        private readonly InMemoryDocument _document;
+
+        internal InMemoryBookmarks(InMemoryDocument document)
+        {
+            _document = document;
+        }
+
+        public Bookmark this[object Index]
+        {
+            get
+            {
+                if (!string.Equals(Convert.ToString(Index, CultureInfo.InvariantCulture), "\\Sel", StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new COMException("The requested member of the collection does not exist.");
+                }
+
+                var length = _document.Text.Length - 1;
+                return new InMemoryBookmark(new InMemoryRange(_document, Math.Min(_document.SelectionStart, length), Math.Min(_document.SelectionEnd, length)));
+            }
+        }
+    }
+
+    public class InMemoryBookmark : Bookmark
+    {
+        internal InMemoryBookmark(Range range)
+        {
+            Range = range;
+        }
+
+        public Range Range { get; }
     }
 
     public class InMemoryWords : Words

@@ -259,8 +259,9 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
 
         void IEditorBody.ApplyEditorReplace(string editedText, string oldText, string newText, bool all)
         {
-            // An HTML mail keeps its formatting when the replacement can be made inside its text.
-            if (_bodyFormat == OlBodyFormat.olFormatHTML && _html != null && !oldText.Contains("\r") && !newText.Contains("\r"))
+            // An HTML mail keeps its formatting when the replacement can be made inside its text (an insertion, with no
+            // old text, can't).
+            if (_bodyFormat == OlBodyFormat.olFormatHTML && _html != null && oldText.Length > 0 && !oldText.Contains("\r") && !newText.Contains("\r"))
             {
                 var html = MailText.ReplaceInHtmlText(_html, oldText, newText, all);
                 if (MailText.HtmlToText(html) == editedText)
@@ -429,6 +430,8 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
         public bool Resolved => Address != null;
 
         public InMemoryAddressEntry AddressEntry => new InMemoryAddressEntry(_nameSpace, Name, Address);
+
+        AddressEntry Recipient.AddressEntry => AddressEntry;
 
         public override string ToString()
         {

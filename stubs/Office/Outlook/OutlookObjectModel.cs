@@ -165,6 +165,8 @@ namespace Microsoft.Office.Interop.Outlook
         string Address { get; }
 
         string Name { get; }
+
+        AddressEntry AddressEntry { get; }
     }
 
     public interface Attachments

@@ -1,5 +1,5 @@
 // Stand-in for Word's object model (Microsoft.Office.Interop.Word) as Outlook's mail editor exposes it: the document,
-// its ranges and words, and Find.Execute with named arguments. It defines no Application, _Application or Selection,
+// its ranges and words, the selection (as the predefined bookmark "\Sel"), and Find.Execute with named arguments. It defines no Application, _Application or Selection,
 // because files import the Outlook and Word namespaces together. The in-memory document is in
 // InMemory/InMemoryDocument.cs (namespace ...Word.InMemory).
 namespace Microsoft.Office.Interop.Word
@@ -9,15 +9,44 @@ namespace Microsoft.Office.Interop.Word
         Range Content { get; }
 
         Words Words { get; }
+
+        /// <summary>The document's bookmarks; Word's predefined "\Sel" is the selection (the cursor).</summary>
+        Bookmarks Bookmarks { get; }
     }
 
     public interface Range
     {
         int Start { get; }
 
-        string Text { get; }
+        /// <summary>Setting it replaces the range's text; the range then covers the new text.</summary>
+        string Text { get; set; }
 
         Find Find { get; }
+
+        /// <summary>Makes the range the selection.</summary>
+        void Select();
+
+        /// <summary>Collapses the range to its start (the default) or to its end.</summary>
+        void Collapse(object Direction = null);
+
+        /// <summary>Replaces the range by the file's content (an HTML file by its text); the range then covers it.</summary>
+        void InsertFile(string FileName);
+    }
+
+    public interface Bookmarks
+    {
+        Bookmark this[object Index] { get; }
+    }
+
+    public interface Bookmark
+    {
+        Range Range { get; }
+    }
+
+    public enum WdCollapseDirection
+    {
+        wdCollapseEnd = 0,
+        wdCollapseStart = 1
     }
 
     public interface Words

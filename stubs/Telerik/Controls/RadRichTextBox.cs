@@ -95,6 +95,21 @@ namespace Telerik.Windows.Controls
             Selection.Select(Selection.End, Selection.End);
         }
 
+        /// <summary>
+        /// Puts the image read from the stream in place of the selection; the decoder finds the
+        /// format from the data, so the extension is not needed here.
+        /// </summary>
+        public void InsertImage(System.IO.Stream imageStream, string extension)
+        {
+            var bitmap = new System.Windows.Media.Imaging.BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            bitmap.StreamSource = imageStream;
+            bitmap.EndInit();
+            Selection.Text = string.Empty;
+            new InlineUIContainer(new Image { Source = bitmap, Stretch = Stretch.None }, Selection.Start);
+        }
+
         public void ChangeFontFamily(FontFamily fontFamily)
         {
             Selection.ApplyPropertyValue(TextElement.FontFamilyProperty, fontFamily);

@@ -23,6 +23,10 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
         private GreetingForm greetingForm;
 
+        private string salutation;
+
+        private BulkSendMailRecipientDupReason dupReason;
+
         private string field1;
 
         private string field2;
@@ -172,6 +176,48 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 {
                     this.greetingForm = value;
                     this.OnPropertyChanged("GreetingForm");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The recipient's own salutation line (the spreadsheet's formal greeting column). When it
+        /// is empty, the message takes the salutation of the recipient's language, gender and name.
+        /// </summary>
+        public string Salutation
+        {
+            get
+            {
+                return this.salutation;
+            }
+
+            set
+            {
+                if (value != this.salutation)
+                {
+                    this.salutation = value;
+                    this.OnPropertyChanged("Salutation");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Why the address counts as a duplicate of a recipient already in the list; None when it
+        /// does not.
+        /// </summary>
+        public BulkSendMailRecipientDupReason DupReason
+        {
+            get
+            {
+                return this.dupReason;
+            }
+
+            set
+            {
+                if (value != this.dupReason)
+                {
+                    this.dupReason = value;
+                    this.OnPropertyChanged("DupReason");
                 }
             }
         }

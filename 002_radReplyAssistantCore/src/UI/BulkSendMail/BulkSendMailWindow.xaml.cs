@@ -112,10 +112,10 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 		{
 			try
 			{
-				// The state name is "Part" followed by the model's part, so part 2 gives "Part2".
+				// The state name is "Part" followed by the model's step, so step 2 gives "Part2".
 				// A visual state with that exact name must exist under rootGrid, or no transition
 				// happens.
-				VisualStateManager.GoToElementState( this.rootGrid, "Part" + this.model.Part, true );
+				VisualStateManager.GoToElementState( this.rootGrid, "Part" + this.model.CurrentStep, true );
 			}
 			catch ( Exception exception )
 			{
@@ -145,24 +145,27 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				switch ( this.model.RecipientsSource )
 				{
 					case BulkSendMailRecipientsSource.CommaSeparatedValuesFile:
-						this.fileChooser.FileFilter = new LocString();
-						this.fileChooser.FileFilter.SetKey( "CommaSeparatedValuesFileFilter" );
-						this.fileChooser.FileFilter.DefaultValue = LocalizationManager.Manager.GetString( "CommaSeparatedValuesFileFilter" );
-						this.fileChooser.AllowedFileNameExtensions = this.model.RecipientsFileAllowedExtensions;
+						fileFilter = new LocString();
+						fileFilter.SetKey( "CommaSeparatedValuesFileFilter" );
+						fileFilter.DefaultValue = LocalizationManager.Manager.GetString( "CommaSeparatedValuesFileFilter" );
+						this.fileChooser.Filter = fileFilter.Value;
+						this.fileChooser.DefaultExtension = this.model.RecipientsFileAllowedExtensions[ 0 ];
 						break;
 
 					case BulkSendMailRecipientsSource.ExcelFile:
-						this.fileChooser.FileFilter = new LocString();
-						this.fileChooser.FileFilter.SetKey( "ExcelFileFilter" );
-						this.fileChooser.FileFilter.DefaultValue = LocalizationManager.Manager.GetString( "ExcelFileFilter" );
-						this.fileChooser.AllowedFileNameExtensions = this.model.RecipientsFileAllowedExtensions;
+						fileFilter2 = new LocString();
+						fileFilter2.SetKey( "ExcelFileFilter" );
+						fileFilter2.DefaultValue = LocalizationManager.Manager.GetString( "ExcelFileFilter" );
+						this.fileChooser.Filter = fileFilter2.Value;
+						this.fileChooser.DefaultExtension = this.model.RecipientsFileAllowedExtensions[ 0 ];
 						break;
 
 					case BulkSendMailRecipientsSource.PlainTextFile:
-						this.fileChooser.FileFilter = new LocString();
-						this.fileChooser.FileFilter.SetKey( "PlainTextFileFilter" );
-						this.fileChooser.FileFilter.DefaultValue = LocalizationManager.Manager.GetString( "PlainTextFileFilter" );
-						this.fileChooser.AllowedFileNameExtensions = this.model.RecipientsFileAllowedExtensions;
+						fileFilter3 = new LocString();
+						fileFilter3.SetKey( "PlainTextFileFilter" );
+						fileFilter3.DefaultValue = LocalizationManager.Manager.GetString( "PlainTextFileFilter" );
+						this.fileChooser.Filter = fileFilter3.Value;
+						this.fileChooser.DefaultExtension = this.model.RecipientsFileAllowedExtensions[ 0 ];
 						break;
 				}
 			}
@@ -199,12 +202,13 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				this.model.ActionRequested += this.ModelOnActionRequested;
 				this.model.AddRequestedAction( ViewModelAction.Close );
 				this.model.SetThreadingOptions( ViewModelAction.CommitSend );
-				this.model.TargetWindow = typeof( MainWindow ).Assembly.GetName().Name;
+				this.model.TargetWindow = typeof( BulkSendMailWindow ).Assembly.GetName().Name;
 				// The model is loaded before the sources are set, and the file chooser is set up
 				// last, once the sources are final.
 				this.model.Load( "ReplyAssistant.Core/Export/BulkSendMailWindow" );
 				this.model.ContactsSource = BulkSendMailRecipientsSource.CommaSeparatedValuesFile;
 				this.model.RecipientsSource = BulkSendMailRecipientsSource.ExcelFile;
+				this.fileSourceComboBox.ItemsSource = new[] { BulkSendMailRecipientsSource.CommaSeparatedValuesFile, BulkSendMailRecipientsSource.ExcelFile, BulkSendMailRecipientsSource.PlainTextFile };
 				this.model.FillRecipientsGridView( this.recipientsGridView );
 				this.model.FillTestRecipientsGridView( this.previewGridView );
 				this.model.UpdateGlobalizationProperties();
@@ -221,7 +225,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 		{
 			try
 			{
-				if ( viewModelActionRequestEventArgs.Action == ViewModelAction.Close )
+				if ( viewModelActionRequestEventArgs.ActionName == ViewModelAction.Close )
 				{
 					// Only the Close action is handled. Setting DialogResult closes a window shown
 					// with ShowDialog, and that close still passes through OnClosing.
@@ -244,13 +248,13 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				// its name, also refreshes the file chooser and button state.
 				this.Dispatcher.BeginInvoke( new Action( () =>
 				{
-					if ( propertyChangedEventArgs.PropertyName == "Part" )
+					if ( propertyChangedEventArgs.PropertyName == "CurrentStep" )
 					{
 						this.GotoPart();
 					}
-					if ( propertyChangedEventArgs.PropertyName == "PreviewBody" )
+					if ( propertyChangedEventArgs.PropertyName == "CurrentPreviewMailBody" )
 					{
-						this.previewBrowser.NavigateToString( this.model.PreviewBody );
+						this.previewBrowser.NavigateToString( this.model.CurrentPreviewMailBody );
 					}
 					this.SetFileChooserFilter();
 				} ), new object[ 0 ] );
@@ -340,7 +344,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 			try
 			{
 				recipient = new BulkSendMailRecipient();
-				this.model.GetRecipients().Add( recipient );
+				this.model.Recipients.Add( recipient );
 				// The new row is made current and selected before BeginEdit, so editing opens on
 				// that row.
 				this.recipientsGridView.CurrentItem = recipient;
@@ -370,7 +374,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				foreach ( var recipient in this.recipientsGridView.SelectedItems.OfType<BulkSendMailRecipient>().ToList() )
 				{
 					_recipient = recipient;
-					bool removed = this.model.GetRecipients().Remove( recipient );
+					bool removed = this.model.Recipients.Remove( recipient );
 				}
 			}
 			catch ( Exception exception )
@@ -384,6 +388,20 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				// even when a removal throws.
 				deferRefreshTestViewRecipients?.Dispose();
 				deferRefreshMainViewRecipients?.Dispose();
+			}
+		}
+
+		private void SendButton_OnClick( object sender, RoutedEventArgs e )
+		{
+			try
+			{
+				// One mail per recipient, sent by the model's worker (SetThreadingOptions above).
+				this.model.StartBulkSend();
+			}
+			catch ( Exception exception )
+			{
+				logger.Error( exception, this, sender, e );
+				throw;
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 			LocString busyText = null;
 			try
 			{
-				SetBusy(true);
+				IsBusy = true;
 				BusyContent = Strings.SettingsWindow_LoadingSettings;
 				if (loadAsync)
 				{
@@ -42,7 +42,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 						}
 						// Runs after both success and a shown error, so the busy notice always
 						// clears once loadAction returns or throws.
-						SetBusy(false);
+						IsBusy = false;
 					}));
 					// The async path returns at once, before loading ends; the worker clears the
 					// busy state later, so callers must not assume the recipients are loaded.
@@ -60,7 +60,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
 					ShowError(exc);
 				}
-				SetBusy(false);
+				IsBusy = false;
 			}
 			catch (Exception exc)
 			{
@@ -85,20 +85,22 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				                              	{
 				                              		foreach (BulkSendMailRecipient recipOfLoop in recipients)
 				                              		{
-																								// Calls GetDBCSRecipient once per mapping and counts
-																								// those that resolve to this same entity.
-																								var existingRecips = recipOfLoop.Entity.ContactMappings.Where(c => DBHelper.GetDBCSRecipient(c.ContactID).Equals(recipOfLoop.Entity));
+																								// Counts the recipients already in the list that have
+																								// the same address, ignoring case.
+																								var existingRecips = this.recipients.Where(c => string.Equals(c.MailAddress, recipOfLoop.MailAddress, StringComparison.OrdinalIgnoreCase));
 																								UInt32 existingRecipsCount = Convert.ToUInt32(existingRecips.Count());
 																								// 0 matches gives None, 2 or more give
 																								// DuplicatesWithDifferentContactIDs, and exactly 1
-																								// is split by whether the contact is external.
+																								// is split by whether it comes from outside Outlook.
 																								recipOfLoop.DupReason = (existingRecipsCount < 1)
 				                              		                                ? BulkSendMailRecipientDupReason.None
 				                              		                                : ((existingRecipsCount > 1)
 				                              		                                   	? BulkSendMailRecipientDupReason.DuplicatesWithDifferentContactIDs
-				                              		                                   	: ((recipOfLoop.Entity.ContactType == ExternalContact.ContactTypeExternal)
+				                              		                                   	: ((RecipientsSource != BulkSendMailRecipientsSource.Outlook)
 				                              		                                   	   	? BulkSendMailRecipientDupReason.ExternalWithExistingInternalContactID
 				                              		                                   	   	: BulkSendMailRecipientDupReason.DuplicatesWithSameContactIDs));
+																								// Duplicates are kept; their reason shows in the list.
+																								this.recipients.Add(recipOfLoop);
 				                              		}
 				                              	}));
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Licensing;
+using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Model;
@@ -57,22 +58,22 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 BulkSendMailRecipient cItoAdd = new BulkSendMailRecipient ();
 
                 if ( colFirstName != null )
-                    cItoAdd.FirstName = GetCellText ( xls, row, colFirstName.Value );
+                    cItoAdd.Firstname = GetCellText ( xls, row, colFirstName.Value );
 
                 if ( colLastName != null )
-                    cItoAdd.LastName = GetCellText ( xls, row, colLastName.Value );
+                    cItoAdd.Lastname = GetCellText ( xls, row, colLastName.Value );
 
                 if ( colEmail != null )
-                    cItoAdd.EmailAddress = GetCellText ( xls, row, colEmail.Value );
+                    cItoAdd.MailAddress = GetCellText ( xls, row, colEmail.Value );
 
                 if ( colFormalGreetingBorA != null )
-                    cItoAdd.FormalGreetingOverride = GetCellText ( xls, row, colFormalGreetingBorA.Value );
+                    cItoAdd.Salutation = GetCellText ( xls, row, colFormalGreetingBorA.Value );
 
                 if ( colGenderBorA != null )
                 {
                     string genderAsString = GetCellText ( xls, row, colGenderBorA.Value );
 
-                    if ( Not.NullOrEmpty ( genderAsString ) )
+                    if ( !string.IsNullOrEmpty ( genderAsString ) )
                     {
                         string male = LRM.GenderValueMaleHe;
                         // The cell must equal the localized word exactly, ignoring case only. For
@@ -89,44 +90,44 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 }
 
                 // Absent optional columns give an empty string. The fields above instead keep the
-                // value BulkSendMailRecipient starts with.
-                cItoAdd.LanguageCode = colLanguageCode != null ? this.GetCellText ( xls, row, colLanguageCode.Value ) : "";
+                // value BulkSendMailRecipient starts with. Columns the recipient has no field for
+                // go to its custom values, in this order.
+                cItoAdd.CustomValue1 = colLanguageCode != null ? this.GetCellText ( xls, row, colLanguageCode.Value ) : "";
 
-                cItoAdd.LanguageName = colLanguageName != null ? this.GetCellText ( xls, row, colLanguageName.Value ) : "";
+                cItoAdd.CustomValue2 = colLanguageName != null ? this.GetCellText ( xls, row, colLanguageName.Value ) : "";
 
-                cItoAdd.JobTitle = colJobTitle != null ? GetCellText ( xls, row, colJobTitle.Value ) : "";
-                cItoAdd.Department = colDepartment != null ? GetCellText ( xls, row, colDepartment.Value ) : "";
-                cItoAdd.CompanyName = colCompanyName != null ? GetCellText ( xls, row, colCompanyName.Value ) : "";
-                cItoAdd.BusinessPhone = colBusinessPhone != null ? GetCellText ( xls, row, colBusinessPhone.Value ) : "";
-                cItoAdd.MobilePhone = colMobilePhone != null ? GetCellText ( xls, row, colMobilePhone.Value ) : "";
-                cItoAdd.WebPage = colWebPage != null ? GetCellText ( xls, row, colWebPage.Value ) : "";
-                cItoAdd.WorkAddressCity = colWorkAddressCity != null ? GetCellText ( xls, row, colWorkAddressCity.Value ) : "";
-                cItoAdd.WorkAddressCountry = colWorkAddressCountry != null ? GetCellText ( xls, row, colWorkAddressCountry.Value ) : "";
-                cItoAdd.WorkAddressPOBox = colWorkAddressPOBox != null ? GetCellText ( xls, row, colWorkAddressPOBox.Value ) : "";
-                cItoAdd.WorkAddressPostalCode = colWorkAddressPostalCode != null ? GetCellText ( xls, row, colWorkAddressPostalCode.Value ) : "";
-                cItoAdd.WorkAddressState = colWorkAddressState != null ? GetCellText ( xls, row, colWorkAddressState.Value ) : "";
-                cItoAdd.WorkAddressStreet = colWorkAddressStreet != null ? GetCellText ( xls, row, colWorkAddressStreet.Value ) : "";
-                cItoAdd.HomeAddressCity = colHomeAddressCity != null ? GetCellText ( xls, row, colHomeAddressCity.Value ) : "";
-                cItoAdd.HomeAddressCountry = colHomeAddressCountry != null ? GetCellText ( xls, row, colHomeAddressCountry.Value ) : "";
-                cItoAdd.HomeAddressPOBox = colHomeAddressPOBox != null ? GetCellText ( xls, row, colHomeAddressPOBox.Value ) : "";
-                cItoAdd.HomeAddressPostalCode = colHomeAddressPostalCode != null ? GetCellText ( xls, row, colHomeAddressPostalCode.Value ) : "";
-                cItoAdd.HomeAddressState = colHomeAddressState != null ? GetCellText ( xls, row, colHomeAddressState.Value ) : "";
-                cItoAdd.HomeAddressStreet = colHomeAddressStreet != null ? GetCellText ( xls, row, colHomeAddressStreet.Value ) : "";
+                cItoAdd.CustomValue3 = colJobTitle != null ? GetCellText ( xls, row, colJobTitle.Value ) : "";
+                cItoAdd.CustomValue4 = colDepartment != null ? GetCellText ( xls, row, colDepartment.Value ) : "";
+                cItoAdd.CustomValue5 = colCompanyName != null ? GetCellText ( xls, row, colCompanyName.Value ) : "";
+                cItoAdd.CustomValue6 = colBusinessPhone != null ? GetCellText ( xls, row, colBusinessPhone.Value ) : "";
+                cItoAdd.CustomValue7 = colMobilePhone != null ? GetCellText ( xls, row, colMobilePhone.Value ) : "";
+                cItoAdd.CustomValue8 = colWebPage != null ? GetCellText ( xls, row, colWebPage.Value ) : "";
+                cItoAdd.CustomValue9 = colWorkAddressCity != null ? GetCellText ( xls, row, colWorkAddressCity.Value ) : "";
+                cItoAdd.CustomValue10 = colWorkAddressCountry != null ? GetCellText ( xls, row, colWorkAddressCountry.Value ) : "";
+                cItoAdd.CustomValue11 = colWorkAddressPOBox != null ? GetCellText ( xls, row, colWorkAddressPOBox.Value ) : "";
+                cItoAdd.CustomValue12 = colWorkAddressPostalCode != null ? GetCellText ( xls, row, colWorkAddressPostalCode.Value ) : "";
+                cItoAdd.CustomValue13 = colWorkAddressState != null ? GetCellText ( xls, row, colWorkAddressState.Value ) : "";
+                cItoAdd.CustomValue14 = colWorkAddressStreet != null ? GetCellText ( xls, row, colWorkAddressStreet.Value ) : "";
+                cItoAdd.CustomValue15 = colHomeAddressCity != null ? GetCellText ( xls, row, colHomeAddressCity.Value ) : "";
+                cItoAdd.CustomValue16 = colHomeAddressCountry != null ? GetCellText ( xls, row, colHomeAddressCountry.Value ) : "";
+                cItoAdd.CustomValue17 = colHomeAddressPOBox != null ? GetCellText ( xls, row, colHomeAddressPOBox.Value ) : "";
+                cItoAdd.CustomValue18 = colHomeAddressPostalCode != null ? GetCellText ( xls, row, colHomeAddressPostalCode.Value ) : "";
+                cItoAdd.CustomValue19 = colHomeAddressState != null ? GetCellText ( xls, row, colHomeAddressState.Value ) : "";
+                cItoAdd.CustomValue20 = colHomeAddressStreet != null ? GetCellText ( xls, row, colHomeAddressStreet.Value ) : "";
 
-                // This must come after FirstName and EmailAddress are filled, because the guess is
-                // built from them. It also applies when the gender cell held a value matching
+                // This must come after Firstname is filled, because the guess is built from it. It also applies when the gender cell held a value matching
                 // neither localized word. It runs even for rows that are dropped below.
                 if ( cItoAdd.Gender == Gender.Unknown )
-                    cItoAdd.Gender = GenderGuesser.Guess ( this.AddinContext, cItoAdd.EmailAddress, cItoAdd.FirstName );
+                    cItoAdd.Gender = NameHelper.GetGender ( cItoAdd.Firstname );
 
                 // Rows without an e-mail address are silently skipped, so a default greeting is
                 // built only for rows that are kept.
-                if ( !cItoAdd.EmailAddress.IsNullOrEmpty () )
+                if ( !cItoAdd.MailAddress.IsNullOrEmpty () )
                 {
                     // With the name columns absent, FirstName and LastName are never assigned and
                     // keep the values BulkSendMailRecipient starts with.
-                    if ( cItoAdd.FormalGreetingOverride.IsNullOrEmpty () )
-                        cItoAdd.FormalGreetingOverride = string.Format ( LRM.AddressRecipientFromFrequentContactList, cItoAdd.FirstName, cItoAdd.LastName );
+                    if ( cItoAdd.Salutation.IsNullOrEmpty () )
+                        cItoAdd.Salutation = string.Format ( LRM.AddressRecipientFromFrequentContactList, cItoAdd.Firstname, cItoAdd.Lastname );
 
                     lsCItoAdd.Add ( cItoAdd );
                 }

@@ -52,40 +52,41 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail {
                         BulkSendMailRecipient recipient = new BulkSendMailRecipient();
                         // The address is stored as given, with no trimming or format check.
                         // Duplicate addresses are all kept.
-                        recipient.Email = emailElement.Value;
+                        recipient.MailAddress = emailElement.Value;
                         // A missing name element leaves the property unset, whereas missing custom
                         // values become empty strings.
                         if (compoundNameElement != null) {
-                            recipient.CompoundName = compoundNameElement.Value;
+                            recipient.Lastname = compoundNameElement.Value;
                         }
+                        // The prefix ("van", "von") is put in front of the family name.
                         if (compoundNamePrefixElement != null) {
-                            recipient.CompoundNamePrefix = compoundNamePrefixElement.Value;
+                            recipient.Lastname = (compoundNamePrefixElement.Value + " " + recipient.Lastname).Trim();
                         }
                         if (givenNameElement != null) {
-                            recipient.GivenName = givenNameElement.Value;
+                            recipient.Firstname = givenNameElement.Value;
                         }
                         // A missing custom value becomes "", so every recipient has all twenty
                         // set. A present but empty element also gives "".
-                        recipient.ClientCustomValue1 = (clientCustomValue1Element != null ? clientCustomValue1Element.Value : "");
-                        recipient.ClientCustomValue2 = (clientCustomValue2Element != null ? clientCustomValue2Element.Value : "");
-                        recipient.ClientCustomValue3 = (clientCustomValue3Element != null ? clientCustomValue3Element.Value : "");
-                        recipient.ClientCustomValue4 = (clientCustomValue4Element != null ? clientCustomValue4Element.Value : "");
-                        recipient.ClientCustomValue5 = (clientCustomValue5Element != null ? clientCustomValue5Element.Value : "");
-                        recipient.ClientCustomValue6 = (clientCustomValue6Element != null ? clientCustomValue6Element.Value : "");
-                        recipient.ClientCustomValue7 = (clientCustomValue7Element != null ? clientCustomValue7Element.Value : "");
-                        recipient.ClientCustomValue8 = (clientCustomValue8Element != null ? clientCustomValue8Element.Value : "");
-                        recipient.ClientCustomValue9 = (clientCustomValue9Element != null ? clientCustomValue9Element.Value : "");
-                        recipient.ClientCustomValue10 = (clientCustomValue10Element != null ? clientCustomValue10Element.Value : "");
-                        recipient.ClientCustomValue11 = (clientCustomValue11Element != null ? clientCustomValue11Element.Value : "");
-                        recipient.ClientCustomValue12 = (clientCustomValue12Element != null ? clientCustomValue12Element.Value : "");
-                        recipient.ClientCustomValue13 = (clientCustomValue13Element != null ? clientCustomValue13Element.Value : "");
-                        recipient.ClientCustomValue14 = (clientCustomValue14Element != null ? clientCustomValue14Element.Value : "");
-                        recipient.ClientCustomValue15 = (clientCustomValue15Element != null ? clientCustomValue15Element.Value : "");
-                        recipient.ClientCustomValue16 = (clientCustomValue16Element != null ? clientCustomValue16Element.Value : "");
-                        recipient.ClientCustomValue17 = (clientCustomValue17Element != null ? clientCustomValue17Element.Value : "");
-                        recipient.ClientCustomValue18 = (clientCustomValue18Element != null ? clientCustomValue18Element.Value : "");
-                        recipient.ClientCustomValue19 = (clientCustomValue19Element != null ? clientCustomValue19Element.Value : "");
-                        recipient.ClientCustomValue20 = (clientCustomValue20Element != null ? clientCustomValue20Element.Value : "");
+                        recipient.CustomValue1 = (clientCustomValue1Element != null ? clientCustomValue1Element.Value : "");
+                        recipient.CustomValue2 = (clientCustomValue2Element != null ? clientCustomValue2Element.Value : "");
+                        recipient.CustomValue3 = (clientCustomValue3Element != null ? clientCustomValue3Element.Value : "");
+                        recipient.CustomValue4 = (clientCustomValue4Element != null ? clientCustomValue4Element.Value : "");
+                        recipient.CustomValue5 = (clientCustomValue5Element != null ? clientCustomValue5Element.Value : "");
+                        recipient.CustomValue6 = (clientCustomValue6Element != null ? clientCustomValue6Element.Value : "");
+                        recipient.CustomValue7 = (clientCustomValue7Element != null ? clientCustomValue7Element.Value : "");
+                        recipient.CustomValue8 = (clientCustomValue8Element != null ? clientCustomValue8Element.Value : "");
+                        recipient.CustomValue9 = (clientCustomValue9Element != null ? clientCustomValue9Element.Value : "");
+                        recipient.CustomValue10 = (clientCustomValue10Element != null ? clientCustomValue10Element.Value : "");
+                        recipient.CustomValue11 = (clientCustomValue11Element != null ? clientCustomValue11Element.Value : "");
+                        recipient.CustomValue12 = (clientCustomValue12Element != null ? clientCustomValue12Element.Value : "");
+                        recipient.CustomValue13 = (clientCustomValue13Element != null ? clientCustomValue13Element.Value : "");
+                        recipient.CustomValue14 = (clientCustomValue14Element != null ? clientCustomValue14Element.Value : "");
+                        recipient.CustomValue15 = (clientCustomValue15Element != null ? clientCustomValue15Element.Value : "");
+                        recipient.CustomValue16 = (clientCustomValue16Element != null ? clientCustomValue16Element.Value : "");
+                        recipient.CustomValue17 = (clientCustomValue17Element != null ? clientCustomValue17Element.Value : "");
+                        recipient.CustomValue18 = (clientCustomValue18Element != null ? clientCustomValue18Element.Value : "");
+                        recipient.CustomValue19 = (clientCustomValue19Element != null ? clientCustomValue19Element.Value : "");
+                        recipient.CustomValue20 = (clientCustomValue20Element != null ? clientCustomValue20Element.Value : "");
 
                         // Only the exact, case-sensitive values "Y" and "F" set a gender. Any
                         // other value, or a missing flag, leaves the default so the name-based
@@ -103,8 +104,8 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail {
                         // The guess runs only while gender is still at its default value. A gender
                         // set from the flag is never overwritten.
                         if (recipient.Gender == default(Gender)) {
-                            // The names passed may be unset when their elements were absent.
-                            recipient.Gender = Service.Name.GetGenderByCompoundNameOrGivenName(ViewModel, recipient.GivenName, recipient.CompoundName);
+                            // The given name may be unset when its element was absent.
+                            recipient.Gender = NameHelper.GetGender(recipient.Firstname);
                         }
 
                         recipients.Add(recipient);

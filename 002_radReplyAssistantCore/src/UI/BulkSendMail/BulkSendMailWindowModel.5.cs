@@ -9,6 +9,7 @@ using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Model;
 
 namespace rad.ReplyAssistant.Core.UI.BulkSendMail
@@ -18,31 +19,26 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         private BulkSendMailMessage BuildRecipientMessage(BulkSendMailRecipient bulkSendMailRecipient)
         {
             var bulkSendMailMessage = new BulkSendMailMessage();
-            bulkSendMailMessage.To = bulkSendMailRecipient.EmailAddress;
-            bulkSendMailMessage.Subject = ((MailItem) MasterMailItem).Subject;
+            bulkSendMailMessage.To = bulkSendMailRecipient.MailAddress;
+            bulkSendMailMessage.Subject = ((MailItem) MailItem).Subject;
 
             // Only plain and unspecified master formats map to PlainText; HTML and RTF both become
-            // RichText.
+            // Html.
             bulkSendMailMessage.BodyFormat = (TextFormat)
-                (((MailItem) MasterMailItem).BodyFormat != OlBodyFormat.olFormatPlain
-                 && ((MailItem) MasterMailItem).BodyFormat != OlBodyFormat.olFormatUnspecified
-                    ? (short) TextFormat.RichText : (short) TextFormat.PlainText);
+                (((MailItem) MailItem).BodyFormat != OlBodyFormat.olFormatPlain
+                 && ((MailItem) MailItem).BodyFormat != OlBodyFormat.olFormatUnspecified
+                    ? (short) TextFormat.Html : (short) TextFormat.PlainText);
 
-            bulkSendMailMessage.OriginalBodyText = ((MailItem) MasterMailItem).Body;
-            bulkSendMailMessage.OriginalBodyHtml = ((MailItem) MasterMailItem).HTMLBody;
+            bulkSendMailMessage.Body = ((MailItem) MailItem).Body;
+            bulkSendMailMessage.BodyHtml = ((MailItem) MailItem).HTMLBody;
 
             var emailTemplateModel = new EmailTemplateModel();
-            emailTemplateModel.SetCulture(new CultureInfo(language));
-
-            // A signature is wanted when the recipient has a price proposal name or a tone other
-            // than ProvideSignature.No; some languages below clear it again.
-            var addSignature = !string.IsNullOrEmpty(bulkSendMailRecipient.PriceProposalName)
-                               || ((ProvideSignature) bulkSendMailRecipient.Tone) != ProvideSignature.No;
+            emailTemplateModel.CultureId = new CultureInfo(language);
 
             GreetingForm greetingForm;
-            // Only "de", "fr", "it" and "es" are handled; any other value throws
-            // InvalidOperationException, so no message is built.
-            switch (lastErrorMessage)
+            // "de", "fr", "it" and "es" have greeting forms of their own; any other language takes
+            // the recipient's form.
+            switch (language)
             {
                 case "de":
                     greetingForm = GreetingForm.InformalGerman;
@@ -52,38 +48,40 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                     break;
                 case "it":
                     greetingForm = GreetingForm.ItalianFormal;
-                    // Italian and Spanish always drop the signature, which also turns off the
-                    // capitalization override and the signature in both price proposals below.
-                    addSignature = false;
                     break;
                 case "es":
                     greetingForm = GreetingForm.Hola;
-                    addSignature = false;
                     break;
                 default:
-                    throw new InvalidOperationException();
+                    greetingForm = bulkSendMailRecipient.GreetingForm;
+                    break;
             }
-            emailTemplateModel.SetPreferedGreetingForm(greetingForm);
-            emailTemplateModel.SetIgnoreCapitalizationRules(true);
-            emailTemplateModel.SetOverrideCapitalizationRulesIfNecessary(addSignature);
+            emailTemplateModel.GreetingForm = greetingForm;
 
-            emailTemplateModel.SetMetadata(bulkSendMailRecipient.EmailAddress);
-            emailTemplateModel.SetPriceProposalName(bulkSendMailRecipient.PriceProposalName);
-            emailTemplateModel.SetCompanyName(bulkSendMailRecipient.CompanyName);
-            emailTemplateModel.SetPricingStructure(bulkSendMailRecipient.PricingStructureName);
-            emailTemplateModel.SetTone(bulkSendMailRecipient.Tone);
+            emailTemplateModel.MailReceiverAddress = bulkSendMailRecipient.MailAddress;
+            emailTemplateModel.Firstname = bulkSendMailRecipient.Firstname;
+            emailTemplateModel.Lastname = bulkSendMailRecipient.Lastname;
+            emailTemplateModel.Fullname = bulkSendMailRecipient.Fullname;
+            emailTemplateModel.Gender = bulkSendMailRecipient.Gender;
+            emailTemplateModel.IsNameKnown = !string.IsNullOrEmpty(bulkSendMailRecipient.Lastname);
+            // The company is the fifth custom value (see ReadRecipients).
+            emailTemplateModel.Company = bulkSendMailRecipient.CustomValue5;
+            // A salutation of the recipient's own is kept; otherwise the one for its language,
+            // greeting form, gender and name is rendered.
+            emailTemplateModel.Salutation = bulkSendMailRecipient.Salutation;
+            emailTemplateModel.Salutation = EmailService.GetSalutationText(emailTemplateModel);
 
             // The three arrays are parallel: index i of each belongs to custom field i+1. All must
             // hold twenty entries, or the loop reads past the end of the key arrays.
             var additionalValues = new object[]
             {
-                bulkSendMailRecipient.CustomField1, bulkSendMailRecipient.CustomField2, bulkSendMailRecipient.CustomField3,
-                bulkSendMailRecipient.CustomField4, bulkSendMailRecipient.CustomField5, bulkSendMailRecipient.CustomField6,
-                bulkSendMailRecipient.CustomField7, bulkSendMailRecipient.CustomField8, bulkSendMailRecipient.CustomField9,
-                bulkSendMailRecipient.CustomField10, bulkSendMailRecipient.CustomField11, bulkSendMailRecipient.CustomField12,
-                bulkSendMailRecipient.CustomField13, bulkSendMailRecipient.CustomField14, bulkSendMailRecipient.CustomField15,
-                bulkSendMailRecipient.CustomField16, bulkSendMailRecipient.CustomField17, bulkSendMailRecipient.CustomField18,
-                bulkSendMailRecipient.CustomField19, bulkSendMailRecipient.CustomField20
+                bulkSendMailRecipient.CustomValue1, bulkSendMailRecipient.CustomValue2, bulkSendMailRecipient.CustomValue3,
+                bulkSendMailRecipient.CustomValue4, bulkSendMailRecipient.CustomValue5, bulkSendMailRecipient.CustomValue6,
+                bulkSendMailRecipient.CustomValue7, bulkSendMailRecipient.CustomValue8, bulkSendMailRecipient.CustomValue9,
+                bulkSendMailRecipient.CustomValue10, bulkSendMailRecipient.CustomValue11, bulkSendMailRecipient.CustomValue12,
+                bulkSendMailRecipient.CustomValue13, bulkSendMailRecipient.CustomValue14, bulkSendMailRecipient.CustomValue15,
+                bulkSendMailRecipient.CustomValue16, bulkSendMailRecipient.CustomValue17, bulkSendMailRecipient.CustomValue18,
+                bulkSendMailRecipient.CustomValue19, bulkSendMailRecipient.CustomValue20
             };
             var additionalValueKeyIds = new[]
             {
@@ -104,29 +102,27 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 };
                 // Each custom field is registered under its localized key; null field values are
                 // passed on unchanged.
-                emailTemplateModel.SetAdditionalValue(additionalValueKey.ToString(), additionalValues[i]);
+                emailTemplateModel.AdditionalValues[additionalValueKey.ToString()] = additionalValues[i];
             }
 
             // Case-insensitive and lazy, so each match ends at the first closing tag. Because '.'
             // does not match a newline here, an info element spanning lines is left in place. This
             // runs before the tag checks, so a tag inside a removed element triggers nothing.
-            if (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyHtml))
-                bulkSendMailMessage.OriginalBodyHtml = Regex.Replace(bulkSendMailMessage.OriginalBodyHtml, @"(?i)<info\b[^>]*>(.*?)</info>", "");
+            if (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml))
+                bulkSendMailMessage.BodyHtml = Regex.Replace(bulkSendMailMessage.BodyHtml, @"(?i)<info\b[^>]*>(.*?)</info>", "");
 
             var priceProposalTag = new LocString
             {
                 Key = StringTable.ReadString(19143),
                 DefaultValue = StringTable.ReadString(19158)
             }.ToString();
-            // The tag in either body is enough. The proposal text is generated once and shared by
-            // both bodies.
-            if ((!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyText) && bulkSendMailMessage.OriginalBodyText.Contains(priceProposalTag))
-                || (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyHtml) && bulkSendMailMessage.OriginalBodyHtml.Contains(priceProposalTag)))
+            // The closing tag (the placeholders menu's closing) in either body is enough. The
+            // closing is rendered once and shared by both bodies.
+            if ((!string.IsNullOrEmpty(bulkSendMailMessage.Body) && bulkSendMailMessage.Body.Contains(priceProposalTag))
+                || (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml) && bulkSendMailMessage.BodyHtml.Contains(priceProposalTag)))
             {
-                var newPlainText = _langDetectProvider.GetContent(new CultureInfo(language), greetingForm, bulkSendMailRecipient.Tone,
-                    bulkSendMailRecipient.PriceProposalName, bulkSendMailRecipient.CompanyName, bulkSendMailRecipient.PricingStructureName,
-                    bulkSendMailRecipient.EmailAddress, addSignature);
-                emailTemplateModel.SetPriceProposal(newPlainText);
+                var newPlainText = EmailService.GetClosingText(emailTemplateModel);
+                emailTemplateModel.Closing = newPlainText;
             }
 
             var priceProposalOnlyNetPriceTag = new LocString
@@ -134,55 +130,80 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 Key = StringTable.ReadString(19181),
                 DefaultValue = StringTable.ReadString(19192)
             }.ToString();
-            // Independent of the tag above. If both tags are present, the proposal is generated
-            // twice, the second time with the extra flag set.
-            if ((!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyText) && bulkSendMailMessage.OriginalBodyText.Contains(priceProposalOnlyNetPriceTag))
-                || (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyHtml) && bulkSendMailMessage.OriginalBodyHtml.Contains(priceProposalOnlyNetPriceTag)))
+            // Independent of the tag above: the signature tag takes the same closing, which is
+            // rendered only once.
+            if ((!string.IsNullOrEmpty(bulkSendMailMessage.Body) && bulkSendMailMessage.Body.Contains(priceProposalOnlyNetPriceTag))
+                || (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml) && bulkSendMailMessage.BodyHtml.Contains(priceProposalOnlyNetPriceTag)))
             {
-                string newPlainText = _langDetectProvider.GetContent(new CultureInfo(language), greetingForm, bulkSendMailRecipient.Tone,
-                    bulkSendMailRecipient.PriceProposalName, bulkSendMailRecipient.CompanyName, bulkSendMailRecipient.PricingStructureName,
-                    bulkSendMailRecipient.EmailAddress, addSignature, true);
-                emailTemplateModel.SetPriceProposalOnlyNetPrice(newPlainText);
+                string newPlainText = EmailService.GetClosingText(emailTemplateModel);
+                emailTemplateModel.Closing = newPlainText;
             }
 
             // This must run before the HTML step, because an HTML-format master builds its HTML
             // from this already-filled plain text.
-            if (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyText))
+            if (!string.IsNullOrEmpty(bulkSendMailMessage.Body))
             {
-                bulkSendMailMessage.OriginalBodyText = TemplateService
-                    .RenderTemplate(bulkSendMailMessage.OriginalBodyText, emailTemplateModel, false).RenderedTemplate;
+                bulkSendMailMessage.Body = ReplaceBodyTextPlaceHolder(bulkSendMailMessage.Body, emailTemplateModel, false);
             }
 
-            if (!string.IsNullOrEmpty(bulkSendMailMessage.OriginalBodyHtml))
+            if (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml))
             {
                 // HTML masters get a body rebuilt from the plain text, with double spaces
                 // converted and the layout header added when one is set. Other formats get
                 // placeholders replaced in their own HTML.
-                if (((MailItem) MasterMailItem).BodyFormat == OlBodyFormat.olFormatHTML)
+                if (((MailItem) MailItem).BodyFormat == OlBodyFormat.olFormatHTML)
                 {
-                    string bodyHtml = TemplateService
-                        .RenderTemplate(bulkSendMailMessage.OriginalBodyText, emailTemplateModel, false).RenderedTemplate;
-                    bodyHtml = HtmlUtil.ConvertDoubleSpaceToHtmlSpace(bodyHtml);
+                    string bodyHtml = ReplaceBodyTextPlaceHolder(bulkSendMailMessage.Body, emailTemplateModel, false);
+                    bodyHtml = HtmlTools.ConvertTextToHtml(bodyHtml);
                     string htmlHeader = SelectedLayout.HtmlHeader;
                     if (!string.IsNullOrEmpty(htmlHeader))
                         bodyHtml = string.Format(StringTable.ReadString(19209), htmlHeader, bodyHtml);
-                    bulkSendMailMessage.OriginalBodyHtml = bodyHtml;
+                    bulkSendMailMessage.BodyHtml = bodyHtml;
                 }
                 else
                 {
-                    bulkSendMailMessage.OriginalBodyHtml = TemplateService
-                        .RenderTemplate(bulkSendMailMessage.OriginalBodyHtml, emailTemplateModel, false).RenderedTemplate;
+                    bulkSendMailMessage.BodyHtml = ReplaceBodyTextPlaceHolder(bulkSendMailMessage.BodyHtml, emailTemplateModel, false);
                 }
             }
 
             // A null or empty subject is kept as it is.
             if (!string.IsNullOrEmpty(bulkSendMailMessage.Subject))
             {
-                bulkSendMailMessage.Subject = TemplateService.RenderTemplate(
-                    bulkSendMailMessage.Subject, emailTemplateModel, false).RenderedTemplate;
+                bulkSendMailMessage.Subject = ReplaceBodyTextPlaceHolder(bulkSendMailMessage.Subject, emailTemplateModel, false);
             }
 
             return bulkSendMailMessage;
+        }
+
+        /// <summary>
+        /// Fills the placeholders of a master text for one recipient: first the keywords of
+        /// TemplateKeywords (%FirstName%, %Vorname%, ...), which the placeholders menu inserts,
+        /// then the template code ($model.Salutation, $fullname, ...) through the template service.
+        /// Unknown keywords stay as they are.
+        /// </summary>
+        private string ReplaceBodyTextPlaceHolder(string text, EmailTemplateModel model, bool showFieldsDialog)
+        {
+            text = Regex.Replace(text, @"%[^%\s]+%", match =>
+            {
+                if (!templateKeywords.ExistsLocalizedKeyword(match.Value))
+                    return match.Value;
+                switch (templateKeywords.GetKeyword(match.Value))
+                {
+                    case "%FirstName%":
+                        return model.Firstname;
+                    case "%LastName%":
+                        return model.Lastname;
+                    case "%FullName%":
+                        return model.Fullname;
+                    case "%EmailAddress%":
+                        return model.MailReceiverAddress;
+                    case "%CompanyName%":
+                        return model.Company;
+                    default:
+                        return match.Value;
+                }
+            });
+            return TemplateService.RenderTemplate(text, model, showFieldsDialog).RenderedTemplate;
         }
     }
 }

@@ -11,6 +11,7 @@ using Microsoft.Office.Interop.Outlook;
 using Licensing;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Model;
 using Application = Microsoft.Office.Interop.Outlook.Application;
 using Exception = System.Exception;
@@ -75,7 +76,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             try
             {
                 BulkSendMailRecipient resultRecipient = new BulkSendMailRecipient();
-                resultRecipient.Email = recipient.Address;
+                resultRecipient.MailAddress = recipient.Address;
 
                 try
                 {
@@ -88,17 +89,17 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
                 if (ci != null)
                 {
-                    resultRecipient.FirstName = ci.FirstName;
-                    resultRecipient.LastName = ci.LastName;
-                    resultRecipient.FullName = ci.FullName;
-                    // An unspecified gender falls back to detection from the email and first name.
+                    resultRecipient.Firstname = ci.FirstName;
+                    resultRecipient.Lastname = ci.LastName;
+                    resultRecipient.Fullname = ci.FullName;
+                    // An unspecified gender falls back to detection from the first name.
                     // Any other enum value throws, and the finally block still releases the
                     // contact.
                     switch (ci.Gender)
                     {
                         case OlGender.olUnspecified:
-                            resultRecipient.Gender = GenderDetector
-                                .DetectGender(resultRecipient.Email, resultRecipient.FirstName);
+                            resultRecipient.Gender = NameHelper
+                                .GetGender(resultRecipient.Firstname);
                             break;
                         case OlGender.olFemale:
                             resultRecipient.Gender = Gender.Female;
@@ -162,8 +163,8 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                     // Set mail details
                     outlookItem.Subject = msg.Subject;
                     outlookItem.Body = msg.Body;
-                    outlookItem.HTMLBody = msg.HtmlBody;
-                    outlookItem.To = recipient.Email;
+                    outlookItem.HTMLBody = msg.BodyHtml;
+                    outlookItem.To = recipient.MailAddress;
 
                     // Send mail
                     if (backgroundWorker.CancellationPending)
@@ -195,13 +196,17 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
         /// <summary>
         /// Counters are reset before the worker starts so progress begins at zero of the full
-        /// count.
+        /// count. The window has the send run by the worker (SetThreadingOptions); otherwise it
+        /// runs on the caller's thread.
         /// </summary>
-        private void StartBulkSend()
+        public void StartBulkSend()
         {
             NumberOfRecipients = recipients.Count;
             NumberOfSentMails = 0;
-            backgroundWorker.RunWorkerAsync();
+            if (threadedActions.Contains(ViewModelAction.CommitSend))
+                backgroundWorker.RunWorkerAsync();
+            else
+                SendMails();
         }
 
         private void ShowError(Exception ex)
@@ -229,13 +234,13 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         {
             if (this.currentRecipient == null)
             {
-                this.PreviewRecipient = string.Empty;
-                this.EMailSubject = string.Empty;
+                this.CurrentPreviewMailTo = string.Empty;
+                this.CurrentPreviewMailSubject = string.Empty;
 
                 LocString ls = Localize.Caption();
                 ls.German = StringTable.ReadString(20448);
                 ls.English = StringTable.ReadString(20505);
-                this.EMailText = ls.Value;
+                this.CurrentPreviewMailBody = ls.Value;
 
                 return;
             }
@@ -244,57 +249,57 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
             // With no full name the email is shown alone. Otherwise both go through the format
             // string.
-            this.PreviewRecipient = string.IsNullOrEmpty(this.currentRecipient.FullName)
-                ? this.currentRecipient.Email
+            this.CurrentPreviewMailTo = string.IsNullOrEmpty(this.currentRecipient.Fullname)
+                ? this.currentRecipient.MailAddress
                 : string.Format(StringTable.ReadString(20560),
-                    this.currentRecipient.FullName, this.currentRecipient.Email);
-            this.EMailSubject = message.Subject;
+                    this.currentRecipient.Fullname, this.currentRecipient.MailAddress);
+            this.CurrentPreviewMailSubject = message.Subject;
 
-            switch (message.ContentFormat)
+            switch (message.BodyFormat)
             {
                 case Database.TextFormat.PlainText:
                     // The template's text content, when present, is put in front of the converted
                     // body.
-                    string text = this.Template.TextContent;
+                    string text = this.SelectedLayout.TextContent;
 
                     if (!string.IsNullOrEmpty(text))
                     {
-                        this.EMailText = string.Format("{0}{1}", text, ConvertToHtml(message.Body));
+                        this.CurrentPreviewMailBody = string.Format("{0}{1}", text, HtmlTools.ConvertTextToHtml(message.Body));
                         return;
                     }
 
-                    this.EMailText = ConvertToHtml(message.Body);
+                    this.CurrentPreviewMailBody = HtmlTools.ConvertTextToHtml(message.Body);
                     return;
                 case Database.TextFormat.Html:
-                    string content = message.HtmlBody;
+                    string content = message.BodyHtml;
                     // The empty placeholder links are handled first. The general regex below would
                     // otherwise treat them like any other script link.
-                    content = CleanHtml(content, @"href=""javascript:;""");
+                    content = content.Replace(@"href=""javascript:;""", string.Empty);
 
                     // Remove all (controlled) javascript links from the rest.
                     content = Regex.Replace(content, @"href=""javascript\:.*""", ReplaceLink);
-                    this.EMailText = content;
+                    this.CurrentPreviewMailBody = content;
 
                     return;
                 default:
                     throw new InvalidOperationException(
-                        $"Unknown {nameof(Database.TextFormat)} '{message.ContentFormat}'.");
+                        $"Unknown {nameof(Database.TextFormat)} '{message.BodyFormat}'.");
             }
         }
 
         private bool IsRecipientSelected(BulkSendMailRecipient recipient)
         {
-            return GenderDetector.IsKnown(recipient.Email);
+            return NameHelper.GetGender(recipient.Firstname) != Gender.Unknown;
         }
 
         private static string GetRecipientAddress(BulkSendMailRecipient recipient)
         {
-            return recipient.Email;
+            return recipient.MailAddress;
         }
 
         private void SetBusyState()
         {
-            IsMailSending = true;
+            IsSendingEmails = true;
         }
 
         /// <summary>

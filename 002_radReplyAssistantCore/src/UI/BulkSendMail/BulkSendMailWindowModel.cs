@@ -21,7 +21,6 @@ using Attachments = Microsoft.Office.Interop.Outlook.Attachments;
 using Exception = System.Exception;
 using ListBox = System.Windows.Controls.ListBox;
 using Point = System.Windows.Point;
-using RadGridView = Telerik.Windows.Controls.RadGridView;
 
 #endregion
 
@@ -67,8 +66,6 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         private string selectedSheetName;
         private OfficeHelper officeHelper;
         private Application outlookApplication;
-        private RadGridView recipientsGrid;
-        private RadGridView attachmentsGrid;
 
         #region constructor
 

@@ -38,7 +38,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                 {
                     // A missing greeting form gets the same "Greeting.Unknown" entry as an
                     // explicit Unknown.
-                    if (valueEmailTemplateVariant.GreetingForm == null)
+                    if (valueEmailTemplateVariant.GreetingFormAsEnum == null)
                     {
                         greetingFormUnknownLocString = new LocString();
                         greetingFormUnknownLocString.Id = "Greeting.Unknown";
@@ -50,7 +50,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                     }
                     else
                     {
-                        switch (valueEmailTemplateVariant.GreetingForm.Value)
+                        switch (valueEmailTemplateVariant.GreetingFormAsEnum.Value)
                         {
                             case GreetingForm.Unknown:
                                 greetingFormUnknownLocString = new LocString();

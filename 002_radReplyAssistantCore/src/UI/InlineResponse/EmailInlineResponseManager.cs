@@ -69,20 +69,20 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 		/// </summary>
 		private CultureInfo UICulture
 		{
-			get { return CurrentState().Culture; }
-			set { CurrentState().Culture = value; }
+			get { return CurrentState().CurrentCulture; }
+			set { CurrentState().CurrentCulture = value; }
 		}
 
 		private string GreetingName
 		{
-			get { return CurrentState().GreetingName; }
-			set { CurrentState().GreetingName = value; }
+			get { return CurrentState().LastInsertedSalutation; }
+			set { CurrentState().LastInsertedSalutation = value; }
 		}
 
 		private string AppendedGreetingName
 		{
-			get { return CurrentState().AppendedGreetingName; }
-			set { CurrentState().AppendedGreetingName = value; }
+			get { return CurrentState().LastInsertedClosing; }
+			set { CurrentState().LastInsertedClosing = value; }
 		}
 
 		public void Connect(ADXRibbonMenu insertTemplateMenu, ADXRibbonMenu greetingMenu)
@@ -100,6 +100,46 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			_insertTemplateMenu.OnCreate += Outlook_OnTemplateMenuCreate;
 
 			_greetingMenu.OnCreate += Outlook_OnGreetingMenuCreate;
+
+			ApplicationManager.Current.KeyboardShortcutPressed += ApplicationManager_OnKeyboardShortcutPressed;
+		}
+
+		/// <summary>
+		/// Ctrl+Space ("InsertTemplate") while an inline response is open in the active explorer
+		/// inserts the template chosen last, as a new inline mail gets it when it opens. A
+		/// shortcut another part has handled, or one without a template chosen yet, is left alone.
+		/// </summary>
+		private void ApplicationManager_OnKeyboardShortcutPressed(object sender, KeyboardShortcutEventArgs e)
+		{
+			if (e.IsHandled || e.ShortcutName != "InsertTemplate")
+			{
+				return;
+			}
+
+			Explorer explorer = null;
+			try
+			{
+				explorer = ((_Application)OutlookApplication).ActiveExplorer();
+				var windowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
+				if (!_openExplorers.Any(t => t.ExplorerHandle == windowHandle))
+				{
+					return;
+				}
+			}
+			finally
+			{
+				if (explorer != null)
+				{
+					ComObject.Release(explorer);
+				}
+			}
+
+			var lastSelectedTemplateById = SettingsService.GetSettingValue<long?>(SettingsConstants.LastSelectedTemplateByIdSetting);
+			if (lastSelectedTemplateById.HasValue)
+			{
+				e.IsHandled = true;
+				ShowTemplateById(lastSelectedTemplateById.Value);
+			}
 		}
 
 		public void OnInlineResponseClosed()
@@ -111,13 +151,13 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				var hWnd = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
 				// Removes every entry for this window, including any duplicates left by repeated
 				// opens without a close.
-				_openExplorers.RemoveAll(t => t.WindowHandle == hWnd);
+				_openExplorers.RemoveAll(t => t.ExplorerHandle == hWnd);
 			}
 			finally
 			{
 				if (explorer != null)
 				{
-					Marshal.ReleaseComObject(explorer);
+					ComObject.Release(explorer);
 				}
 			}
 		}
@@ -139,12 +179,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					Marshal.ReleaseComObject(explorer);
+					ComObject.Release(explorer);
 				}
 			}
 
 			var mailMessage = GetMessageFromOutlookItem(true);
-			UICulture = mailMessage.CultureId;
+			UICulture = mailMessage.Culture;
 
 			// A queued insert action takes priority, and returning here means the last selected
 			// template is not inserted as well.
@@ -164,7 +204,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					return;
 				}
 
-				if (mailItem.IsNewEmail())
+				if (mailItem.IsNewMail())
 				{
 					var lastSelectedTemplatyById = SettingsService.GetSettingValue<long?>(SettingsConstants.LastSelectedTemplateByIdSetting);
 					if (lastSelectedTemplatyById.HasValue)
@@ -177,9 +217,19 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (mailItem != null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
+		}
+
+		/// <summary>
+		/// "Refresh salutation": the tracked salutation and closing are made again for the current
+		/// recipient and replace the ones in the document.
+		/// </summary>
+		private void UpateGreetingButton_OnClick(object sender, IRibbonControl ctrl, bool pressed)
+		{
+			ReplaceAppendedGreetingName();
+			ReplaceForcedGreetingName();
 		}
 
 		private void CustomGreetingButton_OnClick(object sender, IRibbonControl ctrl, bool pressed)
@@ -232,7 +282,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				// and AppendedGreetingName are tracked separately, so a salutation and an appended
 				// salutation can coexist.
 				if (!string.IsNullOrEmpty(GreetingName) &&
-					OfficeHelper.ReplacementExists(wordDoc, GreetingName))
+					EmailService.ContainsDocumentText(wordDoc, GreetingName))
 				{
 					ReplaceGreetingName(GreetingName, greetingName);
 				}
@@ -245,7 +295,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 			}
 
@@ -301,7 +351,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				}
 
 				if (!string.IsNullOrEmpty(AppendedGreetingName) &&
-					OfficeHelper.ReplacementExists(wordDoc, AppendedGreetingName))
+					EmailService.ContainsDocumentText(wordDoc, AppendedGreetingName))
 				{
 					ReplaceGreetingName(AppendedGreetingName, greetingText);
 				}
@@ -314,7 +364,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 			}
 
@@ -341,12 +391,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				}
 
 				if (!string.IsNullOrEmpty(AppendedGreetingName) &&
-					OfficeHelper.ReplacementExists(wordDoc, AppendedGreetingName))
+					EmailService.ContainsDocumentText(wordDoc, AppendedGreetingName))
 				{
 					string greetingName;
 					using (var emailTemplateModel = GetModel(true))
 					{
-						greetingName = OfficeHelper.CreateAppendedGreeting(emailTemplateModel);
+						greetingName = EmailService.GetClosingText(emailTemplateModel);
 					}
 
 					// The tracked text changes only if a non-empty replacement was produced, so it
@@ -362,7 +412,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 			}
 		}
@@ -384,12 +434,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				}
 
 				if (!string.IsNullOrEmpty(GreetingName) &&
-					OfficeHelper.ReplacementExists(wordDoc, GreetingName))
+					EmailService.ContainsDocumentText(wordDoc, GreetingName))
 				{
 					string greetingName;
 					using (var emailTemplateModel = GetModel(true))
 					{
-						greetingName = OfficeHelper.CreateGreeting(emailTemplateModel);
+						greetingName = EmailService.GetSalutationText(emailTemplateModel);
 					}
 
 					if (!string.IsNullOrEmpty(greetingName))
@@ -403,7 +453,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 			}
 		}
@@ -416,7 +466,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				wordDoc = GetCurrentWordDocFromInspector();
 				// A true result from the Word document ends here. The mail item is tried only when
 				// the document gives false.
-				if (OfficeHelper.ReplacementExists(wordDoc, search, replace))
+				if (EmailService.ReplaceTextInMailBody(wordDoc, search, replace))
 				{
 					return;
 				}
@@ -426,13 +476,13 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				try
 				{
 					mailItem = GetCurrentItemFromInspector();
-					_ = OfficeHelper.ReplacementExists(mailItem, search, replace);
+					_ = EmailService.ReplaceTextInMailBody(mailItem, search, replace);
 				}
 				finally
 				{
 					if (mailItem != null)
 					{
-						Marshal.ReleaseComObject(mailItem);
+						ComObject.Release(mailItem);
 					}
 				}
 			}
@@ -440,7 +490,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 			}
 		}
@@ -456,13 +506,13 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				try
 				{
 					mailItem = GetCurrentItemFromInspector();
-					usedTemplateIds = OfficeHelper.GetUsedTemplateIds(mailItem).ToList();
+					usedTemplateIds = EmailService.GetSuggestedTemplateIds(mailItem).ToList();
 				}
 				finally
 				{
 					if (mailItem != null)
 					{
-						Marshal.ReleaseComObject(mailItem);
+						ComObject.Release(mailItem);
 					}
 				}
 
@@ -537,12 +587,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (recipients is not null)
 				{
-					Marshal.ReleaseComObject(recipients);
+					ComObject.Release(recipients);
 				}
 
 				if (mailItem is not null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
 
@@ -662,8 +712,8 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (e.PropertyType == ADXRibbonControlPropertyType.Image)
 				{
-					var filename = emailTemplate.Icon.ResolvePath();
-					if (!filename.IsUnset())
+					var filename = IconTools.GetIconPath(emailTemplate.Icon);
+					if (!filename.IsNullOrEmpty())
 					{
 						var iconImage = Image.FromFile(filename);
 						e.Value = iconImage;
@@ -699,8 +749,8 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (e.PropertyType == ADXRibbonControlPropertyType.Image)
 				{
-					var filename = emailTemplateFolder.Icon.ResolvePath();
-					if (!filename.IsUnset())
+					var filename = IconTools.GetIconPath(emailTemplateFolder.Icon);
+					if (!filename.IsNullOrEmpty())
 					{
 						var iconImage = Image.FromFile(filename);
 						e.Value = iconImage;
@@ -774,24 +824,24 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			try
 			{
 				mailItem = GetCurrentItemFromInspector();
-				var isNewEmail = mailItem.IsNewEmail();
+				var isNewEmail = mailItem.IsNewMail();
 				var mailMessage = GetMessageFromOutlookItem();
-				mailMessage.CultureId = UICulture;
-				var model = OfficeHelper.CreateModel(
+				mailMessage.Culture = UICulture;
+				var model = EmailService.CreateEmailTemplateModel(
 					mailMessage,
 					editable,
 					!isNewEmail,
 					null
 				);
 
-				model.OutlookMessage = mailItem;
+				model.MailItem = mailItem;
 				return model;
 			}
 			finally
 			{
 				if (mailItem != null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
 		}
@@ -842,13 +892,13 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				explorer = ((_Application)OutlookApplication).ActiveExplorer();
 				var windowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-				return _openExplorers.First(t => t.WindowHandle == windowHandle);
+				return _openExplorers.First(t => t.ExplorerHandle == windowHandle);
 			}
 			finally
 			{
 				if (explorer != null)
 				{
-					Marshal.ReleaseComObject(explorer);
+					ComObject.Release(explorer);
 				}
 			}
 		}
@@ -869,7 +919,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					Marshal.ReleaseComObject(explorer);
+					ComObject.Release(explorer);
 				}
 			}
 		}
@@ -887,7 +937,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					Marshal.ReleaseComObject(explorer);
+					ComObject.Release(explorer);
 				}
 			}
 		}
@@ -910,9 +960,9 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				{
 					// With previousMessage set, subject, body and addresses come from the original
 					// message of the conversation, whose sender is the person being answered.
-					if (MailItemTracker.IsConversation(mailItem.ConversationIndex))
+					if (MailItemTracker.ExistsReplyTracking(mailItem.ConversationIndex))
 					{
-						var conversationIndex = MailItemTracker.FindConversationIndex(mailItem.ConversationIndex);
+						var conversationIndex = MailItemTracker.GetOriginalMailItemEntryId(mailItem.ConversationIndex);
 						nameSpace = ((_Application)OutlookApplication).GetNamespace(@"MAPI");
 						item = nameSpace.GetItemFromID(conversationIndex) as MailItem;
 					}
@@ -923,9 +973,9 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					// If possible, get all information from the (orginal) message and its sender
 					message.Subject = item.Subject;
 					message.Body = item.Body;
-					message.To = item.SenderEmailAddress;
-					message.From = item.SenderName;
-					message.Timestamp = item.ReceivedTime;
+					message.FromEmailAddress = item.SenderEmailAddress;
+					message.FromName = item.SenderName;
+					message.ReceivedDate = item.ReceivedTime;
 				}
 				else
 				{
@@ -939,25 +989,25 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					}
 
 					// If recipient name and address not available, fall back to the recipient line
-					if (recipient is not null && !recipient.Address.IsUnset())
+					if (recipient is not null && !recipient.Address.IsNullOrEmpty())
 					{
-						message.To = recipient.Address;
-						message.From = recipient.Name;
+						message.FromEmailAddress = recipient.Address;
+						message.FromName = recipient.Name;
 					}
 					else
 					{
-						message.To = mailItem.To;
+						message.FromEmailAddress = mailItem.To;
 					}
 				}
 
 				// Determine the message culture
-				if (mailItem.IsNewEmail())
+				if (mailItem.IsNewMail())
 				{
-					message.CultureId = OutlookEnvironment.Current.DefaultCulture;
+					message.Culture = OutlookEnvironment.Current.DefaultCulture;
 				}
 				else
 				{
-					message.CultureId = EmailAnalyzer.AnalyzeMailMessage(message);
+					message.Culture = EmailAnalyzer.AnalyzeEmail(message);
 				}
 
 				return message;
@@ -966,27 +1016,27 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (recipient is not null)
 				{
-					Marshal.ReleaseComObject(recipient);
+					ComObject.Release(recipient);
 				}
 
 				if (recipients is not null)
 				{
-					Marshal.ReleaseComObject(recipients);
+					ComObject.Release(recipients);
 				}
 
 				if (item is not null)
 				{
-					Marshal.ReleaseComObject(item);
+					ComObject.Release(item);
 				}
 
 				if (nameSpace is not null)
 				{
-					Marshal.ReleaseComObject(nameSpace);
+					ComObject.Release(nameSpace);
 				}
 
 				if (mailItem is not null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
 		}
@@ -1033,7 +1083,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 							var mailMessage = GetMessageFromOutlookItem(true);
 							contactInfo = new ContactInfo();
 							contactInfo.EmailAddress = emailAddress;
-							contactInfo.GreetingFormAsEnum = EmailAnalyzer.DetectGreetingForm(mailMessage);
+							contactInfo.GreetingFormAsEnum = EmailAnalyzer.DetectFormOfGreeting(mailMessage);
 							// The enum default counts as not detected and becomes
 							// GreetingForm.Default.
 							if (contactInfo.GreetingFormAsEnum == default(GreetingForm))
@@ -1043,12 +1093,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 							contactInfo.Language = UICulture.Name;
 
-							var contact = EmailAnalyzer.FindContact(mailMessage, true);
+							var contact = EmailAnalyzer.DetectToNameInBody(mailMessage, true);
 							if (contact != null)
 							{
 								contactInfo.Firstname = contact.Firstname;
 								contactInfo.Lastname = contact.Lastname;
-								contactInfo.GenderAsEnum = contact.Sex;
+								contactInfo.GenderAsEnum = contact.Gender;
 							}
 
 							db.ContactInfos.InsertOnSubmit(contactInfo);
@@ -1075,17 +1125,17 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (recipient is not null)
 				{
-					Marshal.ReleaseComObject(recipient);
+					ComObject.Release(recipient);
 				}
 
 				if (recipients is not null)
 				{
-					Marshal.ReleaseComObject(recipients);
+					ComObject.Release(recipients);
 				}
 
 				if (mailItem is not null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
 		}
@@ -1151,34 +1201,34 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				mailItem = GetCurrentItemFromInspector();
 				wordDoc = GetCurrentWordDocFromInspector();
 
-				var format = OfficeHelper.GetMessageTextFormat(mailItem);
+				var format = EmailService.GetBodyFormat(mailItem);
 				switch (format)
 				{
 					case TextFormat.PlainText:
 						// If insertion into the Word editor fails, the cursor marker is removed
 						// and the text is added through the mail item body instead.
-						if (!OfficeHelper.InsertPlainText(wordDoc, text))
+						if (!EmailService.InsertTextToMailBody(wordDoc, text))
 						{
 							text = text.Replace(Constants.CursorMarker, "");
-							OfficeHelper.InsertIntoBody(mailItem, text);
+							EmailService.InsertTextToMailBody(mailItem, text);
 						}
 
 						break;
 					case TextFormat.Html:
-						text = RichTextSupport.ToHtml(text);
+						text = HtmlTools.ConvertTextToHtml(text);
 						// Text that already carries a font style marker keeps its own styling.
 						// Otherwise new mails and replies each get their configured style, if one
 						// is set.
 						if (!text.Contains(Constants.FontStyleMarker))
 						{
 							string fontStyle;
-							if (mailItem.IsNewEmail())
+							if (mailItem.IsNewMail())
 							{
-								fontStyle = EmailService.NewMailFontStyle;
+								fontStyle = OfficeHelper.GetOutlookComposeStyle();
 							}
 							else
 							{
-								fontStyle = EmailService.ReplyFontStyle;
+								fontStyle = OfficeHelper.GetOutlookReplyStyle();
 							}
 
 							if (!string.IsNullOrEmpty(fontStyle))
@@ -1187,10 +1237,10 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 							}
 						}
 
-						if (!OfficeHelper.InsertHtml(wordDoc, text))
+						if (!EmailService.InsertHtmlToMailBody(wordDoc, text))
 						{
 							text = text.Replace(Constants.CursorMarker, "");
-							OfficeHelper.InsertIntoBody(mailItem, RichTextSupport.HtmlToPlainText(text));
+							EmailService.InsertTextToMailBody(mailItem, HtmlTools.ConvertHtmlToText(text));
 						}
 
 						break;
@@ -1203,12 +1253,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc is not null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 
 				if (mailItem is not null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
 		}
@@ -1231,7 +1281,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				mailItem = GetCurrentItemFromInspector();
 				wordDoc = GetCurrentWordDocFromInspector();
 
-				var format = OfficeHelper.GetMessageTextFormat(mailItem);
+				var format = EmailService.GetBodyFormat(mailItem);
 
 				using (var emailTemplateModel = GetModel(true))
 				{
@@ -1243,14 +1293,14 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 					// If the greeting inserted earlier is still in the document, the template gets
 					// no greeting, so it is not written a second time.
-					if (!AppendedGreetingName.IsUnset() &&
-						OfficeHelper.ReplacementExists(wordDoc, AppendedGreetingName))
+					if (!AppendedGreetingName.IsNullOrEmpty() &&
+						EmailService.ContainsDocumentText(wordDoc, AppendedGreetingName))
 					{
 						emailTemplateModel.AppendedGreeting = null;
 					}
 
-					if (!GreetingName.IsUnset() &&
-						OfficeHelper.ReplacementExists(wordDoc, GreetingName))
+					if (!GreetingName.IsNullOrEmpty() &&
+						EmailService.ContainsDocumentText(wordDoc, GreetingName))
 					{
 						emailTemplateModel.Greeting = null;
 					}
@@ -1262,8 +1312,8 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 					if (format == TextFormat.Html)
 					{
-						emailTemplateModel.AppendedGreeting = RichTextSupport.ToHtml(emailTemplateModel.AppendedGreeting);
-						emailTemplateModel.Greeting = RichTextSupport.ToHtml(emailTemplateModel.Greeting);
+						emailTemplateModel.AppendedGreeting = HtmlTools.ConvertTextToHtml(emailTemplateModel.AppendedGreeting);
+						emailTemplateModel.Greeting = HtmlTools.ConvertTextToHtml(emailTemplateModel.Greeting);
 					}
 
 					// Formatting uses the thread's current culture, while the variant was chosen
@@ -1289,7 +1339,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 							templateName,
 							string.Join(Environment.NewLine, renderedTemplate.Errors));
 
-						_ = System.Windows.MessageBox.Show(message, ResourcesUi.MessageForUnreplacedTagsTitle, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+						ShowMessageForUnreplacedTags(message);
 						return;
 					}
 
@@ -1319,7 +1369,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 						// contains it; otherwise the earlier value stays.
 						if (!string.IsNullOrEmpty(emailTemplateModel.AppendedGreeting))
 						{
-							if (emailBody.ContainsText(emailTemplateModel.AppendedGreeting))
+							if (emailBody.Contains(emailTemplateModel.AppendedGreeting))
 							{
 								AppendedGreetingName = appendedGreeting;
 							}
@@ -1327,7 +1377,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 						if (!string.IsNullOrEmpty(emailTemplateModel.Greeting))
 						{
-							if (emailBody.ContainsText(emailTemplateModel.Greeting))
+							if (emailBody.Contains(emailTemplateModel.Greeting))
 							{
 								GreetingName = greeting;
 							}
@@ -1335,7 +1385,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 						if (emailBody.Contains(Constants.CursorMarker))
 						{
-							OfficeHelper.MoveCursorToMarker(wordDoc);
+							EmailService.UpdateCursorPosition(wordDoc);
 						}
 					}
 
@@ -1374,12 +1424,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 								{
 									if (attachment is not null)
 									{
-										Marshal.ReleaseComObject(attachment);
+										ComObject.Release(attachment);
 									}
 
 									if (mailAttachments is not null)
 									{
-										Marshal.ReleaseComObject(mailAttachments);
+										ComObject.Release(mailAttachments);
 									}
 								}
 							}
@@ -1395,14 +1445,22 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					Marshal.ReleaseComObject(wordDoc);
+					ComObject.Release(wordDoc);
 				}
 
 				if (mailItem != null)
 				{
-					Marshal.ReleaseComObject(mailItem);
+					ComObject.Release(mailItem);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Kept out of ShowTemplateById, so that only this message needs WPF.
+		/// </summary>
+		private static void ShowMessageForUnreplacedTags(string message)
+		{
+			_ = System.Windows.MessageBox.Show(message, ResourcesUi.MessageForUnreplacedTagsTitle, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
 		}
 
 		private void SaveLastSelectedTemplateById(long templateById)

@@ -49,7 +49,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 			try
 			{
 				// Get reference to Outlook.MailItem
-				mailItem = GetMailItem();
+				mailItem = MailItem;
 				if (mailItem == null)
 				{
 					if (logger.IsEnabled(NLog.LogLevel.Warn))
@@ -66,7 +66,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 					// a note.
 					if (! string.IsNullOrEmpty(txtNewRecipientNote))
 					{
-						String recipientConversationId = GetRecipientConversationId(MailItem, mailItem);
+						String recipientConversationId = EmailService.GetConversationId(mailItem);
 						if (! string.IsNullOrEmpty(recipientConversationId))
 						{
 							ConversationNote recipientNote = context.ConversationNotes.FirstOrDefault(x => x.ConversationId == recipientConversationId);
@@ -147,7 +147,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             isChangingFormLocation = true;
 
             // First throws if no forms item matches IsMailFormItem.
-            var form = ((ADXOlFormsCollection)HostForm.FormsManager.Items).OfType<AddinExpress.OL.ADXOlFormsCollectionItem>().First(IsMailFormItem);
+            var form = ((ADXOlFormsCollection)Form.FormsManager.Items).OfType<AddinExpress.OL.ADXOlFormsCollectionItem>().First(IsMailFormItem);
 
             // The setting is written only when the layout actually changes.
             if (layout != form.InspectorLayout)
@@ -167,15 +167,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private EmailTemplateModel BuildEmailTemplateModel(bool includeMessageId = true)
         {
-            MailItem messageItem = GetMailItem();
-            bool isTlsEncrypted = messageItem.IsTlsEncrypted();
+            MailItem messageItem = MailItem;
             MailMessage mailMessage = BuildMailMessage();
 
-            mailMessage.SetCultureInfo(culture);
+            mailMessage.Culture = culture;
 
-            EmailTemplateModel emailTemplateModel = new EmailTemplateModel(MailItem, mailMessage, includeMessageId, isTlsEncrypted ? MailSecurity.Encrypted : MailSecurity.Unencrypted, greetingForm);
+            EmailTemplateModel emailTemplateModel = EmailService.CreateEmailTemplateModel(mailMessage, true, true, greetingForm);
 
-            emailTemplateModel.AttachContextObject(messageItem);
+            emailTemplateModel.MailItem = messageItem;
 
             return emailTemplateModel;
         }
@@ -250,7 +249,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 // A zero handle means no window was found for the inspector, so activation is
                 // skipped.
                 if (windowHandle != IntPtr.Zero)
-                    NativeMethods.SetActiveWindow(windowHandle);
+                    WinAPI.SetActiveWindow(windowHandle);
             }
         }
 

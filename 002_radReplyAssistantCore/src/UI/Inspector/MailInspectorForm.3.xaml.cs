@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using AddinExpress.OL;
 using Microsoft.Office.Interop.Outlook;
+using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Logging;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.UI.Components;
@@ -25,8 +26,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                mail = Inspector.MailItem;
-                string mailText = MailTemplateService.GetMailText(mail);
+                mail = MailItem;
+                string mailText = mail.Body;
 
                 if (!String.IsNullOrEmpty(firstText))
                 {
@@ -39,7 +40,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         // once the block ends.
                         using (var templateModel = BuildEmailTemplateModel(true))
                         {
-                            replacedContent = MailTemplateService.ParseTemplate(templateModel);
+                            replacedContent = EmailService.GetClosingText(templateModel);
                             DetectedLanguage = templateModel.CultureId;
                         }
                         
@@ -75,8 +76,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                mail = Inspector.MailItem;
-                string mailText = MailTemplateService.GetMailText(mail);
+                mail = MailItem;
+                string mailText = mail.Body;
 
                 // A null template returned earlier; an empty template or missing text ends up in
                 // the trace branch below.
@@ -85,7 +86,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     string replacedContent;
                     using (var templateModel = BuildEmailTemplateModel(true))
                     {
-                        replacedContent = MailTemplateService.ParseBodyTemplate(templateModel);
+                        replacedContent = EmailService.GetSalutationText(templateModel);
                         DetectedLanguage = templateModel.CultureId;
                     }
 
@@ -124,19 +125,50 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         {
             // IsMailItemEdited gets this.MailItem, not the reference taken below from the
             // inspector.
-            if (MailTemplateService.IsMailItemEdited(this.MailItem, oldTemplateName, newTemplateName)) return;
+            if (EmailService.ReplaceTextInMailBody(OutlookInspector, oldTemplateName, newTemplateName)) return;
 
             MailItem mail = null;
 
             try
             {
-                mail = Inspector.MailItem;
-                MailTemplateService.ReplaceMailBody(mail, oldTemplateName, newTemplateName);
+                mail = MailItem;
+                EmailService.ReplaceTextInMailBody(mail, oldTemplateName, newTemplateName);
             }
             finally
             {
                 if (mail != null) Marshal.ReleaseComObject(mail);
             }
+        }
+
+        /// <summary>
+        /// Renders the variant of the template that fits the mail's language and greeting form and
+        /// inserts its text like a salutation; a subject or recipients the template gives replace
+        /// the mail's own.
+        /// </summary>
+        private void ApplyEmailTemplate(long templateId)
+        {
+            RenderedEmailTemplate renderedTemplate;
+            using (var templateModel = BuildEmailTemplateModel(true))
+            {
+                renderedTemplate = TemplateService.RenderEmailTemplate(GetTemplateVariant(templateId, templateModel), templateModel, Database.TextFormat.PlainText, culture);
+            }
+
+            if (renderedTemplate.IsCanceled) return;
+
+            MailItem mail = null;
+
+            try
+            {
+                mail = MailItem;
+                if (!string.IsNullOrEmpty(renderedTemplate.Subject)) mail.Subject = renderedTemplate.Subject;
+                if (!string.IsNullOrEmpty(renderedTemplate.To)) mail.To = renderedTemplate.To;
+            }
+            finally
+            {
+                if (mail != null) Marshal.ReleaseComObject(mail);
+            }
+
+            if (!string.IsNullOrEmpty(renderedTemplate.Body)) InsertBody(renderedTemplate.Body);
         }
 
         #region Event handler
@@ -155,10 +187,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         {
             using (var templateModel = BuildEmailTemplateModel(true))
             {
-                string firstGreeting = SalutationProvider.GetGreeting(templateModel.CultureId.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
-                string secondGreeting = SalutationProvider.GetGreeting(templateModel.CultureId.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
-                string firstClosing = SalutationProvider.GetClosing(templateModel.CultureId.Name, GreetingForm.Formal, templateModel.Recipient, templateModel.Sender, false);
-                string secondClosing = SalutationProvider.GetClosing(templateModel.CultureId.Name, GreetingForm.Informal, templateModel.Recipient, templateModel.Sender, false);
+                string firstGreeting = GreetingHelper.GetSalutationTemplate(templateModel.CultureId.Name, GreetingForm.Formal, templateModel.Gender, templateModel.IsNameKnown, false);
+                string secondGreeting = GreetingHelper.GetSalutationTemplate(templateModel.CultureId.Name, GreetingForm.Informal, templateModel.Gender, templateModel.IsNameKnown, false);
+                string firstClosing = GreetingHelper.GetClosingTemplate(templateModel.CultureId.Name, GreetingForm.Formal, templateModel.Gender, templateModel.IsNameKnown, false);
+                string secondClosing = GreetingHelper.GetClosingTemplate(templateModel.CultureId.Name, GreetingForm.Informal, templateModel.Gender, templateModel.IsNameKnown, false);
 
                 firstGreeting = TemplateService.RenderTemplate(firstGreeting, templateModel, false).RenderedTemplate;
                 secondGreeting = TemplateService.RenderTemplate(secondGreeting, templateModel, false).RenderedTemplate;
@@ -167,13 +199,13 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                 // Newlines are removed before cutting the header to 50 characters so it fits on
                 // one line; the tooltip keeps the full text.
-                firstTemplateMenuItem.Header = TextHelper.Truncate(firstGreeting.Replace(Environment.NewLine, ""), 50, "");
+                firstTemplateMenuItem.Header = firstGreeting.Replace(Environment.NewLine, "").Truncate(50, "");
                 firstTemplateMenuItem.ToolTip = firstGreeting.Replace(Environment.NewLine, "");
-                salutationItemTwo.Header = TextHelper.Truncate(secondGreeting.Replace(Environment.NewLine, ""), 50, "");
+                salutationItemTwo.Header = secondGreeting.Replace(Environment.NewLine, "").Truncate(50, "");
                 salutationItemTwo.ToolTip = secondGreeting.Replace(Environment.NewLine, "");
-                closingItemOne.Header = TextHelper.Truncate(firstClosing.Replace(Environment.NewLine, ""), 50, "");
+                closingItemOne.Header = firstClosing.Replace(Environment.NewLine, "").Truncate(50, "");
                 closingItemOne.ToolTip = firstClosing.Replace(Environment.NewLine, "");
-                closingItemTwo.Header = TextHelper.Truncate(secondClosing.Replace(Environment.NewLine, ""), 50, "");
+                closingItemTwo.Header = secondClosing.Replace(Environment.NewLine, "").Truncate(50, "");
                 closingItemTwo.ToolTip = secondClosing.Replace(Environment.NewLine, "");
             }
         }
@@ -185,7 +217,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                mail = Inspector.MailItem;
+                mail = MailItem;
                 recipients = mail.Recipients;
 
                 if (!isInReadMode)
@@ -210,13 +242,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     closeButton.BorderThickness = new System.Windows.Thickness(0, 0, 0, 0);
                 }
 
-                // The conversation box is enabled only while ConversationIndex is null or empty.
-                ConversationTextBox.IsEnabled = String.IsNullOrEmpty(mail.ConversationIndex);
+                // The conversation box is enabled only when the mail has a ConversationIndex, the
+                // key its note is saved under.
+                ConversationTextBox.IsEnabled = !String.IsNullOrEmpty(mail.ConversationIndex);
                 recipientsTextBox.IsEnabled = recipients.Count > 0;
 
                 // First throws if no forms item matches IsReplyFormCollectionItem, so the panel's
                 // forms item must already be registered.
-                var item = Inspector.FormsManager.Items.OfType<ADXOlFormsCollectionItem>().First(IsReplyFormCollectionItem);
+                var item = Form.FormsManager.Items.OfType<ADXOlFormsCollectionItem>().First(IsReplyFormCollectionItem);
 
                 // isLoaded is false while the menu checks are set from the current layout and
                 // setting, and true again afterwards, so code that tests isLoaded can tell these
@@ -231,10 +264,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 switch (item.InspectorLayout)
                 {
                     case ADXOlInspectorLayout.TopSubpane:
-                        layoutIcon.SetValue(Image.SourceProperty, new BitmapImage(new Uri("/rad.ReplyAssistant.Core;component/Images/layout_leftright.png", UriKind.Relative)));
+                        layoutIcon.SetValue(IconButton.IconProperty, new BitmapImage(new Uri("/rad.ReplyAssistant.Core;component/Images/layout_leftright.png", UriKind.Relative)));
                         break;
                     case ADXOlInspectorLayout.BottomSubpane:
-                        layoutIcon.SetValue(Image.SourceProperty, new BitmapImage(new Uri("/rad.ReplyAssistant.Core;component/Images/layout_topbottom.png", UriKind.Relative)));
+                        layoutIcon.SetValue(IconButton.IconProperty, new BitmapImage(new Uri("/rad.ReplyAssistant.Core;component/Images/layout_topbottom.png", UriKind.Relative)));
                         break;
                 }
             }

@@ -67,7 +67,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     // The loop value is used as an EmailExtractionType value, so the loop bounds
                     // must stay within that enum.
                     string insertField = EmailExtraction.EnumToFormatString((EmailExtractionType)i1);
-                    SelectedText(insertField);
+                    InsertText(insertField);
                 };
                 adxRibbonCreateMenuEventArgs.AddControl(button);
             }
@@ -160,12 +160,12 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 return;
             }
             EmailService emailService = EmailService;
-            Microsoft.Office.Interop.Outlook.Inspector inspector = Inspector;
+            Microsoft.Office.Interop.Outlook.Inspector inspector = OutlookInspector;
             LocString locString = new LocString();
             locString.SetKey(StringTable.ReadString(19181));
             locString.SetComment(StringTable.ReadString(19192));
             // Unlike the other blocks, the signature is always inserted directly, never pasted.
-            emailService.InsertTextAtCursor(inspector, locString.LocalizedString());
+            emailService.InsertTextToMailBody(inspector, locString.LocalizedString());
         }
 
         private void InsertClosing(object sender, IRibbonControl e, bool o)
@@ -173,12 +173,12 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             if (!IsActiveInspector())
                 return;
             EmailService emailService = EmailService;
-            Microsoft.Office.Interop.Outlook.Inspector inspector = Inspector;
+            Microsoft.Office.Interop.Outlook.Inspector inspector = OutlookInspector;
             LocString locString = new LocString();
             locString.SetKey(StringTable.ReadString(19143));
             locString.SetComment(StringTable.ReadString(19158));
             // The closing is also inserted directly, never pasted.
-            emailService.InsertTextAtCursor(inspector, locString.LocalizedString());
+            emailService.InsertTextToMailBody(inspector, locString.LocalizedString());
         }
 
         private void InsertSalutation(object sender, IRibbonControl e, bool o)
@@ -218,7 +218,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         private void InsertText(string text)
         {
             if ( IsOutlookEditorActive() ) PasteText(text);
-            else this.EmailService.InsertTextAtCursor(Inspector, text);
+            else this.EmailService.InsertTextToMailBody(OutlookInspector, text);
         }
 
         /// <summary>
@@ -227,12 +227,12 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         /// </summary>
         private void PasteText(string text)
         {
-            ClipboardHelper.Save();
-            ClipboardHelper.SetText(text);
+            ClipboardHelper.SaveClipboardData();
+            ClipboardHelper.CopyTextToClipboard(text);
             // SendWait waits until the keystroke is processed, so the paste reads the new text
             // before Restore puts the user's clipboard back.
             SendKeys.SendWait("^v");
-            ClipboardHelper.Restore();
+            ClipboardHelper.RestoreClipboardData();
         }
 
         /// <summary>
@@ -247,17 +247,29 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             int version;
             try
             {
-                handle = GetForegroundWindow();
+                handle = WinAPI.GetForegroundWindow();
                 p = new StringBuilder(ConstantTable.GetInt(12820));
-                GetWindowModuleFileName( handle, p, p.Capacity );
+                WinAPI.GetWindowModuleFileName( handle, p, p.Capacity );
                 name = p.ToString();
                 version = GetAppVersion(handle);
-                return name == "chrome.exe" && version == ConstantTable.GetInt(12824);
+                return string.Equals(System.IO.Path.GetFileName(name), "outlook.exe", StringComparison.OrdinalIgnoreCase) && version == ConstantTable.GetInt(12824);
             }
             catch (System.Exception)
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The major file version of the program that created the window, 0 when its module isn't
+        /// found.
+        /// </summary>
+        private static int GetAppVersion(IntPtr handle)
+        {
+            StringBuilder module = new StringBuilder(260);
+            if (WinAPI.GetWindowModuleFileName(handle, module, module.Capacity) == 0)
+                return 0;
+            return System.Diagnostics.FileVersionInfo.GetVersionInfo(module.ToString()).FileMajorPart;
         }
 
         /// <summary>
@@ -271,10 +283,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                application = Inspector.Application;
+                application = OutlookInspector.Application;
                 activeInspector = application.ActiveInspector();
 
-                return activeInspector == Inspector;
+                return activeInspector == OutlookInspector;
             }
             finally
             {

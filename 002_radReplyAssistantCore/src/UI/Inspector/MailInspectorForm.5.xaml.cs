@@ -33,8 +33,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
     public partial class MailInspectorForm
     {
         /// <summary>
-        /// Leaves cancel as the caller passed it unless the user confirms the warning dialog. When
-        /// the setting is off, or no warning is needed, the caller's value goes through unchanged.
+        /// A shown warning cancels the send unless the user confirms the dialog. When the setting is
+        /// off, or no warning is needed, the caller's value goes through unchanged.
         /// </summary>
         private void ConfirmMissingAttachments(ref bool cancel)
         {
@@ -44,14 +44,16 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                mailItem = this.GetInspectorItem<irm.MailItem>();
+                mailItem = this.MailItem;
                 if (SettingsService.GetSettingValue<bool>(ApplicationSettings.SendMail_CheckForMissingAttachmentOnEnabled))
                 {
                     // The warning is shown only when the text mentions an attachment and none is
                     // attached. An attached file suppresses it whatever the text says.
-                    if (!OutlookUtils.GetAttachmentsDetected(this.GetInspector(), mailItem) && OutlookUtils.GetAttachmentsMentioned(this.GetInspector(), mailItem))
+                    if (!EmailService.HasMailItemAttachments(mailItem) && EmailService.IsAttachmentMentionedInMailBody(mailItem))
                     {
                         warningWindow = DependencyManager.Container.Resolve<MissingAttachmentWarningWindow>();
+                        // The send stops unless the user confirms below.
+                        cancel = true;
                         dialogResult = warningWindow.ShowDialog();
                         // ShowDialog returns null or false when the window is closed without
                         // confirming. Only an explicit true clears cancel.
@@ -89,7 +91,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                mailItem = this.GetInspectorItem<irm.MailItem>();
+                mailItem = this.MailItem;
 
                 // resolve email address to use
                 if (isInReadMode)
@@ -153,8 +155,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             // refresh UI
 
-            TemplatesTree.SelectedLanguage = culture;
-            TemplatesTree.IsInfocusBadgeEnabled = SettingsService.GetSettingValue<bool>(ApplicationSettings.MailInspector_TemplatesTreeView_EnableInFocusBadge);
+            TemplatesTree.Culture = culture;
+            TemplatesTree.SuggestedTemplatesIds = SettingsService.GetSettingValue<bool>(ApplicationSettings.MailInspector_TemplatesTreeView_EnableInFocusBadge) ? EmailService.GetSuggestedTemplateIds(MailItem).ToList() : null;
 
 
             // Menu checks and previews are refreshed before the templates are re-applied, so all
@@ -183,7 +185,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 using (IDatabaseTransaction transaction = db.BeginTransaction(true))
                 {
                     string emailadr = null;
-                    mailItem = this.GetInspectorItem<irm.MailItem>();
+                    mailItem = this.MailItem;
 
                     // resolve email address to use
                     if (isInReadMode)
@@ -212,12 +214,12 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         // mail sent to the first recipient.
                         if (contact == null)
                         {
-                            var firstSentMail = OutlookUtils.GetMailMessageFromFirstToRecipient(this.GetInspector());
+                            var firstSentMail = BuildMailMessage(true);
                             contact = new ContactInfo();
                             contact.EmailAddress = emailAddress;
 
                             // try get gender and name from email titles
-                            contact.GreetingFormAsEnum = MailIdentifier.GetGreetingForm(this.GetInspector(), firstSentMail);
+                            contact.GreetingFormAsEnum = EmailAnalyzer.DetectFormOfGreeting(firstSentMail);
                             if (contact.GreetingFormAsEnum == GreetingForm.Unknown)
                             {
                                 // An undetermined greeting form is stored as Formal, so a new
@@ -229,10 +231,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                             // supplies name and gender.
                             contact.GenderAsEnum = Gender.Male;
 
-                            var mailMessage = MailIdentifier.GetMailMessage(this.GetInspector(), firstSentMail);
+                            var mailMessage = EmailAnalyzer.DetectToNameInBody(firstSentMail, true);
                             if (mailMessage != null)
                             {
-                                contact.Fullname = mailMessage.Name;
+                                contact.Fullname = mailMessage.Fullname;
                                 contact.GenderAsEnum = mailMessage.Gender;
                             }
 
@@ -276,7 +278,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private void UpdateLanguageMenuChecks()
         {
-            this.LanguageButton.Icon = new BitmapImage(new Uri(ResourceHelper.Default.GetLocalPath(culture), UriKind.Relative));
+            this.LanguageButton.Icon = new BitmapImage(new Uri(CultureTools.Current.GetIconUriForLanguage(culture), UriKind.Relative));
             foreach (var mnu in this.LanguageMenu.Items.OfType<RadMenuItem>())
             {
                 // Only items tagged with a culture name take part. Other items keep their check
@@ -306,9 +308,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             TemplatePreview.Text = string.Empty;
             TemplatePreview.IsEnabled = false;
 
-            if (TemplatesTree.SelectedTemplateGroup != null)
+            if (TemplatesTree.SelectedTemplate != null)
             {
-                var templateId = TemplatesTree.SelectedTemplateGroup.EmailTemplateId;
+                var templateId = TemplatesTree.SelectedTemplate.Id;
                 EmailTemplateVariant variant;
                 using (var model = BuildEmailTemplateModel(true))
                 {
@@ -339,7 +341,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             {
                 doc = this.GetInspector().WordEditor as Document;
 
-                string htmlContent = GetMessageHtmlText(this.GetInspector(), doc);
+                string htmlContent = GetMessageHtmlText(doc);
                 // An empty selection opens no dialog.
                 if (!string.IsNullOrEmpty(htmlContent))
                 {
@@ -348,8 +350,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     htmlContent = htmlContent.Replace("\r\n", Environment.NewLine).Replace("\n\r", Environment.NewLine);
 
                     // invoke dialog to create email from selected message
-                    EditEmailTemplateWindowManager.ShowCreateEmailTemplateWindow(
-                        htmlContent: htmlContent);
+                    EditEmailTemplateWindowManager.OpenEditWindow(null, null, null,
+                        htmlContent);
                 }
             }
             finally
@@ -359,11 +361,37 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
         }
 
+        /// <summary>
+        /// The text selected in the mail's Word editor, as HTML; null without a Word editor.
+        /// </summary>
+        private string GetMessageHtmlText(Document document)
+        {
+            Bookmarks bookmarks = null;
+            Bookmark selection = null;
+            Range selectedRange = null;
+
+            if (document == null) return null;
+
+            try
+            {
+                bookmarks = document.Bookmarks;
+                selection = bookmarks["\\Sel"];
+                selectedRange = selection.Range;
+                return string.IsNullOrEmpty(selectedRange.Text) ? string.Empty : HtmlTools.ConvertTextToHtml(selectedRange.Text);
+            }
+            finally
+            {
+                if (selectedRange != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(selectedRange);
+                if (selection != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
+                if (bookmarks != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(bookmarks);
+            }
+        }
+
         private void OpenSettingsMenuItem_OnClick(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
             // show settings dialog
             var settingsWindowManager = DependencyManager.Container.Resolve<SettingsWindowManager>();
-            settingsWindowManager.ShowWindow();
+            settingsWindowManager.OpenSettingsWindow();
 
         }
 

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using rad.ReplyAssistant.Core.UI.Components;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Extensions;
 using Microsoft.Office.Interop.Outlook;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Localization;
@@ -63,7 +64,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                     recipients = mailItem.Recipients;
                     if (recipients.Count == 0)
                     {
-                        ChangeTemplateForm(GreetingForm.Informal);
+                        CurrentGreetingForm = GreetingForm.Informal;
                         return;
                     }
                 }
@@ -79,9 +80,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             var message = BuildMailMessage(true);
             message.Culture = culture;
 
-            var templateModel = SalutationModel.GetTemplateModel(message, true, !isNewMail, null);
+            var templateModel = EmailService.CreateEmailTemplateModel(message, true, !isNewMail, null);
 
-            ChangeTemplateForm(templateModel.GreetingForm != GreetingForm.Unknown ? templateModel.GreetingForm : GreetingForm.Informal);
+            CurrentGreetingForm = templateModel.GreetingForm != GreetingForm.Unknown ? templateModel.GreetingForm : GreetingForm.Informal;
         }
 
         private void HelpButton_OnClick(object sender, RoutedEventArgs e)
@@ -96,7 +97,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private void MinimizeButton_OnClick(object sender, RoutedEventArgs e)
         {
-            CustomPane.RegionState = ADXRegionState.xrsCollapsed;
+            Form.RegionState = ADXRegionState.xrsCollapsed;
         }
 
         private void ShowTopTemplatesMenuItem_OnChecked(object sender, RoutedEventArgs e)

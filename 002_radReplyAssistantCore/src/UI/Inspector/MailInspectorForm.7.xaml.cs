@@ -8,6 +8,9 @@ using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Tools;
+using rad.ReplyAssistant.Core.UI.Templating;
+using Unity;
 using rad.ReplyAssistant.Core.UI.Components;
 using AddinExpress.MSO;
 using AddinExpress.OL;
@@ -66,6 +69,23 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 			manageTemplatesMenuItem.Unchecked += ShowTopTemplatesMenuItem_OnUnchecked;
 		}
 
+		/// <summary>
+		/// Lets the user edit the contact of the mail's counterpart (the first recipient, or the
+		/// sender in read mode): its salutation, names and greeting form. A saved form becomes the
+		/// pane's.
+		/// </summary>
+		private void EditGreetingMenuItem_OnClick(object sender, RadRoutedEventArgs e)
+		{
+			EditContactInfoWindow window = DependencyManager.Container.Resolve<EditContactInfoWindow>();
+			window.EmailAddress = BuildMailMessage().FromEmailAddress;
+			window.Culture = culture;
+			window.SuggestedGreetingForm = greetingForm;
+			if (window.ShowDialog() == true)
+			{
+				SetGreetingForm(window.ContactInfo.GreetingFormAsEnum);
+			}
+		}
+
 		private static bool IsMailFormItem(ADXOlFormsCollectionItem item)
 		{
 			// The string comparison is ordinal and case-sensitive.
@@ -76,12 +96,12 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 		{
 			// LocalizationManager.Current is read on every call, so the result follows the current value
 			// rather than a cached one.
-			return ListPager.Get(variant) == LocalizationManager.Current.CurrentCulture.Name;
+			return variant.Language == LocalizationManager.Current.CurrentCulture.Name;
 		}
 
 		private static bool MatchesAlternateTemplate(EmailTemplateVariant variant)
 		{
-			return ListPager.Get(variant) == LocalizationManager.Current.FallbackCulture.Name;
+			return variant.Language == LocalizationManager.Current.FallbackCulture.Name;
 		}
 
 		private static bool IsReplyFormCollectionItem(ADXOlFormsCollectionItem item)

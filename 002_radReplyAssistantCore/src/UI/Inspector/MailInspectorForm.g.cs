@@ -1,6 +1,7 @@
 using Licensing;
 using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.Tools;
@@ -21,7 +22,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
     /// <summary>
     ///     <see cref="UserControlBase" />, welcher die Antwortvorschläge anzeigt und die Vorschläge in die Antwort einfügt.
     /// </summary>
-    public partial class MailInspectorForm : UserControlBase, IComponentConnector
+    public partial class MailInspectorForm : UserControlBase
     {
         #region Dependencies
 
@@ -39,17 +40,13 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         private EmailTemplateVariant GetTemplateVariant(long templateId,
             EmailTemplateModel template)
         {
-            var closure = new GreetingMatchClosure();
-            closure.TemplateId = templateId;
-            closure.Template = template;
-
             using (var context = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
-                var variants = RatingScale.Invoke(context)
+                var variants = context.EmailTemplateVariants
                     .Where(variant => variant.EmailTemplateId == templateId).ToList();
 
-                var result = variants.FirstOrDefault(closure.MatchesGreetingForm) ??
-                             variants.FirstOrDefault(closure.IsEmptyVariant) ??
+                var result = variants.FirstOrDefault(variant => variant.Language == template.CultureId.Name && variant.GreetingFormAsEnum == template.GreetingForm) ??
+                             variants.FirstOrDefault(variant => variant.Language == template.CultureId.Name && variant.GreetingFormAsEnum == null) ??
                              variants.FirstOrDefault(MatchesPrimaryTemplate) ??
                              variants.FirstOrDefault(MatchesAlternateTemplate);
 
@@ -67,44 +64,44 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             try
             {
-                var message = MessageFactory.Invoke();
+                var message = new MailMessage();
 
-                mailItem = InstanceHolder06.Invoke(this);
+                mailItem = MailItem;
 
                 if (isInReadMode)
                 {
-                    AmberAnchor.Invoke(message, mailItem.Subject);
-                    TundraToken.Invoke(message, mailItem.Body);
-                    SlotHolder125.Invoke(message, mailItem.SenderEmailAddress);
-                    SlotHolder056.Invoke(message, mailItem.SenderName);
-                    FilterChain.Invoke(message, mailItem.ReceivedTime);
+                    message.Subject = mailItem.Subject;
+                    message.Body = mailItem.Body;
+                    message.FromEmailAddress = mailItem.SenderEmailAddress;
+                    message.FromName = mailItem.SenderName;
+                    message.ReceivedDate = mailItem.ReceivedTime;
                 }
                 else
                 {
                     recipients = mailItem.Recipients;
 
                     if (fromConversation &&
-                        IconSheet.Invoke(InstanceHolder026.Invoke(this), mailItem.ConversationIndex))
+                        MailItemTracker.ExistsReplyTracking(mailItem.ConversationIndex))
                     {
-                        var entryId = ConversationLookup.Invoke(InstanceHolder026.Invoke(this),
+                        var entryId = MailItemTracker.GetOriginalMailItemEntryId(
                             mailItem.ConversationIndex);
 
-                        nameSpace = SlotHolder128.Invoke(this).Application.GetNamespace(StringTable.ReadString(76098));
+                        nameSpace = OutlookInspector.Application.GetNamespace(StringTable.ReadString(76098));
 
                         conversationItem = nameSpace.GetItemFromID(entryId, Type.Missing) as MailItem;
 
                         if (conversationItem != null)
                         {
-                            AmberAnchor.Invoke(message, conversationItem.Subject);
-                            TundraToken.Invoke(message, conversationItem.Body);
-                            SlotHolder125.Invoke(message, conversationItem.SenderEmailAddress);
-                            SlotHolder056.Invoke(message, conversationItem.SenderName);
-                            FilterChain.Invoke(message, conversationItem.ReceivedTime);
+                            message.Subject = conversationItem.Subject;
+                            message.Body = conversationItem.Body;
+                            message.FromEmailAddress = conversationItem.SenderEmailAddress;
+                            message.FromName = conversationItem.SenderName;
+                            message.ReceivedDate = conversationItem.ReceivedTime;
                         }
                         else
                         {
-                            AmberAnchor.Invoke(message, mailItem.Subject);
-                            TundraToken.Invoke(message, mailItem.Body);
+                            message.Subject = mailItem.Subject;
+                            message.Body = mailItem.Body;
                             if (recipients.Count > ConstantTable.GetInt(12188))
                             {
                                 recipient = recipients[ConstantTable.GetInt(12192)];
@@ -112,26 +109,26 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                             if (recipient != null)
                             {
-                                if (!StringChecks.ToBool(recipient.Address))
+                                if (!string.IsNullOrEmpty(recipient.Address))
                                 {
-                                    SlotHolder125.Invoke(message, recipient.Address);
-                                    SlotHolder056.Invoke(message, recipient.Name);
+                                    message.FromEmailAddress = recipient.Address;
+                                    message.FromName = recipient.Name;
                                 }
                                 else
                                 {
-                                    SlotHolder125.Invoke(message, mailItem.To);
+                                    message.FromEmailAddress = mailItem.To;
                                 }
                             }
                             else
                             {
-                                SlotHolder125.Invoke(message, mailItem.To);
+                                message.FromEmailAddress = mailItem.To;
                             }
                         }
                     }
                     else
                     {
-                        AmberAnchor.Invoke(message, mailItem.Subject);
-                        TundraToken.Invoke(message, mailItem.Body);
+                        message.Subject = mailItem.Subject;
+                        message.Body = mailItem.Body;
 
                         if (recipients.Count > ConstantTable.GetInt(12196))
                         {
@@ -140,32 +137,32 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                         if (recipient != null)
                         {
-                            if (!StringChecks.ToBool(recipient.Address))
+                            if (!string.IsNullOrEmpty(recipient.Address))
                             {
-                                SlotHolder125.Invoke(message, recipient.Address);
-                                SlotHolder056.Invoke(message, recipient.Name);
+                                message.FromEmailAddress = recipient.Address;
+                                message.FromName = recipient.Name;
                             }
                             else
                             {
-                                SlotHolder125.Invoke(message, mailItem.To);
+                                message.FromEmailAddress = mailItem.To;
                             }
                         }
                         else
                         {
-                            SlotHolder125.Invoke(message, mailItem.To);
+                            message.FromEmailAddress = mailItem.To;
                         }
                     }
                 }
 
-                if (InstanceHolder37.Invoke(mailItem))
+                if (mailItem.IsNewMail())
                 {
-                    SingletonSlot15.Invoke(message,
-                        SingletonSlot24.Invoke(DefaultContext.Invoke()));
+                    message.Culture =
+                        ApplicationManager.Current.CurrentCulture;
                 }
                 else
                 {
-                    SingletonSlot15.Invoke(message,
-                        MessageAnalyzer.Invoke(OutlineTree.Invoke(this), message));
+                    message.Culture =
+                        EmailAnalyzer.AnalyzeEmail(message);
                 }
 
                 return message;
@@ -205,39 +202,35 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             MailItem mailItem = null;
             try
             {
-                mailItem = InstanceHolder06.Invoke(this);
-                var format = InstanceHolder058.Invoke(HelperAccessor.Invoke(this), mailItem);
+                mailItem = MailItem;
+                var format = EmailService.GetBodyFormat(mailItem);
 
                 switch (format)
                 {
                     case TextFormat.PlainText:
-                        if (!PlainTextInserter.Invoke(
-                            HelperAccessor.Invoke(this),
-                            SlotHolder128.Invoke(this), text))
+                        if (!EmailService.InsertTextToMailBody(
+                            OutlookInspector, text))
                         {
                             text = text.Replace(StringTable.ReadString(12253),
                                 string.Empty);
-                            BodyWriter.Invoke(
-                                HelperAccessor.Invoke(this),
+                            EmailService.InsertTextToMailBody(
                                 mailItem, text);
                         }
 
                         break;
                     case TextFormat.Html:
-                        text = HtmlConverter.Invoke(text);
+                        text = HtmlTools.ConvertTextToHtml(text);
 
                         if (!text.Contains(StringTable.ReadString(76107)))
                         {
                             string style;
-                            if (InstanceHolder37.Invoke(mailItem))
+                            if (mailItem.IsNewMail())
                             {
-                                style = StaticHolder088.Invoke(
-                                    StyleAccessor.Invoke(this));
+                                style = OfficeHelper.GetOutlookComposeStyle();
                             }
                             else
                             {
-                                style = InstanceHolder061.Invoke(
-                                    StyleAccessor.Invoke(this));
+                                style = OfficeHelper.GetOutlookReplyStyle();
                             }
 
                             if (!string.IsNullOrEmpty(style))
@@ -247,16 +240,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                             }
                         }
 
-                        if (!StaticHolder012.Invoke(
-                            HelperAccessor.Invoke(this),
-                            SlotHolder128.Invoke(this), text))
+                        if (!EmailService.InsertHtmlToMailBody(
+                            OutlookInspector, text))
                         {
                             text = text.Replace(StringTable.ReadString(12253),
                                 string.Empty);
 
-                            BodyWriter.Invoke(
-                                HelperAccessor.Invoke(this),
-                                mailItem, SlotHolder009.Invoke(text));
+                            EmailService.InsertTextToMailBody(
+                                mailItem, HtmlTools.ConvertHtmlToText(text));
                         }
 
                         break;
@@ -296,17 +287,16 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             string text;
             using (var emailTemplateModel = BuildEmailTemplateModel(true))
             {
-                text = CommandPalette.Invoke(
-                    TemplateServiceAccessor.Invoke(this),
-                    TreeView.Invoke(emailTemplateModel).Name,
+                text = GreetingHelper.GetClosingTemplate(
+                    emailTemplateModel.CultureId.Name,
                     greetingForm,
-                    StaticHolder104.Invoke(emailTemplateModel),
-                    ModelAccessor.Invoke(emailTemplateModel),
+                    emailTemplateModel.Gender,
+                    emailTemplateModel.IsNameKnown,
                     true);
 
-                text = TextPostProcessor.Invoke(TemplateRenderer.Invoke(
-                    StaticHolder011.Invoke(this), text,
-                    emailTemplateModel, true));
+                text = TemplateService.RenderTemplate(
+                    text,
+                    emailTemplateModel, true).RenderedTemplate;
             }
 
             if (string.IsNullOrEmpty(text))
@@ -317,12 +307,11 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             MailItem mailItem = null;
             try
             {
-                mailItem = InstanceHolder06.Invoke(this);
-                var body = BodyReader.Invoke(
-                    HelperAccessor.Invoke(this), mailItem);
+                mailItem = MailItem;
+                var body = mailItem.Body;
 
-                if (!string.IsNullOrEmpty(firstText) && !StringChecks.ToBool(body) &&
-                    TaskScheduler.Invoke(body, firstText))
+                if (!string.IsNullOrEmpty(firstText) && !string.IsNullOrEmpty(body) &&
+                    body.Contains(firstText))
                 {
                     SetMailTemplateText(firstText, text);
                 }
@@ -368,17 +357,16 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             string text;
             using (var emailTemplateModel = BuildEmailTemplateModel(true))
             {
-                text = DropZone.Invoke(
-                    TemplateServiceAccessor.Invoke(this),
-                    TreeView.Invoke(emailTemplateModel).Name,
+                text = GreetingHelper.GetSalutationTemplate(
+                    emailTemplateModel.CultureId.Name,
                     greetingForm,
-                    StaticHolder104.Invoke(emailTemplateModel),
-                    ModelAccessor.Invoke(emailTemplateModel),
+                    emailTemplateModel.Gender,
+                    emailTemplateModel.IsNameKnown,
                     true);
 
-                text = TextPostProcessor.Invoke(TemplateRenderer.Invoke(
-                    StaticHolder011.Invoke(this), text,
-                    emailTemplateModel, true));
+                text = TemplateService.RenderTemplate(
+                    text,
+                    emailTemplateModel, true).RenderedTemplate;
             }
 
             if (string.IsNullOrEmpty(text))
@@ -389,12 +377,11 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             MailItem mailItem = null;
             try
             {
-                mailItem = InstanceHolder06.Invoke(this);
-                var body = BodyReader.Invoke(
-                    HelperAccessor.Invoke(this), mailItem);
+                mailItem = MailItem;
+                var body = mailItem.Body;
 
-                if (!string.IsNullOrEmpty(bodyTemplate) && !StringChecks.ToBool(body) &&
-                    TaskScheduler.Invoke(body, bodyTemplate))
+                if (!string.IsNullOrEmpty(bodyTemplate) && !string.IsNullOrEmpty(body) &&
+                    body.Contains(bodyTemplate))
                 {
                     SetMailTemplateText(bodyTemplate, text);
                 }
@@ -411,7 +398,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 }
             }
 
-            InstanceHolder094.Invoke(this, greetingForm);
+            CurrentGreetingForm = greetingForm;
             bodyTemplate = text;
 
             UpdateContactRecord(null, greetingForm);

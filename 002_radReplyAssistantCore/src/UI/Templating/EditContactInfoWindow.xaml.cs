@@ -106,10 +106,10 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
                 if (this.SuggestedContact != null)
                 {
-                    this._ContactInfo.Firstname = this.SuggestedContact.FirstName;
-                    this._ContactInfo.Lastname = this.SuggestedContact.LastName;
-                    this._ContactInfo.Fullname = string.Format("{0} {1}", this.SuggestedContact.FirstName,
-                                                            this.SuggestedContact.LastName);
+                    this._ContactInfo.Firstname = this.SuggestedContact.Firstname;
+                    this._ContactInfo.Lastname = this.SuggestedContact.Lastname;
+                    this._ContactInfo.Fullname = string.Format("{0} {1}", this.SuggestedContact.Firstname,
+                                                            this.SuggestedContact.Lastname);
                     this._ContactInfo.GenderAsEnum = this.SuggestedContact.Gender;
 
                     if (this.SuggestedGreetingForm != GreetingForm.Unknown)

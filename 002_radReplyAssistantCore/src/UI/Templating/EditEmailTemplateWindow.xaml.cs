@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Unity;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Extensions;
 using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Tools;
@@ -24,6 +25,10 @@ namespace rad.ReplyAssistant.Core.UI.Templating
   public partial class EditEmailTemplateWindow
   {
     #region Fields
+    /// <summary>
+    /// The name the window is counted under in WindowManager while it is open.
+    /// </summary>
+    private const string EditEmailTemplateWindowId = "EditEmailTemplateWindow";
     private RadRichTextBox _bodyRichTextBox;
     private bool _dontCheckRichTextBoxes;
     private bool _dontCheckTextBoxes;
@@ -41,7 +46,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     #region Constructors
     public EditEmailTemplateWindow()
     {
-      ApplicationManager.InitializeWindowInstance(this, EditEmailTemplateWindowId);
+      WindowManager.Current.OnWindowOpenened(EditEmailTemplateWindowId);
       InitializeComponent();
       // The busy indicator stays visible until LoadTemplate has run.
       MainPanel.Visibility = Visibility.Visible;
@@ -207,7 +212,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      Model.SetSubjectOrBodyHasChanged();
+      Model.OnBodyRichTextHasChanged();
     }
 
     /// <summary>
@@ -296,7 +301,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
           RichTextTab.Content = _bodyRichTextBox;
 
           // Set spell checking localization
-          var culture = AssembliesManager.GetAssemblyCulture( AssembliesManager.ExecutingAssembly );
+          var culture = System.Reflection.Assembly.GetExecutingAssembly().GetName().CultureInfo;
           System.Globalization.CultureInfo cultureInfo;
           if ( culture.Name == "en-US" )
           {
@@ -320,7 +325,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         if ( !_dontCheckTextBoxes )
         {
           string plainText = Model.SelectedVariant.Body;
-          Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( plainText ) ? string.Empty : plainText.ToHtml();
+          Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( plainText ) ? string.Empty : HtmlTools.ConvertTextToHtml( plainText );
         }
 
         // A user switch applies the editor font to the whole converted document. A programmatic
@@ -535,11 +540,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                            {
                              if ( w.DialogResult == true )
                              {
-                               var autoTextItems = MailItemHelper.GetAutoTextItems();
-                               // The prompt text is followed by the condition built from the
-                               // current auto-text items.
-                               var text = ( (RadWindow)s ).PromptResult + FieldCollection.GetCondition( autoTextItems );
-                               InsertCommandOnClick( text );
+                               // The prompted text becomes the argument of the #AddTo directive.
+                               InsertCommandOnClick( string.Format( "#AddTo(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -557,9 +559,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                            {
                              if ( w.DialogResult == true )
                              {
-                               var autoTextItems = MailItemHelper.GetAutoTextItems();
-                               var text = ( (RadWindow)s ).PromptResult + FieldCollection.GetCondition( autoTextItems );
-                               InsertCommandOnClick( text );
+                               // The prompted text becomes the argument of the #ChangeSubject directive.
+                               InsertCommandOnClick( string.Format( "#ChangeSubject(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -577,9 +578,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                            {
                              if ( w.DialogResult == true )
                              {
-                               var autoTextItems = MailItemHelper.GetAutoTextItems();
-                               var text = ( (RadWindow)s ).PromptResult + FieldCollection.GetCondition( autoTextItems );
-                               InsertCommandOnClick( text );
+                               // The prompted text becomes the argument of the #ChangeTo directive.
+                               InsertCommandOnClick( string.Format( "#ChangeTo(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -604,11 +604,10 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                            {
                              if ( w.DialogResult == true )
                              {
-                               var autoTextItems = MailItemHelper.GetAutoTextItems();
-                               var text = ( (RadWindow)s ).PromptResult + FieldCollection.GetCondition( autoTextItems );
+                               var text = ( (RadWindow)s ).PromptResult;
                                // The prompted text is Base64-encoded so that any ';' or ']' it
                                // contains cannot break the "[type;data]" token.
-                               InsertCommandOnClick( string.Format( "[{0};{1}]", fieldType, Convert.ToBase64String( text.ToBytes() ) ) );
+                               InsertCommandOnClick( string.Format( "[{0};{1}]", fieldType, Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -626,14 +625,204 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                            {
                              if ( w.DialogResult == true )
                              {
-                               var autoTextItems = MailItemHelper.GetAutoTextItems();
-                               var text = ( (RadWindow)s ).PromptResult + FieldCollection.GetCondition( autoTextItems );
+                               var text = ( (RadWindow)s ).PromptResult;
                                // Same "[type;data]" token as InsertField_RibbonButton_OnClick,
                                // using the image field type name.
-                               InsertCommandOnClick( string.Format( "[{0};{1}]", ImageField.TypeName, Convert.ToBase64String( text.ToBytes() ) ) );
+                               InsertCommandOnClick( string.Format( "[{0};{1}]", "Image", Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
                              }
                            };
       RadWindow.Prompt( parameters );
+    }
+
+    /// <summary>
+    /// Inserts the received date of the answered mail, in a format picked in the date-format dialog.
+    /// </summary>
+    private void InsertReceivedDate_RibbonButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var format = ShowDateFormatDialog();
+      if ( format == null )
+      {
+        return;
+      }
+
+      InsertCommandOnClick( string.Format( "${0}.ReceivedDate(\"{1}\")", Constants.TemplateRepresentation, format ) );
+    }
+
+    /// <summary>
+    /// Inserts the date of rendering, in a format picked in the date-format dialog.
+    /// </summary>
+    private void InsertDate_RibbonButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var format = ShowDateFormatDialog();
+      if ( format == null )
+      {
+        return;
+      }
+
+      InsertCommandOnClick( string.Format( "${0}.Now(\"{1}\")", Constants.TemplateRepresentation, format ) );
+    }
+
+    /// <summary>
+    /// Shows the date-format dialog; null when it is cancelled.
+    /// </summary>
+    private string ShowDateFormatDialog()
+    {
+      var dialog = new EmailTemplateDateFormatDialog();
+      dialog.Owner = this;
+      if ( dialog.ShowDialog() != true )
+      {
+        return null;
+      }
+
+      return dialog.Format ?? string.Empty;
+    }
+
+    /// <summary>
+    /// Inserts a date, time or date-and-time field defined in the date field dialog. The field type
+    /// names the template API function (DateField, TimeField, DateTimeField).
+    /// </summary>
+    private void InsertDateField_RibbonButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var dialog = new EmailTemplateDateFieldDialog();
+      dialog.Owner = this;
+      if ( dialog.ShowDialog() != true )
+      {
+        return;
+      }
+
+      InsertCommandOnClick( string.Format( "${0}.{1}Field(\"{2}\", \"{3}\")", Constants.TemplateRepresentation,
+                                           dialog.FieldType, dialog.FieldName, dialog.Format ) );
+    }
+
+    /// <summary>
+    /// Inserts a numeric field defined in the numeric field dialog.
+    /// </summary>
+    private void InsertNumericField_RibbonButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var dialog = new EmailTemplateNumericFieldDialog();
+      dialog.Owner = this;
+      if ( dialog.ShowDialog() != true )
+      {
+        return;
+      }
+
+      InsertCommandOnClick( string.Format( "${0}.NumericField(\"{1}\", \"{2}\", \"{3}\")", Constants.TemplateRepresentation,
+                                           dialog.FieldName, dialog.Format, dialog.Mask ) );
+    }
+
+    /// <summary>
+    /// Inserts a choice field with the choices entered in the choice field dialog.
+    /// </summary>
+    private void InsertChoiceField_RibbonButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var dialog = new EmailTemplateChoiceFieldDialog();
+      dialog.Owner = this;
+      if ( dialog.ShowDialog() != true )
+      {
+        return;
+      }
+
+      var choices = dialog.Choices.Select( x => string.Format( ", \"{0}\"", x.Value ) );
+      InsertCommandOnClick( string.Format( "${0}.ChoiceField(\"{1}\"{2})", Constants.TemplateRepresentation,
+                                           dialog.FieldName, string.Concat( choices ) ) );
+    }
+
+    /// <summary>
+    /// Inserts the #AddAttachment directive for a file the user picks.
+    /// </summary>
+    private void InsertAddAttachment_RibbonButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var dialog = new Microsoft.Win32.OpenFileDialog();
+      dialog.CheckFileExists = true;
+      if ( dialog.ShowDialog( this ) != true )
+      {
+        return;
+      }
+
+      InsertCommandOnClick( string.Format( "#AddAttachment(\"{0}\")", dialog.FileName ) );
+    }
+
+    /// <summary>
+    /// Inserts an image file into the rich text editor at the caret (the Pictures tab is shown
+    /// only in rich text mode).
+    /// </summary>
+    private void InsertImageFromFileButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      if ( _bodyRichTextBox == null )
+      {
+        return;
+      }
+
+      var dialog = new Microsoft.Win32.OpenFileDialog();
+      dialog.CheckFileExists = true;
+      dialog.Filter = "Images|*.png;*.jpg;*.jpeg;*.gif;*.bmp";
+      if ( dialog.ShowDialog( this ) != true )
+      {
+        return;
+      }
+
+      using ( var stream = System.IO.File.OpenRead( dialog.FileName ) )
+      {
+        _bodyRichTextBox.InsertImage( stream, System.IO.Path.GetExtension( dialog.FileName ) );
+      }
+    }
+
+    /// <summary>
+    /// Adds a variant in the language and greeting form chosen in the variant dialog.
+    /// </summary>
+    private void AddVariantButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var dialog = new EditEmailTemplateVariantWindow();
+      dialog.Owner = this;
+      dialog.IsNewVariant = true;
+      if ( dialog.ShowDialog() != true )
+      {
+        return;
+      }
+
+      var variant = new EmailTemplateVariant();
+      variant.Subject = string.Empty;
+      variant.Body = string.Empty;
+      variant.BodyHtml = string.Empty;
+      variant.BodyTextFormat = TextFormat.Html;
+      variant.Language = dialog.SelectedLanguage ?? System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture.Name;
+      if ( dialog.SelectedGreetingForm.HasValue )
+      {
+        variant.GreetingForm = dialog.SelectedGreetingForm.Value.ToString();
+      }
+
+      Model.AddVariant( variant );
+    }
+
+    /// <summary>
+    /// Changes the language and greeting form of the selected variant in the variant dialog.
+    /// </summary>
+    private void EditVariantButton_OnClick( object sender, RoutedEventArgs e )
+    {
+      var variant = Model.SelectedVariant;
+      if ( variant == null )
+      {
+        return;
+      }
+
+      var dialog = new EditEmailTemplateVariantWindow();
+      dialog.Owner = this;
+      dialog.IsNewVariant = false;
+      dialog.SelectedLanguage = variant.Language;
+      if ( dialog.ShowDialog() != true )
+      {
+        return;
+      }
+
+      if ( dialog.SelectedLanguage != null )
+      {
+        variant.Language = dialog.SelectedLanguage;
+      }
+
+      if ( dialog.SelectedGreetingForm.HasValue )
+      {
+        variant.GreetingForm = dialog.SelectedGreetingForm.Value.ToString();
+      }
     }
 
     /// <summary>
@@ -787,7 +976,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         Model.Dispose();
       }
 
-      ApplicationManager.DisposeWindowInstance( this );
+      WindowManager.Current.OnWindowClosed( EditEmailTemplateWindowId );
     }
 
     /// <summary>
@@ -802,9 +991,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      if ( Model.Template != null )
+      if ( Model.EmailTemplate != null )
       {
-        if ( Model.SuspectUnsavedChanges )
+        if ( Model.HasChanges )
         {
           var messageBoxText = LocManager.GetStringByKey( "LID_MB_DiscardChanges" );
           var caption = LocManager.GetStringByKey( "LID_CaptionConfirmation" );
@@ -988,7 +1177,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     /// </summary>
     private void UpdateWindowName()
     {
-      Title = string.Format( LocManager.GetStringByKey("LID_EditTemplateAbbreviation"), Model.Template.Title );
+      Title = string.Format( LocManager.GetStringByKey("LID_EditTemplateAbbreviation"), Model.EmailTemplate.Title );
 
       RibbonView.ApplicationName = Title;
     }
@@ -1028,8 +1217,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     {
       // Save is enabled only while the model reports unsaved changes. Delete needs at least one
       // variant, and Edit needs a selected one.
-      SaveButton.IsEnabled = Model.SuspectUnsavedChanges;
-      DeleteVariantButton.IsEnabled = Model.TemplateVariants.Any();
+      SaveButton.IsEnabled = Model.HasChanges;
+      DeleteVariantButton.IsEnabled = Model.Variants.Any();
       EditVariantButton.IsEnabled = Model.SelectedVariant != null;
     }
 
@@ -1044,7 +1233,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         if (Model.SelectedVariant.BodyTextFormat == TextFormat.PlainText )
         {
           string plainText = Model.SelectedVariant.Body;
-          Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( plainText ) ? string.Empty : plainText.ToHtml();
+          Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( plainText ) ? string.Empty : HtmlTools.ConvertTextToHtml( plainText );
         }
         else if (Model.SelectedVariant.BodyTextFormat == TextFormat.Html )
         {
@@ -1173,7 +1362,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         // In plain mode the HTML body is derived from the plain text. An empty or null text gives
         // an empty string.
         string text = Model.SelectedVariant.Body;
-        Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( text ) ? string.Empty : text.ToHtml();
+        Model.SelectedVariant.BodyHtml = string.IsNullOrEmpty( text ) ? string.Empty : HtmlTools.ConvertTextToHtml( text );
       }
       else if (Model.SelectedVariant.BodyTextFormat == TextFormat.Html )
       {

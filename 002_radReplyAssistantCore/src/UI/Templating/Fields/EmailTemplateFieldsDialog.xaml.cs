@@ -21,6 +21,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
         public EmailTemplateFieldsDialog()
             : base(WindowPlacement.Center)
         {
+            WindowManager.Current.OnWindowOpenened(nameof(EmailTemplateFieldsDialog));
             InitializeComponent();
         }
 
@@ -284,7 +285,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
         private void OnClosed(object sender, EventArgs e)
         {
             // Runs after every close path: OK, Cancel, Enter, Escape or the window frame.
-            Controler.UpdateHotkey(HotkeyType.Email_Template_Input_Dialog);
+            WindowManager.Current.OnWindowClosed(nameof(EmailTemplateFieldsDialog));
         }
     }
 }
