@@ -278,19 +278,23 @@ namespace rad.ReplyAssistant.Core.UI
             // same way when opened.
             menu.OnCreate += (sender, e) =>
             {
-                foreach (var childTemplateFolder in folder.EmailTemplateFolders.OrderBy(x => x.Position))
-                {
-                    if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(childTemplateFolder))
-                        continue;
-
-                    var customControlMenu =
-                        e.AddControl(
-                            CreateControlMenuForTemplateFolder(childTemplateFolder, isReply));
-                }
-
                 using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
-                    foreach (var template in folder.EmailTemplates.OrderBy(x => x.Position))
+                    // The folder was read by a context that is closed when the menu opens, so its
+                    // subfolders and templates are read again through this one.
+                    var currentFolder = databaseContext.GetEmailTemplateFolderById(folder.Id);
+
+                    foreach (var childTemplateFolder in currentFolder.EmailTemplateFolders.OrderBy(x => x.Position))
+                    {
+                        if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(childTemplateFolder))
+                            continue;
+
+                        var customControlMenu =
+                            e.AddControl(
+                                CreateControlMenuForTemplateFolder(childTemplateFolder, isReply));
+                    }
+
+                    foreach (var template in currentFolder.EmailTemplates.OrderBy(x => x.Position))
                     {
                         if (databaseContext.IsStandardTemplate(
                             template.Id))

@@ -251,14 +251,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 // forms item must already be registered.
                 var item = Form.FormsManager.Items.OfType<ADXOlFormsCollectionItem>().First(IsReplyFormCollectionItem);
 
-                // isLoaded is false while the menu checks are set from the current layout and
-                // setting, and true again afterwards, so code that tests isLoaded can tell these
-                // changes from user clicks.
-                isLoaded = false;
+                // isLoaded is true while the menu checks are set from the current layout and
+                // setting, and false again afterwards, so the location handlers, which return
+                // while it is set, can tell these changes from user clicks.
+                isLoaded = true;
                 FormLocationTopMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.TopSubpane;
                 FormLocationBottomMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.BottomSubpane;
-                manageTemplatesMenuItem.IsChecked = SettingsService.GetSettingValue<bool>("ShowInDialog");
-                isLoaded = true;
+                manageTemplatesMenuItem.IsChecked = SettingsService.GetSettingValue<bool>("ShowTopTemplates");
+                isLoaded = false;
 
                 // Layouts other than top and bottom subpane leave the icon unchanged.
                 switch (item.InspectorLayout)

@@ -1,0 +1,133 @@
+using System;
+using System.Globalization;
+using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Templating;
+using rad.ReplyAssistant.Core.Templating.Fields;
+using rad.ReplyAssistant.Core.Tools;
+using Xunit;
+
+namespace ReplyAssistant.Tests
+{
+    public class TemplatingTests
+    {
+        private static readonly CultureInfo German = CultureInfo.GetCultureInfo("de-DE");
+
+        private static EmailTemplateModel Model()
+        {
+            var model = new EmailTemplateModel
+            {
+                Firstname = "Anna", Lastname = "Müller", Gender = Gender.Female, Company = "Beispiel GmbH",
+                MailReceiverAddress = "anna.mueller@example.com", CurrentDate = new DateTime(2024, 5, 17), CultureId = German
+            };
+            return model;
+        }
+
+        private static RenderedEmailTemplate Render(EmailTemplateVariant variant, EmailTemplateModel model, TextFormat format = TextFormat.PlainText)
+        {
+            return DependencyManager.Current.Resolve<TemplateService>().RenderEmailTemplate(variant, model, format, German);
+        }
+
+        [Fact]
+        public void AGermanTemplateRendersModelValuesConditionsAndLoops()
+        {
+            using (new TestEnvironment())
+            {
+                DependencyManager.Current.Resolve<ISettingsService>().SetSettingValue("User.Fullname", "Eva Example");
+                var model = Model();
+                model.AdditionalValues["positionen"] = new[] { "Beratung", "Umsetzung" };
+                var variant = new EmailTemplateVariant
+                {
+                    Language = "de-DE",
+                    To = "$model.MailReceiverAddress",
+                    Subject = "Ihr Angebot für $model.Company",
+                    Body = "#if($model.Gender == \"Female\")Sehr geehrte Frau#{else}Sehr geehrter Herr#end $model.Lastname,\n" +
+                           "Positionen: #foreach($p in $positionen)$p; #end\n" +
+                           "Stand $model.CurrentDate.ToString(\"d\")\n$fullname"
+                };
+
+                var result = Render(variant, model);
+
+                Assert.Empty(result.Errors);
+                Assert.Equal("anna.mueller@example.com", result.To);
+                Assert.Equal("Ihr Angebot für Beispiel GmbH", result.Subject);
+                Assert.Equal("Sehr geehrte Frau Müller,\nPositionen: Beratung; Umsetzung; Stand 17.05.2024\nEva Example", result.Body);
+
+                model.Gender = Gender.Male;
+                Assert.StartsWith("Sehr geehrter Herr Müller,", Render(variant, model).Body);
+            }
+        }
+
+        [Fact]
+        public void AnHtmlVariantKeepsItsMarkupAndTheMarkersBecomeWhatTheTokensStandFor()
+        {
+            using (new TestEnvironment())
+            {
+                var variant = new EmailTemplateVariant
+                {
+                    Body = "plain $model.Firstname",
+                    BodyHtml = "<p>Hallo <b>$model.Firstname</b>,[$nbsp]A[$columnmarker]B</p>"
+                };
+
+                var result = Render(variant, Model(), TextFormat.Html);
+
+                Assert.Empty(result.Errors);
+                Assert.Equal("<p>Hallo <b>Anna</b>,&nbsp;A|B</p>", result.Body);
+            }
+        }
+
+        [Fact]
+        public void ASyntaxErrorComesBackWithItsLine()
+        {
+            using (new TestEnvironment())
+            {
+                var variant = new EmailTemplateVariant { Body = "Hallo $model.Firstname,\nwie besprochen #end\nbis bald", Subject = "Betreff" };
+
+                var result = Render(variant, Model());
+
+                Assert.True(result.HasErrors);
+                Assert.Contains("line 2", Assert.Single(result.Errors));
+                Assert.Equal("Betreff", result.Subject);
+            }
+        }
+
+        [Fact]
+        public void FieldsInTheBodyCountEvenWhenTheSubjectHasNone()
+        {
+            using (new TestEnvironment())
+            {
+                var variant = new EmailTemplateVariant { Body = "Hallo $model.Firstname,", Subject = "Angebot" };
+
+                var result = Render(variant, Model());
+
+                Assert.True(result.HasFields);
+                Assert.Equal("Hallo Anna,", result.Body);
+            }
+        }
+
+        [Fact]
+        public void TheTemplateApiFieldFunctionsAnswerTheValuesSetInTheModel()
+        {
+            using (new TestEnvironment())
+            {
+                var model = Model();
+                model.Fields.Add(new TextTemplateField("Kunde") { Value = "Firma Nord", IsFilled = true });
+                model.Fields.Add(new NumericTemplateField("Betrag") { Value = 1234.5, IsFilled = true });
+                model.Fields.Add(new YesNoTemplateField("Eilig") { Value = true, IsFilled = true });
+                model.Fields.Add(new DateTemplateField("Termin") { Value = new DateTime(2024, 12, 24), IsFilled = true });
+                model.Fields.Add(new ChoiceTemplateField("Versand", new[] { "Post", "Bote" }) { Value = "Bote", IsFilled = true });
+                var variant = new EmailTemplateVariant
+                {
+                    Body = "$template.TextField(\"Kunde\")|$template.NumericField(\"Betrag\", \"N2\")|" +
+                           "#if($template.YesNoField(\"Eilig\"))eilig#end|$template.DateField(\"Termin\", \"dd.MM.yyyy\")|" +
+                           "$template.ChoiceField(\"Versand\")|$template.GetFieldValue(\"Kunde\")|$template.NumericField(\"Fehlt\", \"N1\")"
+                };
+
+                var result = Render(variant, model);
+
+                Assert.Empty(result.Errors);
+                Assert.Equal("Firma Nord|1.234,50|eilig|24.12.2024|Bote|Firma Nord|0,0", result.Body);
+            }
+        }
+    }
+}
