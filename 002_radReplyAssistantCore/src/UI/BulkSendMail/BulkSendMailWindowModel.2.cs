@@ -81,7 +81,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 			try
 			{
 				// Invoke blocks until the whole loop has run on the dispatcher thread.
-				Dispatcher.Invoke(new Action(() =>
+				InvokeOnDispatcher(new Action(() =>
 				                              	{
 				                              		foreach (BulkSendMailRecipient recipOfLoop in recipients)
 				                              		{

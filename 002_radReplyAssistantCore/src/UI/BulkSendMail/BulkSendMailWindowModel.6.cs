@@ -133,11 +133,11 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
             // Since we need to change Properties of both the UI (current recipient, progress) and Outlook
             // objects (message being sent), we cannot invoke the complete method in the
-            // UI thread. Each call, however, is wrapped in Dispatcher.Invoke.
+            // UI thread. Each call, however, is wrapped in InvokeOnDispatcher.
 
             bool exec = true;
 
-            Dispatcher.Invoke(new Action(SetBusyState));
+            InvokeOnDispatcher(new Action(SetBusyState));
 
             foreach (BulkSendMailRecipient recip in recipients)
             {
@@ -187,11 +187,11 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                     break;
                 }
 
-                Dispatcher.Invoke(new Action(ReportCompletion));
+                InvokeOnDispatcher(new Action(ReportCompletion));
             }
 
             // exec is false only when the loop stopped because of cancellation.
-            Dispatcher.Invoke(new Action(() => OnSendingFinished(exec)));
+            InvokeOnDispatcher(new Action(() => OnSendingFinished(exec)));
         }
 
         /// <summary>

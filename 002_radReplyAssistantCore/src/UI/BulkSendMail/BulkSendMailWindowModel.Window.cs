@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
+using System.Windows.Threading;
 using Microsoft.Office.Interop.Outlook;
 using Unity;
 using rad.ReplyAssistant.Core.Email;
@@ -96,6 +97,23 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             if (completed && requestedActions.Contains(ViewModelAction.Close))
             {
                 OnActionRequested(ViewModelAction.Close);
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on the dispatcher's thread and waits for it, as Dispatcher.Invoke(Action)
+        /// does (priority Send): at once when the caller is already on that thread, otherwise
+        /// through the dispatcher.
+        /// </summary>
+        private void InvokeOnDispatcher(Action action)
+        {
+            if (Dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                Dispatcher.Invoke(DispatcherPriority.Send, action);
             }
         }
 
@@ -206,7 +224,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         public void AddRecipientsFromClipboard()
         {
             var clipboardReader = new ClipboardReader();
-            Dispatcher.Invoke(new Action(clipboardReader.ReadClipboard));
+            InvokeOnDispatcher(new Action(clipboardReader.ReadClipboard));
             if (clipboardReader.clipboardText != null)
             {
                 ParseRecipientsXml(clipboardReader.clipboardText);

@@ -148,8 +148,17 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 var loc = LocalizationManager.Manager;
                 var message = loc.GetString("NewReplyAssistantTemplatesCouldNotBeImportedMessage");
                 var title = loc.GetString("NewReplyAssistantTemplatesCouldNotBeImportedTitle");
-				MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+				ShowError(message, title);
             }  
+        }
+
+        /// <summary>
+        /// Kept out of LoadExport for the same reason as CloseEditWindow: only the message box needs
+        /// PresentationFramework when it is compiled.
+        /// </summary>
+        static void ShowError(string message, string title)
+        {
+				MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
