@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using HarmonyLib;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Office.Interop.Outlook.InMemory;
 using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Email;
@@ -45,6 +47,11 @@ namespace ReplyAssistant.Tests
                 Database.ConnectToDatabase();
                 container.RegisterInstance(Database);
             }
+            var namesCache = new NamesCache();
+            namesCache.LoadCache();
+            Outlook = new InMemoryApplication("Eva Example", "eva@example.com");
+            container.RegisterInstance<Application>(Outlook);
+            container.RegisterInstance(namesCache);
             container.RegisterType<IDatabaseContext>(new TransientLifetimeManager(),
                 new InjectionFactory(x => Database.CreateDatabaseContext()));
             container.RegisterType<LanguageDetector>(new ContainerControlledLifetimeManager());
@@ -59,6 +66,8 @@ namespace ReplyAssistant.Tests
         }
 
         public string Folder { get; }
+
+        public InMemoryApplication Outlook { get; }
 
         public DatabaseManager Database { get; }
 

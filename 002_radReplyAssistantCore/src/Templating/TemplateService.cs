@@ -169,6 +169,7 @@ namespace rad.ReplyAssistant.Core.Templating
                      var result2 = TryReadTemplateSpecification(template, model);
                   }
                }
+               InitNVelocityIfNeeded();
                var t = ProcessTemplate(template, model);
                result.Errors.AddRange(t.Errors);
                result.RenderedTemplate = t.Result;

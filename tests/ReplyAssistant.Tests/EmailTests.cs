@@ -1,0 +1,140 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using AddinExpress.MSO;
+using Microsoft.Office.Interop.Outlook.InMemory;
+using rad.ReplyAssistant.Core;
+using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Tools;
+using Unity;
+using Xunit;
+
+namespace ReplyAssistant.Tests
+{
+    public class EmailTests
+    {
+        [Fact]
+        public void AMailIsReadForLanguageFormGenderAndNameAndGreetedAccordingly()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var emails = env.Resolve<EmailService>();
+
+                var german = emails.CreateEmailTemplateModel(new MailMessage
+                {
+                    FromEmailAddress = "hans.schmidt@example.com", FromName = "Hans Schmidt", Subject = "Ihre Bestellung",
+                    Body = "Sehr geehrte Frau Müller,\r\n\r\nvielen Dank für Ihre Bestellung. Wir werden die Ware in der nächsten Woche " +
+                           "an Sie versenden und Ihnen die Rechnung mit der Post schicken.\r\n\r\nMit freundlichen Grüßen\r\nHans Schmidt"
+                });
+                Assert.Equal("de-DE", german.CultureId.Name);
+                Assert.Equal(GreetingForm.Formal, german.GreetingForm);
+                Assert.Equal(Gender.Female, german.Gender);
+                Assert.Equal("Müller", german.Lastname);
+                Assert.True(german.IsNameKnown);
+                Assert.Equal("Sehr geehrte Frau Müller,", german.Salutation);
+
+                var english = emails.CreateEmailTemplateModel(new MailMessage
+                {
+                    FromEmailAddress = "mary@example.com", FromName = "Mary Jones", Subject = "Lunch tomorrow",
+                    Body = "Hi John,\r\n\r\nthanks for the pictures, they are great! Do you want to have lunch with me tomorrow? " +
+                           "Let me know what you think.\r\n\r\nCheers\r\nMary"
+                });
+                Assert.Equal("en-US", english.CultureId.Name);
+                Assert.Equal(GreetingForm.Informal, english.GreetingForm);
+                Assert.Equal(Gender.Male, english.Gender);
+                Assert.Equal("John", english.Firstname);
+                Assert.Equal("Hi John,", english.Salutation);
+            }
+        }
+
+        [Fact]
+        public void FirstNamesAreKnownInAnyCaseWithTheirGender()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var names = env.Resolve<NameHelper>();
+
+                Assert.True(names.IsFirstname("Anna"));
+                Assert.True(names.IsFirstname("ANNA"));
+                Assert.Equal(Gender.Female, names.GetGender("anna"));
+                Assert.Equal(Gender.Male, names.GetGender("JÜRGEN"));
+                Assert.True(names.IsLastname("müller"));
+                Assert.False(names.IsFirstname("Schreibtisch"));
+                Assert.Equal(Gender.Unknown, names.GetGender("Schreibtisch"));
+            }
+        }
+
+        [Fact]
+        public void TheGreetingFollowsTheLanguageAndFallsBackWhenTheLanguageHasNone()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var uiCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                using (var env = new TestEnvironment())
+                {
+                    var greetings = env.Resolve<GreetingHelper>();
+                    Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+
+                    Assert.Equal("de-DE", greetings.GetGreeting("de-DE", true).Language);
+                    Assert.Equal("en-US", greetings.GetGreeting("fr-FR", true).Language);
+                    Assert.StartsWith("Viele Grüße", greetings.GetClosingTemplate("de-DE", GreetingForm.Informal, Gender.Female, true));
+
+                    Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("it-IT");
+                    Assert.NotNull(greetings.GetGreeting("fr-FR", false));
+
+                    var unknown = env.Resolve<EmailService>().CreateEmailTemplateModel(new MailMessage
+                    {
+                        Culture = CultureInfo.GetCultureInfo("de-DE"), FromEmailAddress = "info@example.com", Body = "Bitte um Rückruf."
+                    });
+                    Assert.False(unknown.IsNameKnown);
+                    Assert.Equal("Sehr geehrte Damen und Herren,", unknown.Salutation);
+                    Assert.StartsWith("Mit freundlichen Grüßen", unknown.Closing);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
+        }
+
+        [Fact]
+        public void AReplyIsTrackedToItsOriginalAndGetsTheDefaultReplyTemplateQueued()
+        {
+            using (var env = new TestEnvironment())
+            {
+                env.Resolve<ISettingsService>().SetSettingValue(Constants.Settings.Persistent.Reply, 2L);
+                var original = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "Angebot", "Guten Tag, wie besprochen.");
+                var events = new ItemEvents(new ADXAddinModule(), IntPtr.Zero);
+                DependencyManager.Container.BuildUp(events);
+                events.ConnectTo(original, false);
+
+                var reply = (InMemoryMailItem)original.Reply();
+
+                var tracker = env.Resolve<MailItemTracker>();
+                Assert.Equal(original.EntryID, tracker.GetOriginalMailItemEntryId(reply.ConversationIndex));
+                Assert.Same(original, env.Outlook.Namespace.GetItemFromID(tracker.GetOriginalMailItemEntryId(reply.ConversationIndex)));
+                Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<InsertTemplateAction>().TemplateId);
+            }
+        }
+
+        [Fact]
+        public void AnAttachmentIsMissedOnlyWhenTheNewTextMentionsIt()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var emails = env.Resolve<EmailService>();
+                var original = env.Outlook.Receive("Mary Jones", "mary@example.com", "Documents", "Hello Eva,\r\nattached are the documents.");
+
+                var reply = (InMemoryMailItem)original.Reply();
+                reply.Body = "Thank you, Mary!" + reply.Body;
+                Assert.False(emails.IsAttachmentMentionedInMailBody(reply));
+
+                reply.Body = "Anbei meine Antwort." + reply.Body;
+                Assert.True(emails.IsAttachmentMentionedInMailBody(reply));
+            }
+        }
+    }
+}
