@@ -148,7 +148,8 @@ namespace AddinExpress.MSO
 
         /// <summary>
         /// Runs an add-in handler. An exception it throws is wrapped in ADXExternalException and
-        /// passed to the module's OnError; if no handler marks it handled, the wrapper is thrown.
+        /// passed to the module's OnError; if no handler marks it handled, the wrapper is thrown,
+        /// and if the handler throws, both exceptions are thrown together.
         /// </summary>
         internal static void Invoke(ADXAddinModule module, Action handler)
         {
@@ -160,7 +161,17 @@ namespace AddinExpress.MSO
             {
                 var error = new ADXExternalException(ex.Message, ex);
                 module = module ?? CurrentInstance;
-                if (module == null || !module.RaiseError(error))
+                bool handled;
+                try
+                {
+                    handled = module != null && module.RaiseError(error);
+                }
+                catch (Exception handlerError)
+                {
+                    // The error handler failed too: the host sees both, the original first.
+                    throw new AggregateException(ex, handlerError);
+                }
+                if (!handled)
                     throw error;
             }
         }

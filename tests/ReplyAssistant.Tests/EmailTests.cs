@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Threading;
 using AddinExpress.MSO;
+using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Interop.Outlook.InMemory;
 using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Email;
@@ -110,6 +111,8 @@ namespace ReplyAssistant.Tests
                 var events = new ItemEvents(new ADXAddinModule(), IntPtr.Zero);
                 DependencyManager.Container.BuildUp(events);
                 events.ConnectTo(original, false);
+                // Add-in Express hands the item's Reply event to the connected events object.
+                ((ItemEvents_10_Event)original).Reply += (object response, ref bool cancel) => cancel = events.RaiseReply(response);
 
                 var reply = (InMemoryMailItem)original.Reply();
 

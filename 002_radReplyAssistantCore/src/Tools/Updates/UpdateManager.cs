@@ -193,13 +193,14 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
         #region private methods
 
         /// <summary>
-        /// Checks the update.
+        /// Checks the update. The add-in passes Constants.Url_UpdateCheck as productId; it is
+        /// put into Constants.Url_UpdateCheck_Query, so any update check address can be given.
         /// </summary>
         /// <param name="productId">The product id.</param>
         /// <param name="updateVersion">The update version requested.</param>
         /// <param name="currentVersion">The currently installed version.</param>
         /// <returns>Update info.</returns>
-        internal UpdateCheckResult CheckUpdate(String productId, String updateVersion,
+        public UpdateCheckResult CheckUpdate(String productId, String updateVersion,
             Version currentVersion)
         {
             UpdateCheckResult updateCheckResult = new UpdateCheckResult();
