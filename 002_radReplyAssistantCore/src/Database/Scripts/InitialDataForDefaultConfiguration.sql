@@ -1,6 +1,6 @@
 -- Seed data of a new database (version 3), run after CreateDatabase.sql in the same transaction.
 -- Salutations, closings and template texts are Velocity templates: $model is the
--- EmailTemplateModel of the mail (ToFirstname, ToLastname, Salutation, Closing, ...), $fullname,
+-- EmailTemplateModel of the mail (Firstname, Lastname, Salutation, Closing, ...), $fullname,
 -- $institution and $department come from the User.* settings.
 
 INSERT INTO [DatabaseInformation] ([Version]) VALUES (3)
@@ -15,7 +15,7 @@ GO
 -- Greetings for German and English, for a recipient whose name is known and for one whose name
 -- is not.
 INSERT INTO [Greeting] ([Language], [IsNameDetected], [GreetingFormPreference], [SalutationFormalFemale], [SalutationFormalMale], [SalutationInformalFemale], [SalutationInformalMale], [ClosingFormal], [ClosingInformal])
-VALUES (N'de-DE', 1, N'LikeSenderInDoubtFormal', N'Sehr geehrte Frau $model.ToLastname,', N'Sehr geehrter Herr $model.ToLastname,', N'Hallo $model.ToFirstname,', N'Hallo $model.ToFirstname,', N'Mit freundlichen Grüßen
+VALUES (N'de-DE', 1, N'LikeSenderInDoubtFormal', N'Sehr geehrte Frau $model.Lastname,', N'Sehr geehrter Herr $model.Lastname,', N'Hallo $model.Firstname,', N'Hallo $model.Firstname,', N'Mit freundlichen Grüßen
 $fullname', N'Viele Grüße
 $fullname')
 GO
@@ -25,7 +25,7 @@ $fullname', N'Viele Grüße
 $fullname')
 GO
 INSERT INTO [Greeting] ([Language], [IsNameDetected], [GreetingFormPreference], [SalutationFormalFemale], [SalutationFormalMale], [SalutationInformalFemale], [SalutationInformalMale], [ClosingFormal], [ClosingInformal])
-VALUES (N'en-US', 1, N'LikeSenderInDoubtFormal', N'Dear Ms. $model.ToLastname,', N'Dear Mr. $model.ToLastname,', N'Hi $model.ToFirstname,', N'Hi $model.ToFirstname,', N'Kind regards
+VALUES (N'en-US', 1, N'LikeSenderInDoubtFormal', N'Dear Ms. $model.Lastname,', N'Dear Mr. $model.Lastname,', N'Hi $model.Firstname,', N'Hi $model.Firstname,', N'Kind regards
 $fullname', N'Best wishes
 $fullname')
 GO
