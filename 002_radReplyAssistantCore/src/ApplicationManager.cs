@@ -53,8 +53,6 @@ namespace rad.ReplyAssistant.Core {
         private static volatile ApplicationManager _instance;
         private static bool _loggingInitialized;
         private static RemoteCertificateValidationCallback _certificateValidationCallback;
-        // Keyed by object, not Window, for the same reason as _wpfApplicationInstance.
-        private static readonly Dictionary<object, string> _windowInstances = new Dictionary<object, string>();
 
         private readonly List<ItemEvents> _itemEvents;
 
@@ -950,33 +948,6 @@ namespace rad.ReplyAssistant.Core {
                     this.ExplorerSearchEmailsOfSameConversationRibbonButton.Enabled = false;
                 }
             }
-        }
-
-        /// <summary>
-        /// Called by a window before its InitializeComponent: the WPF application with the shared
-        /// resources must exist first. The window is counted as open under its id until
-        /// DisposeWindowInstance.
-        /// </summary>
-        public static void InitializeWindowInstance(Window window, string windowId) {
-            Current.EnsureWPFInitialized();
-            lock (_windowInstances) {
-                _windowInstances[window] = windowId;
-            }
-            WindowManager.Current.OnWindowOpenened(windowId);
-        }
-
-        /// <summary>
-        /// Called when a window closes; a window that was not initialized here is ignored.
-        /// </summary>
-        public static void DisposeWindowInstance(Window window) {
-            string windowId;
-            lock (_windowInstances) {
-                if (!_windowInstances.TryGetValue(window, out windowId)) {
-                    return;
-                }
-                _windowInstances.Remove(window);
-            }
-            WindowManager.Current.OnWindowClosed(windowId);
         }
 
         public void OpenHelp(string topic) {

@@ -12,13 +12,6 @@ namespace NVelocity.Exception
 
         internal ParseErrorException(string message, string templateName, int line, int column)
             : base(string.Format("{0} at {1}[line {2}, column {3}]", message, templateName, line, column)) {
-            TemplateName = templateName;
-            LineNumber = line;
-            ColumnNumber = column;
         }
-
-        public string TemplateName { get; }
-        public int LineNumber { get; }
-        public int ColumnNumber { get; }
     }
 }

@@ -1,8 +1,9 @@
 using System;
-using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Tools;
+using rad.ReplyAssistant.Core.UI.Settings;
 using Xunit;
 
 namespace ReplyAssistant.Tests
@@ -129,13 +130,14 @@ namespace ReplyAssistant.Tests
         }
 
         [Fact]
-        public void ABackupIsRestoredAndAFileTooSmallIsRefused()
+        public void ABackupIsRestoredWithItsSettingsAndAFileTooSmallIsRefused()
         {
             using (var env = new TestEnvironment())
             {
-                var backups = new BackupManager { DatabaseManager = env.Database };
+                // The settings window's backup and restore buttons hand the file to BackupManager.
+                var window = env.Resolve<SettingsWindowModel>();
                 var backup = Path.Combine(env.Folder, "backup.sdf");
-                Assert.True(backups.BackupDatabase(backup));
+                Assert.True(window.BackupSettingsAndTemplates(backup));
 
                 using (var context = env.Context())
                 using (var transaction = context.BeginTransaction())
@@ -144,21 +146,23 @@ namespace ReplyAssistant.Tests
                     context.SaveChanges();
                     transaction.Commit();
                 }
+                var settings = env.Resolve<ISettingsService>();
+                settings.SetSettingValue("User.Fullname", "Eva Example");
 
                 var tooSmall = Path.Combine(env.Folder, "small.sdf");
                 File.WriteAllBytes(tooSmall, new byte[1024]);
-                Assert.False(backups.RestoreDatabase(tooSmall));
+                Assert.False(window.RestoreSettingsAndTemplates(tooSmall));
                 using (var context = env.Context())
                 {
                     Assert.False(context.ExistsEmailTemplate(1));
                 }
 
-                Assert.True(backups.RestoreDatabase(backup));
+                Assert.True(window.RestoreSettingsAndTemplates(backup));
                 using (var context = env.Context())
                 {
-                    Assert.True(context.ExistsEmailTemplate(1));
                     Assert.Equal(2, context.GetEmailTemplateById(1).EmailTemplateVariants.Count);
                 }
+                Assert.Equal("", settings.GetSettingValue<string>("User.Fullname"));
             }
         }
 

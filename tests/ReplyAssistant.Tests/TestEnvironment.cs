@@ -32,7 +32,7 @@ namespace ReplyAssistant.Tests
             ComRelease.Patch();
         }
 
-        public TestEnvironment(bool withDatabase = true)
+        public TestEnvironment()
         {
             Folder = Path.Combine(Path.GetTempPath(), "ReplyAssistant.Tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
@@ -41,12 +41,9 @@ namespace ReplyAssistant.Tests
             DependencyManager.Current.Reset();
             var container = DependencyManager.Container;
             container.RegisterUnityResolvers();
-            if (withDatabase)
-            {
-                Database = new DatabaseManager();
-                Database.ConnectToDatabase();
-                container.RegisterInstance(Database);
-            }
+            Database = new DatabaseManager();
+            Database.ConnectToDatabase();
+            container.RegisterInstance(Database);
             var namesCache = new NamesCache();
             namesCache.LoadCache();
             Outlook = new InMemoryApplication("Eva Example", "eva@example.com");
@@ -83,7 +80,7 @@ namespace ReplyAssistant.Tests
 
         public void Dispose()
         {
-            Database?.CloseDatabaseConnection();
+            Database.CloseDatabaseConnection();
             DependencyManager.Current.Reset();
             try
             {
@@ -103,19 +100,15 @@ namespace ReplyAssistant.Tests
     /// </summary>
     internal static class ComRelease
     {
-        private static bool _patched;
-
+        /// <summary>
+        /// Called once, from TestEnvironment's static constructor.
+        /// </summary>
         public static void Patch()
         {
-            if (_patched)
-            {
-                return;
-            }
             var harmony = new Harmony("ReplyAssistant.Tests.ComRelease");
             var prefix = new HarmonyMethod(typeof(ComRelease), nameof(Prefix));
             harmony.Patch(AccessTools.Method(typeof(Marshal), nameof(Marshal.ReleaseComObject)), prefix);
             harmony.Patch(AccessTools.Method(typeof(Marshal), nameof(Marshal.FinalReleaseComObject)), prefix);
-            _patched = true;
         }
 
         private static bool Prefix(object o, ref int __result)

@@ -427,8 +427,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
         /// <summary>The e-mail address, or null while the recipient is unresolved.</summary>
         public string Address { get; }
 
-        public bool Resolved => Address != null;
-
         public InMemoryAddressEntry AddressEntry => new InMemoryAddressEntry(_nameSpace, Name, Address);
 
         AddressEntry Recipient.AddressEntry => AddressEntry;

@@ -73,7 +73,7 @@ GO
 
 -- Sample templates (Ids 1 and 2) in the folder of examples, each with a German and an English
 -- variant.
-INSERT INTO [EmailTemplate] ([FolderId], [Title], [Icon], [Position], [ShortcutText], [SuggestionKeywords], [Usages], [LastUsageTime]) VALUES (2, N'Danke für Ihre Nachricht / Thank you for your message', NULL, 0, N'danke', N'Danke;Nachricht;thanks;message', 0, NULL)
+INSERT INTO [EmailTemplate] ([FolderId], [Title], [Icon], [Position], [ShortcutText], [SuggestionKeywords], [Usages], [LastUsageTime]) VALUES (2, N'Danke für Ihre Nachricht / Thank you for your message', NULL, 0, N'danke', N'Danke,Nachricht,thanks,message', 0, NULL)
 GO
 INSERT INTO [EmailTemplateVariant] ([EmailTemplateId], [Language], [GreetingForm], [Subject], [To], [Body], [BodyHtml], [BodyFormat])
 VALUES (1, N'de-DE', NULL, NULL, NULL, N'$model.Salutation
@@ -93,7 +93,7 @@ $model.Closing', N'<p>$model.Salutation</p>
 <p>Thank you for your message. I will look into it and get back to you shortly.</p>
 <p>$model.Closing</p>', N'PlainText')
 GO
-INSERT INTO [EmailTemplate] ([FolderId], [Title], [Icon], [Position], [ShortcutText], [SuggestionKeywords], [Usages], [LastUsageTime]) VALUES (2, N'Terminvorschlag / Proposing a meeting', NULL, 1, N'termin', N'Termin;Besprechung;meeting;appointment', 0, NULL)
+INSERT INTO [EmailTemplate] ([FolderId], [Title], [Icon], [Position], [ShortcutText], [SuggestionKeywords], [Usages], [LastUsageTime]) VALUES (2, N'Terminvorschlag / Proposing a meeting', NULL, 1, N'termin', N'Termin,Besprechung,meeting,appointment', 0, NULL)
 GO
 INSERT INTO [EmailTemplateVariant] ([EmailTemplateId], [Language], [GreetingForm], [Subject], [To], [Body], [BodyHtml], [BodyFormat])
 VALUES (2, N'de-DE', NULL, N'Terminvorschlag', NULL, N'$model.Salutation

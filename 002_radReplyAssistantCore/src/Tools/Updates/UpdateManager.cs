@@ -81,7 +81,6 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
         {
             LocString progressDescription = new LocString();
             progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
-            progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
             ProgressWindow progress =
                 ProgressWindow.ShowWindow((string)progressDescription);
             bool queued =
@@ -139,12 +138,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
                 if (Directory.Exists(updatePackagesDirectory))
                     Directory.Delete(updatePackagesDirectory, true);
             }
-            catch (IOException ex)
-            {
-                if (UpdateManager.logger.IsWarnEnabled)
-                    UpdateManager.logger.Warn("Update packages directory [{0}] not removed: {1}", updatePackagesDirectory, ex);
-            }
-            catch (UnauthorizedAccessException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 if (UpdateManager.logger.IsWarnEnabled)
                     UpdateManager.logger.Warn("Update packages directory [{0}] not removed: {1}", updatePackagesDirectory, ex);

@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using AddinExpress.MSO;
+using Microsoft.Office.Interop.Outlook.InMemory;
+using rad.ReplyAssistant.Core;
+using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Tools;
+using rad.ReplyAssistant.Core.Tools.Updates;
+using rad.ReplyAssistant.Core.UI;
+using Unity;
+using Xunit;
+
+namespace ReplyAssistant.Tests
+{
+    public class CommandTests
+    {
+        private static RibbonService Ribbon(TestEnvironment env)
+        {
+            DependencyManager.Container.RegisterInstance(new System.Windows.Forms.ImageList());
+            return env.Resolve<RibbonService>();
+        }
+
+        // Add-in Express opens a dynamic menu by raising its OnCreate, as ApplicationManager wires it.
+        private static ADXRibbonMenu Open(Action<ADXRibbonCreateMenuEventArgs> fill)
+        {
+            var menu = new ADXRibbonMenu { Dynamic = true };
+            menu.OnCreate += (sender, e) => fill(e);
+            menu.PerformCreate();
+            return menu;
+        }
+
+        private static ADXRibbonMenu Open(ADXRibbonMenu menu)
+        {
+            menu.PerformCreate();
+            return menu;
+        }
+
+        private static string[] Captions(ADXRibbonMenu menu)
+        {
+            return menu.Controls.Select(c => c.Caption).ToArray();
+        }
+
+        [Fact]
+        public void TheReplyMenuListsTheTemplatesAndAClickRepliesToTheSenderWithTheTemplateQueued()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "Ihre Nachricht", "Guten Tag, danke für die Nachricht.");
+                ((InMemoryExplorer)env.Outlook.ActiveExplorer()).Select(mail);
+
+                var menu = Open(Ribbon(env).UpdateReplyWithTemplateRibbonMenu);
+
+                var suggested = menu.Controls.OfType<ADXRibbonButton>().Single();
+                Assert.Equal("Danke für Ihre Nachricht / Thank you for your message", suggested.Caption);
+                var folder = Open(menu.Controls.OfType<ADXRibbonMenu>().Single());
+                Assert.Equal("Beispiele / Examples", folder.Caption);
+                Assert.Equal(new[] { "Danke für Ihre Nachricht / Thank you for your message", "Terminvorschlag / Proposing a meeting" }, Captions(folder));
+
+                folder.Controls.OfType<ADXRibbonButton>().Last().PerformClick();
+
+                var reply = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
+                Assert.Equal("hans.schmidt@example.com", reply.Recipients.Items.Single().Address);
+                Assert.EndsWith("Ihre Nachricht", reply.Subject);
+                Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
+            }
+        }
+
+        [Fact]
+        public void TheNewMailMenuOpensANewMailWithTheTemplateQueued()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var menu = Open(Ribbon(env).UpdateNewMailFromTemplateRibbonMenu);
+                var folder = Open(menu.Controls.OfType<ADXRibbonMenu>().Single());
+
+                folder.Controls.OfType<ADXRibbonButton>().First().PerformClick();
+
+                var mail = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
+                Assert.Equal(0, mail.Recipients.Count);
+                Assert.Equal("", mail.Subject);
+                Assert.Equal(1, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
+            }
+        }
+
+        [Fact]
+        public void WithoutALicenceTheSearchAndMenuCommandsDoNothing()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "Angebot", "Guten Tag");
+                var explorer = (InMemoryExplorer)env.Outlook.ActiveExplorer();
+                explorer.Select(mail);
+                var manager = new ApplicationManager { OutlookApplication = env.Outlook, EmailService = env.Resolve<EmailService>() };
+
+                foreach (var handler in new[] { "SearchEmailsFromSameSenderInAllFolders", "SearchEmailsWithSameSubjectInCurrentFolder", "SearchEmailsOfSameConversation" })
+                {
+                    typeof(ApplicationManager).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null);
+                }
+                var menu = new ADXRibbonMenu();
+                typeof(ApplicationManager).GetMethod("OnCreateReplyWithTemplateRibbonMenu", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(manager, new object[] { menu, new ADXRibbonCreateMenuEventArgs(menu) });
+
+                Assert.Empty(explorer.Searches);
+                Assert.Empty(menu.Controls);
+            }
+        }
+
+        [Fact]
+        public void TheUpdateCheckReportsANewerAnEqualAnIgnoredVersionAndAServerError()
+        {
+            var port = FreePort();
+            string query = null;
+            using (var listener = new HttpListener())
+            using (var env = new TestEnvironment())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                var server = new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            var context = listener.GetContext();
+                            query = context.Request.Url.Query;
+                            var found = context.Request.Url.AbsolutePath == "/update-check";
+                            var xml = "<ProductUpdate><PublicVersion>2.1.0.0</PublicVersion><ProductChanges>" +
+                                      "<ProductChangeLog LanguageCode=\"de\"><ChangeLog>Neue Vorlagen</ChangeLog></ProductChangeLog>" +
+                                      "</ProductChanges></ProductUpdate>";
+                            var body = Encoding.UTF8.GetBytes(found ? xml : "failure");
+                            context.Response.StatusCode = found ? 200 : 500;
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                            context.Response.Close();
+                        }
+                    }
+                    catch (HttpListenerException)
+                    {
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }) { IsBackground = true };
+                server.Start();
+                var address = "http://127.0.0.1:" + port + "/update-check";
+                var updates = env.Resolve<UpdateManager>();
+
+                var newer = updates.CheckUpdate(address, "v1", new Version(2, 0, 0, 0));
+                Assert.True(newer.IsUpdateAvailable);
+                Assert.Equal(new Version(2, 1, 0, 0), newer.AvailableUpdate.PublicVersion);
+                Assert.Equal("Neue Vorlagen", newer.AvailableUpdate.ProductChanges.Single().ChangeLog);
+                Assert.Equal("?version=v1", query);
+
+                var equal = updates.CheckUpdate(address, "v1", new Version(2, 1, 0, 0));
+                Assert.False(equal.IsUpdateAvailable);
+                Assert.False(equal.CheckFailed);
+
+                Assert.False(updates.IsUpdateIgnored(newer.AvailableUpdate.PublicVersion));
+                updates.IgnoreUpdate(newer.AvailableUpdate.PublicVersion);
+                Assert.True(updates.IsUpdateIgnored(new Version(2, 1, 0, 0)));
+
+                var failed = updates.CheckUpdate("http://127.0.0.1:" + port + "/broken", "v1", new Version(2, 0, 0, 0));
+                Assert.True(failed.CheckFailed);
+                Assert.False(failed.IsUpdateAvailable);
+            }
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+}

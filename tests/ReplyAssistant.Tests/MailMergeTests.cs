@@ -1,0 +1,48 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Threading;
+using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.UI.BulkSendMail;
+using Xunit;
+
+namespace ReplyAssistant.Tests
+{
+    // The spreadsheet reader, the per-recipient message and the sending read the hidden constant and
+    // string tables (BulkSendMailWindowModel.3, .5 and .6), so of the assistant only the XML
+    // recipients run here.
+    public class MailMergeTests
+    {
+        [Fact]
+        public void RecipientsAreReadFromXmlWithTheirGenderAndADuplicateAddressIsReported()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var file = Path.Combine(env.Folder, "recipients.xml");
+                File.WriteAllText(file,
+                    "<contacts>" +
+                    "<contact><email>anna.mueller@example.com</email><givenName>Anna</givenName><compoundName>Müller</compoundName></contact>" +
+                    "<contact><email>peter@example.com</email><givenName>Peter</givenName><compoundName>Berg</compoundName><compoundNameprefix>von</compoundNameprefix></contact>" +
+                    "<contact><email>Anna.Mueller@example.com</email><givenName>Kim</givenName><isStaticAddress>F</isStaticAddress></contact>" +
+                    "<contact><givenName>Ohne Adresse</givenName></contact>" +
+                    "</contacts>");
+                // The window resolves its model from the container, but Unity's scan of the model's
+                // methods meets the grid (Telerik, on WPF) in their signatures; the dependency this
+                // path uses is set by hand.
+                var model = new BulkSendMailWindowModel { NameHelper = env.Resolve<NameHelper>(), Dispatcher = Dispatcher.CurrentDispatcher };
+                model.RecipientsSource = BulkSendMailRecipientsSource.PlainTextFile;
+                model.FileSourcePath = file;
+
+                model.LoadRecipients(model.AddRecipientsFromFile, false);
+
+                var recipients = model.Recipients.ToList();
+                Assert.False(model.IsBusy);
+                Assert.Equal(new[] { "anna.mueller@example.com", "peter@example.com", "Anna.Mueller@example.com" }, recipients.Select(r => r.MailAddress));
+                Assert.Equal(new[] { Gender.Female, Gender.Male, Gender.Female }, recipients.Select(r => r.Gender).ToArray());
+                Assert.Equal("von Berg", recipients[1].Lastname);
+                Assert.Equal(new[] { BulkSendMailRecipientDupReason.None, BulkSendMailRecipientDupReason.None, BulkSendMailRecipientDupReason.ExternalWithExistingInternalContactID },
+                    recipients.Select(r => r.DupReason).ToArray());
+            }
+        }
+    }
+}

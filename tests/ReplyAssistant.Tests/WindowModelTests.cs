@@ -1,0 +1,72 @@
+using System.Linq;
+using rad.ReplyAssistant.Core;
+using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Tools;
+using rad.ReplyAssistant.Core.UI;
+using rad.ReplyAssistant.Core.UI.Settings;
+using Xunit;
+
+namespace ReplyAssistant.Tests
+{
+    // The models behind the WPF windows; the windows themselves don't run under Mono. The template
+    // editor's model is not among them: its sample texts and syntax-check model are LocStrings, which
+    // resolve through the hidden tables (Localization/ReflectionHelper).
+    public class WindowModelTests
+    {
+        [Fact]
+        public void TheSettingsWindowSavesTheUserSettingsDefaultTemplatesAndGreetingsForTheOthersToRead()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var settings = env.Resolve<SettingsWindowModel>();
+                settings.BootstrapSettings();
+                Assert.True(settings.CheckForUpdatesOnStartup);
+                Assert.Null(settings.StandardReplyMailTemplateId);
+                Assert.Equal(env.Database.GetDatabaseFilePath(), settings.DatabaseEntry);
+
+                settings.UserFullname = "Eva Example";
+                settings.StandardReplyMailTemplateId = 2;
+                settings.CheckForUpdatesOnStartup = false;
+                var greetings = settings.SalutationsSettingsModel;
+                greetings.Language = "en-US";
+                greetings.IsNameDetected = true;
+                greetings.SalutationFormalFemale = "Dear Mrs. $model.Lastname,";
+                greetings.Language = "fr-FR";
+                greetings.SalutationFormalFemale = "Chère Madame $model.Lastname,";
+                settings.Save();
+
+                var service = env.Resolve<ISettingsService>();
+                service.ResetCache();
+                Assert.Equal(2, service.GetSettingValue<long?>(Constants.Settings.Persistent.Reply));
+                Assert.False(service.GetSettingValue<bool>(Constants.Setting_PerformUpdateCheckAtStartup));
+                var reloaded = env.Resolve<SettingsWindowModel>();
+                reloaded.Load();
+                Assert.Equal("Eva Example", reloaded.UserFullname);
+                var helper = env.Resolve<GreetingHelper>();
+                Assert.Equal("Dear Mrs. $model.Lastname,", helper.GetSalutationTemplate("en-US", GreetingForm.Formal, Gender.Female, true));
+                Assert.Equal("Chère Madame $model.Lastname,", helper.GetGreeting("fr-FR", true).SalutationFormalFemale);
+            }
+        }
+
+        [Fact]
+        public void TheFirstStartWizardStoresTheUserAndIsNotShownAgain()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var wizard = env.Resolve<FirstStartWindowModel>();
+                wizard.Load();
+                wizard.UserFirstname = "Eva";
+                wizard.UserLastname = "Example";
+                wizard.Save();
+
+                var service = env.Resolve<ISettingsService>();
+                Assert.False(service.GetSettingValue<bool>(SettingKeys.DisplayFirstStartWindow));
+                var settings = env.Resolve<SettingsWindowModel>();
+                settings.Load();
+                Assert.Equal("Eva", settings.UserFirstname);
+                Assert.Equal("Example", settings.UserLastname);
+            }
+        }
+    }
+}
