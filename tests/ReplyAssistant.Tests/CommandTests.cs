@@ -89,6 +89,37 @@ namespace ReplyAssistant.Tests
         }
 
         [Fact]
+        public void TheCommandBarPopupsOfOutlook2007ReplyAndCreateMailsFromTemplates()
+        {
+            using (var env = new TestEnvironment())
+            using (var bars = env.Resolve<CommandBarService>())
+            {
+                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "Angebot", "Guten Tag");
+                ((InMemoryExplorer)env.Outlook.ActiveExplorer()).Select(mail);
+                var replyPopup = new ADXCommandBarPopup();
+                var newMailPopup = new ADXCommandBarPopup();
+                bars.RefreshReplyWithTemplatePopup(replyPopup);
+                bars.RefreshNewMailFromTemplatePopup(newMailPopup);
+                bars.ResetAllStandardItems();
+
+                var folder = (ADXCommandBarPopup)replyPopup.Controls.Single();
+                Assert.Equal("Beispiele / Examples", folder.Caption);
+                Assert.Equal(new[] { "Danke für Ihre Nachricht / Thank you for your message", "Terminvorschlag / Proposing a meeting" },
+                    folder.Controls.Select(c => c.Caption).ToArray());
+
+                ((ADXCommandBarButton)folder.Controls[0]).PerformClick();
+                var reply = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
+                Assert.Equal("hans.schmidt@example.com", reply.Recipients.Items.Single().Address);
+                Assert.Equal(1, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
+
+                ((ADXCommandBarButton)((ADXCommandBarPopup)newMailPopup.Controls.Single()).Controls[1]).PerformClick();
+                var newMail = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
+                Assert.Equal(0, newMail.Recipients.Count);
+                Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
+            }
+        }
+
+        [Fact]
         public void WithoutALicenceTheSearchAndMenuCommandsDoNothing()
         {
             using (var env = new TestEnvironment())
