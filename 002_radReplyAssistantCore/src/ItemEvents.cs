@@ -190,8 +190,7 @@ namespace rad.ReplyAssistant.Core {
             } else if (Logger.IsWarnEnabled)
                 Logger.Warn("ProcessReply: original or reply email null. Skipping store operation.");
             // Only the Reply setting is read here, and only while no InsertTemplateAction is
-            // queued. If the setting has no value, the active id keeps whatever value it had
-            // before.
+            // queued. If the setting has no value, nothing is queued.
             if (!ActionQueue.ExistsAction<InsertTemplateAction>()) { // If the queue is not empty, don't overwrite its activeid, the active id has to correspond to the first Action object.
                 // Update ActiveId in Action Queue
                 if (Logger.IsTraceEnabled) Logger.Trace("Setting actionqueue activeid");

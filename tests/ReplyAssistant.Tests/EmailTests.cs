@@ -46,6 +46,7 @@ namespace ReplyAssistant.Tests
                 Assert.Equal(Gender.Male, english.Gender);
                 Assert.Equal("John", english.Firstname);
                 Assert.Equal("Hi John,", english.Salutation);
+                Assert.StartsWith("Best wishes", english.Closing);
             }
         }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection.Emit;
+using HarmonyLib;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Export;
 using rad.ReplyAssistant.Core.UI.Export;
@@ -12,6 +14,29 @@ namespace ReplyAssistant.Tests
 {
     public class ExportImportTests
     {
+        static ExportImportTests()
+        {
+            // The template editors are WPF windows, which Mono lacks: the merge's call that closes an
+            // open editor (none is open here) is left out.
+            new Harmony("ReplyAssistant.Tests.Import").Patch(AccessTools.Method(typeof(ImportTemplatesWindowModel), "AssimilateImportNode"),
+                transpiler: new HarmonyMethod(typeof(ExportImportTests), nameof(WithoutClosingEditors)));
+        }
+
+        private static IEnumerable<CodeInstruction> WithoutClosingEditors(IEnumerable<CodeInstruction> instructions)
+        {
+            var close = AccessTools.Method(typeof(ImportTemplatesWindowModel), "CloseEditWindow");
+            foreach (var instruction in instructions)
+            {
+                if (!instruction.Calls(close))
+                {
+                    yield return instruction;
+                    continue;
+                }
+                yield return new CodeInstruction(OpCodes.Pop) { labels = instruction.labels };
+                yield return new CodeInstruction(OpCodes.Pop);
+            }
+        }
+
         private static Api.EmailTemplate Template(string title, string german, string english)
         {
             return new Api.EmailTemplate
@@ -25,16 +50,16 @@ namespace ReplyAssistant.Tests
             };
         }
 
-        private static void Import(string file)
+        private static void Import(string file, bool overriding = false)
         {
-            var model = new ImportTemplatesWindowModel { ExportManager = new ExportManager(), ExportFilePath = file };
+            var model = new ImportTemplatesWindowModel { ExportManager = new ExportManager(), ExportFilePath = file, OverrideExistingTemplates = overriding };
             model.Initialize();
             model.LoadExport();
             model.ImportTemplates();
         }
 
         [Fact]
-        public void ExportedTemplatesComeBackEqualInAFreshDatabaseAndAReimportKeepsOneCopy()
+        public void ExportedTemplatesComeBackEqualInAFreshDatabaseAndAReimportReplacesThemOnlyWhenOverriding()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
             try
@@ -64,11 +89,30 @@ namespace ReplyAssistant.Tests
                         Assert.Equal("Betreff", german.Subject);
                         Assert.Equal(TextFormat.PlainText, offer.EmailTemplateVariants.Single(v => v.Language == "en-US").BodyFormatAsEnum);
                     }
+
+                    // A changed template of the same title replaces the stored one only when overriding is chosen.
+                    folder.Templates[0].Variants[0].Body = "Neu.";
+                    new ExportManager().SaveExport(export, file);
+                    Import(file);
+                    Assert.StartsWith("Hallo", GermanOffer(env, out _));
+                    Import(file, true);
+                    Assert.Equal("Neu.", GermanOffer(env, out var count));
+                    Assert.Equal(2, count);
                 }
             }
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        private static string GermanOffer(TestEnvironment env, out int templates)
+        {
+            using (var context = env.Context())
+            {
+                var imported = context.GetRootEmailTemplateFolder().EmailTemplateFolders.Single(f => f.Title == "Vertrieb");
+                templates = imported.EmailTemplates.Count;
+                return imported.EmailTemplates.Single(t => t.Title == "Angebot").EmailTemplateVariants.Single(v => v.Language == "de-DE").Body;
             }
         }
 

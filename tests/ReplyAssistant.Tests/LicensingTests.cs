@@ -36,5 +36,14 @@ namespace ReplyAssistant.Tests
             Assert.StartsWith("hidden", error.Message);
             Assert.Equal(false, Read("IsResourcesVersionValid"));
         }
+
+        [Fact]
+        public void AKeyEnteredInTheActivationWindowIsNotAccepted()
+        {
+            var flags = BindingFlags.Static | BindingFlags.NonPublic;
+            var check = LicenseManager.GetMethod("CheckLicenseStatus", flags, null, new[] { typeof(string), typeof(string) }, null);
+            Assert.Equal("NoLicense", check.Invoke(null, new object[] { "ABCD-EFGH-IJKL", "Eva Example" }).ToString());
+            Assert.Equal(0, LicenseManager.GetMethod("VerifyToken", flags).Invoke(null, new object[] { "ABCD-EFGH-IJKL" }));
+        }
     }
 }

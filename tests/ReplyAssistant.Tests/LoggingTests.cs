@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using NLog;
 using NLog.Config;
+using rad.ReplyAssistant.Core.ExceptionHandling;
 using rad.ReplyAssistant.Core.Logging;
 using Xunit;
 
@@ -20,14 +21,18 @@ namespace ReplyAssistant.Tests
             NLog.LogManager.Configuration = config;
 
             var logger = rad.ReplyAssistant.Core.Logging.LogManager.GetLogger("Test");
-            logger.Trace("one");
-            logger.Debug("two");
-            logger.Info("three");
-            logger.Warn("four");
+            logger.Info("one");
+            logger.Warn("two");
+            logger.Trace("three");
+            logger.Debug("four");
             logger.Error("five", new InvalidOperationException("boom"));
 
             var lines = CacheLogTarget.GetCachedLogMessages().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-            Assert.Equal(new[] { "Info|three", "Warn|four", "Error|five" }, lines);
+            Assert.Equal(new[] { "Trace|three", "Debug|four", "Error|five" }, lines);
+
+            // The catch blocks' reporting form logs the locals with the exception.
+            NLogger.HandleException(new InvalidOperationException("boom"), "six", 7);
+            Assert.EndsWith("Error|Exception; locals: [0] six, [1] 7", CacheLogTarget.GetCachedLogMessages());
             NLog.LogManager.Configuration = null;
         }
     }

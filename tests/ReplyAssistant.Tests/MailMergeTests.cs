@@ -1,8 +1,11 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Threading;
+using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Model;
+using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.UI.BulkSendMail;
 using Xunit;
 
@@ -10,7 +13,7 @@ namespace ReplyAssistant.Tests
 {
     // The spreadsheet reader, the per-recipient message and the sending read the hidden constant and
     // string tables (BulkSendMailWindowModel.3, .5 and .6), so of the assistant only the XML
-    // recipients run here.
+    // recipients and the replacement of the recipient keywords run here.
     public class MailMergeTests
     {
         [Fact]
@@ -42,6 +45,25 @@ namespace ReplyAssistant.Tests
                 Assert.Equal("von Berg", recipients[1].Lastname);
                 Assert.Equal(new[] { BulkSendMailRecipientDupReason.None, BulkSendMailRecipientDupReason.None, BulkSendMailRecipientDupReason.ExternalWithExistingInternalContactID },
                     recipients.Select(r => r.DupReason).ToArray());
+            }
+        }
+
+        // The recipient keywords of the master mail (TemplateKeywords, in the UI language) get each
+        // recipient's own values.
+        [Fact]
+        public void TheRecipientKeywordsOfThePlaceholdersMenuAreReplacedByTheRecipientsValues()
+        {
+            using (var env = new TestEnvironment())
+            {
+                var model = new BulkSendMailWindowModel { TemplateService = env.Resolve<TemplateService>() };
+                var keywords = new TemplateKeywords();
+                var text = string.Join(" ", new[] { "%FirstName%", "%LastName%", "%FullName%", "%EmailAddress%" }.Select(keywords.GetLocalizedKeyword)) + " %Vorname%";
+                var recipient = new EmailTemplateModel { Firstname = "Anna", Lastname = "Müller", Fullname = "Anna Müller", MailReceiverAddress = "anna@example.com" };
+
+                var message = (string)typeof(BulkSendMailWindowModel).GetMethod("ReplaceBodyTextPlaceHolder", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(model, new object[] { text, recipient, false });
+
+                Assert.Equal("Anna Müller Anna Müller anna@example.com Anna", message);
             }
         }
     }

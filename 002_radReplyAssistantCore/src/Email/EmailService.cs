@@ -327,7 +327,7 @@ namespace rad.ReplyAssistant.Core.Email
                 return templateModel.Closing;
             }
 
-            // templateModel.Type must be set, because its Name goes into the template lookup.
+            // The model's culture goes into the greeting lookup; without one the thread cultures are tried.
             closingTemplateText = GreetingHelper.GetClosingTemplate(
                 templateModel.CultureId?.Name, templateModel.GreetingForm, templateModel.Gender, templateModel.IsNameKnown, templateModel.IgnoreGreetingFormPreference);
 

@@ -13,7 +13,7 @@ namespace rad.ReplyAssistant.Core.ExceptionHandling
 
         public static void HandleException(Exception exception, params object[] locals)
         {
-            Logger.Error(exception, null, locals);
+            Logger.Error(exception, (object)null, locals);
         }
     }
 }

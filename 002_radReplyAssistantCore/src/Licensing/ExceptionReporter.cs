@@ -17,7 +17,7 @@ namespace Licensing
         /// </summary>
         public static void Report(Exception ex, params object[] stateAtFailure)
         {
-            Logger.Error(ex, null, stateAtFailure);
+            Logger.Error(ex, (object)null, stateAtFailure);
         }
 
         public static void LogFatalException(Exception ex, params object[] stateAtFailure)

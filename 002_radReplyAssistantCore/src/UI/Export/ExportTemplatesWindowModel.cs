@@ -289,11 +289,18 @@ namespace rad.ReplyAssistant.Core.UI.Export
         {
             if (currentNode == null)
             {
-                // With no node given, only the first top-level node is yielded and the tree is not
-                // descended, so the loop in ExportTemplates sees just that root; its conversion
-                // takes the tree beneath it. Because this is an iterator, an unfilled ExportNodes
-                // only throws once enumeration starts.
-                yield return ExportNodes.First();
+                // With no node given, the children of the first top-level node are yielded (folders
+                // always, templates only when ticked) and the tree is not descended further: the
+                // root stands for the export's root folder, and a folder's conversion takes the
+                // tree beneath it. Because this is an iterator, an unfilled ExportNodes only throws
+                // once enumeration starts.
+                foreach (var childNode in ExportNodes.First().Children)
+                {
+                    if (childNode is EmailTemplateFolderExportNode || childNode.IsChecked == true)
+                    {
+                        yield return childNode;
+                    }
+                }
             }
             else
             {

@@ -157,6 +157,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             TemplatesTree.Culture = culture;
             TemplatesTree.SuggestedTemplatesIds = SettingsService.GetSettingValue<bool>(ApplicationSettings.MailInspector_TemplatesTreeView_EnableInFocusBadge) ? EmailService.GetSuggestedTemplateIds(MailItem).ToList() : null;
+            TemplatesTree.Refresh(true);
 
 
             // Menu checks and previews are refreshed before the templates are re-applied, so all

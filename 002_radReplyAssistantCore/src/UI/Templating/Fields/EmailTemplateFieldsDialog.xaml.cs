@@ -28,7 +28,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
         public EmailTemplateModel EmailTemplateModel { get; set; }
 
         /// <summary>
-        /// Builds one label and one input per field in TemplateFields order. EmailTemplateModel
+        /// Builds one label and one input per field in Fields order. EmailTemplateModel
         /// must be set before the window loads, or this throws.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
