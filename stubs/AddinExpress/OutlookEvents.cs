@@ -32,34 +32,14 @@ namespace AddinExpress.MSO
 
         #region Host side
 
-        public void RaiseQuit()
-        {
-            ADXAddinModule.Invoke(null, () => Quit?.Invoke(this, EventArgs.Empty));
-        }
-
         public void RaiseExplorerActivate(object explorer)
         {
             ADXAddinModule.Invoke(null, () => ExplorerActivate?.Invoke(this, explorer));
         }
 
-        public void RaiseExplorerClose(object explorer)
-        {
-            ADXAddinModule.Invoke(null, () => ExplorerClose?.Invoke(this, explorer));
-        }
-
         public void RaiseExplorerSelectionChange(object explorer)
         {
             ADXAddinModule.Invoke(null, () => ExplorerSelectionChange?.Invoke(this, explorer));
-        }
-
-        public void RaiseExplorerInlineResponseEx(object itemObject, object sourceObject)
-        {
-            ADXAddinModule.Invoke(null, () => ExplorerInlineResponseEx?.Invoke(this, itemObject, sourceObject));
-        }
-
-        public void RaiseExplorerInlineResponseCloseEx(object sourceObject)
-        {
-            ADXAddinModule.Invoke(null, () => ExplorerInlineResponseCloseEx?.Invoke(this, sourceObject));
         }
 
         #endregion
@@ -167,21 +147,6 @@ namespace AddinExpress.MSO
         public bool RaiseReply(object response)
         {
             return Raise(e => ProcessReply(response, e));
-        }
-
-        public bool RaiseReplyAll(object response)
-        {
-            return Raise(e => ProcessReplyAll(response, e));
-        }
-
-        public bool RaiseForward(object forward)
-        {
-            return Raise(e => ProcessForward(forward, e));
-        }
-
-        public bool RaiseSend()
-        {
-            return Raise(ProcessSend);
         }
 
         private bool Raise(Action<ADXCancelEventArgs> process)

@@ -1,6 +1,6 @@
 // Stand-in for Add-in Express: ribbon tabs, groups, menus, buttons, check boxes and separators.
-// The host side clicks a control with PerformClick, opens a dynamic menu with PerformCreate and asks
-// for a control's image with GetImage; these raise OnClick, OnCreate and PropertyChanging.
+// The host side clicks a control with PerformClick and opens a dynamic menu with PerformCreate; these
+// raise OnClick and OnCreate.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -45,12 +45,6 @@ namespace AddinExpress.MSO
 
     public class ADXRibbonPropertyChangingEventArgs : EventArgs
     {
-        public ADXRibbonPropertyChangingEventArgs(ADXRibbonControlPropertyType propertyType, object value)
-        {
-            PropertyType = propertyType;
-            Value = value;
-        }
-
         public ADXRibbonControlPropertyType PropertyType { get; }
 
         public object Value { get; set; }
@@ -133,20 +127,6 @@ namespace AddinExpress.MSO
         public Color ImageTransparentColor { get; set; }
 
         public event ADXRibbonPropertyChanging_EventHandler PropertyChanging;
-
-        /// <summary>
-        /// Host side: the ribbon asks for the control's image. PropertyChanging may replace the image
-        /// taken from ImageList.
-        /// </summary>
-        public object GetImage()
-        {
-            object image = null;
-            if (ImageList != null && Image >= 0 && Image < ImageList.Images.Count)
-                image = ImageList.Images[Image];
-            var e = new ADXRibbonPropertyChangingEventArgs(ADXRibbonControlPropertyType.Image, image);
-            ADXAddinModule.Invoke(null, () => PropertyChanging?.Invoke(this, e));
-            return e.Value;
-        }
     }
 
     public class ADXRibbonTab : ADXRibbonCustomControl

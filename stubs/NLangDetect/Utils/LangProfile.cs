@@ -5,7 +5,7 @@ namespace NLangDetect.Core.Utils
 {
     public class LangProfile
     {
-        /// <summary>The language code, e.g. "de" or "zh-cn"; its Language value is the code with '-' as '_'.</summary>
+        /// <summary>The language code, e.g. "de"; its Language value is the code with '-' as '_'.</summary>
         public string name;
 
         /// <summary>How many n-grams of length 1, 2 and 3 the profile was counted from.</summary>

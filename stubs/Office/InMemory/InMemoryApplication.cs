@@ -41,8 +41,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
         /// <summary>The clock used for received and sent times.</summary>
         public Func<DateTime> Clock { get; set; } = () => DateTime.Now;
 
-        public IList<InMemoryExplorer> Explorers => _explorers.AsReadOnly();
-
         public IList<InMemoryInspector> Inspectors => _inspectors.AsReadOnly();
 
         public InMemoryFolder Inbox => Namespace.Inbox;
@@ -161,19 +159,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
             return mailItem;
         }
 
-        public InMemoryContactItem AddContact(string firstName, string lastName, string emailAddress, OlGender gender = OlGender.olUnspecified)
-        {
-            var contact = new InMemoryContactItem
-            {
-                FirstName = firstName,
-                LastName = lastName,
-                Email1Address = emailAddress,
-                Gender = gender
-            };
-            Contacts.Add(contact);
-            return contact;
-        }
-
         /// <summary>Opens the item's inspector, or activates it when the item is already open.</summary>
         internal InMemoryInspector OpenInspector(InMemoryMailItem mailItem)
         {
@@ -245,8 +230,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
                     return SentMail;
                 case OlDefaultFolders.olFolderDrafts:
                     return Drafts;
-                case OlDefaultFolders.olFolderContacts:
-                    return Contacts;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(FolderType));
             }
@@ -457,8 +440,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
         public Selection Selection => new InMemorySelection(_selected);
 
         public IList<SearchRequest> Searches => _searches.AsReadOnly();
-
-        public SearchRequest LastSearch => _searches.LastOrDefault();
 
         /// <summary>The mail being answered in the reading pane, or null.</summary>
         public object ActiveInlineResponse { get; private set; }

@@ -22,8 +22,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
         private OlBodyFormat _bodyFormat = OlBodyFormat.olFormatPlain;
         private string _conversationTopic;
         private ItemEvents_10_ReplyEventHandler _reply;
-        private ItemEvents_10_ReplyAllEventHandler _replyAll;
-        private ItemEvents_10_ForwardEventHandler _forward;
         private ItemEvents_10_SendEventHandler _send;
 
         public InMemoryMailItem(InMemoryApplication application)
@@ -131,18 +129,6 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
             remove { _reply -= value; }
         }
 
-        event ItemEvents_10_ReplyAllEventHandler ItemEvents_10_Event.ReplyAll
-        {
-            add { _replyAll += value; }
-            remove { _replyAll -= value; }
-        }
-
-        event ItemEvents_10_ForwardEventHandler ItemEvents_10_Event.Forward
-        {
-            add { _forward += value; }
-            remove { _forward -= value; }
-        }
-
         event ItemEvents_10_SendEventHandler ItemEvents_10_Event.Send
         {
             add { _send += value; }
@@ -235,18 +221,14 @@ namespace Microsoft.Office.Interop.Outlook.InMemory
                 }
             }
 
-            var cancel = false;
-            _replyAll?.Invoke(reply, ref cancel);
-            return Checked(reply, cancel);
+            return reply;
         }
 
         /// <summary>A forward without recipients, keeping the attachments.</summary>
         public MailItem Forward()
         {
             var forward = CreateResponse(_application.IsGermanUI ? "WG: " : "FW: ", true);
-            var cancel = false;
-            _forward?.Invoke(forward, ref cancel);
-            return Checked(forward, cancel);
+            return forward;
         }
 
         /// <summary>A Word document over the body, as the mail editor shows it.</summary>

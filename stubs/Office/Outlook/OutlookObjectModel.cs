@@ -114,11 +114,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         void Display(object Modal = null);
 
-        MailItem Forward();
-
         MailItem Reply();
-
-        MailItem ReplyAll();
 
         void Save();
 
@@ -126,24 +122,16 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>
-    /// Events a mail item raises when it is answered, forwarded or sent. Setting Cancel stops the action.
+    /// Events a mail item raises when it is replied to or sent. Setting Cancel stops the action.
     /// </summary>
     public interface ItemEvents_10_Event
     {
         event ItemEvents_10_ReplyEventHandler Reply;
 
-        event ItemEvents_10_ReplyAllEventHandler ReplyAll;
-
-        event ItemEvents_10_ForwardEventHandler Forward;
-
         event ItemEvents_10_SendEventHandler Send;
     }
 
     public delegate void ItemEvents_10_ReplyEventHandler(object Response, ref bool Cancel);
-
-    public delegate void ItemEvents_10_ReplyAllEventHandler(object Response, ref bool Cancel);
-
-    public delegate void ItemEvents_10_ForwardEventHandler(object Forward, ref bool Cancel);
 
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
 
@@ -214,7 +202,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         olFolderSentMail = 5,
         olFolderInbox = 6,
-        olFolderContacts = 10,
         olFolderDrafts = 16
     }
 

@@ -45,8 +45,7 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdCollapseDirection
     {
-        wdCollapseEnd = 0,
-        wdCollapseStart = 1
+        wdCollapseEnd = 0
     }
 
     public interface Words

@@ -34,9 +34,6 @@ namespace Telerik.Windows.Documents.FormatProviders.Html
 
     public enum ImageExportMode
     {
-        /// <summary>Images are left out.</summary>
-        None,
-
         /// <summary>Images are written as data: URIs holding PNG.</summary>
         ExportAsBase64
     }
