@@ -370,7 +370,7 @@ namespace rad.ReplyAssistant.Core {
             }
             finally {
                 if (activeExplorer != null) {
-                    ComObject.Release(activeExplorer);
+                    Marshal.ReleaseComObject(activeExplorer);
                 }
             }
 
@@ -743,7 +743,7 @@ namespace rad.ReplyAssistant.Core {
                 // The selected MailItem is a COM object and is released here on every path,
                 // including exceptions.
                 if (mailItem != null) {
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
                 }
             }
         }
@@ -764,7 +764,7 @@ namespace rad.ReplyAssistant.Core {
             }
             finally {
                 if (mailItem != null) {
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
                 }
             }
         }
@@ -799,11 +799,11 @@ namespace rad.ReplyAssistant.Core {
                 // Both COM references are released, the inspector item first, whether or not the
                 // search ran.
                 if (inspectorMailItem != null) {
-                    ComObject.Release(inspectorMailItem);
+                    Marshal.ReleaseComObject(inspectorMailItem);
                 }
 
                 if (mailItem != null) {
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
                 }
             }
         }
@@ -832,11 +832,11 @@ namespace rad.ReplyAssistant.Core {
             }
             finally {
                 if (inspectorMailItem != null) {
-                    ComObject.Release(inspectorMailItem);
+                    Marshal.ReleaseComObject(inspectorMailItem);
                 }
 
                 if (mailItem != null) {
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
                 }
             }
         }
@@ -868,11 +868,11 @@ namespace rad.ReplyAssistant.Core {
             finally {
                 // GetConversationRoot may answer the selected mail itself, which is released once.
                 if (rootMailItem != null && !ReferenceEquals(rootMailItem, mailItem)) {
-                    ComObject.Release(rootMailItem);
+                    Marshal.ReleaseComObject(rootMailItem);
                 }
 
                 if (mailItem != null) {
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
                 }
             }
         }
@@ -919,7 +919,7 @@ namespace rad.ReplyAssistant.Core {
             }
             finally {
                 if (activeExplorer != null) {
-                    ComObject.Release(activeExplorer);
+                    Marshal.ReleaseComObject(activeExplorer);
                 }
             }
         }

@@ -245,7 +245,7 @@ namespace rad.ReplyAssistant.Core.Email
                             return true;
                         }
 
-                        ComObject.Release(specialFolder);
+                        Marshal.ReleaseComObject(specialFolder);
                         specialFolder = null;
                     }
                 }
@@ -265,17 +265,17 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 if (specialFolder != null)
                 {
-                    ComObject.Release(specialFolder);
+                    Marshal.ReleaseComObject(specialFolder);
                 }
 
                 if (mailItemParentFolder != null)
                 {
-                    ComObject.Release(mailItemParentFolder);
+                    Marshal.ReleaseComObject(mailItemParentFolder);
                 }
 
                 if (session != null)
                 {
-                    ComObject.Release(session);
+                    Marshal.ReleaseComObject(session);
                 }
             }
         }
@@ -455,7 +455,7 @@ namespace rad.ReplyAssistant.Core.Email
 
                     if (inspectorMailItem != null)
                     {
-                        ComObject.Release(inspectorMailItem);
+                        Marshal.ReleaseComObject(inspectorMailItem);
                     }
                 }
 
@@ -465,7 +465,7 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 if (inspector != null)
                 {
-                    ComObject.Release(inspector);
+                    Marshal.ReleaseComObject(inspector);
                 }
             }
         }
@@ -811,7 +811,7 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 if (range != null)
                 {
-                    ComObject.Release(range);
+                    Marshal.ReleaseComObject(range);
                 }
 
                 if (htmlFile != null && File.Exists(htmlFile))
@@ -875,7 +875,7 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 if (range != null)
                 {
-                    ComObject.Release(range);
+                    Marshal.ReleaseComObject(range);
                 }
             }
         }
@@ -1143,12 +1143,12 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 if (find != null)
                 {
-                    ComObject.Release(find);
+                    Marshal.ReleaseComObject(find);
                 }
 
                 if (documentRange != null)
                 {
-                    ComObject.Release(documentRange);
+                    Marshal.ReleaseComObject(documentRange);
                 }
             }
         }
@@ -1174,12 +1174,12 @@ namespace rad.ReplyAssistant.Core.Email
             {
                 if (selectionBookmark != null)
                 {
-                    ComObject.Release(selectionBookmark);
+                    Marshal.ReleaseComObject(selectionBookmark);
                 }
 
                 if (bookmarks != null)
                 {
-                    ComObject.Release(bookmarks);
+                    Marshal.ReleaseComObject(bookmarks);
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Runtime.InteropServices;
 using AddinExpress.MSO;
 using Microsoft.Office.Core;
 
@@ -42,7 +43,7 @@ namespace rad.ReplyAssistant.Core.Tools
                 {
                     if (languageSettings != null)
                     {
-                        ComObject.Release(languageSettings);
+                        Marshal.ReleaseComObject(languageSettings);
                     }
                 }
             }

@@ -335,7 +335,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 if (newMailItem != null)
                 {
-                    ComObject.Release(newMailItem);
+                    Marshal.ReleaseComObject(newMailItem);
                 }
             }
         }
@@ -381,22 +381,22 @@ namespace rad.ReplyAssistant.Core.UI
                 // Every COM reference taken is released, even when a step throws.
                 if (replyMailItem != null)
                 {
-                    ComObject.Release(replyMailItem);
+                    Marshal.ReleaseComObject(replyMailItem);
                 }
 
                 if (selection != null)
                 {
-                    ComObject.Release(selection);
+                    Marshal.ReleaseComObject(selection);
                 }
 
                 if (originalMailItem != null)
                 {
-                    ComObject.Release(originalMailItem);
+                    Marshal.ReleaseComObject(originalMailItem);
                 }
 
                 if (explorer != null)
                 {
-                    ComObject.Release(explorer);
+                    Marshal.ReleaseComObject(explorer);
                 }
             }
         }

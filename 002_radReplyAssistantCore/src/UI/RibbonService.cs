@@ -177,7 +177,7 @@ namespace rad.ReplyAssistant.Core.UI
                 // The COM object is released on every path, including an early return or an
                 // exception. The MailMessage keeps the values read from it before the release.
                 if (selectedOutlookMessage != null)
-                    ComObject.Release(selectedOutlookMessage);
+                    Marshal.ReleaseComObject(selectedOutlookMessage);
             }
         }
 
@@ -375,16 +375,16 @@ namespace rad.ReplyAssistant.Core.UI
                 // Each object is released only if it was obtained, because any step above may have
                 // stopped early.
                 if (reply != null)
-                    ComObject.Release(reply);
+                    Marshal.ReleaseComObject(reply);
 
                 if (selection != null)
-                    ComObject.Release(selection);
+                    Marshal.ReleaseComObject(selection);
 
                 if (mailItem != null)
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
 
                 if (explorer != null)
-                    ComObject.Release(explorer);
+                    Marshal.ReleaseComObject(explorer);
             }
         }
 
@@ -408,7 +408,7 @@ namespace rad.ReplyAssistant.Core.UI
             finally
             {
                 if (mailItem != null)
-                    ComObject.Release(mailItem);
+                    Marshal.ReleaseComObject(mailItem);
             }
         }
 

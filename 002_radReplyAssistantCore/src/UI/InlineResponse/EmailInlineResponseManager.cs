@@ -130,7 +130,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					ComObject.Release(explorer);
+					Marshal.ReleaseComObject(explorer);
 				}
 			}
 
@@ -157,7 +157,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					ComObject.Release(explorer);
+					Marshal.ReleaseComObject(explorer);
 				}
 			}
 		}
@@ -179,7 +179,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					ComObject.Release(explorer);
+					Marshal.ReleaseComObject(explorer);
 				}
 			}
 
@@ -217,7 +217,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (mailItem != null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 		}
@@ -295,7 +295,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 			}
 
@@ -364,7 +364,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 			}
 
@@ -412,7 +412,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 			}
 		}
@@ -453,7 +453,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 			}
 		}
@@ -482,7 +482,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				{
 					if (mailItem != null)
 					{
-						ComObject.Release(mailItem);
+						Marshal.ReleaseComObject(mailItem);
 					}
 				}
 			}
@@ -490,7 +490,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 			}
 		}
@@ -512,7 +512,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				{
 					if (mailItem != null)
 					{
-						ComObject.Release(mailItem);
+						Marshal.ReleaseComObject(mailItem);
 					}
 				}
 
@@ -587,12 +587,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (recipients is not null)
 				{
-					ComObject.Release(recipients);
+					Marshal.ReleaseComObject(recipients);
 				}
 
 				if (mailItem is not null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 
@@ -841,7 +841,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (mailItem != null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 		}
@@ -898,7 +898,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					ComObject.Release(explorer);
+					Marshal.ReleaseComObject(explorer);
 				}
 			}
 		}
@@ -919,7 +919,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					ComObject.Release(explorer);
+					Marshal.ReleaseComObject(explorer);
 				}
 			}
 		}
@@ -937,7 +937,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (explorer != null)
 				{
-					ComObject.Release(explorer);
+					Marshal.ReleaseComObject(explorer);
 				}
 			}
 		}
@@ -1016,27 +1016,27 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (recipient is not null)
 				{
-					ComObject.Release(recipient);
+					Marshal.ReleaseComObject(recipient);
 				}
 
 				if (recipients is not null)
 				{
-					ComObject.Release(recipients);
+					Marshal.ReleaseComObject(recipients);
 				}
 
 				if (item is not null)
 				{
-					ComObject.Release(item);
+					Marshal.ReleaseComObject(item);
 				}
 
 				if (nameSpace is not null)
 				{
-					ComObject.Release(nameSpace);
+					Marshal.ReleaseComObject(nameSpace);
 				}
 
 				if (mailItem is not null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 		}
@@ -1125,17 +1125,17 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (recipient is not null)
 				{
-					ComObject.Release(recipient);
+					Marshal.ReleaseComObject(recipient);
 				}
 
 				if (recipients is not null)
 				{
-					ComObject.Release(recipients);
+					Marshal.ReleaseComObject(recipients);
 				}
 
 				if (mailItem is not null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 		}
@@ -1253,12 +1253,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc is not null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 
 				if (mailItem is not null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 		}
@@ -1424,12 +1424,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 								{
 									if (attachment is not null)
 									{
-										ComObject.Release(attachment);
+										Marshal.ReleaseComObject(attachment);
 									}
 
 									if (mailAttachments is not null)
 									{
-										ComObject.Release(mailAttachments);
+										Marshal.ReleaseComObject(mailAttachments);
 									}
 								}
 							}
@@ -1445,12 +1445,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			{
 				if (wordDoc != null)
 				{
-					ComObject.Release(wordDoc);
+					Marshal.ReleaseComObject(wordDoc);
 				}
 
 				if (mailItem != null)
 				{
-					ComObject.Release(mailItem);
+					Marshal.ReleaseComObject(mailItem);
 				}
 			}
 		}
