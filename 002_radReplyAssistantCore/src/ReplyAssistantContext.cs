@@ -20,11 +20,12 @@ namespace rad.ReplyAssistant.Core
 
         /// <summary>
         /// The dispatcher of the UI thread, through which work is posted to it
-        /// (ApplicationManager.UiDispatcher).
+        /// (ApplicationManager.UiDispatcher); before PreInitialize has set it, the current thread's
+        /// dispatcher (the add-in's events come on Outlook's UI thread).
         /// </summary>
         public Dispatcher GetUiSynchronize()
         {
-            return ApplicationManager.Current.UiDispatcher;
+            return ApplicationManager.Current.UiDispatcher ?? Dispatcher.CurrentDispatcher;
         }
     }
 }
