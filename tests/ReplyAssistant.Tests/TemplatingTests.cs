@@ -63,16 +63,20 @@ namespace ReplyAssistant.Tests
         {
             using (new TestEnvironment())
             {
+                var model = Model();
+                model.Fields.Add(new TextTemplateField("Kunde") { Value = "Firma Nord", IsFilled = true });
                 var variant = new EmailTemplateVariant
                 {
-                    Body = "plain $model.Firstname",
-                    BodyHtml = "<p>Hallo <b>$model.Firstname</b>,[$nbsp]A[$columnmarker]B</p>"
+                    Body = "Hallo [$Kunde] x",
+                    BodyHtml = "<p>Hallo <b>$model.Firstname</b>,[$nbsp]A[$columnmarker]B</p>\r\n<p>Zeile 2 [$Kunde]</p>\r\n"
                 };
 
-                var result = Render(variant, Model(), TextFormat.Html);
+                var result = Render(variant, model, TextFormat.Html);
 
                 Assert.Empty(result.Errors);
-                Assert.Equal("<p>Hallo <b>Anna</b>,&nbsp;A|B</p>", result.Body);
+                Assert.False(result.IsCanceled);
+                Assert.Equal("<p>Hallo <b>Anna</b>,&nbsp;A|B</p>\r\n<p>Zeile 2 Firma Nord</p>\r\n", result.Body);
+                Assert.Equal("Hallo Firma Nord x", Render(variant, model).Body);
             }
         }
 

@@ -95,15 +95,17 @@ namespace rad.ReplyAssistant.Core.Templating
                {
                   // When the specification needs no content, HasFields is cleared here so the
                   // rendering block below runs.
-                  var contentRequired = TryReadTemplateSpecification(code, model);
+                  var contentRequired = TryReadTemplateSpecification(code, model, out var canceled);
+                  result.IsCanceled = canceled;
                   if (!contentRequired)
                   {
                      result.HasFields = false;
                   }
                }
             }
-            // While HasFields stays set, the three parts are left unrendered.
-            if (!result.HasFields)
+            // While HasFields stays set, or when the fields dialog was cancelled, the three parts are
+            // left unrendered.
+            if (!result.HasFields && !result.IsCanceled)
             {
                var bodyResult = RenderTemplate(textTemplate, model);
                result.Body = bodyResult.RenderedTemplate;
@@ -166,9 +168,14 @@ namespace rad.ReplyAssistant.Core.Templating
                {
                   if (HasFieldList(template))
                   {
-                     var result2 = TryReadTemplateSpecification(template, model);
+                     var result2 = TryReadTemplateSpecification(template, model, out var canceled);
+                     result.IsCanceled = canceled;
                   }
                }
+               // A [$_list.X] marker comes out as X, a [$name] field token as the value of the field of that name.
+               template = mTemplateFieldListRegex.Replace(template, match => match.Groups[1].Value.StartsWith("_list.", StringComparison.Ordinal)
+                  ? match.Groups[1].Value.Substring("_list.".Length)
+                  : Convert.ToString(model.Fields.FirstOrDefault(field => field.Name == match.Groups[1].Value)?.Value));
                InitNVelocityIfNeeded();
                var t = ProcessTemplate(template, model);
                result.Errors.AddRange(t.Errors);
@@ -334,10 +341,11 @@ namespace rad.ReplyAssistant.Core.Templating
       /// an underscore, such as the [$_list.] markers, are no fields. Fields of the template that
       /// are not filled yet are asked for in the fields dialog, which marks them filled when it
       /// closes, so later calls for the same model do not ask again. Returns whether the template
-      /// required content from the user.
+      /// required content from the user; canceled tells whether the user cancelled the dialog.
       /// </summary>
-      private bool TryReadTemplateSpecification(string template, EmailTemplateModel model)
+      private bool TryReadTemplateSpecification(string template, EmailTemplateModel model, out bool canceled)
       {
+         canceled = false;
          var contentRequired = false;
          foreach (var name in mTemplateFieldListRegex.Matches(template).Cast<Match>().Select(match => match.Groups[1].Value).Distinct())
          {
@@ -355,7 +363,7 @@ namespace rad.ReplyAssistant.Core.Templating
          }
          if (contentRequired)
          {
-            ShowFieldsDialog(model);
+            canceled = !ShowFieldsDialog(model);
          }
          return contentRequired;
       }
@@ -364,10 +372,10 @@ namespace rad.ReplyAssistant.Core.Templating
       /// Kept apart from TryReadTemplateSpecification, so that only a render that really asks
       /// for fields needs WPF.
       /// </summary>
-      private static void ShowFieldsDialog(EmailTemplateModel model)
+      private static bool ShowFieldsDialog(EmailTemplateModel model)
       {
          var dialog = new UI.Templating.Fields.EmailTemplateFieldsDialog { EmailTemplateModel = model };
-         dialog.ShowDialog();
+         return dialog.ShowDialog() == true;
       }
 
       /// <summary>
