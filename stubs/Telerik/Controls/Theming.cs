@@ -13,10 +13,6 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    /// <summary>
-    /// The Windows 8 look. The stand-in controls draw with the WPF system themes, so this only
-    /// records the choice.
-    /// </summary>
     public class Windows8Theme : Theme
     {
     }
