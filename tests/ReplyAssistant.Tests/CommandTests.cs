@@ -13,6 +13,7 @@ using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.Tools.Updates;
 using rad.ReplyAssistant.Core.UI;
+using rad.ReplyAssistant.Core.UI.InlineResponse;
 using Unity;
 using Xunit;
 
@@ -116,6 +117,43 @@ namespace ReplyAssistant.Tests
                 var newMail = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
                 Assert.Equal(0, newMail.Recipients.Count);
                 Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
+            }
+        }
+
+        [Fact]
+        public void TheInlineReplyGreetsTheSenderOfTheMailAndLearnsHerAsContact()
+        {
+            using (var env = new TestEnvironment())
+            {
+                new ADXAddinModule { HostApplication = env.Outlook, HostMajorVersion = 16 };
+                var mail = env.Outlook.Receive("Dr. Anna Schmidt", "anna.schmidt@beispiel-gmbh.de", "Rückfrage zur Rechnung 4711",
+                    "Sehr geehrter Herr Wagner,\r\nich habe eine Frage zu Ihrer Rechnung vom 3. März. Können Sie mir bitte die einzelnen " +
+                    "Positionen erläutern?\r\nMit freundlichen Grüßen\r\nAnna Schmidt");
+                var explorer = (InMemoryExplorer)env.Outlook.ActiveExplorer();
+                explorer.Select(mail);
+                var reply = (InMemoryMailItem)mail.Reply();
+                env.Resolve<MailItemTracker>().AddReplyTracking(mail.EntryID, reply.ConversationIndex);
+                explorer.OpenInlineResponse(reply);
+                // As ApplicationManager connects the inline compose ribbon and ExplorerInlineResponseEx opens the reply.
+                DependencyManager.Container.RegisterInstance(new System.Windows.Forms.ImageList());
+                var inline = env.Resolve<EmailInlineResponseManager>();
+                var greetings = new ADXRibbonMenu { Dynamic = true };
+                inline.Connect(new ADXRibbonMenu { Dynamic = true }, greetings);
+                inline.OnInlineResponseOpened();
+
+                var salutation = Open(greetings).Controls.OfType<ADXRibbonButton>().ElementAt(3);
+                Assert.Equal("Sehr geehrte Frau Schmidt,", salutation.Caption);
+                salutation.PerformClick();
+
+                Assert.StartsWith("Sehr geehrte Frau Schmidt,\r\n", reply.Body);
+                using (var context = env.Context())
+                {
+                    var contact = context.ContactInfos.Single();
+                    Assert.Equal("anna.schmidt@beispiel-gmbh.de", contact.EmailAddress);
+                    Assert.Equal("Anna", contact.Firstname);
+                    Assert.Equal("Schmidt", contact.Lastname);
+                    Assert.Equal(Gender.Female, contact.GenderAsEnum);
+                }
             }
         }
 

@@ -22,30 +22,33 @@ namespace ReplyAssistant.Tests
             {
                 var emails = env.Resolve<EmailService>();
 
+                // The reply greets the mail's writer, not the reader its salutation addresses.
                 var german = emails.CreateEmailTemplateModel(new MailMessage
                 {
-                    FromEmailAddress = "hans.schmidt@example.com", FromName = "Hans Schmidt", Subject = "Ihre Bestellung",
-                    Body = "Sehr geehrte Frau Müller,\r\n\r\nvielen Dank für Ihre Bestellung. Wir werden die Ware in der nächsten Woche " +
-                           "an Sie versenden und Ihnen die Rechnung mit der Post schicken.\r\n\r\nMit freundlichen Grüßen\r\nHans Schmidt"
+                    FromEmailAddress = "anna.schmidt@beispiel-gmbh.de", FromName = "Dr. Anna Schmidt", Subject = "Rückfrage zur Rechnung 4711",
+                    Body = "Sehr geehrter Herr Wagner,\r\nich habe eine Frage zu Ihrer Rechnung vom 3. März. Können Sie mir bitte die " +
+                           "einzelnen Positionen erläutern?\r\nMit freundlichen Grüßen\r\nAnna Schmidt"
                 });
                 Assert.Equal("de-DE", german.CultureId.Name);
                 Assert.Equal(GreetingForm.Formal, german.GreetingForm);
                 Assert.Equal(Gender.Female, german.Gender);
-                Assert.Equal("Müller", german.Lastname);
+                Assert.Equal("Anna", german.Firstname);
+                Assert.Equal("Schmidt", german.Lastname);
                 Assert.True(german.IsNameKnown);
-                Assert.Equal("Sehr geehrte Frau Müller,", german.Salutation);
+                Assert.Equal("Sehr geehrte Frau Schmidt,", german.Salutation);
 
+                // Without a name in the closing lines the display name counts, a title in front of it aside.
                 var english = emails.CreateEmailTemplateModel(new MailMessage
                 {
-                    FromEmailAddress = "mary@example.com", FromName = "Mary Jones", Subject = "Lunch tomorrow",
+                    FromEmailAddress = "mary@example.com", FromName = "Dr. Mary Jones", Subject = "Lunch tomorrow",
                     Body = "Hi John,\r\n\r\nthanks for the pictures, they are great! Do you want to have lunch with me tomorrow? " +
                            "Let me know what you think.\r\n\r\nCheers\r\nMary"
                 });
                 Assert.Equal("en-US", english.CultureId.Name);
                 Assert.Equal(GreetingForm.Informal, english.GreetingForm);
-                Assert.Equal(Gender.Male, english.Gender);
-                Assert.Equal("John", english.Firstname);
-                Assert.Equal("Hi John,", english.Salutation);
+                Assert.Equal(Gender.Female, english.Gender);
+                Assert.Equal("Mary", english.Firstname);
+                Assert.Equal("Hi Mary,", english.Salutation);
                 Assert.StartsWith("Best wishes", english.Closing);
             }
         }

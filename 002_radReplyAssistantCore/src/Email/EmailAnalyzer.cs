@@ -13,8 +13,9 @@ namespace rad.ReplyAssistant.Core.Email
 {
     /// <summary>
     /// Reads a mail message: its language, whether it is written in the formal or the informal form,
-    /// whom it addresses, whom a reply goes to, and whether it mentions an attachment. The form, the
-    /// name and the attachment words are read from the text before the quoted original mail only.
+    /// who wrote it (whom a reply greets), whom a reply goes to, and whether it mentions an
+    /// attachment. The form, the name and the attachment words are read from the text before the
+    /// quoted original mail only.
     /// </summary>
     public class EmailAnalyzer
     {
@@ -141,10 +142,11 @@ namespace rad.ReplyAssistant.Core.Email
         }
 
         /// <summary>
-        /// The person the mail addresses: a title with a name in the salutation (the first two
-        /// lines of the new text), else a name NameDetector finds there, else elsewhere in the new
-        /// text, that has a known first or last name; else the message's FromName. Null when none
-        /// is found. Without detectNameInBody only FromName is read.
+        /// The person who wrote the mail, whom a reply greets: a title with a name in the closing
+        /// lines (the last three lines of the new text below the salutation), else a name
+        /// NameDetector finds in one of them that has a known first or last name; else the
+        /// message's FromName. Null when none is found. Without detectNameInBody only FromName is
+        /// read.
         /// </summary>
         public Contact DetectToNameInBody(MailMessage mailMessage, bool detectNameInBody)
         {
@@ -156,10 +158,10 @@ namespace rad.ReplyAssistant.Core.Email
 
                 if (!string.IsNullOrWhiteSpace(text))
                 {
-                    var lines = text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(line => line.Trim().Length > 0);
-                    var salutation = string.Join(Environment.NewLine, lines.Take(2));
+                    var lines = text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(line => line.Trim().Length > 0).Skip(1).ToList();
+                    var closing = lines.Skip(lines.Count - 3).ToList();
 
-                    var titleName = _titleNameRegEx.Match(salutation);
+                    var titleName = _titleNameRegEx.Match(string.Join(Environment.NewLine, closing));
                     if (titleName.Success)
                     {
                         var title = titleName.Groups["title"].Value;
@@ -167,8 +169,7 @@ namespace rad.ReplyAssistant.Core.Email
                         return CreateContact(title, firstname, titleName.Groups["last"].Value, _titles[title]);
                     }
 
-                    contact = NameDetector.FindNamesInText(salutation, MaximumNumberOfWordsToProcess)
-                                          .Concat(NameDetector.FindNamesInText(text, MaximumNumberOfWordsToProcess))
+                    contact = closing.SelectMany(line => NameDetector.FindNamesInText(line, MaximumNumberOfWordsToProcess))
                                           .Select(found => CreateAddressee(found.Firstname, found.Lastname))
                                           .FirstOrDefault(found => found != null);
                 }
@@ -266,9 +267,9 @@ namespace rad.ReplyAssistant.Core.Email
                 return null;
             }
 
-            // "Müller, Anna" is read as "Anna Müller".
+            // "Müller, Anna" is read as "Anna Müller"; titles in front ("Dr.", "Prof.") are skipped.
             var parts = displayName.Split(',');
-            var words = (parts.Length == 2 ? parts[1] + " " + parts[0] : displayName).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var words = (parts.Length == 2 ? parts[1] + " " + parts[0] : displayName).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).SkipWhile(word => word.EndsWith(".")).ToArray();
 
             return words.Length == 0 ? null : CreateAddressee(words[0], words.Length > 1 ? words[words.Length - 1] : null);
         }
