@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using AddinExpress.MSO;
 using Microsoft.Office.Interop.Outlook.InMemory;
@@ -121,11 +122,12 @@ namespace ReplyAssistant.Tests
         }
 
         [Fact]
-        public void TheInlineReplyGreetsTheSenderOfTheMailAndLearnsHerAsContact()
+        public void TheInlineReplyGreetsTheSenderOnceLearnsHerAsContactAndCountsTheTemplate()
         {
             using (var env = new TestEnvironment())
             {
                 new ADXAddinModule { HostApplication = env.Outlook, HostMajorVersion = 16 };
+                env.Resolve<ISettingsService>().SetSettingValue(Constants.SettingFullname, "Tom Wagner");
                 var mail = env.Outlook.Receive("Dr. Anna Schmidt", "anna.schmidt@beispiel-gmbh.de", "Rückfrage zur Rechnung 4711",
                     "Sehr geehrter Herr Wagner,\r\nich habe eine Frage zu Ihrer Rechnung vom 3. März. Können Sie mir bitte die einzelnen " +
                     "Positionen erläutern?\r\nMit freundlichen Grüßen\r\nAnna Schmidt");
@@ -137,23 +139,49 @@ namespace ReplyAssistant.Tests
                 // As ApplicationManager connects the inline compose ribbon and ExplorerInlineResponseEx opens the reply.
                 DependencyManager.Container.RegisterInstance(new System.Windows.Forms.ImageList());
                 var inline = env.Resolve<EmailInlineResponseManager>();
+                var templates = new ADXRibbonMenu { Dynamic = true };
                 var greetings = new ADXRibbonMenu { Dynamic = true };
-                inline.Connect(new ADXRibbonMenu { Dynamic = true }, greetings);
+                inline.Connect(templates, greetings);
                 inline.OnInlineResponseOpened();
 
-                var salutation = Open(greetings).Controls.OfType<ADXRibbonButton>().ElementAt(3);
-                Assert.Equal("Sehr geehrte Frau Schmidt,", salutation.Caption);
-                salutation.PerformClick();
-
+                var buttons = Open(greetings).Controls.OfType<ADXRibbonButton>().ToArray();
+                Assert.Equal("Sehr geehrte Frau Schmidt,", buttons[3].Caption);
+                buttons[3].PerformClick();
                 Assert.StartsWith("Sehr geehrte Frau Schmidt,\r\n", reply.Body);
-                using (var context = env.Context())
+                // The closing of two lines is found again: three clicks leave one.
+                for (var click = 0; click < 3; click++)
                 {
+                    buttons[1].PerformClick();
+                }
+                Assert.Equal(1, Regex.Matches(reply.Body, "Grüßen\r\nTom Wagner").Count);
+
+                // The template's salutation and closing are in the mail already: neither is written again.
+                Open(Open(templates).Controls.OfType<ADXRibbonMenu>().Single()).Controls.OfType<ADXRibbonButton>().First().PerformClick();
+                Assert.Contains("vielen Dank für Ihre Nachricht", reply.Body);
+                Assert.Equal(1, Regex.Matches(reply.Body, "Sehr geehrte Frau Schmidt,").Count);
+                Assert.Equal(1, Regex.Matches(reply.Body, "Grüßen\r\nTom Wagner").Count);
+                Assert.DoesNotContain("$", reply.Body);
+
+                using (var context = env.Context())
+                using (var transaction = context.BeginTransaction(true))
+                {
+                    Assert.Equal(new long[] { 1, 0 }, context.EmailTemplates.OrderBy(t => t.Id).Select(t => t.Usages).ToArray());
                     var contact = context.ContactInfos.Single();
                     Assert.Equal("anna.schmidt@beispiel-gmbh.de", contact.EmailAddress);
                     Assert.Equal("Anna", contact.Firstname);
                     Assert.Equal("Schmidt", contact.Lastname);
                     Assert.Equal(Gender.Female, contact.GenderAsEnum);
+                    // A contact known by the last name only.
+                    contact.Firstname = null;
+                    context.SubmitChanges();
+                    transaction.Commit();
                 }
+
+                var informal = Open(greetings).Controls.OfType<ADXRibbonButton>().ElementAt(4);
+                Assert.Equal("Hallo,", informal.Caption);
+                informal.PerformClick();
+                Assert.StartsWith("Hallo,", reply.Body);
+                Assert.DoesNotContain("$", reply.Body);
             }
         }
 

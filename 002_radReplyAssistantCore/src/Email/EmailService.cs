@@ -108,9 +108,10 @@ namespace rad.ReplyAssistant.Core.Email
             try
             {
                 documentRange = document.Content;
-                documentText = documentRange.Text;
-                // string.Contains is ordinal and case-sensitive.
-                return documentText.Contains(text);
+                documentText = documentRange.Text.Replace('\v', '\r');
+                // string.Contains is ordinal and case-sensitive. Word ends a paragraph with \r and a
+                // line with \v; the text's line breaks (\r\n or \n) are made alike.
+                return documentText.Contains(text.Replace("\r\n", "\r").Replace('\n', '\r'));
             }
             finally
             {

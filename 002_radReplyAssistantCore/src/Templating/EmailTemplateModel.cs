@@ -60,14 +60,6 @@ namespace rad.ReplyAssistant.Core.Templating
         }
 
         /// <summary>
-        /// The greeting added to the body and the greeting inserted at the cursor; a caller
-        /// clears them when the mail already holds them.
-        /// </summary>
-        public string AppendedGreeting { get; set; }
-
-        public string Greeting { get; set; }
-
-        /// <summary>
         /// Whether templates greet by the time of day, and the texts for it: the current one and
         /// those for the morning, the evening and the night.
         /// </summary>

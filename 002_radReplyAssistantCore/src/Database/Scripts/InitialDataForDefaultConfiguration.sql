@@ -13,9 +13,10 @@ INSERT INTO [EmailTemplateFolder] ([ParentFolderId], [Title], [Position], [IsExp
 GO
 
 -- Greetings for German and English, for a recipient whose name is known and for one whose name
--- is not.
+-- is not. The informal salutations leave out a first name that is not known (a last name alone
+-- counts as a known name).
 INSERT INTO [Greeting] ([Language], [IsNameDetected], [GreetingFormPreference], [SalutationFormalFemale], [SalutationFormalMale], [SalutationInformalFemale], [SalutationInformalMale], [ClosingFormal], [ClosingInformal])
-VALUES (N'de-DE', 1, N'LikeSenderInDoubtFormal', N'Sehr geehrte Frau $model.Lastname,', N'Sehr geehrter Herr $model.Lastname,', N'Hallo $model.Firstname,', N'Hallo $model.Firstname,', N'Mit freundlichen Grüßen
+VALUES (N'de-DE', 1, N'LikeSenderInDoubtFormal', N'Sehr geehrte Frau $model.Lastname,', N'Sehr geehrter Herr $model.Lastname,', N'Hallo#if($model.Firstname) $model.Firstname#end,', N'Hallo#if($model.Firstname) $model.Firstname#end,', N'Mit freundlichen Grüßen
 $fullname', N'Viele Grüße
 $fullname')
 GO
@@ -25,7 +26,7 @@ $fullname', N'Viele Grüße
 $fullname')
 GO
 INSERT INTO [Greeting] ([Language], [IsNameDetected], [GreetingFormPreference], [SalutationFormalFemale], [SalutationFormalMale], [SalutationInformalFemale], [SalutationInformalMale], [ClosingFormal], [ClosingInformal])
-VALUES (N'en-US', 1, N'LikeSenderInDoubtFormal', N'Dear Ms. $model.Lastname,', N'Dear Mr. $model.Lastname,', N'Hi $model.Firstname,', N'Hi $model.Firstname,', N'Kind regards
+VALUES (N'en-US', 1, N'LikeSenderInDoubtFormal', N'Dear Ms. $model.Lastname,', N'Dear Mr. $model.Lastname,', N'Hi#if($model.Firstname) $model.Firstname#end,', N'Hi#if($model.Firstname) $model.Firstname#end,', N'Kind regards
 $fullname', N'Best wishes
 $fullname')
 GO

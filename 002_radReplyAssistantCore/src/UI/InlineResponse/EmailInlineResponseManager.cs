@@ -1292,28 +1292,29 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					}
 
 					// If the greeting inserted earlier is still in the document, the template gets
-					// no greeting, so it is not written a second time.
+					// an empty one (a null one would stay unrendered, "$model.Salutation"), so it is
+					// not written a second time.
 					if (!AppendedGreetingName.IsNullOrEmpty() &&
 						EmailService.ContainsDocumentText(wordDoc, AppendedGreetingName))
 					{
-						emailTemplateModel.AppendedGreeting = null;
+						emailTemplateModel.Closing = string.Empty;
 					}
 
 					if (!GreetingName.IsNullOrEmpty() &&
 						EmailService.ContainsDocumentText(wordDoc, GreetingName))
 					{
-						emailTemplateModel.Greeting = null;
+						emailTemplateModel.Salutation = string.Empty;
 					}
 
 					// These plain-text copies are taken before HTML conversion. They are what gets
 					// tracked and later searched for in the document.
-					var appendedGreeting = emailTemplateModel.AppendedGreeting;
-					var greeting = emailTemplateModel.Greeting;
+					var appendedGreeting = emailTemplateModel.Closing;
+					var greeting = emailTemplateModel.Salutation;
 
 					if (format == TextFormat.Html)
 					{
-						emailTemplateModel.AppendedGreeting = HtmlTools.ConvertTextToHtml(emailTemplateModel.AppendedGreeting);
-						emailTemplateModel.Greeting = HtmlTools.ConvertTextToHtml(emailTemplateModel.Greeting);
+						emailTemplateModel.Closing = HtmlTools.ConvertTextToHtml(emailTemplateModel.Closing);
+						emailTemplateModel.Salutation = HtmlTools.ConvertTextToHtml(emailTemplateModel.Salutation);
 					}
 
 					// Formatting uses the thread's current culture, while the variant was chosen
@@ -1367,17 +1368,17 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 						// The tracked greeting is updated only when the rendered body really
 						// contains it; otherwise the earlier value stays.
-						if (!string.IsNullOrEmpty(emailTemplateModel.AppendedGreeting))
+						if (!string.IsNullOrEmpty(emailTemplateModel.Closing))
 						{
-							if (emailBody.Contains(emailTemplateModel.AppendedGreeting))
+							if (emailBody.Contains(emailTemplateModel.Closing))
 							{
 								AppendedGreetingName = appendedGreeting;
 							}
 						}
 
-						if (!string.IsNullOrEmpty(emailTemplateModel.Greeting))
+						if (!string.IsNullOrEmpty(emailTemplateModel.Salutation))
 						{
-							if (emailBody.Contains(emailTemplateModel.Greeting))
+							if (emailBody.Contains(emailTemplateModel.Salutation))
 							{
 								GreetingName = greeting;
 							}
@@ -1439,6 +1440,11 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 				// This is reached only after a complete insertion; every early return above skips
 				// it.
+				using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
+				{
+					db.UpdateTemplateUsage(templateId);
+				}
+
 				SaveLastSelectedTemplateById(templateId);
 			}
 			finally

@@ -13,6 +13,7 @@ using rad.ReplyAssistant.Core.UI.Components;
 using rad.ReplyAssistant.Core.Templating;
 using Telerik.Windows.Controls;
 using NLog;
+using Unity;
 
 namespace rad.ReplyAssistant.Core.UI.Inspector
 {
@@ -169,6 +170,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
 
             if (!string.IsNullOrEmpty(renderedTemplate.Body)) InsertBody(renderedTemplate.Body);
+
+            using (var context = Tools.DependencyManager.Container.Resolve<Database.IDatabaseContext>()) context.UpdateTemplateUsage(templateId);
         }
 
         #region Event handler
