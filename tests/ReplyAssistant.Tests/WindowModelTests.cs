@@ -28,6 +28,11 @@ namespace ReplyAssistant.Tests
                 settings.UserFullname = "Eva Example";
                 settings.StandardReplyMailTemplateId = 2;
                 settings.CheckForUpdatesOnStartup = false;
+                settings.UserFirstname = "Eva";
+                settings.StandardForwardMailTemplateId = 1;
+                settings.StandardNewMailTemplateId = 2;
+                settings.ShowMissingAttachmentWarning = false;
+                settings.RemoveRedundantReplyPrefixes = false;
                 var greetings = settings.SalutationsSettingsModel;
                 greetings.Language = "en-US";
                 greetings.IsNameDetected = true;
@@ -37,9 +42,17 @@ namespace ReplyAssistant.Tests
                 settings.Save();
 
                 var service = env.Resolve<ISettingsService>();
+                // The templates tree takes the concrete SettingsService: the same one instance.
+                var treeService = env.Resolve<SettingsService>();
+                Assert.Same(service, treeService);
                 service.ResetCache();
                 Assert.Equal(2, service.GetSettingValue<long?>(Constants.Settings.Persistent.Reply));
                 Assert.False(service.GetSettingValue<bool>(Constants.Setting_PerformUpdateCheckAtStartup));
+                Assert.Equal("Eva", treeService.GetSettingValue<string>("User.Firstname"));
+                Assert.Equal(1, treeService.GetSettingValue<long?>(Constants.Settings.Persistent.Forward));
+                Assert.Equal(2, treeService.GetSettingValue<long?>("StandardNewMailTemplateId"));
+                Assert.False(treeService.GetSettingValue<bool>(Constants.Settings.ShowMissingAttachmentWarning));
+                Assert.False(treeService.GetSettingValue<bool>("RemoveRedundantReplyPrefixes"));
                 var reloaded = env.Resolve<SettingsWindowModel>();
                 reloaded.Load();
                 Assert.Equal("Eva Example", reloaded.UserFullname);
