@@ -1,6 +1,8 @@
+using System.Globalization;
 using System.Linq;
 using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Email;
+using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI;
@@ -59,6 +61,22 @@ namespace ReplyAssistant.Tests
                 var helper = env.Resolve<GreetingHelper>();
                 Assert.Equal("Dear Mrs. $model.Lastname,", helper.GetSalutationTemplate("en-US", GreetingForm.Formal, Gender.Female, true));
                 Assert.Equal("Chère Madame $model.Lastname,", helper.GetGreeting("fr-FR", true).SalutationFormalFemale);
+
+                // The settings window's language scope keeps the user's culture: its greetings load.
+                var culture = LocalizationManager.Current.CurrentCulture;
+                LocalizationManager.Current.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
+                AddIn.Instance.EnterLanguageScope(AddInConstants.Strings.Languages_GeneralLanguage);
+                try
+                {
+                    var scoped = env.Resolve<SettingsWindowModel>();
+                    scoped.Load();
+                    Assert.Equal("Chère Madame $model.Lastname,", scoped.SalutationsSettingsModel.SalutationFormalFemale);
+                }
+                finally
+                {
+                    AddIn.Instance.LeaveLanguageScope(AddInConstants.Strings.Languages_GeneralLanguage);
+                    LocalizationManager.Current.CurrentCulture = culture;
+                }
             }
         }
 

@@ -9,7 +9,8 @@ namespace rad.ReplyAssistant.Core.Localization
     /// <summary>
     /// The add-in's language scope and its templates per language. A window that works on the
     /// templates of every language (the settings window) enters the general language while it is
-    /// open; the texts then come from the fallback culture. Leaving restores the culture before.
+    /// open. Entering leaves LocalizationManager's culture as it is, so the window still loads the
+    /// settings of the user's language; leaving ends the scope entered last.
     /// </summary>
     public class AddIn
     {
@@ -17,7 +18,7 @@ namespace rad.ReplyAssistant.Core.Localization
 
         private static readonly AddIn instance = new AddIn();
 
-        private readonly Stack<CultureInfo> enteredFrom = new Stack<CultureInfo>();
+        private readonly Stack<string> enteredScopes = new Stack<string>();
 
         #endregion Fields
 
@@ -51,15 +52,14 @@ namespace rad.ReplyAssistant.Core.Localization
 
         public void EnterLanguageScope(string language)
         {
-            this.enteredFrom.Push(LocalizationManager.Current.CurrentCulture);
-            LocalizationManager.Current.CurrentCulture = CultureInfo.GetCultureInfo(language);
+            this.enteredScopes.Push(language);
         }
 
         public void LeaveLanguageScope(string language)
         {
-            if (this.enteredFrom.Count > 0)
+            if (this.enteredScopes.Count > 0)
             {
-                LocalizationManager.Current.CurrentCulture = this.enteredFrom.Pop();
+                this.enteredScopes.Pop();
             }
         }
 
