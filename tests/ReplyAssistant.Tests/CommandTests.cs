@@ -53,7 +53,7 @@ namespace ReplyAssistant.Tests
         {
             using (var env = new TestEnvironment())
             {
-                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "Ihre Nachricht", "Guten Tag, danke für die Nachricht.");
+                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "AW: AW: Ihre Nachricht", "Guten Tag, danke für die Nachricht.");
                 ((InMemoryExplorer)env.Outlook.ActiveExplorer()).Select(mail);
 
                 var menu = Open(Ribbon(env).UpdateReplyWithTemplateRibbonMenu);
@@ -68,7 +68,8 @@ namespace ReplyAssistant.Tests
 
                 var reply = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
                 Assert.Equal("hans.schmidt@example.com", reply.Recipients.Items.Single().Address);
-                Assert.EndsWith("Ihre Nachricht", reply.Subject);
+                // RemoveRedundantReplyPrefixes is on in the seed data: "RE: AW: Ihre Nachricht" is cut.
+                Assert.Equal("AW: Ihre Nachricht", reply.Subject);
                 Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
             }
         }
@@ -96,7 +97,7 @@ namespace ReplyAssistant.Tests
             using (var env = new TestEnvironment())
             using (var bars = env.Resolve<CommandBarService>())
             {
-                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "Angebot", "Guten Tag");
+                var mail = env.Outlook.Receive("Hans Schmidt", "hans.schmidt@example.com", "RE: RE: Angebot", "Guten Tag");
                 ((InMemoryExplorer)env.Outlook.ActiveExplorer()).Select(mail);
                 var replyPopup = new ADXCommandBarPopup();
                 var newMailPopup = new ADXCommandBarPopup();
@@ -112,6 +113,7 @@ namespace ReplyAssistant.Tests
                 ((ADXCommandBarButton)folder.Controls[0]).PerformClick();
                 var reply = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
                 Assert.Equal("hans.schmidt@example.com", reply.Recipients.Items.Single().Address);
+                Assert.Equal("RE: Angebot", reply.Subject);
                 Assert.Equal(1, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
 
                 ((ADXCommandBarButton)((ADXCommandBarPopup)newMailPopup.Controls.Single()).Controls[1]).PerformClick();

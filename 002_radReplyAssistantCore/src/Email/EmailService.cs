@@ -964,9 +964,8 @@ namespace rad.ReplyAssistant.Core.Email
             }
 
             // Strips one prefix per pass until the rest no longer starts with a prefix, so only
-            // the last prefix stays: "RE:AW:RE:Hello" gives "RE:Hello". No whitespace is trimmed,
-            // so for "RE: AW: Hello" the remainder " AW: Hello" starts with a space and the
-            // subject comes back unchanged.
+            // the last prefix stays: "RE:AW:RE:Hello" gives "RE:Hello". Spaces after a prefix are
+            // skipped, so "AW: AW: Hello", as Outlook writes a reply to a reply, gives "AW: Hello".
             while(true)
             {
                 // FirstOrDefault takes the first matching entry in array order, and this
@@ -978,12 +977,12 @@ namespace rad.ReplyAssistant.Core.Email
                 {
                     subjectWithoutPrefix = subject.Substring(subjectPrefix.Length);
                     
-                    if (!subjectWithoutPrefix.StartsWithAnyOf(_replyPrefixes))
+                    if (!subjectWithoutPrefix.TrimStart().StartsWithAnyOf(_replyPrefixes))
                     {
                         break;
                     }
 
-                    subject = subjectWithoutPrefix;
+                    subject = subjectWithoutPrefix.TrimStart();
                 }
             }
 

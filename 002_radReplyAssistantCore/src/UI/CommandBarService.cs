@@ -44,6 +44,9 @@ namespace rad.ReplyAssistant.Core.UI
         [Dependency]
         public ActionQueue ActionQueue { get; set; }
 
+        [Dependency]
+        public ISettingsService SettingsService { get; set; }
+
         public ADXCommandBarPopup ExplorerReplyWithTemplateCommandBarPopup { get; set; }
         public ADXCommandBarPopup ExplorerNewMailFromTemplateCommandBarPopup { get; set; }
 
@@ -370,6 +373,10 @@ namespace rad.ReplyAssistant.Core.UI
                             // CreateEmailFromTemplate.
                             ActionQueue.Enqueue(new CreateReplyFromTemplateAction(emailTemplateId));
                             replyMailItem = originalMailItem.Reply();
+                            if (SettingsService.GetSettingValue<bool>("RemoveRedundantReplyPrefixes"))
+                            {
+                                replyMailItem.Subject = EmailService.RemoveRedundantReplyPrefixesFromSubject(replyMailItem.Subject);
+                            }
                             replyMailItem.Display();
                             originalMailItem.UnRead = false;
                         }

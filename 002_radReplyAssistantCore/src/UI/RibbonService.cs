@@ -32,6 +32,9 @@ namespace rad.ReplyAssistant.Core.UI
         [Dependency]
         public Office.Application OutlookApplication { get; set; }
 
+        [Dependency]
+        public ISettingsService SettingsService { get; set; }
+
         public void UpdateNewMailFromTemplateRibbonMenu(ADXRibbonCreateMenuEventArgs createMenuEventArgs)
         {
             // The menu is dynamic and is rebuilt every time it opens. Clearing it first keeps
@@ -362,6 +365,8 @@ namespace rad.ReplyAssistant.Core.UI
                             ActionQueue.Enqueue(new CreateReplyFromTemplateAction(id));
 
                             reply = (Office.MailItem)mailItem.Reply();
+                            if (SettingsService.GetSettingValue<bool>("RemoveRedundantReplyPrefixes"))
+                                reply.Subject = EmailService.RemoveRedundantReplyPrefixesFromSubject(reply.Subject);
 
                             reply.Display(Missing.Value);
 
