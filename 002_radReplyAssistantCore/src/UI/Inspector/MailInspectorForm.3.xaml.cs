@@ -217,6 +217,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         {
             MailItem mail = null;
             Recipients recipients = null;
+            Recipient firstRecipient = null;
 
             try
             {
@@ -250,6 +251,17 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 ConversationTextBox.IsEnabled = !String.IsNullOrEmpty(mail.ConversationIndex);
                 recipientsTextBox.IsEnabled = recipients.Count > 0;
 
+                // The stored notes are shown under the keys Save writes them with: the conversation
+                // id, and the lower-case address of the sender (read mode) or the first recipient.
+                string conversationId = EmailService.GetConversationId(mail);
+                firstRecipient = !isInReadMode && recipients.Count > 0 ? recipients[1] : null;
+                string address = (isInReadMode ? mail.SenderEmailAddress : firstRecipient?.Address)?.ToLower();
+                using (var context = Tools.DependencyManager.Current.Resolve<Database.IDatabaseContext>())
+                {
+                    ConversationTextBox.Text = context.ConversationNotes.Where(x => x.ConversationId == conversationId).Select(x => x.Note).FirstOrDefault();
+                    recipientsTextBox.Text = context.ContactNotes.Where(x => x.ContactEmailAddress == address).Select(x => x.Note).FirstOrDefault();
+                }
+
                 // First throws if no forms item matches IsReplyFormCollectionItem, so the panel's
                 // forms item must already be registered.
                 var item = Form.FormsManager.Items.OfType<ADXOlFormsCollectionItem>().First(IsReplyFormCollectionItem);
@@ -276,8 +288,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
             finally
             {
-                // Recipients came from mail and are released first; the null checks cover a
-                // failure before either was obtained.
+                // The first recipient came from Recipients and Recipients from mail, so they are
+                // released in that order; the null checks cover a failure before any was obtained.
+                if (firstRecipient != null) Marshal.ReleaseComObject(firstRecipient);
                 if (recipients != null) Marshal.ReleaseComObject(recipients);
                 if (mail != null) Marshal.ReleaseComObject(mail);
             }
