@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.IO;
+using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
@@ -131,6 +133,17 @@ namespace ReplyAssistant.Tests
 
                 Assert.Empty(result.Errors);
                 Assert.Equal("Firma Nord|1.234,50|eilig|24.12.2024|Bote|Firma Nord|0,0", result.Body);
+            }
+        }
+
+        [Fact]
+        public void TheEditorsSpellCheckWordListIsEmbeddedUnderTheNameItReads()
+        {
+            // EditEmailTemplateWindow.LoadDictionary asks for en-US, the core's culture being neutral.
+            Assert.Equal("", typeof(ApplicationManager).Assembly.GetName().CultureInfo.Name);
+            using (var reader = new StreamReader(ReflectionHelper.GetManifestRersourceStream<ApplicationManager>("Core.Res.dict_en-US.xdf")))
+            {
+                Assert.Contains("regards", reader.ReadToEnd().Split('\n'));
             }
         }
     }
