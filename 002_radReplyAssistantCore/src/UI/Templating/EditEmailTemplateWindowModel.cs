@@ -113,6 +113,14 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 					emptyVariantRtf.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT),this.ApplicationSettings.UserDisplayName);
 				}
 
+				// A body handed in (a mail's selected text as HTML, or the clipboard's text) takes the
+				// place of the sample text.
+				if (!string.IsNullOrEmpty(this.TemplateBody))
+				{
+					emptyVariantRtf.Body=Tools.HtmlTools.ConvertHtmlToText(this.TemplateBody);
+					emptyVariantRtf.BodyHtml=this.TemplateBody;
+				}
+
 				emptyVariantRtf.Language=System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture.Name;
 				emptyVariantRtf.EmailTemplate=this.EmailTemplate;
 				emptyVariantRtf.ResetHasChanges();
