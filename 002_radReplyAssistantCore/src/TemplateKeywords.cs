@@ -75,7 +75,7 @@ namespace rad.ReplyAssistant.Core
 			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDay%", "NAME", "%CurrentHourOfDay%"));
 			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDay%", "DE", "%AktuelleStundeDesTages%"));
 			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDayLong%", "NAME", "%CurrentHourOfDayLong%"));
-			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDayLong%", "DE", " %AktuelleStundeDesTagesLang%"));
+			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDayLong%", "DE", "%AktuelleStundeDesTagesLang%"));
 			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDayShort%", "NAME", "%CurrentHourOfDayShort%"));
 			this._templateKeywords.Add(new TemplateKeyword("%CurrentHourOfDayShort%", "DE", "%AktuelleStundeDesTagesKurz%"));
 			this._templateKeywords.Add(new TemplateKeyword("%AttachmentNames%", "NAME", "%AttachmentNames%"));

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using rad.ReplyAssistant.Core;
 using rad.ReplyAssistant.Core.Database;
+using rad.ReplyAssistant.Core.Email;
 using rad.ReplyAssistant.Core.Model;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.Templating.Fields;
@@ -79,6 +80,43 @@ namespace ReplyAssistant.Tests
                 Assert.False(result.IsCanceled);
                 Assert.Equal("<p>Hallo <b>Anna</b>,&nbsp;A|B</p>\r\n<p>Zeile 2 Firma Nord</p>\r\n", result.Body);
                 Assert.Equal("Hallo Firma Nord x", Render(variant, model).Body);
+            }
+        }
+
+        // The keywords of TemplateKeywords, English or German, get the values of the mail answered,
+        // of now, of the reply and of the user; those the model has no value for stay.
+        [Fact]
+        public void TemplateKeywordsAreReplacedWithTheValuesOfTheModel()
+        {
+            using (var env = new TestEnvironment())
+            {
+                env.Resolve<ISettingsService>().SetSettingValue("User.Fullname", "Eva Example");
+                var model = env.Resolve<EmailService>().CreateEmailTemplateModel(new MailMessage
+                {
+                    FromEmailAddress = "anna.schmidt@beispiel-gmbh.de", FromName = "Anna Schmidt", ReceivedDate = new DateTime(2026, 3, 3, 9, 5, 0),
+                    Subject = "Rückfrage", Body = "Sehr geehrter Herr Wagner,\r\nkönnen Sie mir die Rechnung erläutern?\r\nMit freundlichen Grüßen\r\nAnna Schmidt"
+                });
+                var variant = new EmailTemplateVariant { Body = "Hallo %FirstName%, danke für Ihre Mail vom %MailDatum%. Stand %AktuellesJahr%, Sprache %Language_Abbreviation%." };
+
+                Assert.Equal($"Hallo Anna, danke für Ihre Mail vom 03.03.2026. Stand {DateTime.Now.Year}, Sprache de.", Render(variant, model).Body);
+
+                var reply = env.Outlook.Receive("Anna Schmidt", "anna.schmidt@beispiel-gmbh.de", "Rückfrage", "Hallo").Reply();
+                foreach (var name in new[] { "Rechnung.pdf", "Positionen.xlsx" })
+                {
+                    File.WriteAllText(Path.Combine(env.Folder, name), "x");
+                    reply.Attachments.Add(Path.Combine(env.Folder, name));
+                }
+                model.MailItem = reply;
+                model.CurrentDate = new DateTime(2003, 2, 9, 21, 7, 8, 9);
+                variant.Body = "%MailZeit% %MailWeekday%|%CurrentDate% %AktuelleZeit% %CurrentWeekday% %CurrentDayOfWeek% %AktuellerTagDesMonats% " +
+                               "%CurrentDayOfYear% %CurrentWeekOfYear% %CurrentMonthOfYear% %CurrentYearLong% %CurrentYearShort%|%CurrentHour% " +
+                               "%CurrentHourLong% %CurrentHourShort% %CurrentHourOfDay% %AktuelleStundeDesTagesLang% %CurrentHourOfDayShort% " +
+                               "%CurrentMinute% %CurrentSecond% %CurrentMillisecond%|%Anhangsnamen%|%AttachmentNamesLinebreak%|%VollerAbsenderName%|" +
+                               "%Sprache%|%CompanyName% %Cursor% %Unbekannt%";
+
+                Assert.Equal("09:05 Dienstag|09.02.2003 21:07 Sonntag 7 9 40 6 2 03 3|9 09 9 21 21 21 7 8 9|Rechnung.pdf, Positionen.xlsx|" +
+                             "Rechnung.pdf" + Environment.NewLine + "Positionen.xlsx|Eva Example|" + German.NativeName + "|%CompanyName% %Cursor% %Unbekannt%",
+                    Render(variant, model).Body);
             }
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Commons.Collections;
@@ -16,6 +17,7 @@ using rad.ReplyAssistant.Core.PublicApi.Templating;
 using rad.ReplyAssistant.Core.PublicApi.Templating.Directives;
 using rad.ReplyAssistant.Core.Templating.Fields;
 using rad.ReplyAssistant.Core.Tools;
+using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 
 namespace rad.ReplyAssistant.Core.Templating
 {
@@ -26,6 +28,8 @@ namespace rad.ReplyAssistant.Core.Templating
       private VelocityEngine mVelocityEngine;
       private readonly Regex mParagraphLineFeedRegex = new Regex(@"(<\/p>([\r\n])+)");
       private readonly Regex mTemplateFieldListRegex = new Regex(@"\[\$([^\]]+)\]");
+      private readonly Regex mTemplateKeywordRegex = new Regex(@"%[^%\s]+%");
+      private readonly TemplateKeywords mTemplateKeywords = new TemplateKeywords();
       /// <summary>
       /// Matches $a.b where a does not start with mail, model, resp, reply or template and has no
       /// underscore; $customer.Name matches, while $mailbox.X and $my_field.Name do not.
@@ -158,8 +162,9 @@ namespace rad.ReplyAssistant.Core.Templating
          else
          {
             template = FixMissingSubPropertyFieldNamesInTokens(template);
+            template = ReplaceTemplateKeywords(template, model);
             // Text without either marker skips token replacement and NVelocity and is returned
-            // after the sub-property fix only.
+            // after the sub-property fix and the keywords only.
             if (HasFields(template))
             {
                result.HasFields = true;
@@ -220,6 +225,98 @@ namespace rad.ReplyAssistant.Core.Templating
          template = template.Replace("[$columnmarker]", "|");
 
          return template;
+      }
+
+      /// <summary>
+      /// Replaces the keywords of TemplateKeywords (%FirstName%, %Vorname%, ...) with their values
+      /// from the model, dates and numbers in the current culture. Unknown keywords, and those whose
+      /// value the model does not hold, stay as they are; so does %Cursor%, which the insertion handles.
+      /// </summary>
+      private string ReplaceTemplateKeywords(string template, EmailTemplateModel model)
+      {
+         return mTemplateKeywordRegex.Replace(template, match => mTemplateKeywords.ExistsLocalizedKeyword(match.Value)
+            ? GetTemplateKeywordValue(mTemplateKeywords.GetKeyword(match.Value), model) ?? match.Value
+            : match.Value);
+      }
+
+      /// <summary>
+      /// The value of an English keyword. Long means two digits, Short no leading zero; Hour is the
+      /// 12-hour clock (0 to 11) and HourOfDay runs from 0 to 23, as in Java's Calendar.
+      /// </summary>
+      private string GetTemplateKeywordValue(string keyword, EmailTemplateModel model)
+      {
+         var now = model.CurrentDate;
+         var received = model.ReceivedDate;
+         var format = CultureInfo.CurrentCulture.DateTimeFormat;
+         switch (keyword)
+         {
+            case "%FirstName%": return model.Firstname;
+            case "%LastName%": return model.Lastname;
+            case "%FullName%": return model.Fullname;
+            case "%EmailAddress%": return model.MailReceiverAddress;
+            case "%CompanyName%": return model.Company;
+            case "%MailDate%": return received?.ToString("d");
+            case "%MailTime%": return received?.ToString("t");
+            case "%MailWeekday%": return received?.ToString("dddd");
+            case "%CurrentDate%": return now.ToString("d");
+            case "%CurrentTime%": return now.ToString("t");
+            case "%CurrentWeekday%": return now.ToString("dddd");
+            case "%CurrentDayOfWeek%": return ((now.DayOfWeek - format.FirstDayOfWeek + 7) % 7 + 1).ToString();
+            case "%CurrentDayOfMonth%": return now.Day.ToString();
+            case "%CurrentDayOfYear%": return now.DayOfYear.ToString();
+            case "%CurrentWeekOfYear%": return format.Calendar.GetWeekOfYear(now, format.CalendarWeekRule, format.FirstDayOfWeek).ToString();
+            case "%CurrentMonthOfYear%": return now.Month.ToString();
+            case "%CurrentYear%": return now.Year.ToString();
+            case "%CurrentYearLong%": return (now.Year % 100).ToString("00");
+            case "%CurrentYearShort%": return (now.Year % 100).ToString();
+            case "%CurrentHour%":
+            case "%CurrentHourShort%": return (now.Hour % 12).ToString();
+            case "%CurrentHourLong%": return (now.Hour % 12).ToString("00");
+            case "%CurrentHourOfDay%":
+            case "%CurrentHourOfDayShort%": return now.Hour.ToString();
+            case "%CurrentHourOfDayLong%": return now.Hour.ToString("00");
+            case "%CurrentMinute%": return now.Minute.ToString();
+            case "%CurrentSecond%": return now.Second.ToString();
+            case "%CurrentMillisecond%": return now.Millisecond.ToString();
+            case "%AttachmentNames%": return GetAttachmentNames(model.MailItem, ", ");
+            case "%AttachmentNamesLinebreak%": return GetAttachmentNames(model.MailItem, Environment.NewLine);
+            case "%FullSenderName%": return SettingsService.GetSettingValue<string>(Constants.SettingFullname);
+            case "%Language%": return model.CultureId?.NativeName;
+            case "%Language_Abbreviation%": return model.CultureId?.TwoLetterISOLanguageName;
+            default: return null;
+         }
+      }
+
+      /// <summary>
+      /// The file names of the mail's attachments, joined by the separator; null without a mail.
+      /// </summary>
+      private static string GetAttachmentNames(MailItem mailItem, string separator)
+      {
+         if (mailItem == null)
+         {
+            return null;
+         }
+         var attachments = mailItem.Attachments;
+         try
+         {
+            // Attachments is 1-based; each attachment is released once its name is read.
+            return string.Join(separator, Enumerable.Range(1, attachments.Count).Select(i =>
+            {
+               var attachment = attachments[i];
+               try
+               {
+                  return attachment.FileName;
+               }
+               finally
+               {
+                  Marshal.ReleaseComObject(attachment);
+               }
+            }).ToList());
+         }
+         finally
+         {
+            Marshal.ReleaseComObject(attachments);
+         }
       }
 
       /// <summary>

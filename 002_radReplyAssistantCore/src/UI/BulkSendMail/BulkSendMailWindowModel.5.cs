@@ -176,33 +176,12 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         }
 
         /// <summary>
-        /// Fills the placeholders of a master text for one recipient: first the keywords of
-        /// TemplateKeywords (%FirstName%, %Vorname%, ...), which the placeholders menu inserts,
-        /// then the template code ($model.Salutation, $fullname, ...) through the template service.
-        /// Unknown keywords stay as they are.
+        /// Fills the placeholders of a master text for one recipient through the template service:
+        /// the keywords of TemplateKeywords (%FirstName%, %Vorname%, ...), which the placeholders menu
+        /// inserts, and the template code ($model.Salutation, $fullname, ...).
         /// </summary>
         private string ReplaceBodyTextPlaceHolder(string text, EmailTemplateModel model, bool showFieldsDialog)
         {
-            text = Regex.Replace(text, @"%[^%\s]+%", match =>
-            {
-                if (!templateKeywords.ExistsLocalizedKeyword(match.Value))
-                    return match.Value;
-                switch (templateKeywords.GetKeyword(match.Value))
-                {
-                    case "%FirstName%":
-                        return model.Firstname;
-                    case "%LastName%":
-                        return model.Lastname;
-                    case "%FullName%":
-                        return model.Fullname;
-                    case "%EmailAddress%":
-                        return model.MailReceiverAddress;
-                    case "%CompanyName%":
-                        return model.Company;
-                    default:
-                        return match.Value;
-                }
-            });
             return TemplateService.RenderTemplate(text, model, showFieldsDialog).RenderedTemplate;
         }
     }

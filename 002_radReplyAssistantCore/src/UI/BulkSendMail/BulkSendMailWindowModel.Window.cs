@@ -22,7 +22,6 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
     {
         private readonly HashSet<string> requestedActions = new HashSet<string>();
         private readonly HashSet<string> threadedActions = new HashSet<string>();
-        private readonly TemplateKeywords templateKeywords = new TemplateKeywords();
         private BulkSendMailRecipientsSource recipientsSource;
         private BulkSendMailRecipientsSource contactsSource;
         private BulkSendMailLayout selectedLayout = new BulkSendMailLayout();
