@@ -152,6 +152,8 @@ namespace ReplyAssistant.Tests
                 var tooSmall = Path.Combine(env.Folder, "small.sdf");
                 File.WriteAllBytes(tooSmall, new byte[1024]);
                 Assert.False(window.RestoreSettingsAndTemplates(tooSmall));
+                // The live database chosen as the backup cannot be copied once it is moved aside: it is put back.
+                Assert.False(window.RestoreSettingsAndTemplates(env.Database.GetDatabaseFilePath()));
                 using (var context = env.Context())
                 {
                     Assert.False(context.ExistsEmailTemplate(1));

@@ -176,7 +176,21 @@ namespace rad.ReplyAssistant.Core.Database
 
                 // Copy does not overwrite here. The Move above has already cleared
                 // databaseFilePath, so an existing file at that path would make this throw.
-                File.Copy(backupFilePath, databaseFilePath);
+                try
+                {
+                    File.Copy(backupFilePath, databaseFilePath);
+                }
+                catch
+                {
+                    // Put the current database back where it was before the copy was attempted.
+                    if (File.Exists(databaseFilePath))
+                    {
+                        File.Delete(databaseFilePath);
+                    }
+
+                    File.Move(databaseFileBackupTemporaryPath, databaseFilePath);
+                    throw;
+                }
 
                 return true;
             }
