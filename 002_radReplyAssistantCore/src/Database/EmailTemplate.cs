@@ -208,7 +208,7 @@ namespace rad.ReplyAssistant.Core.Database
             }
             set
             {
-                this._variants = value;
+                this._variants.Assign(value);
             }
         }
 
