@@ -228,15 +228,15 @@ namespace rad.ReplyAssistant.Core.Email
                 clipboardData.Append(Header);
                 // Positions are taken while building and must be read before the markers are
                 // replaced.
-                startHtmlIndex = clipboardData.Length;
+                startHtmlIndex = Encoding.UTF8.GetByteCount(clipboardData.ToString());
                 clipboardData.Append(StartFragmentComment);
                 clipboardData.AppendLine();
-                fragmentStartIndex = clipboardData.Length;
+                fragmentStartIndex = Encoding.UTF8.GetByteCount(clipboardData.ToString());
                 clipboardData.Append(htmlFragment);
-                fragmentEndIndex = clipboardData.Length;
+                fragmentEndIndex = Encoding.UTF8.GetByteCount(clipboardData.ToString());
                 clipboardData.AppendLine();
                 clipboardData.Append(EndFragmentComment);
-                endHtmlIndex = clipboardData.Length;
+                endHtmlIndex = Encoding.UTF8.GetByteCount(clipboardData.ToString());
 
                 // correct the start and end of the HTML Fragment now that we know all positions within the HTML document
                 clipboardData.Replace(StartHTMLMarker, MultiByte2String(startHtmlIndex));
