@@ -13,6 +13,7 @@ namespace rad.ReplyAssistant.Core.Email
     {
         static bool initialisationDone = false;
         static readonly ManualResetEvent manualResetEvent;
+        static readonly object initLock = new object();
 
         static LanguageDetector()
         {
@@ -32,6 +33,8 @@ namespace rad.ReplyAssistant.Core.Email
 
         void Init()
         {
+            lock (initLock)
+            {
             if (initialisationDone)
                 return;
 
@@ -55,6 +58,7 @@ namespace rad.ReplyAssistant.Core.Email
             }
             initialisationDone = true;
             manualResetEvent.Set();
+            }
         }
 
         public string DetectLanguage(string text)
