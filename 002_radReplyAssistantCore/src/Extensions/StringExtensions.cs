@@ -213,8 +213,8 @@ namespace rad.ReplyAssistant.Core.Extensions
             // text must not be null.
             text = text.Trim();
             Regex tmpRegex = includeDigits ? DigitWordRegex : LetterWordRegex;
-            // Both patterns are anchored at both ends, so a match spans the whole trimmed text.
-            Match tmpMatch = tmpRegex.Match(text);
+            // The end anchor is dropped, so a match covers only the first word of the trimmed text.
+            Match tmpMatch = Regex.Match(text, tmpRegex.ToString().TrimEnd('$'));
             if (tmpMatch.Success)
             {
                 return text.Substring(tmpMatch.Index + tmpMatch.Length);
@@ -278,7 +278,7 @@ namespace rad.ReplyAssistant.Core.Extensions
             while (true)
             {
                 int offsetOfNext = text.IndexOf(pattern, startIndex);
-                if (offsetOfNext == offsetOfLast)
+                if (offsetOfNext == offsetOfLast || offsetOfNext < 0)
                 {
                     result.Append(text.Substring(startIndex));
                     break;
