@@ -143,10 +143,10 @@ namespace Licensing
 			{
 				try
 				{
-					// Only more than 30 entries count as loaded: 30 gives false, 31 gives true. A
+					// Any entry counts as loaded: 0 gives false, 1 gives true. A
 					// null table gives false and is not created by this check.
 					if (this.properties != null)
-						return this.properties.Count > 30;
+						return this.properties.Count > 0;
 					else
 						return false;
 				}
