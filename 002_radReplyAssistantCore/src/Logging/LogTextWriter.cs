@@ -14,6 +14,7 @@ namespace rad.ReplyAssistant.Core.Logging
     {
         private readonly Logger logger;
         private readonly LogLevel logLevel;
+        private readonly StringBuilder buffer = new StringBuilder();
 
         /// <summary>
         /// Constructor to set a permanent logger and log level.
@@ -34,6 +35,14 @@ namespace rad.ReplyAssistant.Core.Logging
         }
 
         /// <summary>
+        /// Collect written characters until the line is completed.
+        /// </summary>
+        public override void Write(char value)
+        {
+            buffer.Append(value);
+        }
+
+        /// <summary>
         /// Write a line using the predefined log level.
         /// </summary>
         public override void WriteLine(string format, params Object[] arg)
@@ -51,10 +60,12 @@ namespace rad.ReplyAssistant.Core.Logging
         /// </summary>
         public override void WriteLine()
         {
+            string text = buffer.ToString();
+            buffer.Clear();
             if (logger.IsEnabled(logLevel))
             {
-                // A bare WriteLine still produces one empty log entry.
-                logger.Log(logLevel, "");
+                // A bare WriteLine logs the collected text, or one empty log entry if there is none.
+                logger.Log(logLevel, text);
             }
         }
         /// <summary>
@@ -62,9 +73,11 @@ namespace rad.ReplyAssistant.Core.Logging
         /// </summary>
         public override void WriteLine(string value)
         {
+            string text = buffer.ToString() + value;
+            buffer.Clear();
             if (logger.IsEnabled(logLevel))
             {
-                logger.Log(logLevel, value);
+                logger.Log(logLevel, text);
             }
         }
     }
