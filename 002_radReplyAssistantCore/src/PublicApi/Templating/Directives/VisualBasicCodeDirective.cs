@@ -87,8 +87,8 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
             code = code.Replace(StringTable.ReadString(10297), source);
 
             CompilerResults results = compiler.CompileAssemblyFromSource(cp, code);
-            // Errors also holds warnings, so any warning aborts rendering as well.
-            if (results.Errors.Count > 0) { 
+            // Errors also holds warnings; only real errors abort rendering.
+            if (results.Errors.HasErrors) { 
                 var locString = new LocString();
                 locString.Key = StringTable.ReadString(10310);
                 locString.DefaultText = StringTable.ReadString(10407);
@@ -97,7 +97,7 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
                 string message = String.Format(locString,
                     String.Join(
                         StringTable.ReadString(10508), 
-                            results.Errors.OfType<CompilerError>().Select(e => e.ErrorText)
+                            results.Errors.OfType<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText)
                     ));
                 throw new ParseErrorException(message);
             }
