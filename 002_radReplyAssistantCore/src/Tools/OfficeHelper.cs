@@ -27,7 +27,7 @@ namespace rad.ReplyAssistant.Core.Tools
 
         public string GetOutlookComposeStyleFontFamily()
         {
-            String outlookComposeStyle = this.GetOutlookComposeStyle();
+            String outlookComposeStyle = this.GetOutlookComposeStyleHtml();
             // Case-insensitive and lazy up to the first semicolon, so "FONT-FAMILY: Calibri;
             // COLOR: x" gives "Calibri". No match returns null.
             Match composeFontFamilyMatch = Regex.Match(outlookComposeStyle, @"(?i)FONT-FAMILY:\s*(.*?);");
@@ -39,9 +39,24 @@ namespace rad.ReplyAssistant.Core.Tools
             return null;
         }
 
+        private string GetOutlookComposeStyleHtml()
+        {
+            for (int i = 14; i <= 16; i++)
+            {
+                string styleValue;
+                string composeStyle;
+                if (ReadComposStyleRegistry(string.Format(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Office\{0}.0\Common\MailSettings", i), @"NewStyleHtml", out styleValue)
+                    && ExtractComposeStyle(styleValue, out composeStyle))
+                {
+                    return styleValue;
+                }
+            }
+            return _defaultComposeStyle;
+        }
+
         public Decimal? GetOutlookComposeStyleFontSize()
         {
-            String outlookComposeStyle = this.GetOutlookComposeStyle();
+            String outlookComposeStyle = this.GetOutlookComposeStyleHtml();
             // Only sizes ending in "pt;" match, e.g. "font-size: 11.0pt;" gives 11.0. Invariant
             // culture keeps '.' as the decimal point on any user locale.
             Match composeFontSizeMatch = Regex.Match(outlookComposeStyle, @"(?i)FONT-SIZE:\s*(?<FontSize>(\d+)(\.\d+)?)pt;");
