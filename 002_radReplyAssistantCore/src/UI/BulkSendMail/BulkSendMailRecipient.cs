@@ -239,7 +239,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field1)
                 {
                     this.field1 = value;
-                    this.OnPropertyChanged("Field1");
+                    this.OnPropertyChanged("CustomValue1");
                 }
             }
         }
@@ -256,7 +256,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field2)
                 {
                     this.field2 = value;
-                    this.OnPropertyChanged("Field2");
+                    this.OnPropertyChanged("CustomValue2");
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field3)
                 {
                     this.field3 = value;
-                    this.OnPropertyChanged("Field3");
+                    this.OnPropertyChanged("CustomValue3");
                 }
             }
         }
@@ -290,7 +290,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field4)
                 {
                     this.field4 = value;
-                    this.OnPropertyChanged("Field4");
+                    this.OnPropertyChanged("CustomValue4");
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field5)
                 {
                     this.field5 = value;
-                    this.OnPropertyChanged("Field5");
+                    this.OnPropertyChanged("CustomValue5");
                 }
             }
         }
@@ -324,7 +324,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field6)
                 {
                     this.field6 = value;
-                    this.OnPropertyChanged("Field6");
+                    this.OnPropertyChanged("CustomValue6");
                 }
             }
         }
@@ -341,7 +341,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field7)
                 {
                     this.field7 = value;
-                    this.OnPropertyChanged("Field7");
+                    this.OnPropertyChanged("CustomValue7");
                 }
             }
         }
@@ -358,7 +358,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field8)
                 {
                     this.field8 = value;
-                    this.OnPropertyChanged("Field8");
+                    this.OnPropertyChanged("CustomValue8");
                 }
             }
         }
@@ -375,7 +375,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field9)
                 {
                     this.field9 = value;
-                    this.OnPropertyChanged("Field9");
+                    this.OnPropertyChanged("CustomValue9");
                 }
             }
         }
@@ -392,7 +392,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field10)
                 {
                     this.field10 = value;
-                    this.OnPropertyChanged("Field10");
+                    this.OnPropertyChanged("CustomValue10");
                 }
             }
         }
@@ -409,7 +409,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field11)
                 {
                     this.field11 = value;
-                    this.OnPropertyChanged("Field11");
+                    this.OnPropertyChanged("CustomValue11");
                 }
             }
         }
@@ -426,7 +426,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field12)
                 {
                     this.field12 = value;
-                    this.OnPropertyChanged("Field12");
+                    this.OnPropertyChanged("CustomValue12");
                 }
             }
         }
@@ -443,7 +443,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field13)
                 {
                     this.field13 = value;
-                    this.OnPropertyChanged("Field13");
+                    this.OnPropertyChanged("CustomValue13");
                 }
             }
         }
@@ -460,7 +460,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field14)
                 {
                     this.field14 = value;
-                    this.OnPropertyChanged("Field14");
+                    this.OnPropertyChanged("CustomValue14");
                 }
             }
         }
@@ -477,7 +477,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field15)
                 {
                     this.field15 = value;
-                    this.OnPropertyChanged("Field15");
+                    this.OnPropertyChanged("CustomValue15");
                 }
             }
         }
@@ -494,7 +494,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field16)
                 {
                     this.field16 = value;
-                    this.OnPropertyChanged("Field16");
+                    this.OnPropertyChanged("CustomValue16");
                 }
             }
         }
@@ -511,7 +511,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field17)
                 {
                     this.field17 = value;
-                    this.OnPropertyChanged("Field17");
+                    this.OnPropertyChanged("CustomValue17");
                 }
             }
         }
@@ -528,7 +528,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field18)
                 {
                     this.field18 = value;
-                    this.OnPropertyChanged("Field18");
+                    this.OnPropertyChanged("CustomValue18");
                 }
             }
         }
@@ -545,7 +545,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field19)
                 {
                     this.field19 = value;
-                    this.OnPropertyChanged("Field19");
+                    this.OnPropertyChanged("CustomValue19");
                 }
             }
         }
@@ -562,7 +562,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 if (value != this.field20)
                 {
                     this.field20 = value;
-                    this.OnPropertyChanged("Field20");
+                    this.OnPropertyChanged("CustomValue20");
                 }
             }
         }
