@@ -134,11 +134,13 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				this.removeSelectedButton.IsEnabled = !this.model.RecipientsAreImported();
 				this.addRecipientButton.IsEnabled = !this.model.RecipientsAreDatabound();
 				// The address panel shows only for address-book contacts and the file panel only
-				// for the internet source.
+				// for the file sources.
 				this.contactsDockPanel.Visibility = this.model.RecipientsSource == BulkSendMailRecipientsSource.Outlook
 					? Visibility.Visible
 					: Visibility.Collapsed;
-				this.fileDockPanel.Visibility = this.model.RecipientsSource == BulkSendMailRecipientsSource.Internet
+				this.fileDockPanel.Visibility = this.model.RecipientsSource == BulkSendMailRecipientsSource.CommaSeparatedValuesFile
+					|| this.model.RecipientsSource == BulkSendMailRecipientsSource.ExcelFile
+					|| this.model.RecipientsSource == BulkSendMailRecipientsSource.PlainTextFile
 					? Visibility.Visible
 					: Visibility.Collapsed;
 				// Sources not listed here leave the chooser's filter and extensions as they were.
