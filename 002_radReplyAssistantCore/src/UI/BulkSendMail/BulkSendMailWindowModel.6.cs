@@ -277,7 +277,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                     content = content.Replace(@"href=""javascript:;""", string.Empty);
 
                     // Remove all (controlled) javascript links from the rest.
-                    content = Regex.Replace(content, @"href=""javascript\:.*""", ReplaceLink);
+                    content = Regex.Replace(content, @"href=""javascript\:.*?""", ReplaceLink);
                     this.CurrentPreviewMailBody = content;
 
                     return;
@@ -320,7 +320,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         {
             string command;
             if (linkMap.TryGetValue(m.Groups[ConstantTable.GetInt(2588)].Value, out command))
-                return string.Format(@"href=""{0}""", m.Groups[ConstantTable.GetInt(2592)].Value,
+                return string.Format(@"href=""{1}""", m.Groups[ConstantTable.GetInt(2592)].Value,
                     new Uri(command, UriKind.Absolute).AbsoluteUri);
 
             // Links with no entry in linkMap keep their original markup.
