@@ -159,7 +159,7 @@ namespace rad.ReplyAssistant.Core.UI
                             // Pixels matching either colour are painted green, and buttons treat
                             // green as transparent. Any pure green pixel already in an icon also
                             // turns transparent.
-                            if (pixel != Color.Transparent && pixel != transparentColor) continue;
+                            if (pixel.A != 0 && pixel != transparentColor) continue;
 
                             img.SetPixel(x, y, Color.Green);
                         }
