@@ -245,6 +245,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             base.OnApplyTemplate();
             bt_chooseFile = this.GetTemplateChild("BrowseButton") as Button;
             filePathTextBox = this.GetTemplateChild("FilePathTextBox") as TextBox;
+            this.LoadPart();
             // Both parts are needed to wire the button. If only the button is missing, the text
             // box field is still set and LoadPart keeps filling it.
             if (bt_chooseFile == null || filePathTextBox == null)
