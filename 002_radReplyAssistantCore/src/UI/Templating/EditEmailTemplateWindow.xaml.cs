@@ -1155,7 +1155,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         }
         else
         {
-          SetToolbarDefaultsRich( true );
+          SetToolbarDefaultsRich( false );
         }
       }
       else if (Model.SelectedVariant.BodyTextFormat == TextFormat.PlainText)
