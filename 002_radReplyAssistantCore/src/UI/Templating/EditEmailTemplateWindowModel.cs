@@ -281,7 +281,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 			}
 
 			EmailTemplateModel setting=this.CreateEmailTemplateModel();
-			foreach (var variant in this.EmailTemplate.EmailTemplateVariants)
+			foreach (var variant in this.Variants)
 			{
 				string txt;
 				switch (variant.BodyFormatAsEnum)
