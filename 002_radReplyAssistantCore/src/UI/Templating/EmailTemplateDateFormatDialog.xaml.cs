@@ -107,12 +107,12 @@ namespace rad.ReplyAssistant.Core.UI.Templating {
                     AddFormatItem(CreateLocString("eid_time_zone_EU_D_M_Y", "eid_time_zone_EU_D_M_Y"), CreateLocString("eid_date_format_dd_mm", "eid_date_format_dd_mm"));
                     break;
                 case "ISO8601":
-                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), "eid_date_format_yyyy_mm_dd");
-                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), "eid_date_format_yyyy_mm");
-                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), "eid_date_format_yyyy_m_d");
-                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), "eid_date_format_yyyy_m");
-                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), "eid_date_format_yyyy_mmm_d");
-                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), "eid_date_format_yyyy_mmm_d_2");
+                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), CreateLocString("eid_date_format_yyyy_mm_dd", "eid_date_format_yyyy_mm_dd"));
+                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), CreateLocString("eid_date_format_yyyy_mm", "eid_date_format_yyyy_mm"));
+                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), CreateLocString("eid_date_format_yyyy_m_d", "eid_date_format_yyyy_m_d"));
+                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), CreateLocString("eid_date_format_yyyy_m", "eid_date_format_yyyy_m"));
+                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), CreateLocString("eid_date_format_yyyy_mmm_d", "eid_date_format_yyyy_mmm_d"));
+                    AddFormatItem(CreateLocString("eid_time_zone_ISO8601_YYYY_MM_DD", "eid_time_zone_ISO8601_YYYY_MM_DD"), CreateLocString("eid_date_format_yyyy_mmm_d_2", "eid_date_format_yyyy_mmm_d_2"));
                     break;
             }
             // The custom entry is always added last, even for an unrecognized preset. Its empty
