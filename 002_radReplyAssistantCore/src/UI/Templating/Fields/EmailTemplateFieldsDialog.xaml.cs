@@ -221,7 +221,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                 FieldsGrid.Children.Add(control);
                 Grid.SetRow(control, rowIndex + 1);
 
-                // Two rows are appended per field, a 10-unit one and an Auto one.
+                // Three rows are appended per field: an Auto one for its input, a 10-unit gap and an
+                // Auto one for the next label.
+                FieldsGrid.RowDefinitions.Add(new RowDefinition {Height = new GridLength(1, GridUnitType.Auto)});
                 FieldsGrid.RowDefinitions.Add(new RowDefinition {Height = new GridLength(10)});
                 FieldsGrid.RowDefinitions.Add(new RowDefinition {Height = new GridLength(1, GridUnitType.Auto)});
 
