@@ -205,7 +205,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
                 // control does; marking them handled keeps them from reaching that control.
                 if (e.Key == Key.Enter) {
                     e.Handled = true;
-                    this.DialogResult = true;
+                    if (this.okayButton.IsEnabled) {
+                        this.DialogResult = true;
+                    }
                 }
 
                 if (e.Key == Key.Escape) {
