@@ -113,7 +113,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
         private void OnPreviewKeyDown(object sender, KeyEventArgs e) {
             if(e.Key == Key.Enter) {
                 e.Handled = true;
-                DialogResult = true;
+                if (okayButton.IsEnabled) {
+                    DialogResult = true;
+                }
             }
 
             if(e.Key == Key.Escape) {

@@ -122,11 +122,13 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
 		/// <param name="sender">The <see cref="object"/> sending this request.</param>
 		/// <param name="e">The <see cref="KeyEventArgs"/> instance containing the event data.</param>
 		private void OnPreviewKeyDown(object sender, KeyEventArgs e) {
-			// Handled at preview level, so Enter and Escape close the dialog whichever control has
-			// focus. Marking them handled keeps the key from reaching that control.
+			// Handled at preview level, so Enter (like OK, only with a field name) and Escape close the
+			// dialog whichever control has focus. Marking them handled keeps the key from reaching that control.
 			if (e.Key == Key.Return) {
 				e.Handled = true;
-				DialogResult = true;
+				if (okayButton.IsEnabled) {
+					DialogResult = true;
+				}
 			}
 
 			if (e.Key == Key.Escape) {
