@@ -12,7 +12,7 @@ using Xunit;
 namespace ReplyAssistant.Tests
 {
     // The spreadsheet reader, the per-recipient message and the sending read the hidden constant and
-    // string tables (BulkSendMailWindowModel.3, .5 and .6), so of the assistant only the XML
+    // string tables (BulkSendMailWindowModel.Spreadsheet, .Message and .SendAndPreview), so of the assistant only the XML
     // recipients and the replacement of the recipient keywords run here.
     public class MailMergeTests
     {
