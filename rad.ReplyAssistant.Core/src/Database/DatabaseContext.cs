@@ -247,7 +247,7 @@ namespace rad.ReplyAssistant.Core.Database
         [SuppressMessage("Microsoft.Usage", "CA2202:Do not dispose objects multiple times", Justification = "Command needs to be finished before second call.")]
         public virtual IEnumerable<long> GetMostFrequentUsedTemplateIds()
         {
-            var dates = new List<TemplateUsage>();
+            var usages = new List<TemplateUsage>();
 
             long totalUsages = 0;
 
@@ -298,14 +298,14 @@ namespace rad.ReplyAssistant.Core.Database
                                 usage.LastUsageTime = (DateTime?)lastUsageDateObject;
                             }
 
-                            dates.Add(usage);
+                            usages.Add(usage);
                         }
                     }
                 }
             }
 
 
-            return dates.OrderByDescending(d => CalculateUsageFactor(d, firstUsageDate, totalUsages)).Select(d => d.EmailTemplateId);
+            return usages.OrderByDescending(d => CalculateUsageFactor(d, firstUsageDate, totalUsages)).Select(d => d.EmailTemplateId);
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace rad.ReplyAssistant.Core.Database
         }
 
         private static readonly Logging.Logger Logger = Logging.LogManager.GetLogger(typeof(DatabaseManager));
-        private EventHandler _eventEventHandler;
+        private EventHandler _connectionClosed;
 
         /// <summary>
         /// Builds the file in three steps: empty engine file, then schema and seed data in one
@@ -255,7 +255,6 @@ namespace rad.ReplyAssistant.Core.Database
         {
             SqlCeConnection databaseConnection = null;
             SqlCeCommand sqlCeCommand = null;
-            long databaseVersion = 0;
             var connectionString = BuildConnectionString(databaseFilePath);
             databaseConnection = new SqlCeConnection(connectionString);
             try
@@ -269,8 +268,7 @@ namespace rad.ReplyAssistant.Core.Database
                     // Only the first row is read. With no rows ExecuteScalar returns null, and the
                     // unboxing cast throws. The column must hold a bigint for the cast to a long
                     // to succeed.
-                    databaseVersion = (long) sqlCeCommand.ExecuteScalar();
-                    return databaseVersion;
+                    return (long) sqlCeCommand.ExecuteScalar();
                 }
                 finally
                 {
@@ -407,34 +405,34 @@ namespace rad.ReplyAssistant.Core.Database
                 // Lock-free subscribe. Delegates are immutable, so a new combined delegate is
                 // built, and it is only stored if the field still holds the value it was built
                 // from. Otherwise the loop retries with the newer value.
-                EventHandler duplicate;
+                EventHandler current;
                 EventHandler orig;
                 EventHandler combined;
 
-                duplicate = this._eventEventHandler;
+                current = this._connectionClosed;
                 do
                 {
-                    orig = duplicate;
+                    orig = current;
                     combined = orig + value;
-                    duplicate =
-                        System.Threading.Interlocked.CompareExchange(ref _eventEventHandler, combined, orig);
-                } while (duplicate != orig);
+                    current =
+                        System.Threading.Interlocked.CompareExchange(ref _connectionClosed, combined, orig);
+                } while (current != orig);
             }
             remove
             {
                 // Same compare-and-swap loop as add, so a concurrent add or remove is never lost.
-                EventHandler duplicate;
+                EventHandler current;
                 EventHandler orig;
                 EventHandler removed;
 
-                duplicate = _eventEventHandler;
+                current = _connectionClosed;
                 do
                 {
-                    orig = duplicate;
+                    orig = current;
                     removed = orig - value;
-                    duplicate =
-                        System.Threading.Interlocked.CompareExchange(ref _eventEventHandler, removed, orig);
-                } while (duplicate != orig);
+                    current =
+                        System.Threading.Interlocked.CompareExchange(ref _connectionClosed, removed, orig);
+                } while (current != orig);
             }
         }
 
@@ -442,7 +440,7 @@ namespace rad.ReplyAssistant.Core.Database
         {
             // The local copy keeps a concurrent unsubscribe from leaving the field null between
             // the check and the call.
-            EventHandler handler = _eventEventHandler;
+            EventHandler handler = _connectionClosed;
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);

@@ -197,7 +197,7 @@ namespace rad.ReplyAssistant.Core.Database
         ///   Names of the tables that were renamed from schema version 1 to version 2; the
         ///   version 1 tables have the same columns as their version 2 successors.
         /// </summary>
-        public static class PropertyNames
+        public static class TableNames
         {
             public const string EmailTableSchemaV1 = "Template";
             public const string EmailTableSchemaV2 = "EmailTemplate";

@@ -51,9 +51,9 @@ namespace rad.ReplyAssistant.Core.Database.Migration
                 try
                 {
                     databaseManager.ExecuteScript(script, databaseConnection);
-                    RenameTable(databaseConnection, Entity.PropertyNames.EmailTableSchemaV1, Entity.PropertyNames.EmailTableSchemaV2);
-                    RenameTable(databaseConnection, Entity.PropertyNames.RecipientsTableSchemaV1, Entity.PropertyNames.RecipientsTableSchemaV2);
-                    RenameTable(databaseConnection, Entity.PropertyNames.EmbeddedMessageTableSchemaV1, Entity.PropertyNames.EmbeddedMessageTableSchemaV2);
+                    CopyTableRows(databaseConnection, Entity.TableNames.EmailTableSchemaV1, Entity.TableNames.EmailTableSchemaV2);
+                    CopyTableRows(databaseConnection, Entity.TableNames.RecipientsTableSchemaV1, Entity.TableNames.RecipientsTableSchemaV2);
+                    CopyTableRows(databaseConnection, Entity.TableNames.EmbeddedMessageTableSchemaV1, Entity.TableNames.EmbeddedMessageTableSchemaV2);
                     transaction.Commit(CommitMode.Immediate);
                 }
                 catch (Exception)
@@ -85,12 +85,12 @@ namespace rad.ReplyAssistant.Core.Database.Migration
         /// Counts the rows of one table, then runs an INSERT ... SELECT between the two tables. The
         /// table names are formatted straight into the SQL text.
         /// </summary>
-        private static void RenameTable(SqlCeConnection sqlConnection, string oldTableName, string newTableName)
+        private static void CopyTableRows(SqlCeConnection sqlConnection, string oldTableName, string newTableName)
         {
             long count = 0;
             SqlCeCommand getCountCommand = null;
             object queryResult = null;
-            SqlCeCommand renameTableCommand = null;
+            SqlCeCommand copyRowsCommand = null;
 
             try
             {
@@ -115,23 +115,23 @@ namespace rad.ReplyAssistant.Core.Database.Migration
                     getCountCommand?.Dispose();
                 }
 
-                renameTableCommand = sqlConnection.CreateCommand();
+                copyRowsCommand = sqlConnection.CreateCommand();
                 try
                 {
                     // Rows of the old table whose ID is above the count are copied. For example, a
                     // count of 10 gives WHERE ID > 10.
-                    renameTableCommand.CommandText = string.Format("INSERT INTO {0} SELECT * FROM {1} WHERE ID > {2}", newTableName, oldTableName, count);
-                    renameTableCommand.ExecuteNonQuery();
+                    copyRowsCommand.CommandText = string.Format("INSERT INTO {0} SELECT * FROM {1} WHERE ID > {2}", newTableName, oldTableName, count);
+                    copyRowsCommand.ExecuteNonQuery();
 
                 }
                 finally
                 {
-                    renameTableCommand?.Dispose();
+                    copyRowsCommand?.Dispose();
                 }
             }
             catch (Exception exception)
             {
-                ExceptionHandling.NLogger.HandleException(exception, sqlConnection, oldTableName, newTableName, count, getCountCommand, queryResult, renameTableCommand);
+                ExceptionHandling.NLogger.HandleException(exception, sqlConnection, oldTableName, newTableName, count, getCountCommand, queryResult, copyRowsCommand);
                 throw;
             }
         }
