@@ -59,7 +59,7 @@ namespace rad.ReplyAssistant.Core {
         // Held as object so that the class also loads where WPF is missing (Mono); the property
         // _wpfApplication below gives it as the WPF Application.
         private object _wpfApplicationInstance;
-        private DatabaseManager _databaseContext;
+        private DatabaseManager _databaseManager;
 
         private readonly MailInspectorRibbonControls _mailInspectorRibbonControls;
 
@@ -298,7 +298,7 @@ namespace rad.ReplyAssistant.Core {
             else if (outlookVersion > 16) {
                 var window = new OutlookVersionNotSupportedWindow();
                 window.IsOutlookToNew = true;
-                bool? showDialog = window.ShowDialog();
+                window.ShowDialog();
                 return false;
             }
             return true;
@@ -330,7 +330,7 @@ namespace rad.ReplyAssistant.Core {
             if (!LicenseManager2.IsResourcesVersionValid ||
                 LicenseManager2.ResourcesVersion < VersionInfo.OldestCompatibleNativeResourceVersion) {
                 var testNoticeWindow = new TestNoticeWindow();
-                bool? showDialog = testNoticeWindow.ShowDialog();
+                testNoticeWindow.ShowDialog();
             }
 
             if (LicenseManager2.IsResourcesVersionValid) {
@@ -436,7 +436,7 @@ namespace rad.ReplyAssistant.Core {
         public void OnExplorerActivated(Explorer explorer) {
             ItemEvents itemEvents = null;
             IntPtr explorerWindowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-            if (!_itemEvents.Any(val => (IntPtr)val.ExplorerHandle == explorerWindowHandle)) {
+            if (!_itemEvents.Any(val => val.ExplorerHandle == explorerWindowHandle)) {
                 itemEvents = new ItemEvents(ADXAddinModule.CurrentInstance, explorerWindowHandle);
 
                 // Injects the [Dependency] members into an instance the container did not create.
@@ -452,11 +452,11 @@ namespace rad.ReplyAssistant.Core {
         public void OnExplorerClosed(Explorer explorer) {
             ItemEvents itemEvents = null;
             IntPtr explorerWindowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-            foreach (ItemEvents item in _itemEvents.Where(val => (IntPtr)val.ExplorerHandle == explorerWindowHandle)) {
+            foreach (ItemEvents item in _itemEvents.Where(val => val.ExplorerHandle == explorerWindowHandle)) {
                 itemEvents = item;
                 itemEvents.RemoveConnection();
             }
-            int num = _itemEvents.RemoveAll((ItemEvents val) => (IntPtr)val.ExplorerHandle == explorerWindowHandle);
+            _itemEvents.RemoveAll((ItemEvents val) => val.ExplorerHandle == explorerWindowHandle);
         }
 
         public void OnExplorerSelectionChange(Explorer explorer) {
@@ -469,7 +469,7 @@ namespace rad.ReplyAssistant.Core {
             }
 
             IntPtr explorerWindowHandle = ADXAddinModule.CurrentInstance.GetOutlookWindowHandle(explorer);
-            itemEvents = _itemEvents.First(val => (IntPtr)val.ExplorerHandle == explorerWindowHandle);
+            itemEvents = _itemEvents.First(val => val.ExplorerHandle == explorerWindowHandle);
             // The previous connection is dropped so each explorer's ItemEvents follows only the
             // current selection.
             if (itemEvents.IsConnected) {
@@ -486,7 +486,7 @@ namespace rad.ReplyAssistant.Core {
                     _logger.Log(LogLevel.Trace, "itemEvents.ConnectTo: item != null");
                 }
 
-                bool isconnected = itemEvents.ConnectTo(item, true);
+                itemEvents.ConnectTo(item, true);
             } else {
                 if (_logger.IsEnabled(LogLevel.Trace)) {
                     _logger.Log(LogLevel.Trace, "itemEvents.ConnectTo: item == null");
@@ -601,15 +601,15 @@ namespace rad.ReplyAssistant.Core {
             // ensured before the manager is registered, so every resolved consumer sees a created
             // model.
             DependencyManager.Container.RegisterUnityResolvers();
-            _databaseContext = new DatabaseManager();
-            _databaseContext.ConnectToDatabase();
+            _databaseManager = new DatabaseManager();
+            _databaseManager.ConnectToDatabase();
             namesCache = new NamesCache();
             namesCache.LoadCache();
 
             var container = DependencyManager.Container;
             container.RegisterInstance(OutlookApplication);
             container.RegisterInstance(ImageList256);
-            container.RegisterInstance(_databaseContext);
+            container.RegisterInstance(_databaseManager);
             container.RegisterInstance(namesCache);
             container.RegisterType<LanguageDetector>(new ContainerControlledLifetimeManager(), new InjectionMember[0]);
             // Transient: each resolve of IDatabaseContext gets a fresh context from the single
@@ -617,7 +617,7 @@ namespace rad.ReplyAssistant.Core {
             container.RegisterType<IDatabaseContext>(
                 new TransientLifetimeManager(), new InjectionMember[1]
                     {
-                        new InjectionFactory(x => _databaseContext.CreateDatabaseContext())
+                        new InjectionFactory(x => _databaseManager.CreateDatabaseContext())
                     });
             // ContainerControlledLifetimeManager keeps one shared instance per container for each
             // of these services.
@@ -696,8 +696,8 @@ namespace rad.ReplyAssistant.Core {
                 CommandBarService.Dispose();
             }
 
-            if (_databaseContext != null) {
-                _databaseContext.Dispose();
+            if (_databaseManager != null) {
+                _databaseManager.Dispose();
             }
         }
 
@@ -904,7 +904,7 @@ namespace rad.ReplyAssistant.Core {
             }
 
             firstStartWindow = DependencyManager.Container.Resolve<FirstStartWindow>();
-            bool? showDialog = firstStartWindow.ShowDialog();
+            firstStartWindow.ShowDialog();
         }
 
         private void SearchEmails(string query, OlSearchScope scope) {

@@ -100,25 +100,25 @@ namespace rad.ReplyAssistant.Core
 		{
 			try
 			{
-				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d =>
+				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault(d =>
 				{
 					// For each row with a matching Keyword, this compares the row's Language with
 					// the language of the selected (current UI) culture, such as "DE".
 					if (d.Keyword == keyword)
 						return d.Language == Localization.LocalizationManager.Current.CurrentCulture.TwoLetterISOLanguageName.ToUpperInvariant();
 					return false;
-				}));
+				});
 				// Otherwise the English row ("NAME") is taken.
 				if (replacement == null)
-					replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d =>
+					replacement = this._templateKeywords.FirstOrDefault(d =>
 					{
 						if (d.Keyword == keyword)
 							return d.Language == "NAME";
 						return false;
-					}));
+					});
 				// This is reached only when the keyword is not in the table.
 				if (replacement == null)
-					throw new ArgumentOutOfRangeException("keyword", string.Format("Could not find localized keyword for {0}", (object)keyword));
+					throw new ArgumentOutOfRangeException("keyword", string.Format("Could not find localized keyword for {0}", keyword));
 				return replacement.LocalizedKeyword;
 			}
 			catch (Exception ex)
@@ -140,9 +140,9 @@ namespace rad.ReplyAssistant.Core
 				// Matching is ordinal and case-sensitive against every row, English and German
 				// alike. For example, "%Vorname%" and "%FirstName%" both return "%FirstName%",
 				// while "%vorname%" is not found. The first match in list order wins.
-				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault<TemplateKeyword>((Func<TemplateKeyword, bool>)(d => d.LocalizedKeyword == localizedKeyword));
+				TemplateKeyword replacement = this._templateKeywords.FirstOrDefault(d => d.LocalizedKeyword == localizedKeyword);
 				if (replacement == null)
-					throw new ArgumentOutOfRangeException("localizedKeyword", string.Format("Could not find true keyword for {0}", (object)localizedKeyword));
+					throw new ArgumentOutOfRangeException("localizedKeyword", string.Format("Could not find true keyword for {0}", localizedKeyword));
 				return replacement.Keyword;
 			}
 			catch (Exception ex)
@@ -157,7 +157,7 @@ namespace rad.ReplyAssistant.Core
 			{
 				// This uses the same test as GetKeyword, so it returns true exactly for the inputs
 				// GetKeyword can resolve without throwing.
-				return this._templateKeywords.Any<TemplateKeyword>((Func<TemplateKeyword, bool>)(d => d.LocalizedKeyword == localizedKeyword));
+				return this._templateKeywords.Any(d => d.LocalizedKeyword == localizedKeyword);
 			}
 			catch (Exception ex)
 			{

@@ -42,7 +42,7 @@ namespace rad.ReplyAssistant.Core.Email
         /// Yields exactly ten digits for any non-negative int, e.g. 97 becomes "0000000097". That
         /// matches the marker width.
         /// </summary>
-        private static string MultiByte2String(int byteCount)
+        private static string FormatByteOffset(int byteCount)
         {
             return string.Format("{0:0000000000}", byteCount);
         }
@@ -84,8 +84,6 @@ namespace rad.ReplyAssistant.Core.Email
             DataObject clipboardData = null;
             string format = null;
             object data = null;
-            Exception dataSetEx = null;
-            Exception clipboardEx = null;
             try
             {
                 clipboardData = new DataObject();
@@ -102,7 +100,6 @@ namespace rad.ReplyAssistant.Core.Email
                 }
                 catch (Exception ex)
                 {
-                    dataSetEx = ex;
                     if (logger.IsWarnEnabled)
                         logger.Warn("RestoreClipboardData", ex);
                 }
@@ -112,7 +109,6 @@ namespace rad.ReplyAssistant.Core.Email
             }
             catch (Exception ex)
             {
-                clipboardEx = ex;
                 if (logger.IsWarnEnabled)
                     logger.Warn("RestoreClipboardData", ex);
             }
@@ -130,9 +126,6 @@ namespace rad.ReplyAssistant.Core.Email
             IDataObject clipData = null;
             string format = null;
             object objectData = null;
-            Exception dataGetEx = null;
-            Exception clipboardEx = null;
-            Exception saveClipEx = null;
             try
             {
                 // Cleared first so that a failed read cannot leave an older snapshot to be
@@ -163,7 +156,6 @@ namespace rad.ReplyAssistant.Core.Email
                                 }
                                 catch (Exception ex)
                                 {
-                                    dataGetEx = ex;
                                     if (logger.IsWarnEnabled)
                                         logger.Warn("_clipboardData.Add", ex);
                                 }
@@ -171,7 +163,6 @@ namespace rad.ReplyAssistant.Core.Email
                         }
                         catch (Exception ex)
                         {
-                            clipboardEx = ex;
                             if (logger.IsWarnEnabled)
                                 logger.Warn("dataObj.GetFormats", ex);
                         }
@@ -179,7 +170,6 @@ namespace rad.ReplyAssistant.Core.Email
                 }
                 catch (Exception ex)
                 {
-                    saveClipEx = ex;
                     if (logger.IsWarnEnabled)
                         logger.Warn("SaveClipboardData", ex);
                 }
@@ -239,10 +229,10 @@ namespace rad.ReplyAssistant.Core.Email
                 endHtmlIndex = Encoding.UTF8.GetByteCount(clipboardData.ToString());
 
                 // correct the start and end of the HTML Fragment now that we know all positions within the HTML document
-                clipboardData.Replace(StartHTMLMarker, MultiByte2String(startHtmlIndex));
-                clipboardData.Replace(EndHTMLMarker, MultiByte2String(endHtmlIndex));
-                clipboardData.Replace(StartFragmentMarker, MultiByte2String(fragmentStartIndex));
-                clipboardData.Replace(EndFragmentMarker, MultiByte2String(fragmentEndIndex));
+                clipboardData.Replace(StartHTMLMarker, FormatByteOffset(startHtmlIndex));
+                clipboardData.Replace(EndHTMLMarker, FormatByteOffset(endHtmlIndex));
+                clipboardData.Replace(StartFragmentMarker, FormatByteOffset(fragmentStartIndex));
+                clipboardData.Replace(EndFragmentMarker, FormatByteOffset(fragmentEndIndex));
 
                 return clipboardData.ToString();
             }
@@ -259,22 +249,20 @@ namespace rad.ReplyAssistant.Core.Email
         private Dictionary<string, long> GetClipboardDataSize(IDataObject clipData)
         {
             Dictionary<string, long> clipDataSize = null;
-            bool dataPresent = false;
+            bool clipboardOpened = false;
             string[] sFormats = null;
             string formatName = null;
             int formatId = 0;
             IntPtr dataPointer = IntPtr.Zero;
             UIntPtr dataSize = UIntPtr.Zero;
-            Exception dataGetEx = null;
-            Exception clipboardEx = null;
             try
             {
                 clipDataSize = new Dictionary<string, long>();
                 try
                 {
                     // The clipboard stays locked to other processes until CloseClipboard.
-                    dataPresent = OpenClipboard(IntPtr.Zero);
-                    if (dataPresent)
+                    clipboardOpened = OpenClipboard(IntPtr.Zero);
+                    if (clipboardOpened)
                     {
                         sFormats = clipData.GetFormats();
                         foreach (string format in sFormats)
@@ -293,18 +281,16 @@ namespace rad.ReplyAssistant.Core.Email
                                 }
                                 catch (Exception ex)
                                 {
-                                    dataGetEx = ex;
                                     if (logger.IsWarnEnabled)
                                         logger.Warn("clipDataSize.Add", format, ex);
                                 }
                             }
                         }
-                        var closeOk = CloseClipboard();
+                        CloseClipboard();
                     }
                 }
                 catch (Exception ex)
                 {
-                    clipboardEx = ex;
                     if (logger.IsWarnEnabled)
                         logger.Warn("clipData.GetFormats", ex);
                 }

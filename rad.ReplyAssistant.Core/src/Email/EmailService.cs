@@ -361,7 +361,7 @@ namespace rad.ReplyAssistant.Core.Email
             MAPIFolder folder = null;
             Items items = null;
 
-            string conversationIndex = null;
+            string conversationId = null;
 
             int nextCount;
 
@@ -375,11 +375,11 @@ namespace rad.ReplyAssistant.Core.Email
                     return mailItem;
                 }
 
-                conversationIndex = GetConversationId(mailItem);
+                conversationId = GetConversationId(mailItem);
 
                 // A mail whose index is exactly as long as the conversation id is itself the first
                 // mail of the conversation.
-                if (mailItem.ConversationIndex == conversationIndex)
+                if (mailItem.ConversationIndex == conversationId)
                 {
                     return mailItem;
                 }
@@ -404,7 +404,7 @@ namespace rad.ReplyAssistant.Core.Email
                 // the returned one is left for the caller to release.
                 while (parentMailItem != null && nextCount <= 250)
                 {
-                    if (parentMailItem.ConversationIndex == conversationIndex)
+                    if (parentMailItem.ConversationIndex == conversationId)
                     {
                         return parentMailItem;
                     }
@@ -524,7 +524,7 @@ namespace rad.ReplyAssistant.Core.Email
                 }
             }
 
-            var salutationTemplateName = GreetingHelper.GetSalutationTemplate(culture.Name, greetingForm, toGender, isNameKnown, false);
+            var salutationTemplateText = GreetingHelper.GetSalutationTemplate(culture.Name, greetingForm, toGender, isNameKnown, false);
             var templateModel = new EmailTemplateModel
             {
                 IsNameKnown = false,
@@ -535,7 +535,7 @@ namespace rad.ReplyAssistant.Core.Email
                 Gender = toGender
             };
 
-            var renderResult = TemplateService.RenderTemplate(salutationTemplateName, templateModel, true);
+            var renderResult = TemplateService.RenderTemplate(salutationTemplateText, templateModel, true);
 
             return renderResult.RenderedTemplate;
         }
@@ -571,7 +571,7 @@ namespace rad.ReplyAssistant.Core.Email
                 }
             }
 
-            var closingTemplateName = GreetingHelper.GetClosingTemplate(culture.Name, greetingForm, toGender, isNameKnown, true);
+            var closingTemplateText = GreetingHelper.GetClosingTemplate(culture.Name, greetingForm, toGender, isNameKnown, true);
             var templateModel = new EmailTemplateModel
             {
                 IsNameKnown = false,
@@ -582,7 +582,7 @@ namespace rad.ReplyAssistant.Core.Email
                 Gender = toGender
             };
 
-            var renderResult = TemplateService.RenderTemplate(closingTemplateName, templateModel, true);
+            var renderResult = TemplateService.RenderTemplate(closingTemplateText, templateModel, true);
 
             return renderResult.RenderedTemplate;
         }
@@ -666,7 +666,7 @@ namespace rad.ReplyAssistant.Core.Email
 
             using (var dbContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
-                var enabledTemplateIdCollections = (from template in dbContext.EmailTemplates
+                var templatesWithKeywords = (from template in dbContext.EmailTemplates
                                                     where template.SuggestionKeywords != null
                                                     select new
                                                     {
@@ -674,12 +674,12 @@ namespace rad.ReplyAssistant.Core.Email
                                                         SuggestionKeywords = template.SuggestionKeywords
                                                     });
 
-                foreach (var enabledTemplateIdCollection in enabledTemplateIdCollections)
+                foreach (var templateWithKeywords in templatesWithKeywords)
                 {
                     // Keywords are split on commas but not trimmed, so "offer, price" searches for
                     // " price" with its leading space. Each template id is yielded at most once,
                     // and an empty or comma-only keyword text never matches.
-                    var templateKeywords = enabledTemplateIdCollection.SuggestionKeywords.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                    var templateKeywords = templateWithKeywords.SuggestionKeywords.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
                     if (templateKeywords.Any(key =>
                     {
@@ -700,7 +700,7 @@ namespace rad.ReplyAssistant.Core.Email
                         return false;
                     }))
                     {
-                        yield return enabledTemplateIdCollection.Id;
+                        yield return templateWithKeywords.Id;
                     }
                 }
             }

@@ -63,11 +63,9 @@ namespace rad.ReplyAssistant.Core.Email
         /// <returns></returns>
         public GreetingForm GetGreetingForm(Greeting greeting, GreetingForm detectedGreetingForm, bool ignoreGreetingFormPreference = false)
         {
-            var result = GreetingForm.Unknown;
-
             // With a null greeting or ignoreGreetingFormPreference set, the detected form is
             // returned as its basic form, so the result can still be Unknown.
-            result = GetBasicGreetingForm(detectedGreetingForm);
+            var result = GetBasicGreetingForm(detectedGreetingForm);
 
             // Respect user greeting form setting
             if (greeting != null)

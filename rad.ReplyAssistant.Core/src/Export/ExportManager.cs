@@ -89,17 +89,17 @@ namespace rad.ReplyAssistant.Core.Export
                 // is skipped.
                 this.ImportFolder(export.RootFolder, importRootFolder, dbContext);
                 // The argument is true only when the configured constant is nonzero.
-                IDatabaseTransaction dbContextEmailtemplatefoldersTransaction = dbContext.BeginTransaction(
+                IDatabaseTransaction transaction = dbContext.BeginTransaction(
                         ConstantTable.GetInt(3140) != 0);
                 try
                 {
                     dbContext.SaveChanges();
-                    dbContextEmailtemplatefoldersTransaction.Commit();
+                    transaction.Commit();
                 }
                 finally
                 {
-                    if (dbContextEmailtemplatefoldersTransaction != null)
-                        dbContextEmailtemplatefoldersTransaction.Dispose();
+                    if (transaction != null)
+                        transaction.Dispose();
                 }
             }
             finally
@@ -155,8 +155,7 @@ namespace rad.ReplyAssistant.Core.Export
                     DataContractSerializer ser = new DataContractSerializer(typeof(Export));
                     // The "as" cast yields null rather than throwing if the object read is not an
                     // Export.
-                    Export result = ser.ReadObject(xmlReader) as Export;
-                    return result;
+                    return ser.ReadObject(xmlReader) as Export;
                 }
                 finally
                 {

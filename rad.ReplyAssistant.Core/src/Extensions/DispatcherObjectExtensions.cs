@@ -12,12 +12,12 @@ namespace rad.ReplyAssistant.Core.Extensions
     {
         public static void BeginInvokeOnUIThread(this DispatcherObject dispatcherObject, Action action)
         {
-            var handle = dispatcherObject.Dispatcher.BeginInvoke(action, new Object[] { });
+            dispatcherObject.Dispatcher.BeginInvoke(action, new Object[] { });
         }
 
         public static void BeginInvokeOnUIThread(this Dispatcher dispatcher, Action action)
         {
-            var handle = dispatcher.BeginInvoke(action, new Object[] { });
+            dispatcher.BeginInvoke(action, new Object[] { });
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace rad.ReplyAssistant.Core.Extensions
 
         public static void BeginInvokeOnUIThread(this DispatcherObject dispatcherObject, Action action, DispatcherPriority priority)
         {
-            var handle = dispatcherObject.Dispatcher.BeginInvoke(action, priority, new Object[] { });
+            dispatcherObject.Dispatcher.BeginInvoke(action, priority, new Object[] { });
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace rad.ReplyAssistant.Core.Extensions
 
         public static void InvokeOnUIThread(this Dispatcher dispatcher, Action action)
         {
-            var handle = dispatcher.Invoke(action, new Object[] { });
+            dispatcher.Invoke(action, new Object[] { });
         }
     }
 }

@@ -43,9 +43,9 @@ namespace rad.ReplyAssistant.Core.Extensions
                 throw new ArgumentNullException("predicate");
             }
 
-            foreach (T local in source)
+            foreach (T item in source)
             {
-                if (predicate(local))
+                if (predicate(item))
                 {
                     return false;
                 }

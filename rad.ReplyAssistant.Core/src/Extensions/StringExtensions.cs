@@ -400,15 +400,15 @@ namespace rad.ReplyAssistant.Core.Extensions
             }
         }
 
-        static string CutAtFirstDot(string d)
+        static string CutAtFirstDot(string word)
         {
-            int num = d.IndexOf('.');
-            if (num != -1)
+            int dotIndex = word.IndexOf('.');
+            if (dotIndex != -1)
             {
-                d = d.Substring(0, num);
+                word = word.Substring(0, dotIndex);
             }
 
-            return d;
+            return word;
         }
 
         /// <summary>

@@ -9,12 +9,12 @@ namespace rad.ReplyAssistant.Core.Templating
 		/// </summary>
 		public override object InternalGet(string key)
 		{
-			object obj = base.InternalGet(key);
-			if (obj == null)
+			object value = base.InternalGet(key);
+			if (value == null)
 			{
-				obj = string.Empty;
+				value = string.Empty;
 			}
-			return obj;
+			return value;
 		}
 	}
 }

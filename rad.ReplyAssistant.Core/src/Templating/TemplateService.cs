@@ -173,7 +173,7 @@ namespace rad.ReplyAssistant.Core.Templating
                {
                   if (HasFieldList(template))
                   {
-                     var result2 = TryReadTemplateSpecification(template, model, out var canceled);
+                     TryReadTemplateSpecification(template, model, out var canceled);
                      result.IsCanceled = canceled;
                   }
                }
@@ -182,9 +182,9 @@ namespace rad.ReplyAssistant.Core.Templating
                   ? match.Groups[1].Value.Substring("_list.".Length)
                   : Convert.ToString(model.Fields.FirstOrDefault(field => field.Name == match.Groups[1].Value)?.Value));
                InitNVelocityIfNeeded();
-               var t = ProcessTemplate(template, model);
-               result.Errors.AddRange(t.Errors);
-               result.RenderedTemplate = t.Result;
+               var parseResult = ProcessTemplate(template, model);
+               result.Errors.AddRange(parseResult.Errors);
+               result.RenderedTemplate = parseResult.Result;
             }
             else
             {
@@ -388,8 +388,7 @@ namespace rad.ReplyAssistant.Core.Templating
          tempList.Add(Constants.TemplateReplyRepresentation);
          tempList.Add(Constants.TemplateMailRepresentation);
          tempList.Add(Constants.TemplateRepresentation);
-         var tt = tempList;
-         runtimeProperties.SetProperty("velocimacro.library", tt);
+         runtimeProperties.SetProperty("velocimacro.library", tempList);
          // The template directives, by type name separated by ';'.
          runtimeProperties.SetProperty("userdirective", string.Join(";", new[]
          {
@@ -416,7 +415,7 @@ namespace rad.ReplyAssistant.Core.Templating
                var context = CreateNewContext(model);
                // "template.vm" is only the log name NVelocity uses in its messages; no file is
                // loaded.
-               var result2 = mVelocityEngine.Evaluate(context, sw, "template.vm", template);
+               mVelocityEngine.Evaluate(context, sw, "template.vm", template);
                result.Result = sw.ToString();
             }
          }

@@ -88,16 +88,16 @@ namespace rad.ReplyAssistant.Core.Tools
         /// <returns>Current assembly's build informations.</returns>
         public static AssemblyBuildInfo GetBuildInfo()
         {
-            Assembly _CallingAssembly = default(Assembly);
+            Assembly ownAssembly = default(Assembly);
 
             try
             {
                 // Uses the assembly that declares AssemblyBuildInfo, whichever assembly calls this
                 // method.
-                _CallingAssembly = typeof(AssemblyBuildInfo).Assembly;
-                return GetBuildInfo(_CallingAssembly);
+                ownAssembly = typeof(AssemblyBuildInfo).Assembly;
+                return GetBuildInfo(ownAssembly);
             }
-            catch (Exception e) { e.Log(_CallingAssembly); throw; }
+            catch (Exception e) { e.Log(ownAssembly); throw; }
         }
 
         /// <summary>
@@ -107,29 +107,29 @@ namespace rad.ReplyAssistant.Core.Tools
         /// <returns>Supplied assembly's build informations.</returns>
         public static AssemblyBuildInfo GetBuildInfo(Assembly assembly)
         {
-            AssemblyName an = default(AssemblyName);
+            AssemblyName assemblyName = default(AssemblyName);
             string description = default(string);
-            AssemblyDescriptionAttribute a = default(AssemblyDescriptionAttribute);
+            AssemblyDescriptionAttribute descriptionAttribute = default(AssemblyDescriptionAttribute);
 
             try
             {
-                an = assembly.GetName();
+                assemblyName = assembly.GetName();
                 // Stays empty when the assembly has no AssemblyDescriptionAttribute. Only the
                 // first such attribute is used.
                 description = string.Empty;
-                a = assembly
+                descriptionAttribute = assembly
                     .GetCustomAttributes(typeof(AssemblyDescriptionAttribute), false)
                     .OfType<AssemblyDescriptionAttribute>()
                     .FirstOrDefault();
-                if (a != null) { description = a.Description; }
+                if (descriptionAttribute != null) { description = descriptionAttribute.Description; }
 
                 return new AssemblyBuildInfo(
-                    an.Name,
+                    assemblyName.Name,
                     description,
-                    an.Version,
+                    assemblyName.Version,
                     GetLinkTime(assembly));
             }
-            catch (Exception e) { e.Log(assembly, an, description, a); throw; }
+            catch (Exception e) { e.Log(assembly, assemblyName, description, descriptionAttribute); throw; }
         }
 
         /// <summary>
@@ -168,28 +168,28 @@ namespace rad.ReplyAssistant.Core.Tools
         private static DateTime GetLinkTime(Assembly assembly)
         {
             string location = default(string);
-            byte[] b = default(byte[]);
-            Stream s = default(Stream);
-            int i = default(int), secondsSince1970 = default(int);
+            byte[] headerBytes = default(byte[]);
+            Stream stream = default(Stream);
+            int peHeaderOffset = default(int), secondsSince1970 = default(int);
             DateTime dtBuild = default(DateTime);
 
             try
             {
                 location = assembly.Location;
-                b = new byte[2048];
-                s = new FileStream(
+                headerBytes = new byte[2048];
+                stream = new FileStream(
                     location,
                     FileMode.Open,
                     FileAccess.Read);
                 // Only the first 2048 bytes are read. Both values below must lie inside that
                 // buffer.
-                s.Read(b, 0, 2048);
-                s.Close();
+                stream.Read(headerBytes, 0, 2048);
+                stream.Close();
 
                 // The int at byte 60 is used as an offset into the buffer. The stamp is read 8
                 // bytes past that offset.
-                i = BitConverter.ToInt32(b, 60);
-                secondsSince1970 = BitConverter.ToInt32(b, i + 8);
+                peHeaderOffset = BitConverter.ToInt32(headerBytes, 60);
+                secondsSince1970 = BitConverter.ToInt32(headerBytes, peHeaderOffset + 8);
 
                 dtBuild = new DateTime(1970, 1, 1, 0, 0, 0);
                 // The stamp is counted in seconds from 1970-01-01 00:00. For example, 86400 gives
@@ -201,7 +201,7 @@ namespace rad.ReplyAssistant.Core.Tools
 
                 return dtBuild;
             }
-            catch (Exception e) { e.Log(assembly, location, b, s, i, secondsSince1970, dtBuild); throw; }
+            catch (Exception e) { e.Log(assembly, location, headerBytes, stream, peHeaderOffset, secondsSince1970, dtBuild); throw; }
         }
 
         #endregion

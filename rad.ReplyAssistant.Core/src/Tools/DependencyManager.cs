@@ -84,7 +84,7 @@ namespace rad.ReplyAssistant.Core.Tools
         {
             // A null name makes this the default mapping for TFrom; registering TFrom again
             // replaces it.
-            var ret = ((IUnityContainer)container).RegisterType(typeof(TFrom), typeof(TTo), null, lifetimeManager, injectionMembers);
+            ((IUnityContainer)container).RegisterType(typeof(TFrom), typeof(TTo), null, lifetimeManager, injectionMembers);
         }
         public T Resolve<T>()
         {

@@ -20,7 +20,7 @@ namespace rad.ReplyAssistant.Core.Tools
                 doc = new HtmlDocument();
                 doc.LoadHtml(html);
                 head = doc.DocumentNode.SelectSingleNode("//head");
-                HtmlNode metaTag = head.AppendChild(HtmlNode.CreateNode(headElement));
+                head.AppendChild(HtmlNode.CreateNode(headElement));
                 return doc.DocumentNode.OuterHtml;
             }
             catch (Exception e) { e.Log(html, headElement, doc, head); throw; }

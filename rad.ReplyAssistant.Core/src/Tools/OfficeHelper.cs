@@ -81,14 +81,14 @@ namespace rad.ReplyAssistant.Core.Tools
             bool success = false;
 
             string composeStyle;
-            success = WriteMessageVersion(14, out composeStyle);
+            success = TryReadComposeStyle(14, out composeStyle);
             if (!success)
             {
-                success = WriteMessageVersion(15, out composeStyle);
+                success = TryReadComposeStyle(15, out composeStyle);
             }
             if (!success)
             {
-                success = WriteMessageVersion(16, out composeStyle);
+                success = TryReadComposeStyle(16, out composeStyle);
             }
             if (success)
             {
@@ -102,14 +102,14 @@ namespace rad.ReplyAssistant.Core.Tools
             bool success = false;
 
             string composeStyle;
-            success = ReadingMessageVersion(14, out composeStyle);
+            success = TryReadReplyStyle(14, out composeStyle);
             if (!success)
             {
-                success = ReadingMessageVersion(15, out composeStyle);
+                success = TryReadReplyStyle(15, out composeStyle);
             }
             if (!success)
             {
-                success = ReadingMessageVersion(16, out composeStyle);
+                success = TryReadReplyStyle(16, out composeStyle);
             }
             if (success)
             {
@@ -135,12 +135,12 @@ namespace rad.ReplyAssistant.Core.Tools
             }
         }
 
-        private bool WriteMessageVersion(int i, out string composeStyle)
+        private bool TryReadComposeStyle(int officeMajorVersion, out string composeStyle)
         {
             composeStyle = null;
 
             string styleValue;
-            if (ReadComposStyleRegistry(string.Format(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Office\{0}.0\Common\MailSettings", i), @"NewStyleHtml", out styleValue))
+            if (ReadComposStyleRegistry(string.Format(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Office\{0}.0\Common\MailSettings", officeMajorVersion), @"NewStyleHtml", out styleValue))
             {
                 if (ExtractComposeStyle(styleValue, out composeStyle))
                 {
@@ -151,12 +151,12 @@ namespace rad.ReplyAssistant.Core.Tools
             return false;
         }
 
-        private bool ReadingMessageVersion(int i, out string composeStyle)
+        private bool TryReadReplyStyle(int officeMajorVersion, out string composeStyle)
         {
             composeStyle = null;
 
             string styleValue;
-            if (ReadComposStyleRegistry(string.Format(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Office\{0}.0\Common\MailSettings", i), @"ReplyStyleHtml", out styleValue))
+            if (ReadComposStyleRegistry(string.Format(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Office\{0}.0\Common\MailSettings", officeMajorVersion), @"ReplyStyleHtml", out styleValue))
             {
                 if (ExtractComposeStyle(styleValue, out composeStyle))
                 {

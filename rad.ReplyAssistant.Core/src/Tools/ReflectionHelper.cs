@@ -18,8 +18,7 @@ namespace rad.ReplyAssistant.Core.Tools
             var codeBase = typeof(T).Assembly.CodeBase;
             var uri = new Uri(codeBase);
             var path = uri.LocalPath;
-            var directory = Path.GetDirectoryName(path);
-            return directory;
+            return Path.GetDirectoryName(path);
         }
 
         public static string GetApplicationResource(Uri resourceUri)
@@ -34,8 +33,7 @@ namespace rad.ReplyAssistant.Core.Tools
             // closes the resource stream.
             using(var reader = new StreamReader(streamInfo.Stream, true))
             {
-                var resource = reader.ReadToEnd();
-                return resource;
+                return reader.ReadToEnd();
             }
         }
 
@@ -43,8 +41,7 @@ namespace rad.ReplyAssistant.Core.Tools
         {
             using (var reader = new StreamReader(GetManifestRersourceStream<T>(resourceName), true))
             {
-                var resource = reader.ReadToEnd();
-                return resource;
+                return reader.ReadToEnd();
             }
         }
 

@@ -90,10 +90,10 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating
             if (field != null)
                 return (string)field.Value ?? string.Empty;
 
-            var sb = new Localization.LocString();
-            sb.Append("LS_SB_CHECK_SPELLING");
-            sb.Append("LS_SB_USING_EXISTING_CONTENT");
-            return sb.ToString();
+            var missingFieldText = new Localization.LocString();
+            missingFieldText.Append("LS_SB_CHECK_SPELLING");
+            missingFieldText.Append("LS_SB_USING_EXISTING_CONTENT");
+            return missingFieldText.ToString();
         }
 
         public DateTime? DateField(string name)
@@ -155,8 +155,7 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating
 
         public string Now(string format)
         {
-            var now = DateTime.Now;
-            return now.ToString(format);
+            return DateTime.Now.ToString(format);
         }
 
         public DateTime Now()
@@ -174,10 +173,10 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating
             if (field != null)
                 return (string)field.Value ?? string.Empty;
 
-            var sb = new Localization.LocString();
-            sb.Append("LS_SB_CHECK_SPELLING");
-            sb.Append("LS_SB_USING_EXISTING_CONTENT");
-            return sb.ToString();
+            var missingFieldText = new Localization.LocString();
+            missingFieldText.Append("LS_SB_CHECK_SPELLING");
+            missingFieldText.Append("LS_SB_USING_EXISTING_CONTENT");
+            return missingFieldText.ToString();
         }
 
         public DateTime? TimeField(string name)

@@ -68,8 +68,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             if (checkForUpdate)
             {
                 // Runs on a pool thread so the network request does not hold up startup.
-                bool queued =
-                    ThreadPool.QueueUserWorkItem(
+                ThreadPool.QueueUserWorkItem(
                         new WaitCallback(this.ThredProcCheckForUpdate));
             }
         }
@@ -83,8 +82,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             progressDescription.SetKey("Core.ProgressDescription_CheckForUpdate_ProgressWindow");
             ProgressWindow progress =
                 ProgressWindow.ShowWindow((string)progressDescription);
-            bool queued =
-                ThreadPool.QueueUserWorkItem(
+            ThreadPool.QueueUserWorkItem(
                     new WaitCallback(delegate(object state)
                     {
                         AssemblyBuildInfo appInfo =
@@ -187,14 +185,14 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
         #region private methods
 
         /// <summary>
-        /// Checks the update. The add-in passes Constants.Url_UpdateCheck as productId; it is
+        /// Checks the update. The add-in passes Constants.Url_UpdateCheck as updateCheckUrl; it is
         /// put into Constants.Url_UpdateCheck_Query, so any update check address can be given.
         /// </summary>
-        /// <param name="productId">The product id.</param>
+        /// <param name="updateCheckUrl">The update check URL.</param>
         /// <param name="updateVersion">The update version requested.</param>
         /// <param name="currentVersion">The currently installed version.</param>
         /// <returns>Update info.</returns>
-        public UpdateCheckResult CheckUpdate(String productId, String updateVersion,
+        public UpdateCheckResult CheckUpdate(String updateCheckUrl, String updateVersion,
             Version currentVersion)
         {
             UpdateCheckResult updateCheckResult = new UpdateCheckResult();
@@ -204,7 +202,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             try
             {
                 requestUri =
-                    new Uri(String.Format(Constants.Url_UpdateCheck_Query, productId,
+                    new Uri(String.Format(Constants.Url_UpdateCheck_Query, updateCheckUrl,
                     updateVersion));
                 availableUpdate = this.DoUpdateCheck(requestUri);
 
@@ -245,7 +243,6 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
             string xmlResponse = null;
             XmlSerializer xmlSerializer = null;
             StringReader textReader = null;
-            ProductUpdate deserializedResponse = null;
             webClient = new WebClient();
             try
             {
@@ -261,8 +258,7 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
                 // The reader is disposed even if deserialization throws.
                 using (textReader)
                 {
-                    deserializedResponse = xmlSerializer.Deserialize(textReader) as ProductUpdate;
-                    return deserializedResponse;
+                    return xmlSerializer.Deserialize(textReader) as ProductUpdate;
                 }
             }
             finally
@@ -285,13 +281,12 @@ namespace rad.ReplyAssistant.Core.Tools.Updates
                 rad.ReplyAssistant.Core.UI.UpdateWindow updateWindow =
                     DependencyManager.Container.Resolve<rad.ReplyAssistant.Core.UI.UpdateWindow>();
                 updateWindow.UpdateCheckResult = updateCheckResult;
-                bool? dialogResult = updateWindow.ShowDialog();
+                updateWindow.ShowDialog();
             };
 
             // BeginInvoke queues the window onto the main dispatcher so it is created on the UI
             // thread; the worker thread does not wait for it to close.
-            DispatcherOperation dispOp =
-                ApplicationManager.Current.UiDispatcher.BeginInvoke(showUpdateWindowAction);
+            ApplicationManager.Current.UiDispatcher.BeginInvoke(showUpdateWindowAction);
         }
 
         private void ThredProcCheckForUpdate(object state)

@@ -8,7 +8,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Attachment = global::Microsoft.Office.Interop.Outlook.Attachment;
 using Attachments = global::Microsoft.Office.Interop.Outlook.Attachments;
-using _MailItem = global::Microsoft.Office.Interop.Outlook._MailItem;
 
 namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 {
@@ -50,25 +49,25 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 			{
 				return false;
 			}
-			object obj = node.GetChild(0).Value(context);
+			object argument = node.GetChild(0).Value(context);
 			// A null argument means nothing to attach and still counts as success.
-			if (obj == null)
+			if (argument == null)
 			{
 				return true;
 			}
-			string text = obj.ToString();
+			string filePath = argument.ToString();
 			Attachments attachments = null;
 			Attachment attachment = null;
 			bool result;
 			try
 			{
 				// A path that does not exist returns false and adds nothing.
-				if (File.Exists(text))
+				if (File.Exists(filePath))
 				{
-					attachments = ((_MailItem)base.MailItem).Attachments;
+					attachments = MailItem.Attachments;
 					// Shows only the file name, e.g. C:\docs\a.pdf is listed as a.pdf.
-					string displayName = Path.GetFileName(text);
-					attachment = attachments.Add(obj, OlAttachmentType.olByValue, 0, displayName);
+					string displayName = Path.GetFileName(filePath);
+					attachment = attachments.Add(argument, OlAttachmentType.olByValue, 0, displayName);
 					result = true;
 				}
 				else

@@ -7,7 +7,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Recipient = global::Microsoft.Office.Interop.Outlook.Recipient;
 using Recipients = global::Microsoft.Office.Interop.Outlook.Recipients;
-using _MailItem = global::Microsoft.Office.Interop.Outlook._MailItem;
 
 namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 {
@@ -48,7 +47,7 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 			{
 				return false;
 			}
-			object obj = node.GetChild(0).Value(context);
+			object argument = node.GetChild(0).Value(context);
 			Recipients recipients = null;
 			Recipient recipient = null;
 			bool result;
@@ -57,9 +56,9 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 				// Without a mail item nothing is added, yet the directive still reports success.
 				if (base.MailItem != null)
 				{
-					recipients = ((_MailItem)base.MailItem).Recipients;
+					recipients = MailItem.Recipients;
 					// A null argument is passed to Add as an empty string, not skipped.
-					recipient = recipients.Add((obj != null) ? obj.ToString() : "");
+					recipient = recipients.Add((argument != null) ? argument.ToString() : "");
 				}
 				result = true;
 			}

@@ -4,7 +4,6 @@ using NVelocity.Runtime;
 using NVelocity.Runtime.Directive;
 using NVelocity.Runtime.Parser.Node;
 using System.IO;
-using _MailItem = global::Microsoft.Office.Interop.Outlook._MailItem;
 
 namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 {
@@ -43,11 +42,11 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 			// Returns false unless there is exactly one argument and a mail item.
 			if (node.ChildrenCount == 1)
 			{
-				object obj = node.GetChild(0).Value(context);
+				object argument = node.GetChild(0).Value(context);
 				// The subject is replaced outright; a null argument sets it to an empty string.
 				if (base.MailItem != null)
 				{
-					((_MailItem)base.MailItem).Subject = ((obj != null) ? obj.ToString() : "");
+					MailItem.Subject = ((argument != null) ? argument.ToString() : "");
 					return true;
 				}
 			}

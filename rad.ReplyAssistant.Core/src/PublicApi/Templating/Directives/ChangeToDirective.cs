@@ -6,7 +6,6 @@ using NVelocity.Runtime.Parser.Node;
 using System.IO;
 using Recipient = global::Microsoft.Office.Interop.Outlook.Recipient;
 using Recipients = global::Microsoft.Office.Interop.Outlook.Recipients;
-using _MailItem = global::Microsoft.Office.Interop.Outlook._MailItem;
 
 namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 {
@@ -45,12 +44,12 @@ namespace rad.ReplyAssistant.Core.PublicApi.Templating.Directives
 			// Returns false unless there is exactly one argument and a mail item.
 			if (node.ChildrenCount == 1)
 			{
-				object obj = node.GetChild(0).Value(context);
+				object argument = node.GetChild(0).Value(context);
 				// Replaces the whole To line rather than appending; a null argument sets it to an
 				// empty string.
 				if (base.MailItem != null)
 				{
-					((_MailItem)base.MailItem).To = ((obj != null) ? obj.ToString() : "");
+					MailItem.To = ((argument != null) ? argument.ToString() : "");
 					return true;
 				}
 			}
