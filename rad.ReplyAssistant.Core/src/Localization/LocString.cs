@@ -130,7 +130,7 @@ namespace rad.ReplyAssistant.Core.Localization
         }
 
         /// <summary>
-        /// Notes the context the text is used in (Gs.Formality, Gs.Gender).
+        /// Notes the context the text is used in (LocContexts.Formality, LocContexts.Gender).
         /// </summary>
         public void When(string context)
         {

@@ -16,7 +16,7 @@ namespace rad.ReplyAssistant.Core.Localization
     /// <summary>
     /// The contexts a text is used in, noted with LocString.When.
     /// </summary>
-    public static class Gs
+    public static class LocContexts
     {
         public const string Formality = "Formality";
         public const string Gender = "Gender";

@@ -39,7 +39,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 return;
             }
 
-            cultureComboBox.LoadPart();
+            cultureComboBox.LoadItems();
         }
 
         #endregion
@@ -73,7 +73,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 return;
             }
 
-            cultureComboBox.LoadPart();
+            cultureComboBox.LoadItems();
         }
 
         #endregion
@@ -88,10 +88,10 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
             // Runs with the defaults, AllowNull true and NullText null, so an empty entry with no
             // text leads the list until those are set.
-            this.LoadPart();
+            this.LoadItems();
         }
 
-        private void LoadPart()
+        private void LoadItems()
         {
             // Each rebuild starts from an empty list; otherwise every AllowNull or NullText change
             // would add a second copy of all entries.
@@ -111,13 +111,13 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         private IEnumerable<CultureInfo> GetAvailableCultures()
         {
-            var settings = LocalizationManager.Manager;
-            var cultures = settings.GetAllCultures();
+            var localizationManager = LocalizationManager.Manager;
+            var cultures = localizationManager.GetAllCultures();
             var result = new List<CultureInfo>();
             result.Add(new CultureInfo("en-us"));
             result.Add(new CultureInfo("zh-cn"));
-            // The settings cultures come first and en-US and zh-CN are always appended, so a
-            // culture also present in settings is listed twice.
+            // The manager's cultures come first and en-US and zh-CN are always appended, so a
+            // culture also present in the manager's list is listed twice.
             return cultures.Concat(result);
         }
     }

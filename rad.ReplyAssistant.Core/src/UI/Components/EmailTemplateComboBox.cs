@@ -36,7 +36,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
     /// early, so rebuilding the list or restoring a selection never writes back into
     /// SelectedTemplateId.
     /// </summary>
-    private bool _indesilence;
+    private bool _isUpdatingSelection;
 
     private List<EmailTemplateComboBoxItemModel> _items;
     private readonly EmailTemplateComboBoxItemModel _emptyComboBoxItem;
@@ -55,7 +55,6 @@ namespace rad.ReplyAssistant.Core.UI.Components
       // Create the "none" option value.
       var emptyOptionTemplate = new EmailTemplate();
       var locString = new LocString();
-      locString.Key = "CommandNone";
       locString.Key = "CommandSkip";
       emptyOptionTemplate.Title = locString.Value;
       // The preview check accepts only items with an id, so the "none" item needs one. Choosing it
@@ -171,11 +170,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
     public void UpdateItems()
     {
       IDatabaseContext db = null;
-      EmailTemplateFolder _emailTemplateFolder = null;
+      EmailTemplateFolder rootFolder = null;
 
       // Replacing ItemsSource clears the selection. Without the flag, OnSelectionChanged would
       // then set the bound id to null.
-      _indesilence = true;
+      _isUpdatingSelection = true;
 
       _items = new List<EmailTemplateComboBoxItemModel>();
 
@@ -185,8 +184,8 @@ namespace rad.ReplyAssistant.Core.UI.Components
       using (db = DependencyManager.Container.Resolve<IDatabaseContext>())
       {
         // Add the root folder to the _items collection.
-        _emailTemplateFolder = db.EmailTemplateFolders.First(c => c.ParentFolderId == null); 
-        _items.Add(new EmailTemplateComboBoxItemModel(_emailTemplateFolder));
+        rootFolder = db.EmailTemplateFolders.First(c => c.ParentFolderId == null); 
+        _items.Add(new EmailTemplateComboBoxItemModel(rootFolder));
       }
 
       if (AllowEmpty)
@@ -198,7 +197,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
       ItemsSource = _items;
 
-      _indesilence = false;
+      _isUpdatingSelection = false;
 
       // Reselects the item for the current SelectedTemplateId among the new items.
       _UpdateSelectedItem();
@@ -213,7 +212,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
     {
       EmailTemplateComboBoxItemModel selectedItem = null;
 
-      _indesilence = true;
+      _isUpdatingSelection = true;
 
       // Determine which item should be selected.
       if (!SelectedTemplateId.HasValue)
@@ -230,7 +229,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         SelectedItem = selectedItem;
       }
 
-      _indesilence = false;
+      _isUpdatingSelection = false;
     }
 
 
@@ -247,7 +246,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       base.OnPreviewSelectionChanged(e);
 
       // Check if we are currently updating the available selections.
-      if (_indesilence)
+      if (_isUpdatingSelection)
       {
         return;
       }
@@ -282,7 +281,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       base.OnSelectionChanged(e);
 
       // Check if we are currently updating the available selections.
-      if (_indesilence)
+      if (_isUpdatingSelection)
       {
         return;
       }

@@ -33,7 +33,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
     public EmailTemplateFolderComboBox()
     {
-      DefaultStyleKey = (object)typeof (EmailTemplateFolderComboBox);
+      DefaultStyleKey = typeof (EmailTemplateFolderComboBox);
       this.items = new List<EmailTemplateFolderComboBoxItemModel>();
     }
 
@@ -43,11 +43,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          return (List<long>) ((DependencyObject) this).GetValue(ExcludedFoldersIdsProperty);
+          return (List<long>) this.GetValue(ExcludedFoldersIdsProperty);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+          ExceptionReporter.ReportDisposeFailure(ex, this);
           throw;
         }
       }
@@ -55,11 +55,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((DependencyObject) this).SetValue(ExcludedFoldersIdsProperty, (object) value);
+          this.SetValue(ExcludedFoldersIdsProperty, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -73,16 +73,16 @@ namespace rad.ReplyAssistant.Core.UI.Components
         templateFolderComboBox = dependencyObject as EmailTemplateFolderComboBox;
         if (templateFolderComboBox == null)
           return;
-        templateFolderComboBox.OnSelectedFoldersIdsPropertyChanged();
+        templateFolderComboBox.OnExcludedFoldersIdsChanged();
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportEventException(ex, dependencyObject, (object) dependencyPropertyChangedEventArgs, (object) templateFolderComboBox);
+        ExceptionReporter.ReportEventException(ex, dependencyObject, dependencyPropertyChangedEventArgs, templateFolderComboBox);
         throw;
       }
     }
 
-    private void OnSelectedFoldersIdsPropertyChanged()
+    private void OnExcludedFoldersIdsChanged()
     {
       try
       {
@@ -90,7 +90,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+        ExceptionReporter.ReportDisposeFailure(ex, this);
         throw;
       }
     }
@@ -101,11 +101,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          return (long?) ((DependencyObject) this).GetValue(SelectedTemplateFolderIdProperty);
+          return (long?) this.GetValue(SelectedTemplateFolderIdProperty);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+          ExceptionReporter.ReportDisposeFailure(ex, this);
           throw;
         }
       }
@@ -113,11 +113,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((DependencyObject) this).SetValue(SelectedTemplateFolderIdProperty, (object) value);
+          this.SetValue(SelectedTemplateFolderIdProperty, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -135,7 +135,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportEventException(ex, dependencyObject, (object) dependencyPropertyChangedEventArgs, (object) templateFolderComboBox);
+        ExceptionReporter.ReportEventException(ex, dependencyObject, dependencyPropertyChangedEventArgs, templateFolderComboBox);
         throw;
       }
     }
@@ -146,13 +146,13 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         base.OnApplyTemplate();
         // Skipped in the designer, so no database context is resolved there.
-        if (DesignerProperties.GetIsInDesignMode((DependencyObject) this))
+        if (DesignerProperties.GetIsInDesignMode(this))
           return;
         this.UpdateItems();
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+        ExceptionReporter.ReportDisposeFailure(ex, this);
         throw;
       }
     }
@@ -163,8 +163,8 @@ namespace rad.ReplyAssistant.Core.UI.Components
     /// </summary>
     public void UpdateItems()
     {
-      IDatabaseContext databaseContext = (IDatabaseContext) null;
-      EmailTemplateFolder parentFolder = (EmailTemplateFolder) null;
+      IDatabaseContext databaseContext = null;
+      EmailTemplateFolder parentFolder = null;
       try
       {
         this.isInternalChange = ConstantTable.GetInt(2984) != 0;
@@ -192,7 +192,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportEventException(ex, (object) this, (object) databaseContext, (object) parentFolder);
+        ExceptionReporter.ReportEventException(ex, this, databaseContext, parentFolder);
         throw;
       }
     }
@@ -220,7 +220,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportLoadException(ex, (object) this, (object) boxItemModel);
+        ExceptionReporter.ReportLoadException(ex, this, boxItemModel);
         throw;
       }
     }
@@ -244,7 +244,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportEventException(ex, (object) this, (object) e, (object) boxItemModel);
+        ExceptionReporter.ReportEventException(ex, this, e, boxItemModel);
         throw;
       }
     }
@@ -258,7 +258,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportDisposeFailure(ex, (object) item);
+        ExceptionReporter.ReportDisposeFailure(ex, item);
         throw;
       }
     }
@@ -277,7 +277,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportLoadException(ex, (object) this, (object) item);
+        ExceptionReporter.ReportLoadException(ex, this, item);
         throw;
       }
     }

@@ -141,10 +141,10 @@ namespace rad.ReplyAssistant.Core.UI.Components
                 return;
             }
 
-            fileChooser.LoadPart();
+            fileChooser.UpdateFilePathTextBox();
         }
 
-        private void LoadPart()
+        private void UpdateFilePathTextBox()
         {
             // The field stays null until OnApplyTemplate has found the text box, so a change made
             // before then is held only in the property.
@@ -223,7 +223,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             }
         }
 
-        private Button bt_chooseFile;
+        private Button browseButton;
         
         private TextBox filePathTextBox;
 
@@ -243,17 +243,17 @@ namespace rad.ReplyAssistant.Core.UI.Components
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            bt_chooseFile = this.GetTemplateChild("BrowseButton") as Button;
+            browseButton = this.GetTemplateChild("BrowseButton") as Button;
             filePathTextBox = this.GetTemplateChild("FilePathTextBox") as TextBox;
-            this.LoadPart();
+            this.UpdateFilePathTextBox();
             // Both parts are needed to wire the button. If only the button is missing, the text
-            // box field is still set and LoadPart keeps filling it.
-            if (bt_chooseFile == null || filePathTextBox == null)
+            // box field is still set and UpdateFilePathTextBox keeps filling it.
+            if (browseButton == null || filePathTextBox == null)
             {
                 return;
             }
 
-            bt_chooseFile.Click += BrowseButtonOnClick;
+            browseButton.Click += BrowseButtonOnClick;
         }
 
         private void BrowseButtonOnClick(object sender, RoutedEventArgs routedEventArgs)

@@ -23,7 +23,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
     {
         #region Fields
 
-        private readonly ObservableCollection<TemplateTreeViewItem> _childrenNew;
+        private readonly ObservableCollection<TemplateTreeViewItem> _children;
 
         private readonly EmailTemplate _emailTemplate;
 
@@ -73,9 +73,9 @@ namespace rad.ReplyAssistant.Core.UI.Components
         {
             // This must be created before ChildrenView is read on the next line, because that view
             // is obtained from this collection.
-            _childrenNew = new ObservableCollection<TemplateTreeViewItem>();
+            _children = new ObservableCollection<TemplateTreeViewItem>();
 
-            // GetDefaultView returns the one shared default view of _childrenNew. The filter set
+            // GetDefaultView returns the one shared default view of _children. The filter set
             // here therefore applies to every binding of that collection, and ChildrenView returns
             // this same view on every call.
             var itemsView = this.ChildrenView;
@@ -441,7 +441,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             {
                 try
                 {
-                    return CollectionViewSource.GetDefaultView(_childrenNew);
+                    return CollectionViewSource.GetDefaultView(_children);
                 }
                 catch (Exception ex)
                 {
@@ -461,7 +461,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             {
                 try
                 {
-                    return _childrenNew;
+                    return _children;
                 }
                 catch (Exception ex)
                 {
@@ -815,7 +815,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             try
             {
                 child.Parent = this;
-                _childrenNew.Add(child);
+                _children.Add(child);
             }
             catch (Exception ex)
             {
@@ -860,7 +860,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         #region Methods
 
-        private static IEnumerable<TemplateTreeViewItem> GetNormItemsFrom(TemplateTreeViewItem item)
+        private static IEnumerable<TemplateTreeViewItem> GetChildren(TemplateTreeViewItem item)
         {
             try
             {
@@ -880,15 +880,15 @@ namespace rad.ReplyAssistant.Core.UI.Components
         /// Title throws NullReferenceException, which is logged and rethrown. Example: "Re"
         /// matches "Reply" but not "reply".
         /// </summary>
-        private bool MatchesFilter(TemplateTreeViewItem obj)
+        private bool MatchesFilter(TemplateTreeViewItem child)
         {
             try
             {
-                return string.IsNullOrEmpty(_searchFilterText) || obj.Title.Contains(_searchFilterText);
+                return string.IsNullOrEmpty(_searchFilterText) || child.Title.Contains(_searchFilterText);
             }
             catch (Exception ex)
             {
-                LogEx.Error(ex, this, obj);
+                LogEx.Error(ex, this, child);
                 throw;
             }
         }

@@ -54,12 +54,12 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
         public TemplatesTreeView()
         {
-            var x = DependencyManager.Container.BuildUp(this);
+            DependencyManager.Container.BuildUp(this);
             this.InitializeComponent();
 
             _canRefreshTreeView = true;
 
-            x = DependencyManager.Container.BuildUp(this);
+            DependencyManager.Container.BuildUp(this);
 
             _observableCollection = new ObservableCollection<TemplateTreeViewItem>();
             this.treeView.ItemsSource = _observableCollection;
@@ -90,12 +90,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         {
             get
             {
-                var ret = this.treeView.SelectedItem as TemplateTreeViewItem;
-                if (ret == null)
-                {
-                    return null;
-                }
-                return ret;
+                return this.treeView.SelectedItem as TemplateTreeViewItem;
             }
         }
 
@@ -158,12 +153,12 @@ namespace rad.ReplyAssistant.Core.UI.Components
             }
             else
             {
-                this.RefreshTopTemplatesTextOnly();
+                this.RefreshWrongCultureIcons();
             }
             this.UpdateButtonStates();
         }
 
-        private void AddCreateTemplateListeners(EmailTemplateFolder folder)
+        private void OpenCreateTemplateWindow(EmailTemplateFolder folder)
         {
             EditEmailTemplateWindowManager.OpenEditWindow
                 (
@@ -679,7 +674,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             }
 
             // add template
-            this.AddCreateTemplateListeners(parentFolder);
+            this.OpenCreateTemplateWindow(parentFolder);
         }
 
         private void OnCreateTemplateFromSelection()
@@ -899,7 +894,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
         /// <summary>
         /// Updates the wrong culture icons of the templates in the tree view
         /// </summary>
-        private void RefreshTopTemplatesTextOnly()
+        private void RefreshWrongCultureIcons()
         {
             var templateItems = _observableCollection.FlattenHierarchy(x => x.Children).Where(x => x.EmailTemplate != null).ToList();
             foreach (var item in templateItems)

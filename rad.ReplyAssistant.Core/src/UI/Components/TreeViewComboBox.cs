@@ -35,7 +35,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
 
     public TreeViewComboBox()
     {
-      DefaultStyleKey = (object)typeof (TreeViewComboBox);
+      DefaultStyleKey = typeof (TreeViewComboBox);
     }
 
     public DataTemplate ContentTemplate
@@ -44,11 +44,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          return (DataTemplate) ((DependencyObject) this).GetValue(ContentTemplateProperty);
+          return (DataTemplate) this.GetValue(ContentTemplateProperty);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+          ExceptionReporter.ReportDisposeFailure(ex, this);
           throw;
         }
       }
@@ -56,11 +56,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((DependencyObject) this).SetValue(ContentTemplateProperty, (object) value);
+          this.SetValue(ContentTemplateProperty, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -72,11 +72,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          return ((DependencyObject) this).GetValue(SelectedItemProperty);
+          return this.GetValue(SelectedItemProperty);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+          ExceptionReporter.ReportDisposeFailure(ex, this);
           throw;
         }
       }
@@ -84,11 +84,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((DependencyObject) this).SetValue(SelectedItemProperty, (object) value);
+          this.SetValue(SelectedItemProperty, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -100,11 +100,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((UIElement) this).AddHandler(TreeViewComboBox.PreviewSelectionChangedEvent, (Delegate) value);
+          this.AddHandler(TreeViewComboBox.PreviewSelectionChangedEvent, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -112,11 +112,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((UIElement) this).RemoveHandler(TreeViewComboBox.PreviewSelectionChangedEvent, (Delegate) value);
+          this.RemoveHandler(TreeViewComboBox.PreviewSelectionChangedEvent, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -128,11 +128,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((UIElement) this).AddHandler(TreeViewComboBox.SelectionChangedEvent, (Delegate) value);
+          this.AddHandler(TreeViewComboBox.SelectionChangedEvent, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -140,11 +140,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         try
         {
-          ((UIElement) this).RemoveHandler(TreeViewComboBox.SelectionChangedEvent, (Delegate) value);
+          this.RemoveHandler(TreeViewComboBox.SelectionChangedEvent, value);
         }
         catch (Exception ex)
         {
-          ExceptionReporter.ReportLoadException(ex, (object) this, (object) value);
+          ExceptionReporter.ReportLoadException(ex, this, value);
           throw;
         }
       }
@@ -162,7 +162,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportEventException(ex, dependencyObject, (object) dependencyPropertyChangedEventArgs, (object) treeViewComboBox);
+        ExceptionReporter.ReportEventException(ex, dependencyObject, dependencyPropertyChangedEventArgs, treeViewComboBox);
         throw;
       }
     }
@@ -176,12 +176,12 @@ namespace rad.ReplyAssistant.Core.UI.Components
         this.comboBoxPopup = this.GetTemplateChild(StringTable.ReadString(22659)) as RadDropDownButton;
         if (this.comboBoxPopup == null || this.treeView == null)
           return;
-        this.comboBoxPopup.DropDownOpening += new RoutedEventHandler(this.DropDownButtonOnDropDownOpening);
-        this.treeView.SelectionChanged += new SelectionChangedEventHandler(this.TreeViewOnSelectionChanged);
+        this.comboBoxPopup.DropDownOpening += this.DropDownButtonOnDropDownOpening;
+        this.treeView.SelectionChanged += this.TreeViewOnSelectionChanged;
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+        ExceptionReporter.ReportDisposeFailure(ex, this);
         throw;
       }
     }
@@ -205,7 +205,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportEventException(ex, (object) this, sender, (object) routedEventArgs);
+        ExceptionReporter.ReportEventException(ex, this, sender, routedEventArgs);
         throw;
       }
     }
@@ -215,20 +215,20 @@ namespace rad.ReplyAssistant.Core.UI.Components
       try
       {
         e.RoutedEvent = TreeViewComboBox.PreviewSelectionChangedEvent;
-        ((UIElement) this).RaiseEvent((RoutedEventArgs) e);
+        this.RaiseEvent(e);
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportLoadException(ex, (object) this, (object) e);
+        ExceptionReporter.ReportLoadException(ex, this, e);
         throw;
       }
     }
 
     /// <summary>
-    /// d is the old value and e the new one. A null side gives an empty list, so clearing the
+    /// oldValue is the old value and newValue the new one. A null side gives an empty list, so clearing the
     /// choice reports one removed item and no added items.
     /// </summary>
-    private void OnSelectedItemChanged(object d, object e)
+    private void OnSelectedItemChanged(object oldValue, object newValue)
     {
       List<object> addedItems = null;
       List<object> removedItems = null;
@@ -237,18 +237,18 @@ namespace rad.ReplyAssistant.Core.UI.Components
       {
         addedItems = new List<object>();
         removedItems = new List<object>();
-        if (d != null)
-          removedItems.Add(d);
-        if (e != null)
-          addedItems.Add(e);
+        if (oldValue != null)
+          removedItems.Add(oldValue);
+        if (newValue != null)
+          addedItems.Add(newValue);
         // OnSelectionChanged replaces RoutedEvent with SelectionChangedEvent before raising, so
         // only SelectionChanged subscribers receive this.
-        eventArgs = new SelectionChangedEventArgs(TreeViewComboBox.PreviewSelectionChangedEvent, removedItems, addedItems) { RoutedEvent = TreeViewComboBox.PreviewSelectionChangedEvent, Source = (object) this };
+        eventArgs = new SelectionChangedEventArgs(TreeViewComboBox.PreviewSelectionChangedEvent, removedItems, addedItems) { RoutedEvent = TreeViewComboBox.PreviewSelectionChangedEvent, Source = this };
         this.OnSelectionChanged(eventArgs);
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportExtendedException(ex, (object) this, d, e, (object) addedItems, (object) removedItems, (object) eventArgs);
+        ExceptionReporter.ReportExtendedException(ex, this, oldValue, newValue, addedItems, removedItems, eventArgs);
         throw;
       }
     }
@@ -267,7 +267,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
             e = new SelectionChangedEventArgs(TreeViewComboBox.PreviewSelectionChangedEvent, eventArgs.RemovedItems, eventArgs.AddedItems)
             {
               RoutedEvent = TreeViewComboBox.PreviewSelectionChangedEvent,
-              Source = (object) this
+              Source = this
             };
             // Handlers receive the tree's own added and removed lists, so they can inspect the
             // pick before it is applied.
@@ -284,7 +284,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportStateException(ex, (object) this, sender, (object) eventArgs, (object) e);
+        ExceptionReporter.ReportStateException(ex, this, sender, eventArgs, e);
         throw;
       }
     }
@@ -294,11 +294,11 @@ namespace rad.ReplyAssistant.Core.UI.Components
       try
       {
         e.RoutedEvent = TreeViewComboBox.SelectionChangedEvent;
-        ((UIElement) this).RaiseEvent((RoutedEventArgs) e);
+        this.RaiseEvent(e);
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportLoadException(ex, (object) this, (object) e);
+        ExceptionReporter.ReportLoadException(ex, this, e);
         throw;
       }
     }
@@ -331,7 +331,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportStateException(ex, (object) this, (object) item, firstItem, (object) firstContainer);
+        ExceptionReporter.ReportStateException(ex, this, item, firstItem, firstContainer);
         throw;
       }
     }
@@ -344,7 +344,7 @@ namespace rad.ReplyAssistant.Core.UI.Components
       }
       catch (Exception ex)
       {
-        ExceptionReporter.ReportDisposeFailure(ex, (object) this);
+        ExceptionReporter.ReportDisposeFailure(ex, this);
         throw;
       }
     }

@@ -20,7 +20,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
             // their default show how far conversion got.
             EmailTemplateVariant valueEmailTemplateVariant = default(EmailTemplateVariant);
 
-            string greetingFormLocString = default(string);
+            string greetingText = default(string);
 
             LocString greetingFormUnknownLocString = default(LocString);
 
@@ -46,7 +46,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
 
                         // This assignment of a LocString to a string relies on an implicit
                         // conversion from LocString to string.
-                        greetingFormLocString = greetingFormUnknownLocString;
+                        greetingText = greetingFormUnknownLocString;
                     }
                     else
                     {
@@ -57,7 +57,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                                 greetingFormUnknownLocString.Id = "Greeting.Unknown";
                                 greetingFormUnknownLocString.Comment = "Greeting Unknown";
 
-                                greetingFormLocString = greetingFormUnknownLocString;
+                                greetingText = greetingFormUnknownLocString;
                                 break;
 
                             case GreetingForm.Formal:
@@ -65,7 +65,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                                 greetingFormFormalLocString.Id = "Greeting.Formal";
                                 greetingFormFormalLocString.Comment = "Greeting Formal";
 
-                                greetingFormLocString = greetingFormFormalLocString;
+                                greetingText = greetingFormFormalLocString;
                                 break;
 
                             case GreetingForm.Informal:
@@ -73,7 +73,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                                 greetingFormInformalLocString.Id = "Greeting.Informal";
                                 greetingFormInformalLocString.Comment = "Greeting Informal";
 
-                                greetingFormLocString = greetingFormInformalLocString;
+                                greetingText = greetingFormInformalLocString;
                                 break;
 
                             default:
@@ -86,7 +86,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                     // A null or unknown Language throws from the CultureInfo constructor and is
                     // logged and rethrown. It never falls back to the raw name.
                     cultureNameNative = new CultureInfo(valueEmailTemplateVariant.Language).NativeName;
-                    return $"{cultureNameNative}, {greetingFormLocString}";
+                    return $"{cultureNameNative}, {greetingText}";
                 }
                 // Values that are not an EmailTemplateVariant, null included, pass through
                 // unchanged.
@@ -102,7 +102,7 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                     parameter,
                     culture,
                     valueEmailTemplateVariant,
-                    greetingFormLocString,
+                    greetingText,
                     greetingFormUnknownLocString,
                     greetingFormFormalLocString,
                     greetingFormInformalLocString,

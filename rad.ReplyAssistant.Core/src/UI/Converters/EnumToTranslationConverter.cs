@@ -22,28 +22,28 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                 switch (greetingForm)
                 {
                     case GreetingForm.Unknown:
-                        LocString result = LocString.Create();
-                        result.Loc(Locs.General_Unknown);
-                        result.When(Gs.Formality);
-                        return result;
+                        LocString unknownText = LocString.Create();
+                        unknownText.Loc(Locs.General_Unknown);
+                        unknownText.When(LocContexts.Formality);
+                        return unknownText;
                     case GreetingForm.Formal:
-                        LocString result2 = LocString.Create();
-                        result2.Loc(Locs.GreetingForm_Formal);
-                        result2.When(Gs.Formality);
-                        return result2;
+                        LocString formalText = LocString.Create();
+                        formalText.Loc(Locs.GreetingForm_Formal);
+                        formalText.When(LocContexts.Formality);
+                        return formalText;
                     case GreetingForm.Informal:
-                        LocString result3 = LocString.Create();
-                        result3.Loc(Locs.GreetingForm_Informal);
-                        result3.When(Gs.Formality);
-                        return result3;
+                        LocString informalText = LocString.Create();
+                        informalText.Loc(Locs.GreetingForm_Informal);
+                        informalText.When(LocContexts.Formality);
+                        return informalText;
                     default:
                         // A number outside the defined GreetingForm members throws rather than
                         // showing an empty text.
                         throw new ArgumentOutOfRangeException();
                 }
             }
-            // Gender follows the same pattern, each text tagged with Gs.Gender instead of
-            // Gs.Formality.
+            // Gender follows the same pattern, each text tagged with LocContexts.Gender instead of
+            // LocContexts.Formality.
             if (value is Gender)
             {
                 var gender = ( Gender )value;
@@ -51,20 +51,20 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                 switch (gender)
                 {
                     case Gender.Unknown:
-                        LocString result4 = LocString.Create();
-                        result4.Loc(Locs.Gender_Unknown);
-                        result4.When(Gs.Gender);
-                        return result4;
+                        LocString genderUnknownText = LocString.Create();
+                        genderUnknownText.Loc(Locs.Gender_Unknown);
+                        genderUnknownText.When(LocContexts.Gender);
+                        return genderUnknownText;
                     case Gender.Female:
-                        LocString result5 = LocString.Create();
-                        result5.Loc(Locs.Gender_Female);
-                        result5.When(Gs.Gender);
-                        return result5;
+                        LocString femaleText = LocString.Create();
+                        femaleText.Loc(Locs.Gender_Female);
+                        femaleText.When(LocContexts.Gender);
+                        return femaleText;
                     case Gender.Male:
-                        LocString result6 = LocString.Create();
-                        result6.Loc(Locs.Gender_Male);
-                        result6.When(Gs.Gender);
-                        return result6;
+                        LocString maleText = LocString.Create();
+                        maleText.Loc(Locs.Gender_Male);
+                        maleText.When(LocContexts.Gender);
+                        return maleText;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }

@@ -18,9 +18,9 @@ public class GenderToStringConverter : IValueConverter
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        if (value is Gender temp)
+        if (value is Gender gender)
         {
-            switch (temp)
+            switch (gender)
             {
                 case Gender.Unknown:
                     var unkownString = new LocString();

@@ -38,17 +38,17 @@ public class IntegerToThicknessConverter : IValueConverter
         if (value is int i)
         {
             // For example, 3 with Scale 4 gives 12 on the side chosen below.
-            var temp = i * Scale;
+            var length = i * Scale;
             switch (Direction)
             {
                 case Direction.Up:
-                    return new Thickness(temp, 0, 0, 0);
+                    return new Thickness(length, 0, 0, 0);
                 case Direction.Left:
-                    return new Thickness(0, temp, 0, 0);
+                    return new Thickness(0, length, 0, 0);
                 case Direction.Down:
-                    return new Thickness(0, 0, temp, 0);
+                    return new Thickness(0, 0, length, 0);
                 case Direction.Right:
-                    return new Thickness(0, 0, 0, temp);
+                    return new Thickness(0, 0, 0, length);
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -24,8 +24,8 @@ namespace rad.ReplyAssistant.Core.UI.Converters
                 // Only null collapses. An empty string, 0 or false still leave the element
                 // visible.
                 return (value == null
-                        ? (Visibility)Visibility.Collapsed
-                        : (Visibility)Visibility.Visible
+                        ? Visibility.Collapsed
+                        : Visibility.Visible
                     );
             }
             catch (Exception e)

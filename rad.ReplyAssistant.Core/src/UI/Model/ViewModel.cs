@@ -22,7 +22,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
           // Delegate.Combine and Delegate.Remove build a new delegate and never change the old
           // one, so the swap below can be retried without side effects. Adding one handler twice
           // makes it run twice.
-          EventHandler<ViewModelActionRequestEventArgs> right = (EventHandler<ViewModelActionRequestEventArgs>) Delegate.Combine((Delegate) left, (Delegate) value);
+          EventHandler<ViewModelActionRequestEventArgs> right = (EventHandler<ViewModelActionRequestEventArgs>) Delegate.Combine(left, value);
           // Stores only if no other thread changed the field since it was read; otherwise the loop
           // retries with the newer value.
           eventHandler = Interlocked.CompareExchange<EventHandler<ViewModelActionRequestEventArgs>>(ref this.actionRequested, right, left);
@@ -37,7 +37,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
         {
           left = eventHandler;
           // Removing a handler that is not subscribed leaves the list unchanged.
-          EventHandler<ViewModelActionRequestEventArgs> right = (EventHandler<ViewModelActionRequestEventArgs>) Delegate.Remove((Delegate) left, (Delegate) value);
+          EventHandler<ViewModelActionRequestEventArgs> right = (EventHandler<ViewModelActionRequestEventArgs>) Delegate.Remove(left, value);
           eventHandler = Interlocked.CompareExchange<EventHandler<ViewModelActionRequestEventArgs>>(ref this.actionRequested, right, left);
         }
         while (eventHandler != left);
@@ -51,7 +51,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
       EventHandler<ViewModelActionRequestEventArgs> eventHandler = this.actionRequested;
       if (eventHandler == null)
         return;
-      eventHandler((object) this, new ViewModelActionRequestEventArgs(actionName));
+      eventHandler(this, new ViewModelActionRequestEventArgs(actionName));
     }
 
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
@@ -63,7 +63,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
         do
         {
           left = changedEventHandler;
-          System.ComponentModel.PropertyChangedEventHandler right = (System.ComponentModel.PropertyChangedEventHandler) Delegate.Combine((Delegate) left, (Delegate) value);
+          System.ComponentModel.PropertyChangedEventHandler right = (System.ComponentModel.PropertyChangedEventHandler) Delegate.Combine(left, value);
           changedEventHandler = Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, right, left);
         }
         while (changedEventHandler != left);
@@ -75,7 +75,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
         do
         {
           left = changedEventHandler;
-          System.ComponentModel.PropertyChangedEventHandler right = (System.ComponentModel.PropertyChangedEventHandler) Delegate.Remove((Delegate) left, (Delegate) value);
+          System.ComponentModel.PropertyChangedEventHandler right = (System.ComponentModel.PropertyChangedEventHandler) Delegate.Remove(left, value);
           changedEventHandler = Interlocked.CompareExchange<System.ComponentModel.PropertyChangedEventHandler>(ref this.propertyChanged, right, left);
         }
         while (changedEventHandler != left);
@@ -88,7 +88,7 @@ namespace rad.ReplyAssistant.Core.UI.Model
       if (changedEventHandler == null)
         return;
       // WPF treats a null or empty name as every property changing.
-      changedEventHandler((object) this, new PropertyChangedEventArgs(propertyName));
+      changedEventHandler(this, new PropertyChangedEventArgs(propertyName));
     }
 
     /// <summary>
