@@ -123,12 +123,12 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
             var export = new PublicApi.Export.Export();
 
-            var templates = new PublicApi.Export.EmailTemplateFolder();
-            templates.Title = Strings.ExportWindow_EmailTemplates_Title;
-            templates.ChildFolders = new List<PublicApi.Export.EmailTemplateFolder>();
-            templates.Templates = new List<PublicApi.Export.EmailTemplate>();
+            var rootFolder = new PublicApi.Export.EmailTemplateFolder();
+            rootFolder.Title = Strings.ExportWindow_EmailTemplates_Title;
+            rootFolder.ChildFolders = new List<PublicApi.Export.EmailTemplateFolder>();
+            rootFolder.Templates = new List<PublicApi.Export.EmailTemplate>();
 
-            export.RootFolder = templates;
+            export.RootFolder = rootFolder;
 
             // Evaluated lazily while the loop below runs, so the node tree must not change until
             // the loop ends.
@@ -140,12 +140,12 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 if (exportNode is EmailTemplateFolderExportNode)
                 {
                     var folder = ConvertEmailTemplateFolderExportNodeToEmailTemplateFolder((EmailTemplateFolderExportNode)exportNode);
-                    templates.ChildFolders.Add(folder);
+                    rootFolder.ChildFolders.Add(folder);
                 }
                 else if (exportNode is EmailTemplateExportNode)
                 {
                     var template = ConvertEmailTemplateExportNodeToEmailTemplate((EmailTemplateExportNode)exportNode);
-                    templates.Templates.Add(template);
+                    rootFolder.Templates.Add(template);
                 }
             }
 
@@ -153,8 +153,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
             // Once a file was chosen the result is always true. A failure in conversion or saving
             // leaves this method as an exception instead.
-            var success = true;
-            return success;
+            return true;
         }
 
         public void Initialize()
@@ -167,7 +166,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             // when no such folder exists, and if there are several, only the first is used.
             templateFolder = DatabaseContext.EmailTemplateFolders.First(folder => folder.ParentFolderId == null);
 
-            rootNode = GenerateRootNodesForTemplateFolderRecursive(templateFolder);
+            rootNode = CreateFolderNodeRecursive(templateFolder);
 
             // The root is always enabled and shown expanded, whatever the conversion set.
             rootNode.IsChecked = true;
@@ -180,7 +179,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             ExportNodes = rootNodes;
         }
 
-        private ExportNode GenerateRootNodesForTemplateFolderRecursive(EmailTemplateFolder templateFolder)
+        private ExportNode CreateFolderNodeRecursive(EmailTemplateFolder templateFolder)
         {
             EmailTemplateFolderExportNode templateFolderExportNode = null;
 
@@ -190,7 +189,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             // Cycle all folders
             foreach (var childTemplateFolder in templateFolder.EmailTemplateFolders)
             {
-                templateFolderExportNode.Children.Add(GenerateRootNodesForTemplateFolderRecursive(childTemplateFolder));
+                templateFolderExportNode.Children.Add(CreateFolderNodeRecursive(childTemplateFolder));
             }
 
             // Cycle all templates
@@ -309,7 +308,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 // templates drop out while their folders stay.
                 if (currentNode is EmailTemplateFolderExportNode)
                 {
-                    foreach (var childNode in ((EmailTemplateFolderExportNode)currentNode).Children)
+                    foreach (var childNode in currentNode.Children)
                     {
                         if (childNode is EmailTemplateFolderExportNode)
                         {
@@ -322,7 +321,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                         }
                         else if (childNode is EmailTemplateExportNode)
                         {
-                            if (((EmailTemplateExportNode)childNode).IsChecked == true)
+                            if (childNode.IsChecked == true)
                             {
                                 yield return childNode;
                             }

@@ -79,7 +79,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
                 _model.LoadExport();
             }
             // Runs after every model property change, not only FileName.
-            this.SetIsChecked();
+            this.UpdateImportButtonState();
         }
 
         /// <summary>
@@ -106,13 +106,13 @@ namespace rad.ReplyAssistant.Core.UI.Export
             _model.Initialize();
             this.DataContext = _model;
 
-            this.SetIsChecked();
+            this.UpdateImportButtonState();
         }
 
         /// <summary>
         /// Enables the ImportButton only while some loaded node, at any depth, is ticked.
         /// </summary>
-        private void SetIsChecked()
+        private void UpdateImportButtonState()
         {
             this.ImportButton.IsEnabled = _model.ImportNodes != null &&
                 _model.ImportNodes.FlattenHierarchy( n => n.Children).Any( n => n.IsChecked == true);
@@ -120,12 +120,12 @@ namespace rad.ReplyAssistant.Core.UI.Export
 
         private void TemplatesTreeView_OnChecked( object sender, RadRoutedEventArgs e)
         {
-            this.SetIsChecked();
+            this.UpdateImportButtonState();
         }
 
         private void TemplatesTreeView_OnUnchecked( object sender, RadRoutedEventArgs e)
         {
-            this.SetIsChecked();
+            this.UpdateImportButtonState();
         }
 
         #endregion

@@ -245,7 +245,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
         /// <summary>
         /// Only an IsChecked of exactly true passes.
         /// </summary>
-        static bool DefaultIfInvisible(EmailTemplateImportNode node)
+        static bool IsTicked(EmailTemplateImportNode node)
         {
             return node.IsChecked == true;
         }
@@ -260,7 +260,7 @@ namespace rad.ReplyAssistant.Core.UI.Export
             {
                 foreach (ImportNode node in rootNode.Children)
                 {
-                    if (node is EmailTemplateImportNode ? DefaultIfInvisible((EmailTemplateImportNode)node) : node.IsChecked != false)
+                    if (node is EmailTemplateImportNode ? IsTicked((EmailTemplateImportNode)node) : node.IsChecked != false)
                     {
                         yield return node;
                     }

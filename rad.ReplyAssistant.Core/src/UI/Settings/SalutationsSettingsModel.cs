@@ -75,7 +75,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
         /// <summary>
         ///     Suppresses storing the salutations while they are being reset
         /// </summary>
-        private bool _isSalutationFormDisabled;
+        private bool _isLoadingSalutations;
 
         #endregion
 
@@ -235,7 +235,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                         OnPropertyChanged(() => GreetingFormPreference);
                         // Content changes are written into the in-memory greeting for the current
                         // pair. Nothing reaches the database before Save.
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -271,7 +271,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     {
                         _salutationFormalFemale = value;
                         OnPropertyChanged(() => SalutationFormalFemale);
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -307,7 +307,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     {
                         _salutationFormalMale = value;
                         OnPropertyChanged(() => SalutationFormalMale);
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -343,7 +343,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     {
                         _salutationInformalFemale = value;
                         OnPropertyChanged(() => SalutationInformalFemale);
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -379,7 +379,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     {
                         _salutationInformalMale = value;
                         OnPropertyChanged(() => SalutationInformalMale);
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -415,7 +415,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     {
                         _closingFormal = value;
                         OnPropertyChanged(() => ClosingFormal);
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -451,7 +451,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     {
                         _closingInformal = value;
                         OnPropertyChanged(() => ClosingInformal);
-                        SerializeSalutations();
+                        StoreSalutationsInGreeting();
                     }
                 }
 
@@ -501,11 +501,11 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 
             try
             {
-                // Setting this flag makes every property setter below skip SerializeSalutations,
+                // Setting this flag makes every property setter below skip StoreSalutationsInGreeting,
                 // so loading a set does not write half-loaded values back into it, and switching
                 // to a combination with no stored set does not create an empty greeting just by
                 // being selected.
-                _isSalutationFormDisabled = true;
+                _isLoadingSalutations = true;
 
                 // A stored set is keyed by the pair of language and name-detection choice. At most
                 // one greeting per pair is expected, and the first match wins.
@@ -513,7 +513,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 
                 if (greeting != null)
                 {
-                    // The stored short is cast back to the enum. SerializeSalutations does the
+                    // The stored short is cast back to the enum. StoreSalutationsInGreeting does the
                     // reverse cast.
                     GreetingFormPreference = greeting.GreetingFormPreferenceAsEnum;
                     SalutationFormalFemale = greeting.SalutationFormalFemale;
@@ -537,7 +537,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
                     GreetingFormPreference = GreetingFormPreference.Formal;
                 }
                 // Only reached when no exception occurred.
-                _isSalutationFormDisabled = false;
+                _isLoadingSalutations = false;
             }
 
             catch (Exception e)
@@ -550,14 +550,14 @@ namespace rad.ReplyAssistant.Core.UI.Settings
         /// <summary>
         ///     Serialized the salutations
         /// </summary>
-        private void SerializeSalutations()
+        private void StoreSalutationsInGreeting()
         {
             Greeting greeting = null;
 
             try
             {
                 // True only while ResetSalutations is copying a stored set into the properties.
-                if (_isSalutationFormDisabled)
+                if (_isLoadingSalutations)
                 {
                     return;
                 }

@@ -30,7 +30,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 
 		#region Fields
 
-		private bool isOpeningLocation;
+		private bool suppressComboBoxRefresh;
 
 		#endregion
 
@@ -53,7 +53,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 		private void BackupDataButton_OnClick(object sender, RoutedEventArgs e)
 		{
 			// Saves pending edits first so the backup includes them.
-			var result = this.Save();
+			this.Save();
 
 			var dialog = new Microsoft.Win32.SaveFileDialog();
 			dialog.FileName = System.IO.Path.GetFileName(this.Model.DatabaseFilePath);
@@ -67,17 +67,17 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 		{
 			// Raising the flag around Close suppresses combo-box refreshes from entity changes
 			// while the window shuts down.
-			this.isOpeningLocation = true;
+			this.suppressComboBoxRefresh = true;
 
 			Close();
 
-			this.isOpeningLocation = false;
+			this.suppressComboBoxRefresh = false;
 		}
 
 
 		private void DatabaseContextOnEntitiesChanged(object sender, EntitiesChangedEventArgs entitiesChangedEventArgs)
 		{
-			if (this.isOpeningLocation) { return; }
+			if (this.suppressComboBoxRefresh) { return; }
 
 			this.ReplyTemplateComboBox.UpdateItems();
 			this.FollowUpTemplateComboBox.UpdateItems();
@@ -113,15 +113,14 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 
 		private void OkayButton_OnClick(object sender, RoutedEventArgs e)
 		{
-			this.isOpeningLocation = true;
+			this.suppressComboBoxRefresh = true;
 
-			var result = this.Save();
-			if (result)
+			if (this.Save())
 			{
 				Close();
 			}
 
-			this.isOpeningLocation = false;
+			this.suppressComboBoxRefresh = false;
 		}
 
 
@@ -197,7 +196,7 @@ namespace rad.ReplyAssistant.Core.UI.Settings
 			if (dialog.ShowDialog(this) != true) { return; }
 
 			// Pending edits are saved and the window closed before the restore replaces data.
-			var result = this.Save();
+			this.Save();
 			Close();
 
 			this.Model.RestoreSettingsAndTemplates(dialog.FileName);

@@ -33,7 +33,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     private bool _dontCheckRichTextBoxes;
     private bool _dontCheckTextBoxes;
     private FrameworkElement _focusedElement;
-    private bool _head;
+    private bool _suppressUnsavedChangesWarning;
     private bool _isChangingSelectedTab;
     private HtmlFormatProvider _htmlFormatProvider;
     private EditEmailTemplateWindowManager _editEmailTemplateWindowManager;
@@ -193,7 +193,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     public void Close( bool supressUnsavedChangesWarning )
     {
       // Must be set before base.Close, because OnClosing reads it during the close.
-      _head = supressUnsavedChangesWarning;
+      _suppressUnsavedChangesWarning = supressUnsavedChangesWarning;
       base.Close();
     }
     #endregion
@@ -206,7 +206,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     {
       UpdateUndoRedButtonsState();
       // Undo and Redo are refreshed for every change, including imports. Only changes made outside
-      // SetToolbarDefaultsRich mark the subject or body as changed.
+      // LoadRichTextDocument mark the subject or body as changed.
       if ( _dontCheckRichTextBoxes )
       {
         return;
@@ -276,7 +276,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
             try
             {
               _bodyRichTextBox.FontFamily = new FontFamily( fontFamily );
-              // Same 1.3 scaling as SetToolbarDefaultsRich. A stored 12 becomes 15.6.
+              // Same 1.3 scaling as LoadRichTextDocument. A stored 12 becomes 15.6.
               _bodyRichTextBox.FontSize = (double)(fontSize.Value*1.3M);
             }
             catch ( Exception )
@@ -330,8 +330,8 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
         // A user switch applies the editor font to the whole converted document. A programmatic
         // load keeps the fonts stored in the HTML.
-        SetToolbarDefaultsRich( !_dontCheckTextBoxes );
-        UpdateToolbarButtonsStates();
+        LoadRichTextDocument( !_dontCheckTextBoxes );
+        ShowRichTextRibbonParts();
       }
       else if ( Model.SelectedVariant.BodyTextFormat == TextFormat.PlainText )
       {
@@ -343,7 +343,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
           Model.SelectedVariant.BodyHtml = _htmlFormatProvider.Export( _bodyRichTextBox.Document );
         }
 
-        InitializeRibbon();
+        HideRichTextRibbonParts();
       }
     }
 
@@ -506,9 +506,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     }
 
     /// <summary>
-    /// The initialize ribbon.
+    /// The hide rich text ribbon parts.
     /// </summary>
-    private void InitializeRibbon()
+    private void HideRichTextRibbonParts()
     {
       // Hides the rich-text-only ribbon parts while the plain text editor is active.
       ViewTab.Visibility = Visibility.Collapsed;
@@ -520,7 +520,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     /// <summary>
     /// Shows the ribbon parts used by the rich text editor.
     /// </summary>
-    private void UpdateToolbarButtonsStates()
+    private void ShowRichTextRibbonParts()
     {
       ViewTab.Visibility = Visibility.Visible;
       FieldGroup.Visibility = Visibility.Visible;
@@ -541,7 +541,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                              if ( w.DialogResult == true )
                              {
                                // The prompted text becomes the argument of the #AddTo directive.
-                               InsertCommandOnClick( string.Format( "#AddTo(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
+                               InsertText( string.Format( "#AddTo(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -560,7 +560,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                              if ( w.DialogResult == true )
                              {
                                // The prompted text becomes the argument of the #ChangeSubject directive.
-                               InsertCommandOnClick( string.Format( "#ChangeSubject(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
+                               InsertText( string.Format( "#ChangeSubject(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -579,7 +579,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                              if ( w.DialogResult == true )
                              {
                                // The prompted text becomes the argument of the #ChangeTo directive.
-                               InsertCommandOnClick( string.Format( "#ChangeTo(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
+                               InsertText( string.Format( "#ChangeTo(\"{0}\")", ( (RadWindow)s ).PromptResult ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -607,7 +607,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                                var text = ( (RadWindow)s ).PromptResult;
                                // The prompted text is Base64-encoded so that any ';' or ']' it
                                // contains cannot break the "[type;data]" token.
-                               InsertCommandOnClick( string.Format( "[{0};{1}]", fieldType, Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
+                               InsertText( string.Format( "[{0};{1}]", fieldType, Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -628,7 +628,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                                var text = ( (RadWindow)s ).PromptResult;
                                // Same "[type;data]" token as InsertField_RibbonButton_OnClick,
                                // using the image field type name.
-                               InsertCommandOnClick( string.Format( "[{0};{1}]", "Image", Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
+                               InsertText( string.Format( "[{0};{1}]", "Image", Convert.ToBase64String( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
                              }
                            };
       RadWindow.Prompt( parameters );
@@ -645,7 +645,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( string.Format( "${0}.ReceivedDate(\"{1}\")", Constants.TemplateRepresentation, format ) );
+      InsertText( string.Format( "${0}.ReceivedDate(\"{1}\")", Constants.TemplateRepresentation, format ) );
     }
 
     /// <summary>
@@ -659,7 +659,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( string.Format( "${0}.Now(\"{1}\")", Constants.TemplateRepresentation, format ) );
+      InsertText( string.Format( "${0}.Now(\"{1}\")", Constants.TemplateRepresentation, format ) );
     }
 
     /// <summary>
@@ -690,7 +690,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( string.Format( "${0}.{1}Field(\"{2}\", \"{3}\")", Constants.TemplateRepresentation,
+      InsertText( string.Format( "${0}.{1}Field(\"{2}\", \"{3}\")", Constants.TemplateRepresentation,
                                            dialog.FieldType, dialog.FieldName, dialog.Format ) );
     }
 
@@ -706,7 +706,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( string.Format( "${0}.NumericField(\"{1}\", \"{2}\", \"{3}\")", Constants.TemplateRepresentation,
+      InsertText( string.Format( "${0}.NumericField(\"{1}\", \"{2}\", \"{3}\")", Constants.TemplateRepresentation,
                                            dialog.FieldName, dialog.Format, dialog.Mask ) );
     }
 
@@ -723,7 +723,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       }
 
       var choices = dialog.Choices.Select( x => string.Format( ", \"{0}\"", x.Value ) );
-      InsertCommandOnClick( string.Format( "${0}.ChoiceField(\"{1}\"{2})", Constants.TemplateRepresentation,
+      InsertText( string.Format( "${0}.ChoiceField(\"{1}\"{2})", Constants.TemplateRepresentation,
                                            dialog.FieldName, string.Concat( choices ) ) );
     }
 
@@ -739,7 +739,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( string.Format( "#AddAttachment(\"{0}\")", dialog.FileName ) );
+      InsertText( string.Format( "#AddAttachment(\"{0}\")", dialog.FileName ) );
     }
 
     /// <summary>
@@ -843,7 +843,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( text );
+      InsertText( text );
     }
 
     /// <summary>
@@ -863,13 +863,13 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         return;
       }
 
-      InsertCommandOnClick( text );
+      InsertText( text );
     }
 
     /// <summary>
-    /// The insert command on click.
+    /// The insert text.
     /// </summary>
-    private void InsertCommandOnClick( string commandText )
+    private void InsertText( string commandText )
     {
       if (Model.SelectedVariant == null )
       {
@@ -909,9 +909,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       // "Core.Res.dict_en-GB.xdf".
       var resource = ReflectionHelper.GetManifestRersourceStream<ApplicationManager>(
          string.Format( "Core.Res.dict_{0}.xdf", culture.Name ) );
-      var dics = new Telerik.Windows.Documents.Proofing.RadDictionary();
-      dics.Load( resource );
-      return dics;
+      var dictionary = new Telerik.Windows.Documents.Proofing.RadDictionary();
+      dictionary.Load( resource );
+      return dictionary;
     }
 
     /// <summary>
@@ -986,7 +986,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     {
       // Set by Close(true) and by a successful SaveButton_OnClick. Either way the unsaved-changes
       // prompt is skipped.
-      if ( _head )
+      if ( _suppressUnsavedChangesWarning )
       {
         return;
       }
@@ -1030,7 +1030,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
       // The rich-text-only ribbon groups start hidden. The body editor is chosen later, when
       // LoadTemplate runs.
-      InitializeRibbon();
+      HideRichTextRibbonParts();
 
       // this is desired just after the window is loaded
       Dispatcher.BeginInvoke( new Action( LoadTemplate ), DispatcherPriority.Background );
@@ -1155,7 +1155,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
         }
         else
         {
-          SetToolbarDefaultsRich( false );
+          LoadRichTextDocument( false );
         }
       }
       else if (Model.SelectedVariant.BodyTextFormat == TextFormat.PlainText)
@@ -1292,16 +1292,16 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       if ( SaveModel() )
       {
         // The template was just saved, so the closing handler must not prompt again.
-        _head = true;
+        _suppressUnsavedChangesWarning = true;
         IsTemplateSaved = true;
         base.Close();
       }
     }
 
     /// <summary>
-    /// The set toolbar defaults rich.
+    /// The load rich text document.
     /// </summary>
-    private void SetToolbarDefaultsRich(bool force = false )
+    private void LoadRichTextDocument(bool applyEditorFont = false )
     {
       // While this flag is set, DocumentContentChanged does not mark the model as changed. Loading
       // a variant therefore does not count as an edit.
@@ -1315,7 +1315,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
       // so it is not left highlighted.
       _bodyRichTextBox.Document.Selection.SelectAll();
 
-      if ( force )
+      if ( applyEditorFont )
       {
         var fontFamily = MainSettingsManager.EditorFontFamilyName;
         var fontSize = MainSettingsManager.EditorFontSize;

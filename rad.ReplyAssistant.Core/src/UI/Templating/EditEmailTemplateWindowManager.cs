@@ -44,7 +44,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                 System.Action<EditEmailTemplateWindow> windowClosedAction = null)
         {
             EditEmailTemplateWindow existingWindow = default;
-            EditEmailTemplateWindow window1 = default;
+            EditEmailTemplateWindow newWindow = default;
             try
             {              
                 EventHandler closedHandler = null;
@@ -75,7 +75,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
                     if (editWindows.TryGetValue(templateId.Value,
                                         out existingWindow))
                     {
-                        var activated = existingWindow.Activate();
+                        existingWindow.Activate();
                         if (windowClosedAction != null)
                         {
                             // Only hooked when an action is given, so the handler always has one
@@ -91,23 +91,23 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 
                 // Otherwise a new window is resolved from the container, and its inputs are applied
                 // before it is shown.
-                window1 = DependencyManager.Container.Resolve<EditEmailTemplateWindow>();
-                window1.TemplateId = templateId;
-                window1.FolderId = folderId;
-                window1.CopyFromTemplateId = copyFromTemplateId;
-                window1.TemplateBody = templateBody;
+                newWindow = DependencyManager.Container.Resolve<EditEmailTemplateWindow>();
+                newWindow.TemplateId = templateId;
+                newWindow.FolderId = folderId;
+                newWindow.CopyFromTemplateId = copyFromTemplateId;
+                newWindow.TemplateBody = templateBody;
                 // ShowDialog blocks until the window closes, so the action below runs after the
                 // close.
-                window1.ShowDialog();
+                newWindow.ShowDialog();
 
                 if (windowClosedAction != null)
                 {
-                    windowClosedAction(window1);
+                    windowClosedAction(newWindow);
                 }
             }
             catch (Exception e)
             {
-                ExceptionReporter.ReportOpenException(e, this, templateId, copyFromTemplateId, folderId, templateBody, windowClosedAction, existingWindow, window1);
+                ExceptionReporter.ReportOpenException(e, this, templateId, copyFromTemplateId, folderId, templateBody, windowClosedAction, existingWindow, newWindow);
                 throw;
             }
         }
@@ -132,7 +132,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
             try
             {
                 // Removing an id that is not registered returns false and changes nothing.
-                var removed = editWindows.Remove(templateId);
+                editWindows.Remove(templateId);
             }
             catch (Exception e)
             {

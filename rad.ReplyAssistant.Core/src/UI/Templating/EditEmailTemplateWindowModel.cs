@@ -71,7 +71,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 		/// </summary>
 		public void DeleteVariant(EmailTemplateVariant variant)
 		{
-			var removedOk = this.Variants.Remove(variant);
+			this.Variants.Remove(variant);
 			if (this.newEmailTemplateVariants.Contains(variant))
 				this.newEmailTemplateVariants.Remove(variant);
 			else
@@ -98,32 +98,32 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				// stays false until the user edits something.
 				this.EmailTemplate.ResetHasChanges();
 
-				EmailTemplateVariant emptyVariantRtf=new EmailTemplateVariant();
-				emptyVariantRtf.Subject=string.Empty;
-				emptyVariantRtf.BodyFormatAsEnum=TextFormat.Html;
+				EmailTemplateVariant defaultVariant=new EmailTemplateVariant();
+				defaultVariant.Subject=string.Empty;
+				defaultVariant.BodyFormatAsEnum=TextFormat.Html;
 
-				if (this.ApplicationSettings.GreetingEnabled)
+				if (this.SampleSettings.GreetingEnabled)
 				{
-					emptyVariantRtf.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_DEFAULT_GREETING));
-					emptyVariantRtf.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT));
+					defaultVariant.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_DEFAULT_GREETING));
+					defaultVariant.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT));
 				}
 				else
 				{
-					emptyVariantRtf.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3),this.ApplicationSettings);
-					emptyVariantRtf.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT),this.ApplicationSettings.UserDisplayName);
+					defaultVariant.Body=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3),this.SampleSettings);
+					defaultVariant.BodyHtml=LOC.Get(new LocString(Localization.Localization.TEXT_EMAIL_EXAMPLE_3_SUBJECT),this.SampleSettings.UserDisplayName);
 				}
 
 				// A body handed in (a mail's selected text as HTML, or the clipboard's text) takes the
 				// place of the sample text.
 				if (!string.IsNullOrEmpty(this.TemplateBody))
 				{
-					emptyVariantRtf.Body=Tools.HtmlTools.ConvertHtmlToText(this.TemplateBody);
-					emptyVariantRtf.BodyHtml=this.TemplateBody;
+					defaultVariant.Body=Tools.HtmlTools.ConvertHtmlToText(this.TemplateBody);
+					defaultVariant.BodyHtml=this.TemplateBody;
 				}
 
-				emptyVariantRtf.Language=System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture.Name;
-				emptyVariantRtf.EmailTemplate=this.EmailTemplate;
-				emptyVariantRtf.ResetHasChanges();
+				defaultVariant.Language=System.Windows.Forms.InputLanguage.CurrentInputLanguage.Culture.Name;
+				defaultVariant.EmailTemplate=this.EmailTemplate;
+				defaultVariant.ResetHasChanges();
 			}
 			else if(this.TemplateId.HasValue)				// do an update
 			{
@@ -280,7 +280,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				return false;
 			}
 
-			EmailTemplateModel setting=this.CreateEmailTemplateModel();
+			EmailTemplateModel sampleModel=this.CreateEmailTemplateModel();
 			foreach (var variant in this.Variants)
 			{
 				string txt;
@@ -301,7 +301,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				// The variant is rendered against the sample preview model and the output is
 				// discarded; only a syntax error stops the save, and it is reported on the
 				// variant's Title with the renderer's errors one per line.
-				TemplateRenderResult templateRenderResult=this.TemplateService.RenderTemplate(txt,setting,true);
+				TemplateRenderResult templateRenderResult=this.TemplateService.RenderTemplate(txt,sampleModel,true);
 
 				if (templateRenderResult.HasErrors)
 				{
@@ -400,16 +400,16 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 		{
 			if (e.Action==NotifyCollectionChangedAction.Add)
 			{
-				foreach(var item1 in e.NewItems.OfType<EmailTemplateVariant>())
+				foreach(var addedVariant in e.NewItems.OfType<EmailTemplateVariant>())
 				{
-					item1.PropertyChanged+=this.EmailVariantPropertyChangedHandler;
+					addedVariant.PropertyChanged+=this.EmailVariantPropertyChangedHandler;
 				}
 			}
 			else if(e.Action==NotifyCollectionChangedAction.Remove)
 			{
-				foreach(var item2 in e.OldItems.OfType<EmailTemplateVariant>())
+				foreach(var removedVariant in e.OldItems.OfType<EmailTemplateVariant>())
 				{
-					item2.PropertyChanged-=this.EmailVariantPropertyChangedHandler;
+					removedVariant.PropertyChanged-=this.EmailVariantPropertyChangedHandler;
 				}
 			}
 		}
@@ -456,7 +456,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 		/// <summary>
 		/// The user settings the sample text of a new template depends on.
 		/// </summary>
-		public TemplateSampleSettings ApplicationSettings
+		public TemplateSampleSettings SampleSettings
 		{
 			get
 			{

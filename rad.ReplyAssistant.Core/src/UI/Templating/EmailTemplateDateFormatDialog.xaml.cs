@@ -85,8 +85,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating {
                 this.PreviewTextBlock.Text = !string.IsNullOrWhiteSpace(_model.Format) ? DateTime.Now.ToString(_model.Format) : DateTime.Now.ToString();
             }
             catch (Exception) {
-                LocString str = CreateLocString("eid_invalid_date_time_format", "eid_invalid_date_time_format");
-                this.PreviewTextBlock.Text = str.ToString();
+                this.PreviewTextBlock.Text = CreateLocString("eid_invalid_date_time_format", "eid_invalid_date_time_format").ToString();
             }
         }
 

@@ -4,7 +4,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 {
 	/// <summary>
 	/// The user settings the sample text of a new template depends on (EditEmailTemplateWindowModel
-	/// .ApplicationSettings), read through the settings service. As a format argument it gives the
+	/// .SampleSettings), read through the settings service. As a format argument it gives the
 	/// user's display name.
 	/// </summary>
 	public class TemplateSampleSettings

@@ -43,7 +43,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
     /// </summary>
     public void RemoveChoice(FieldChoice choice)
     {
-      var result = myChoices.Remove(choice);
+      myChoices.Remove(choice);
     }
   }
 }

@@ -8,7 +8,6 @@ using rad.ReplyAssistant.Core.Localization;
 using rad.ReplyAssistant.Core.Templating;
 using rad.ReplyAssistant.Core.Templating.Fields;
 using rad.ReplyAssistant.Core.UI.Components;
-using ComboBoxItem = Telerik.Windows.Controls.RadComboBoxItem;
 using FileEditor = rad.ReplyAssistant.Core.UI.Components.FileEditor;
 
 namespace rad.ReplyAssistant.Core.UI.Templating.Fields
@@ -111,13 +110,13 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
                     field.Value = false;
 
                     var comboBox = new Telerik.Windows.Controls.RadComboBox();
-                    comboBox.Items.Add(new ComboBoxItem
+                    comboBox.Items.Add(new Telerik.Windows.Controls.RadComboBoxItem
                     {
                         Content = LocalizationManager.Manager.GetString("lbl_false"),
                         Tag = false
                     });
 
-                    comboBox.Items.Add(new ComboBoxItem
+                    comboBox.Items.Add(new Telerik.Windows.Controls.RadComboBoxItem
                     {
                         Content = LocalizationManager.Manager.GetString("lbl_true"),
                         Tag = true
@@ -264,14 +263,14 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields
         /// waits on the outcome. Setting DialogResult closes the window and is only valid when it
         /// was opened with ShowDialog.
         /// </summary>
-        private void CloseWindow(bool validateInput)
+        private void CloseWindow(bool accept)
         {
             foreach (var field in EmailTemplateModel.Fields)
             {
                 field.Validate(true);
             }
 
-            DialogResult = validateInput;
+            DialogResult = accept;
         }
 
         private void OkayButton_OnClick(object sender, RoutedEventArgs e)

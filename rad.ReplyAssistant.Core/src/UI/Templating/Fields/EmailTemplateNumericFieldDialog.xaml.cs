@@ -186,7 +186,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
                 this.UpdateExampleLabel();
                 this.UpdateOkayButton();
 
-                var focus = this.valueTextBox.Focus();
+                this.valueTextBox.Focus();
             }
             catch (Exception ex) {
                 _logger.Fatal(ex, this, sender, e);
@@ -279,9 +279,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
                 try {
                     // Formatting uses the current culture; with "0.000" it gives 1234.560, with
                     // "(0)" (1235), with "0.0" 1234.6, and a blank Format gives 1234.56.
-                    var example = !string.IsNullOrWhiteSpace(this.model.Format) ? 1234.56.ToString(this.model.Format) : 1234.56.ToString();
-
-                    this.previewTextBlock.Text = example;
+                    this.previewTextBlock.Text = !string.IsNullOrWhiteSpace(this.model.Format) ? 1234.56.ToString(this.model.Format) : 1234.56.ToString();
                 }
                 catch (Exception) {
                     this.previewTextBlock.Text = "Select or enter a Numeral format";
@@ -349,7 +347,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating.Fields {
             try {
                 // OK is enabled only while FieldName holds a non-blank value, and it is recomputed
                 // on every model property change.
-                this.okayButton.IsEnabled = !string.IsNullOrWhiteSpace(this.model.FieldName) ? true : false;
+                this.okayButton.IsEnabled = !string.IsNullOrWhiteSpace(this.model.FieldName);
             }
             catch (Exception ex) {
                 _logger.Fatal(ex, this);
