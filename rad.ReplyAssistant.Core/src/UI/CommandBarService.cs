@@ -59,7 +59,7 @@ namespace rad.ReplyAssistant.Core.UI
             if (_initialized) return;
             _initialized = true;
 
-            Initialize_();
+            LoadIcons();
             InitializeExplorerReplyWithTemplateCommandBarPopup();
             InitializeExplorerNewMailFromTemplateCommandBarPopup();
 
@@ -80,7 +80,7 @@ namespace rad.ReplyAssistant.Core.UI
                 return;
             }
 
-            Initialize_();
+            LoadIcons();
             InitializeExplorerReplyWithTemplateCommandBarPopup();
             InitializeExplorerNewMailFromTemplateCommandBarPopup();
         }
@@ -119,7 +119,7 @@ namespace rad.ReplyAssistant.Core.UI
             {
                 // Icons must be reloaded first, because building the buttons looks up each
                 // template's icon in _iconMap.
-                Initialize_();
+                LoadIcons();
                 InitializeExplorerReplyWithTemplateCommandBarPopup();
                 InitializeExplorerNewMailFromTemplateCommandBarPopup();
             }
@@ -129,7 +129,7 @@ namespace rad.ReplyAssistant.Core.UI
         /// Rebuilds the shared image list from every distinct icon path. The position in the list
         /// becomes the image index stored in _iconMap.
         /// </summary>
-        private void Initialize_()
+        private void LoadIcons()
         {
             _iconImageList.Images.Clear();
             _iconMap.Clear();
@@ -177,7 +177,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private void InitializeExplorerReplyWithTemplateCommandBarPopup()
         {
-            ((ADXBaseControlCollection)ExplorerReplyWithTemplateCommandBarPopup.Controls).Clear();
+            ExplorerReplyWithTemplateCommandBarPopup.Controls.Clear();
 
             using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
@@ -187,7 +187,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                 foreach (var folder in rootFolder.EmailTemplateFolders.OrderBy(o => o.Position))
                 {
-                    if (TryGetControlFactoryForEmailTemplateFolder(folder))
+                    if (HasAnyTemplates(folder))
                     {
                         CreateExplorerCommandBarButtonsForEmailTemplateFolder(ExplorerReplyWithTemplateCommandBarPopup.Controls, folder, true);
                     }
@@ -205,7 +205,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private void InitializeExplorerNewMailFromTemplateCommandBarPopup()
         {
-            ((ADXBaseControlCollection)ExplorerNewMailFromTemplateCommandBarPopup.Controls).Clear();
+            ExplorerNewMailFromTemplateCommandBarPopup.Controls.Clear();
 
             using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
@@ -213,7 +213,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                 foreach (var folder in rootFolder.EmailTemplateFolders.OrderBy(o => o.Position))
                 {
-                    if (TryGetControlFactoryForEmailTemplateFolder(folder))
+                    if (HasAnyTemplates(folder))
                     {
                         CreateExplorerCommandBarButtonsForEmailTemplateFolder(ExplorerNewMailFromTemplateCommandBarPopup.Controls, folder, false);
                     }
@@ -247,19 +247,19 @@ namespace rad.ReplyAssistant.Core.UI
                 var templates = databaseContext.EmailTemplates.Where(o => o.FolderId == folder.Id).OrderBy(o => o.Position).ToList();
 
                 // Iteration über subfolders und Rekursion
-                foreach (var x in subFolders)
+                foreach (var subFolder in subFolders)
                 {
-                    if (TryGetControlFactoryForEmailTemplateFolder(x))
+                    if (HasAnyTemplates(subFolder))
                     {
-                        CreateExplorerCommandBarButtonsForEmailTemplateFolder(item.Controls, x, isReply);
+                        CreateExplorerCommandBarButtonsForEmailTemplateFolder(item.Controls, subFolder, isReply);
                     }
                 }
 
-                foreach (var x in templates)
+                foreach (var template in templates)
                 {
-                    if (databaseContext.IsStandardTemplate(x.Id)) continue;
+                    if (databaseContext.IsStandardTemplate(template.Id)) continue;
 
-                    CreateExplorerCommandBarButtonForEmailTemplate(item.Controls, x, isReply);
+                    CreateExplorerCommandBarButtonForEmailTemplate(item.Controls, template, isReply);
                 }
             }
         }
@@ -271,7 +271,7 @@ namespace rad.ReplyAssistant.Core.UI
             item.ControlTag = GenerateControlTag();
             item.ImageTransparentColor = Color.Green;
             item.ImageList = _iconImageList;
-            // Throws if the template's icon path was not loaded by Initialize_, which is why icons
+            // Throws if the template's icon path was not loaded by LoadIcons, which is why icons
             // are loaded before the menus are built. A template without an icon keeps none (-1).
             if (!string.IsNullOrEmpty(template.Icon)) item.Image = _iconMap[template.Icon];
             item.Style = ADXMsoButtonStyle.adxMsoButtonIconAndCaption;
@@ -412,9 +412,9 @@ namespace rad.ReplyAssistant.Core.UI
         /// True when the folder or any descendant holds a template. Templates later skipped as
         /// duplicates still count, so such a folder can appear as an empty popup.
         /// </summary>
-        private bool TryGetControlFactoryForEmailTemplateFolder(EmailTemplateFolder folder)
+        private bool HasAnyTemplates(EmailTemplateFolder folder)
         {
-            return folder.EmailTemplates.Any() || folder.EmailTemplateFolders.Any(TryGetControlFactoryForEmailTemplateFolder);
+            return folder.EmailTemplates.Any() || folder.EmailTemplateFolders.Any(HasAnyTemplates);
         }
 
         public void Dispose()

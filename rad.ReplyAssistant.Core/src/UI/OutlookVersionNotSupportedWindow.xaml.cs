@@ -108,20 +108,18 @@ namespace rad.ReplyAssistant.Core.UI {
             LocString locString = default, locString1 = default;
             try {
                 if (this.IsOutlookToNew) {
-                    System.Windows.Controls.TextBlock textBlock = this.MessageText;
                     locString = new LocString();
                     locString.Key = StringTable.ReadString(82698);
                     locString.DefaultValue = StringTable.ReadString(83044);
-                    textBlock.Text = locString.ToString();
+                    this.MessageText.Text = locString.ToString();
                     ((System.Windows.UIElement)this.UpdateButton).Visibility = (System.Windows.Visibility)(byte)ConstantTable.GetInt(10352);
                     return;
                 }
                 if (this.IsOutlookToOld) {
-                    System.Windows.Controls.TextBlock textBlock = this.MessageText;
                     locString1 = new LocString();
                     locString1.Key = StringTable.ReadString(83328);
                     locString1.DefaultValue = StringTable.ReadString(84066);
-                    textBlock.Text = locString1.ToString();
+                    this.MessageText.Text = locString1.ToString();
                     ((System.Windows.UIElement)this.UpdateButton).Visibility = (System.Windows.Visibility)(byte)ConstantTable.GetInt(10356);
                 }
             }
@@ -136,7 +134,7 @@ namespace rad.ReplyAssistant.Core.UI {
         /// </summary>
         private void UpdateButton_OnClick(object sender, System.Windows.RoutedEventArgs e) {
             try {
-                System.Diagnostics.Process process = System.Diagnostics.Process.Start(Constants.Url_ReplyAssistant.ToString());
+                System.Diagnostics.Process.Start(Constants.Url_ReplyAssistant.ToString());
                 this.DialogResult = new bool?(ConstantTable.GetInt(10360) != 0);
             }
             catch (Exception ex) {

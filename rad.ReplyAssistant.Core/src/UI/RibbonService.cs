@@ -13,7 +13,7 @@ namespace rad.ReplyAssistant.Core.UI
     using Localization;
     using Tools;
     using rad.ReplyAssistant.Core.Model;
-    using Office = global::Microsoft.Office.Interop.Outlook;
+    using Outlook = global::Microsoft.Office.Interop.Outlook;
 
     public class RibbonService
     {
@@ -30,7 +30,7 @@ namespace rad.ReplyAssistant.Core.UI
         public ImageList ImageList { get; set; }
 
         [Dependency]
-        public Office.Application OutlookApplication { get; set; }
+        public Outlook.Application OutlookApplication { get; set; }
 
         [Dependency]
         public ISettingsService SettingsService { get; set; }
@@ -46,19 +46,18 @@ namespace rad.ReplyAssistant.Core.UI
                 var controlButtonMenuText = LocalizationManager.Manager.GetString("tabNewMailFromTemplate");
                 controlButtonMenuText += ": ";
 
-                var customControlMenu =
-                    createMenuEventArgs.AddControl(
-                        CreateCustomControlMenu(controlButtonMenuText));
+                createMenuEventArgs.AddControl(
+                    CreateMenuHeading(controlButtonMenuText));
 
                 // First throws InvalidOperationException if no folder has a null ParentFolderId.
                 // If several match, whichever comes first is used.
-                var rootTemplate = databaseContext.EmailTemplateFolders.First(x => x.ParentFolderId == null);
+                var rootFolder = databaseContext.EmailTemplateFolders.First(x => x.ParentFolderId == null);
 
                 // Folders come before loose templates, and both are sorted by Position.
                 // Folders with no template anywhere below them are left out.
-                foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.Position))
+                foreach (var templateFolder in rootFolder.EmailTemplateFolders.OrderBy(x => x.Position))
                 {
-                    if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
+                    if(!HasAnyTemplates(templateFolder))
                         continue;
 
                     // The new-mail menu's buttons open a new mail, not a reply.
@@ -66,7 +65,7 @@ namespace rad.ReplyAssistant.Core.UI
                         CreateControlMenuForTemplateFolder(templateFolder, false));
                 }
 
-                foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.Position))
+                foreach (var template in rootFolder.EmailTemplates.OrderBy(x => x.Position))
                 {
                     if (databaseContext.IsStandardTemplate(
                         template.Id))
@@ -81,15 +80,13 @@ namespace rad.ReplyAssistant.Core.UI
         /// <summary>
         /// Gibt zurück, ob in dieser Vorlagen-Struktur mindestens eine Vorlage enthalten ist.
         /// </summary>
-        private bool IsTemplateOrEmptyChildTemplateFoldersAvailable(EmailTemplateFolder templateFolder)
+        private bool HasAnyTemplates(EmailTemplateFolder templateFolder)
         {
             // A folder counts as available when it holds a template itself or any descendant
             // folder does. Any() stops at the first hit, so the walk through the subtree ends
             // early. A chain of folders with no templates anywhere returns false.
-            var x = (templateFolder.EmailTemplateFolders.Any(y => IsTemplateOrEmptyChildTemplateFoldersAvailable(y)) ||
-                     templateFolder.EmailTemplates.Any());
-
-            return x;
+            return templateFolder.EmailTemplateFolders.Any(y => HasAnyTemplates(y)) ||
+                   templateFolder.EmailTemplates.Any();
         }
 
         public void UpdateReplyWithTemplateRibbonMenu(ADXRibbonCreateMenuEventArgs createMenuEventArgs)
@@ -97,7 +94,7 @@ namespace rad.ReplyAssistant.Core.UI
             createMenuEventArgs.Clear();
 
             MailMessage message;
-            Office.MailItem selectedOutlookMessage = null;
+            Outlook.MailItem selectedOutlookMessage = null;
 
             try
             {
@@ -112,19 +109,18 @@ namespace rad.ReplyAssistant.Core.UI
 
                 using (var databaseContext = DependencyManager.Container.Resolve<IDatabaseContext>())
                 {
-                    var groupPersonIdsForCurrentUser = EmailService.GetSuggestedTemplateIds(selectedOutlookMessage).ToList();
+                    var suggestedTemplateIds = EmailService.GetSuggestedTemplateIds(selectedOutlookMessage).ToList();
                     // The reply section appears only when this list has entries. The new-mail
                     // section below is always added.
-                    if (groupPersonIdsForCurrentUser.Any())
+                    if (suggestedTemplateIds.Any())
                     {
                         var controlButtonMenuText = LocalizationManager.Manager.GetString("tabReply");
                         controlButtonMenuText += ": ";
 
-                        var customControlMenu =
-                            createMenuEventArgs.AddControl(
-                                CreateCustomControlMenu(controlButtonMenuText));
+                        createMenuEventArgs.AddControl(
+                            CreateMenuHeading(controlButtonMenuText));
 
-                        foreach (var templateId in groupPersonIdsForCurrentUser)
+                        foreach (var templateId in suggestedTemplateIds)
                         {
                             // First throws if no template has this id.
                             var emailTemplate =
@@ -134,12 +130,11 @@ namespace rad.ReplyAssistant.Core.UI
                                 emailTemplate.EmailTemplateVariants.Any(
                                     x => x.Language == EmailAnalyzer.AnalyzeEmail(message).Name);
 
-                            var customControlMenuAddTemplate =
-                                createMenuEventArgs.AddControl(
-                                    CreateControlButtonForTemplate(
-                                        emailTemplate,
-                                        true,
-                                        controlButtonExistingVariant));
+                            createMenuEventArgs.AddControl(
+                                CreateControlButtonForTemplate(
+                                    emailTemplate,
+                                    true,
+                                    controlButtonExistingVariant));
                         }
                     }
 
@@ -147,20 +142,20 @@ namespace rad.ReplyAssistant.Core.UI
                     newMailMenuText += ": ";
 
                     createMenuEventArgs.AddControl(
-                        CreateCustomControlMenu(newMailMenuText));
+                        CreateMenuHeading(newMailMenuText));
 
-                    var rootTemplate = databaseContext.EmailTemplateFolders.First(x => x.ParentFolderId == null);
+                    var rootFolder = databaseContext.EmailTemplateFolders.First(x => x.ParentFolderId == null);
 
-                    foreach (var templateFolder in rootTemplate.EmailTemplateFolders.OrderBy(x => x.Position))
+                    foreach (var templateFolder in rootFolder.EmailTemplateFolders.OrderBy(x => x.Position))
                     {
-                        if (!IsTemplateOrEmptyChildTemplateFoldersAvailable(templateFolder))
+                        if (!HasAnyTemplates(templateFolder))
                             continue;
 
                         createMenuEventArgs.AddControl(
                            CreateControlMenuForTemplateFolder(templateFolder, true));
                     }
 
-                    foreach (var template in rootTemplate.EmailTemplates.OrderBy(x => x.Position))
+                    foreach (var template in rootFolder.EmailTemplates.OrderBy(x => x.Position))
                     {
                         if (databaseContext.IsStandardTemplate(
                             template.Id))
@@ -258,7 +253,7 @@ namespace rad.ReplyAssistant.Core.UI
                            ImageTransparentColor = Color.Transparent,
                            ShowCaption = true,
                            ImageList = ImageList,
-                           Image = 0,
+                           Image = ImageNames.FolderIcon,
                        };
 
             menu.PropertyChanging += (sender, e) =>
@@ -269,9 +264,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                     if (!string.IsNullOrWhiteSpace(fileName))
                     {
-                        var previewImage = Image.FromFile(fileName);
-
-                        e.Value = previewImage;
+                        e.Value = Image.FromFile(fileName);
                     }
                 }
             };
@@ -289,12 +282,11 @@ namespace rad.ReplyAssistant.Core.UI
 
                     foreach (var childTemplateFolder in currentFolder.EmailTemplateFolders.OrderBy(x => x.Position))
                     {
-                        if(!IsTemplateOrEmptyChildTemplateFoldersAvailable(childTemplateFolder))
+                        if(!HasAnyTemplates(childTemplateFolder))
                             continue;
 
-                        var customControlMenu =
-                            e.AddControl(
-                                CreateControlMenuForTemplateFolder(childTemplateFolder, isReply));
+                        e.AddControl(
+                            CreateControlMenuForTemplateFolder(childTemplateFolder, isReply));
                     }
 
                     foreach (var template in currentFolder.EmailTemplates.OrderBy(x => x.Position))
@@ -308,12 +300,11 @@ namespace rad.ReplyAssistant.Core.UI
                         var controlButtonExistingVariant =
                             template.EmailTemplateVariants.Any(x => x.Language == LocalizationManager.Current.CurrentCulture.Name);
 
-                        var customControlMenuLocalizationVariant =
-                            e.AddControl(
-                                CreateControlButtonForTemplate(
-                                    template,
-                                    isReply,
-                                    controlButtonExistingVariant));
+                        e.AddControl(
+                            CreateControlButtonForTemplate(
+                                template,
+                                isReply,
+                                controlButtonExistingVariant));
                     }
                 }
             };
@@ -321,25 +312,25 @@ namespace rad.ReplyAssistant.Core.UI
             return menu;
         }
 
-        private ADXRibbonMenuSeparator CreateCustomControlMenu(string caption)
+        private ADXRibbonMenuSeparator CreateMenuHeading(string caption)
         {
             // A separator with a caption serves as the heading for the section that follows.
-            var customControlMenu = new ADXRibbonMenuSeparator();
-            customControlMenu.Id = CreateId();
-            customControlMenu.Caption = caption;
+            var heading = new ADXRibbonMenuSeparator();
+            heading.Id = CreateId();
+            heading.Caption = caption;
             // The heading is shown on both the explorer ribbon and the mail-read ribbon.
-            customControlMenu.Ribbons = ADXRibbons.msrOutlookExplorer | ADXRibbons.msrOutlookMailRead;
-            return customControlMenu;
+            heading.Ribbons = ADXRibbons.msrOutlookExplorer | ADXRibbons.msrOutlookMailRead;
+            return heading;
         }
 
         private void OpenEmailTemplateReply(long id)
         {
-            Office.Explorer explorer = null;
+            Outlook.Explorer explorer = null;
 
-            Office.Selection selection = null;
+            Outlook.Selection selection = null;
 
-            Office.MailItem mailItem = null;
-            Office.MailItem reply = null;
+            Outlook.MailItem mailItem = null;
+            Outlook.MailItem reply = null;
 
             try
             {
@@ -356,7 +347,7 @@ namespace rad.ReplyAssistant.Core.UI
                     {
                         // The as-cast gives null for items that are not mail, and then nothing is
                         // opened.
-                        mailItem = selection[1] as Office.MailItem;
+                        mailItem = selection[1] as Outlook.MailItem;
 
                         if (mailItem != null)
                         {
@@ -364,7 +355,7 @@ namespace rad.ReplyAssistant.Core.UI
                             // pending when the reply window appears.
                             ActionQueue.Enqueue(new CreateReplyFromTemplateAction(id));
 
-                            reply = (Office.MailItem)mailItem.Reply();
+                            reply = mailItem.Reply();
                             if (SettingsService.GetSettingValue<bool>("RemoveRedundantReplyPrefixes"))
                                 reply.Subject = EmailService.RemoveRedundantReplyPrefixesFromSubject(reply.Subject);
 
@@ -396,13 +387,13 @@ namespace rad.ReplyAssistant.Core.UI
         // neue Mail erstellen
         private void OpenNewEmailFromTemplate(long id)
         {
-            Office.MailItem mailItem = null;
+            Outlook.MailItem mailItem = null;
 
             try
             {
                 // The as-cast yields null instead of throwing, and then nothing is queued or
                 // displayed.
-                mailItem = OutlookApplication.CreateItem(Office.OlItemType.olMailItem) as Office.MailItem;
+                mailItem = OutlookApplication.CreateItem(Outlook.OlItemType.olMailItem) as Outlook.MailItem;
                 if (mailItem != null)
                 {
                     ActionQueue.Enqueue(new CreateReplyFromTemplateAction(id));
@@ -417,7 +408,7 @@ namespace rad.ReplyAssistant.Core.UI
             }
         }
 
-        private MailMessage _buildMailMessageFromOutlook(Office.MailItem selectedOutlookMessage)
+        private MailMessage _buildMailMessageFromOutlook(Outlook.MailItem selectedOutlookMessage)
         {
             var mailMessage = new MailMessage();
             mailMessage.Subject = selectedOutlookMessage.Subject;

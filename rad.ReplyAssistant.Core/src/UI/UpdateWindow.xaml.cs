@@ -87,17 +87,16 @@ namespace rad.ReplyAssistant.Core.UI
                     productChangeLog = productChanges.First();
                 }
                 ChangeLogPanel.DataContext = this.UpdateCheckResult;
-                string result = this.FormatContent(productChangeLog);
-                ChangeLogBrowser.NavigateToString(result);
+                ChangeLogBrowser.NavigateToString(this.FormatContent(productChangeLog));
                 VisualStateManager.GoToElementState(RootGrid, "update", true);
                 return;
             }
             VisualStateManager.GoToElementState(RootGrid, "updateless", true);
         }
 
-        private string FormatContent(ProductChangeLog d)
+        private string FormatContent(ProductChangeLog changeLog)
         {
-            return "<font size=-2 color=gray><html><body>" + d.ChangeLog + "</body></html>";
+            return "<font size=-2 color=gray><html><body>" + changeLog.ChangeLog + "</body></html>";
         }
 
         private void OpenWebsiteButton_OnClick(object sender, RoutedEventArgs e)
@@ -108,7 +107,7 @@ namespace rad.ReplyAssistant.Core.UI
 
         private void UpdateButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var p = Process.Start(Constants.Url_Update.ToString());
+            Process.Start(Constants.Url_Update.ToString());
             this.DialogResult = true;
         }
 

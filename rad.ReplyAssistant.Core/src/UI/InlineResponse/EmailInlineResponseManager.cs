@@ -188,17 +188,17 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 			// A queued insert action takes priority, and returning here means the last selected
 			// template is not inserted as well.
-			var actionQueue = ActionQueue.Dequeue<InsertTemplateAction>();
-			if (actionQueue != null)
+			var queuedAction = ActionQueue.Dequeue<InsertTemplateAction>();
+			if (queuedAction != null)
 			{
-				ShowTemplateById(actionQueue.TemplateId);
+				ShowTemplateById(queuedAction.TemplateId);
 				return;
 			}
 
 			MailItem mailItem = null;
 			try
 			{
-				mailItem = GetCurrentItemFromInspector();
+				mailItem = GetInlineResponseMailItem();
 				if (mailItem == null)
 				{
 					return;
@@ -271,7 +271,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				wordDoc = GetCurrentWordDocFromInspector();
+				wordDoc = GetInlineResponseDocument();
 				if (wordDoc == null)
 				{
 					return;
@@ -344,7 +344,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				wordDoc = GetCurrentWordDocFromInspector();
+				wordDoc = GetInlineResponseDocument();
 				if (wordDoc == null)
 				{
 					return;
@@ -384,7 +384,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				wordDoc = GetCurrentWordDocFromInspector();
+				wordDoc = GetInlineResponseDocument();
 				if (wordDoc == null)
 				{
 					return;
@@ -427,7 +427,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				wordDoc = GetCurrentWordDocFromInspector();
+				wordDoc = GetInlineResponseDocument();
 				if (wordDoc == null)
 				{
 					return;
@@ -463,7 +463,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				wordDoc = GetCurrentWordDocFromInspector();
+				wordDoc = GetInlineResponseDocument();
 				// A true result from the Word document ends here. The mail item is tried only when
 				// the document gives false.
 				if (EmailService.ReplaceTextInMailBody(wordDoc, search, replace))
@@ -475,7 +475,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				MailItem mailItem = null;
 				try
 				{
-					mailItem = GetCurrentItemFromInspector();
+					mailItem = GetInlineResponseMailItem();
 					_ = EmailService.ReplaceTextInMailBody(mailItem, search, replace);
 				}
 				finally
@@ -505,7 +505,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				MailItem mailItem = null;
 				try
 				{
-					mailItem = GetCurrentItemFromInspector();
+					mailItem = GetInlineResponseMailItem();
 					usedTemplateIds = EmailService.GetSuggestedTemplateIds(mailItem).ToList();
 				}
 				finally
@@ -577,7 +577,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 			try
 			{
-				mailItem = GetCurrentItemFromInspector();
+				mailItem = GetInlineResponseMailItem();
 				recipients = mailItem.Recipients;
 				// Read before the menu is built. The refresh button is disabled for a reply with
 				// no recipients.
@@ -715,8 +715,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					var filename = IconTools.GetIconPath(emailTemplate.Icon);
 					if (!filename.IsNullOrEmpty())
 					{
-						var iconImage = Image.FromFile(filename);
-						e.Value = iconImage;
+						e.Value = Image.FromFile(filename);
 					}
 				}
 			};
@@ -752,8 +751,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					var filename = IconTools.GetIconPath(emailTemplateFolder.Icon);
 					if (!filename.IsNullOrEmpty())
 					{
-						var iconImage = Image.FromFile(filename);
-						e.Value = iconImage;
+						e.Value = Image.FromFile(filename);
 					}
 				}
 			};
@@ -823,7 +821,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			MailItem mailItem = null;
 			try
 			{
-				mailItem = GetCurrentItemFromInspector();
+				mailItem = GetInlineResponseMailItem();
 				var isNewEmail = mailItem.IsNewMail();
 				var mailMessage = GetMessageFromOutlookItem();
 				mailMessage.Culture = UICulture;
@@ -854,11 +852,11 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			}
 		}
 
-		private EmailTemplateVariant CreateResponse(long templateId, EmailTemplateModel emailTemplateModel)
+		private EmailTemplateVariant GetTemplateVariant(long templateId, EmailTemplateModel emailTemplateModel)
 		{
 			using (var db = DependencyManager.Container.Resolve<IDatabaseContext>())
 			{
-				var possibleTemplate = db.EmailTemplateVariants
+				var variants = db.EmailTemplateVariants
 					.Where(v => v.EmailTemplateId == templateId)
 					.ToList();
 
@@ -868,14 +866,14 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				// variants (en-US, none), (de-DE, none), (de-DE, 2), the result is (de-DE, 2).
 				// Without that last variant it is (de-DE, none). First throws if the template has
 				// no variants.
-				return possibleTemplate
+				return variants
 						   .FirstOrDefault(t => t.Language == emailTemplateModel.CultureId.Name &&
 												t.GreetingFormAsEnum == emailTemplateModel.GreetingForm) ??
-					   possibleTemplate.FirstOrDefault(t =>
+					   variants.FirstOrDefault(t =>
 						   t.Language == emailTemplateModel.CultureId.Name && t.GreetingFormAsEnum == null) ??
-					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.CurrentCulture.Name) ??
-					   possibleTemplate.FirstOrDefault(t => t.Language == LocalizationManager.Current.FallbackCulture.Name) ??
-					   possibleTemplate.First();
+					   variants.FirstOrDefault(t => t.Language == LocalizationManager.Current.CurrentCulture.Name) ??
+					   variants.FirstOrDefault(t => t.Language == LocalizationManager.Current.FallbackCulture.Name) ??
+					   variants.First();
 			}
 		}
 
@@ -903,7 +901,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			}
 		}
 
-		private Document GetCurrentWordDocFromInspector()
+		private Document GetInlineResponseDocument()
 		{
 			Explorer explorer = null;
 			try
@@ -924,7 +922,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			}
 		}
 
-		private MailItem GetCurrentItemFromInspector()
+		private MailItem GetInlineResponseMailItem()
 		{
 			Explorer explorer = null;
 			try
@@ -951,7 +949,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Recipient recipient = null;
 			try
 			{
-				mailItem = GetCurrentItemFromInspector();
+				mailItem = GetInlineResponseMailItem();
 				var message = new MailMessage();
 				recipients = mailItem.Recipients;
 
@@ -962,9 +960,9 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 					// message of the conversation, whose sender is the person being answered.
 					if (MailItemTracker.ExistsReplyTracking(mailItem.ConversationIndex))
 					{
-						var conversationIndex = MailItemTracker.GetOriginalMailItemEntryId(mailItem.ConversationIndex);
+						var originalEntryId = MailItemTracker.GetOriginalMailItemEntryId(mailItem.ConversationIndex);
 						nameSpace = ((_Application)OutlookApplication).GetNamespace(@"MAPI");
-						item = nameSpace.GetItemFromID(conversationIndex) as MailItem;
+						item = nameSpace.GetItemFromID(originalEntryId) as MailItem;
 					}
 				}
 
@@ -1057,7 +1055,7 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 				using (var transaction = db.BeginTransaction(true))
 				{
 					string address = null;
-					mailItem = GetCurrentItemFromInspector();
+					mailItem = GetInlineResponseMailItem();
 					recipients = mailItem.Recipients;
 					if (recipients.Count > 0)
 					{
@@ -1142,17 +1140,17 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 		private ADXRibbonCheckBox CreateCultureCheckBox(CultureInfo culture)
 		{
-			var line = new ADXRibbonCheckBox();
-			line.Ribbons = ADXRibbons.Inspector;
-			line.Id = GetAutoId();
-			line.Pressed = UICulture.Name == culture.Name;
-			line.Caption = culture.NativeName;
-			line.OnClick += (_, _, _) =>
+			var checkBox = new ADXRibbonCheckBox();
+			checkBox.Ribbons = ADXRibbons.Inspector;
+			checkBox.Id = GetAutoId();
+			checkBox.Pressed = UICulture.Name == culture.Name;
+			checkBox.Caption = culture.NativeName;
+			checkBox.OnClick += (_, _, _) =>
 			{
 				SetLanguage(culture);
 			};
 
-			return line;
+			return checkBox;
 		}
 
 		private ADXRibbonMenu CreateCultureMenu()
@@ -1181,11 +1179,11 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 
 			cultureMenu.Controls.Add(CreateMenuSeparator(""));
 
-			foreach (var cultureInfo1 in LocalizationManager.Manager.GetAllCultures())
+			foreach (var culture in LocalizationManager.Manager.GetAllCultures())
 			{
-				if (cultureInfo1.Name != "de-DE" && cultureInfo1.Name != "en-US")
+				if (culture.Name != "de-DE" && culture.Name != "en-US")
 				{
-					cultureMenu.Controls.Add(CreateCultureCheckBox(cultureInfo1));
+					cultureMenu.Controls.Add(CreateCultureCheckBox(culture));
 				}
 			}
 
@@ -1198,8 +1196,8 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				mailItem = GetCurrentItemFromInspector();
-				wordDoc = GetCurrentWordDocFromInspector();
+				mailItem = GetInlineResponseMailItem();
+				wordDoc = GetInlineResponseDocument();
 
 				var format = EmailService.GetBodyFormat(mailItem);
 				switch (format)
@@ -1278,14 +1276,14 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 			Document wordDoc = null;
 			try
 			{
-				mailItem = GetCurrentItemFromInspector();
-				wordDoc = GetCurrentWordDocFromInspector();
+				mailItem = GetInlineResponseMailItem();
+				wordDoc = GetInlineResponseDocument();
 
 				var format = EmailService.GetBodyFormat(mailItem);
 
 				using (var emailTemplateModel = GetModel(true))
 				{
-					var templateVariant = CreateResponse(templateId, emailTemplateModel);
+					var templateVariant = GetTemplateVariant(templateId, emailTemplateModel);
 					if (templateVariant == null)
 					{
 						return;

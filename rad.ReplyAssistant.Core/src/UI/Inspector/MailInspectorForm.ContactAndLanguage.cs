@@ -20,7 +20,7 @@ using Telerik.Windows;
 using Microsoft.Office.Interop.Word;
 using Unity;
 using Telerik.Windows.Controls;
-using irm = Microsoft.Office.Interop.Outlook;
+using Outlook = Microsoft.Office.Interop.Outlook;
 using ItemsControl = System.Windows.Controls.ItemsControl;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxResult = System.Windows.MessageBoxResult;
@@ -38,7 +38,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         /// </summary>
         private void ConfirmMissingAttachments(ref bool cancel)
         {
-            irm.MailItem mailItem = null;
+            Outlook.MailItem mailItem = null;
             MissingAttachmentWarningWindow warningWindow = null;
             bool? dialogResult = null;
 
@@ -84,9 +84,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         /// Otherwise <b>null</b>.</returns>
         private ContactInfo FindSenderContact(IDatabaseContext db)
         {
-            irm.MailItem mailItem = null;
-            irm.Recipients recipients = null;
-            irm.Recipient recipient = null;
+            Outlook.MailItem mailItem = null;
+            Outlook.Recipients recipients = null;
+            Outlook.Recipient recipient = null;
             string emailadr = null;
 
             try
@@ -164,8 +164,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             // of them use the new language.
             UpdateLanguageMenuChecks();
             RefreshTemplatePreviews();
-            ApplyBodyTemplate();
-            ApplySubjectTemplate();
+            RefreshSalutationText();
+            RefreshClosingText();
 
             // Saves the chosen language for the contact, which creates the record on first use.
             UpdateContactRecord(ci.Name);
@@ -176,9 +176,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         /// </summary>
         private void UpdateContactRecord(string language = null, GreetingForm? contactGreetingForm = default(GreetingForm?))
         {
-            irm.MailItem mailItem = null;
-            irm.Recipients recipients = null;
-            irm.Recipient recipient = null;
+            Outlook.MailItem mailItem = null;
+            Outlook.Recipients recipients = null;
+            Outlook.Recipient recipient = null;
 
             try
             {
@@ -438,8 +438,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             this.CurrentGreetingForm = form;
 
             // update
-            ApplyBodyTemplate();
-            ApplySubjectTemplate();
+            RefreshSalutationText();
+            RefreshClosingText();
 
             // store new settings
             UpdateContactRecord(null, form);

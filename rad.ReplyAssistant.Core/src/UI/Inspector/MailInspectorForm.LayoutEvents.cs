@@ -42,11 +42,11 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 		{
 			// Each call adds another subscription to every event below, so this must run only once
 			// per form or each handler fires repeatedly.
-			replyContextMenu.Opening += SalutationMenu_OnOpening;
-			recipientsMenuItem.Click += EditGreetingMenuItem_OnClick;
+			salutationsContextMenu.Opening += SalutationMenu_OnOpening;
+			editSalutationMenuItem.Click += EditGreetingMenuItem_OnClick;
 			// Both salutation items share one handler, so that handler has to tell them apart by
 			// its sender.
-			firstTemplateMenuItem.Click += InsertSalutationMenuItem_OnClick;
+			salutationItemOne.Click += InsertSalutationMenuItem_OnClick;
 			salutationItemTwo.Click += InsertSalutationMenuItem_OnClick;
 			closingItemOne.Click += InsertClosingMenuItem_OnClick;
 			closingItemTwo.Click += InsertClosingMenuItem_OnClick;
@@ -65,8 +65,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 			FormLocationBottomMenuItem.Checked += FormLocationMenuItem_OnCheckedChanged;
 			FormLocationBottomMenuItem.Unchecked += FormLocationMenuItem_OnUncheckedChanged;
 			editTemplateMenuItem.Click += OpenSettingsMenuItem_OnClick;
-			manageTemplatesMenuItem.Checked += ShowTopTemplatesMenuItem_OnChecked;
-			manageTemplatesMenuItem.Unchecked += ShowTopTemplatesMenuItem_OnUnchecked;
+			showTopTemplatesMenuItem.Checked += ShowTopTemplatesMenuItem_OnChecked;
+			showTopTemplatesMenuItem.Unchecked += ShowTopTemplatesMenuItem_OnUnchecked;
 		}
 
 		/// <summary>

@@ -38,15 +38,15 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         #region Methods
 
         private EmailTemplateVariant GetTemplateVariant(long templateId,
-            EmailTemplateModel template)
+            EmailTemplateModel model)
         {
             using (var context = DependencyManager.Container.Resolve<IDatabaseContext>())
             {
                 var variants = context.EmailTemplateVariants
                     .Where(variant => variant.EmailTemplateId == templateId).ToList();
 
-                var result = variants.FirstOrDefault(variant => variant.Language == template.CultureId.Name && variant.GreetingFormAsEnum == template.GreetingForm) ??
-                             variants.FirstOrDefault(variant => variant.Language == template.CultureId.Name && variant.GreetingFormAsEnum == null) ??
+                var result = variants.FirstOrDefault(variant => variant.Language == model.CultureId.Name && variant.GreetingFormAsEnum == model.GreetingForm) ??
+                             variants.FirstOrDefault(variant => variant.Language == model.CultureId.Name && variant.GreetingFormAsEnum == null) ??
                              variants.FirstOrDefault(MatchesPrimaryTemplate) ??
                              variants.FirstOrDefault(MatchesAlternateTemplate);
 
@@ -310,10 +310,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 mailItem = MailItem;
                 var body = mailItem.Body;
 
-                if (!string.IsNullOrEmpty(firstText) && !string.IsNullOrEmpty(body) &&
-                    body.Contains(firstText))
+                if (!string.IsNullOrEmpty(closingText) && !string.IsNullOrEmpty(body) &&
+                    body.Contains(closingText))
                 {
-                    SetMailTemplateText(firstText, text);
+                    SetMailTemplateText(closingText, text);
                 }
                 else
                 {
@@ -328,7 +328,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 }
             }
 
-            firstText = text;
+            closingText = text;
 
             UpdateContactRecord(null, greetingForm);
         }
@@ -341,7 +341,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             if (radMenuItem == null) return;
 
             GreetingForm greetingForm;
-            if (radMenuItem == firstTemplateMenuItem)
+            if (radMenuItem == salutationItemOne)
             {
                 greetingForm = GreetingForm.Formal;
             }
@@ -380,10 +380,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 mailItem = MailItem;
                 var body = mailItem.Body;
 
-                if (!string.IsNullOrEmpty(bodyTemplate) && !string.IsNullOrEmpty(body) &&
-                    body.Contains(bodyTemplate))
+                if (!string.IsNullOrEmpty(salutationText) && !string.IsNullOrEmpty(body) &&
+                    body.Contains(salutationText))
                 {
-                    SetMailTemplateText(bodyTemplate, text);
+                    SetMailTemplateText(salutationText, text);
                 }
                 else
                 {
@@ -399,7 +399,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
 
             CurrentGreetingForm = greetingForm;
-            bodyTemplate = text;
+            salutationText = text;
 
             UpdateContactRecord(null, greetingForm);
         }

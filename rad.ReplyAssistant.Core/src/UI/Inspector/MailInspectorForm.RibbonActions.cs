@@ -48,7 +48,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 // The for loop has a single variable i, so each handler needs its own copy;
                 // without it every button would insert the field for the value i has after the
                 // loop ends.
-                var i1 = i;
+                var fieldType = i;
 
                 // A fresh Guid per button keeps control Ids unique across rebuilds.
                 button = new ADXRibbonButton
@@ -66,7 +66,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 {
                     // The loop value is used as an EmailExtractionType value, so the loop bounds
                     // must stay within that enum.
-                    string insertField = EmailExtraction.EnumToFormatString((EmailExtractionType)i1);
+                    string insertField = EmailExtraction.EnumToFormatString((EmailExtractionType)fieldType);
                     InsertText(insertField);
                 };
                 adxRibbonCreateMenuEventArgs.AddControl(button);
@@ -113,7 +113,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
         }
 
-        private void InsertGreeting(object sender, IRibbonControl e, bool o)
+        private void InsertGreeting(object sender, IRibbonControl e, bool pressed)
         {
             if (!IsActiveInspector())
                 return;
@@ -123,7 +123,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             InsertText(locString.LocalizedString());
         }
 
-        private void OpenBulkSendMail(object sender, IRibbonControl e, bool o)
+        private void OpenBulkSendMail(object sender, IRibbonControl e, bool pressed)
         {
             if (!IsActiveInspector())
                 return;
@@ -153,35 +153,31 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             bulkSendMailWindow.ShowDialog();
         }
 
-        private void InsertSignature(object sender, IRibbonControl e, bool o)
+        private void InsertSignature(object sender, IRibbonControl e, bool pressed)
         {
             if ( !IsActiveInspector() )
             {
                 return;
             }
-            EmailService emailService = EmailService;
-            Microsoft.Office.Interop.Outlook.Inspector inspector = OutlookInspector;
             LocString locString = new LocString();
             locString.SetKey(StringTable.ReadString(19181));
             locString.SetComment(StringTable.ReadString(19192));
             // Unlike the other blocks, the signature is always inserted directly, never pasted.
-            emailService.InsertTextToMailBody(inspector, locString.LocalizedString());
+            EmailService.InsertTextToMailBody(OutlookInspector, locString.LocalizedString());
         }
 
-        private void InsertClosing(object sender, IRibbonControl e, bool o)
+        private void InsertClosing(object sender, IRibbonControl e, bool pressed)
         {
             if (!IsActiveInspector())
                 return;
-            EmailService emailService = EmailService;
-            Microsoft.Office.Interop.Outlook.Inspector inspector = OutlookInspector;
             LocString locString = new LocString();
             locString.SetKey(StringTable.ReadString(19143));
             locString.SetComment(StringTable.ReadString(19158));
             // The closing is also inserted directly, never pasted.
-            emailService.InsertTextToMailBody(inspector, locString.LocalizedString());
+            EmailService.InsertTextToMailBody(OutlookInspector, locString.LocalizedString());
         }
 
-        private void InsertSalutation(object sender, IRibbonControl e, bool o)
+        private void InsertSalutation(object sender, IRibbonControl e, bool pressed)
         {
             if (!IsActiveInspector())
                 return;
@@ -191,7 +187,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             InsertText(locString.LocalizedString());
         }
 
-        private void InsertSignOff(object sender, IRibbonControl e, bool o)
+        private void InsertSignOff(object sender, IRibbonControl e, bool pressed)
         {
             if (!IsActiveInspector())
                 return;
@@ -201,7 +197,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             InsertText(locString.LocalizedString());
         }
 
-        private void InsertIntroduction(object sender, IRibbonControl e, bool o)
+        private void InsertIntroduction(object sender, IRibbonControl e, bool pressed)
         {
             if (!IsActiveInspector())
                 return;
@@ -242,15 +238,15 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         private bool IsOutlookEditorActive()
         {
             IntPtr handle;
-            StringBuilder p;
+            StringBuilder moduleFileName;
             string name;
             int version;
             try
             {
                 handle = WinAPI.GetForegroundWindow();
-                p = new StringBuilder(ConstantTable.GetInt(12820));
-                WinAPI.GetWindowModuleFileName( handle, p, p.Capacity );
-                name = p.ToString();
+                moduleFileName = new StringBuilder(ConstantTable.GetInt(12820));
+                WinAPI.GetWindowModuleFileName( handle, moduleFileName, moduleFileName.Capacity );
+                name = moduleFileName.ToString();
                 version = GetAppVersion(handle);
                 return string.Equals(System.IO.Path.GetFileName(name), "outlook.exe", StringComparison.OrdinalIgnoreCase) && version == ConstantTable.GetInt(12824);
             }

@@ -61,30 +61,30 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 				using (IDatabaseTransaction transaction = context.BeginTransaction(true))
 				{
 					// Save Recipients note
-					var txtNewRecipientNote = ConversationTextBox.Text;
+					var conversationNoteText = ConversationTextBox.Text;
 					// Empty text leaves any stored note unchanged; clearing the box never deletes
 					// a note.
-					if (! string.IsNullOrEmpty(txtNewRecipientNote))
+					if (! string.IsNullOrEmpty(conversationNoteText))
 					{
-						String recipientConversationId = EmailService.GetConversationId(mailItem);
-						if (! string.IsNullOrEmpty(recipientConversationId))
+						String conversationId = EmailService.GetConversationId(mailItem);
+						if (! string.IsNullOrEmpty(conversationId))
 						{
-							ConversationNote recipientNote = context.ConversationNotes.FirstOrDefault(x => x.ConversationId == recipientConversationId);
+							ConversationNote conversationNote = context.ConversationNotes.FirstOrDefault(x => x.ConversationId == conversationId);
 
-							if (recipientNote == null)
+							if (conversationNote == null)
 							{
-								recipientNote = new ConversationNote();
-								recipientNote.ConversationId = recipientConversationId;
-								context.ConversationNotes.InsertOnSubmit(recipientNote);
+								conversationNote = new ConversationNote();
+								conversationNote.ConversationId = conversationId;
+								context.ConversationNotes.InsertOnSubmit(conversationNote);
 							}
 
-							recipientNote.Note = txtNewRecipientNote;
+							conversationNote.Note = conversationNoteText;
 						}
 					}
 
 					// Save Sender note
-					var txtNewSenderNote = recipientsTextBox.Text;
-					if (! string.IsNullOrEmpty(txtNewSenderNote))
+					var contactNoteText = contactNoteTextBox.Text;
+					if (! string.IsNullOrEmpty(contactNoteText))
 					{
 						string recipientEmailAddress = null;
 						if (isInReadMode)
@@ -119,7 +119,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 								context.ContactNotes.InsertOnSubmit(note);
 							}
 
-							note.Note = txtNewSenderNote;
+							note.Note = contactNoteText;
 						}
 					}
 
@@ -147,7 +147,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             isChangingFormLocation = true;
 
             // First throws if no forms item matches IsMailFormItem.
-            var form = ((ADXOlFormsCollection)Form.FormsManager.Items).OfType<AddinExpress.OL.ADXOlFormsCollectionItem>().First(IsMailFormItem);
+            var form = Form.FormsManager.Items.OfType<AddinExpress.OL.ADXOlFormsCollectionItem>().First(IsMailFormItem);
 
             // The setting is written only when the layout actually changes.
             if (layout != form.InspectorLayout)
@@ -255,7 +255,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
         private void FormLocationMenuItem_OnCheckedChanged(object sender, RoutedEventArgs e)
         {
-            if (isLoaded)
+            if (isSyncingLocationChecks)
                 return;
 
             if (sender == FormLocationTopMenuItem)
@@ -265,14 +265,14 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             // Guards the uncheck below so the Unchecked handler returns early instead of
             // re-checking the item just cleared.
-            isLoaded = true;
+            isSyncingLocationChecks = true;
 
             if (sender == FormLocationTopMenuItem)
                 FormLocationBottomMenuItem.IsChecked = false;
             if (sender == FormLocationBottomMenuItem)
                 FormLocationTopMenuItem.IsChecked = false;
 
-            isLoaded = false;
+            isSyncingLocationChecks = false;
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
         /// </summary>
         private void FormLocationMenuItem_OnUncheckedChanged(object sender, RoutedEventArgs e)
         {
-            if (isLoaded)
+            if (isSyncingLocationChecks)
                 return;
 
             if (sender == FormLocationTopMenuItem)

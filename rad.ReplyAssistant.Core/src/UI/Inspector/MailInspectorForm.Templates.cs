@@ -19,9 +19,9 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 {
     public partial class MailInspectorForm : UserControlBase
     {
-        private void ApplySubjectTemplate()
+        private void RefreshClosingText()
         {
-            if (firstText == null) return;
+            if (closingText == null) return;
 
             MailItem mail = null;
 
@@ -30,11 +30,11 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 mail = MailItem;
                 string mailText = mail.Body;
 
-                if (!String.IsNullOrEmpty(firstText))
+                if (!String.IsNullOrEmpty(closingText))
                 {
                     // Rendering happens only while the current text still appears in the mail; if
                     // it is gone, the mail stays unchanged.
-                    if (!String.IsNullOrWhiteSpace(mailText) && mailText.Contains(firstText))
+                    if (!String.IsNullOrWhiteSpace(mailText) && mailText.Contains(closingText))
                     {
                         string replacedContent;
                         // Language is read inside the using block because the model is disposed
@@ -47,10 +47,10 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         
                         if (!string.IsNullOrEmpty(replacedContent))
                         {
-                            // firstText then holds the rendered text, so the next call looks for
+                            // closingText then holds the rendered text, so the next call looks for
                             // that text in the mail instead of the old marker.
-                            this.SetMailTemplateText(firstText, replacedContent);
-                            firstText = replacedContent;
+                            this.SetMailTemplateText(closingText, replacedContent);
+                            closingText = replacedContent;
                         }
                     }
                 }
@@ -63,11 +63,11 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
         }
 
-        private void ApplyBodyTemplate()
+        private void RefreshSalutationText()
         {
-            if (logger.IsTraceEnabled) logger.Trace("LoadBodyTemplate: _bodyTemplateName={0}", bodyTemplate);
+            if (logger.IsTraceEnabled) logger.Trace("LoadBodyTemplate: _bodyTemplateName={0}", salutationText);
 
-            if (bodyTemplate == null)
+            if (salutationText == null)
             {
                 if (logger.IsTraceEnabled) logger.Trace("LoadBodyTemplate: _bodyTemplateName==null", new object[0]);
                 return;
@@ -82,7 +82,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                 // A null template returned earlier; an empty template or missing text ends up in
                 // the trace branch below.
-                if (!String.IsNullOrEmpty(bodyTemplate) && !String.IsNullOrWhiteSpace(mailText) && mailText.Contains(bodyTemplate))
+                if (!String.IsNullOrEmpty(salutationText) && !String.IsNullOrWhiteSpace(mailText) && mailText.Contains(salutationText))
                 {
                     string replacedContent;
                     using (var templateModel = BuildEmailTemplateModel(true))
@@ -102,17 +102,17 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         {
                             logger.Trace("LoadBodyTemplate: about to call ReplaceMailBodyTemplateName");
                         }
-                        this.SetMailTemplateText(bodyTemplate, replacedContent);
+                        this.SetMailTemplateText(salutationText, replacedContent);
                         // Kept in step with the mail so a later call replaces this rendered text
                         // rather than the original name.
-                        bodyTemplate = replacedContent;
+                        salutationText = replacedContent;
                     }
                 }
                 else
                 {
                     if (logger.IsTraceEnabled)
                     {
-                        logger.Trace("LoadBodyTemplate: rawContent not given: _bodyTemplateName={0}", bodyTemplate);
+                        logger.Trace("LoadBodyTemplate: rawContent not given: _bodyTemplateName={0}", salutationText);
                     }
                 }
             }
@@ -122,18 +122,18 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
             }
         }
 
-        private void SetMailTemplateText(string oldTemplateName, string newTemplateName)
+        private void SetMailTemplateText(string oldText, string newText)
         {
             // IsMailItemEdited gets this.MailItem, not the reference taken below from the
             // inspector.
-            if (EmailService.ReplaceTextInMailBody(OutlookInspector, oldTemplateName, newTemplateName)) return;
+            if (EmailService.ReplaceTextInMailBody(OutlookInspector, oldText, newText)) return;
 
             MailItem mail = null;
 
             try
             {
                 mail = MailItem;
-                EmailService.ReplaceTextInMailBody(mail, oldTemplateName, newTemplateName);
+                EmailService.ReplaceTextInMailBody(mail, oldText, newText);
             }
             finally
             {
@@ -202,8 +202,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
                 // Newlines are removed before cutting the header to 50 characters so it fits on
                 // one line; the tooltip keeps the full text.
-                firstTemplateMenuItem.Header = firstGreeting.Replace(Environment.NewLine, "").Truncate(50, "");
-                firstTemplateMenuItem.ToolTip = firstGreeting.Replace(Environment.NewLine, "");
+                salutationItemOne.Header = firstGreeting.Replace(Environment.NewLine, "").Truncate(50, "");
+                salutationItemOne.ToolTip = firstGreeting.Replace(Environment.NewLine, "");
                 salutationItemTwo.Header = secondGreeting.Replace(Environment.NewLine, "").Truncate(50, "");
                 salutationItemTwo.ToolTip = secondGreeting.Replace(Environment.NewLine, "");
                 closingItemOne.Header = firstClosing.Replace(Environment.NewLine, "").Truncate(50, "");
@@ -228,7 +228,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 {
                     // Only in compose mode does the recipients menu depend on the count; read mode
                     // leaves its state as it was.
-                    recipientsMenuItem.IsEnabled = recipients.Count > 0;
+                    editSalutationMenuItem.IsEnabled = recipients.Count > 0;
                     forwardButton.Visibility = System.Windows.Visibility.Visible;
                     GreetingButton.Visibility = System.Windows.Visibility.Visible;
                     LanguageButton.Visibility = System.Windows.Visibility.Visible;
@@ -249,7 +249,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 // The conversation box is enabled only when the mail has a ConversationIndex, the
                 // key its note is saved under.
                 ConversationTextBox.IsEnabled = !String.IsNullOrEmpty(mail.ConversationIndex);
-                recipientsTextBox.IsEnabled = recipients.Count > 0;
+                contactNoteTextBox.IsEnabled = recipients.Count > 0;
 
                 // The stored notes are shown under the keys Save writes them with: the conversation
                 // id, and the lower-case address of the sender (read mode) or the first recipient.
@@ -259,21 +259,21 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                 using (var context = Tools.DependencyManager.Current.Resolve<Database.IDatabaseContext>())
                 {
                     ConversationTextBox.Text = context.ConversationNotes.Where(x => x.ConversationId == conversationId).Select(x => x.Note).FirstOrDefault();
-                    recipientsTextBox.Text = context.ContactNotes.Where(x => x.ContactEmailAddress == address).Select(x => x.Note).FirstOrDefault();
+                    contactNoteTextBox.Text = context.ContactNotes.Where(x => x.ContactEmailAddress == address).Select(x => x.Note).FirstOrDefault();
                 }
 
                 // First throws if no forms item matches IsReplyFormCollectionItem, so the panel's
                 // forms item must already be registered.
                 var item = Form.FormsManager.Items.OfType<ADXOlFormsCollectionItem>().First(IsReplyFormCollectionItem);
 
-                // isLoaded is true while the menu checks are set from the current layout and
+                // isSyncingLocationChecks is true while the menu checks are set from the current layout and
                 // setting, and false again afterwards, so the location handlers, which return
                 // while it is set, can tell these changes from user clicks.
-                isLoaded = true;
+                isSyncingLocationChecks = true;
                 FormLocationTopMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.TopSubpane;
                 FormLocationBottomMenuItem.IsChecked = item.InspectorLayout == ADXOlInspectorLayout.BottomSubpane;
-                manageTemplatesMenuItem.IsChecked = SettingsService.GetSettingValue<bool>("ShowTopTemplates");
-                isLoaded = false;
+                showTopTemplatesMenuItem.IsChecked = SettingsService.GetSettingValue<bool>("ShowTopTemplates");
+                isSyncingLocationChecks = false;
 
                 // Layouts other than top and bottom subpane leave the icon unchanged.
                 switch (item.InspectorLayout)
