@@ -126,9 +126,9 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
 		private void SetFileChooserFilter()
 		{
-			LocString fileFilter = default( LocString );
-			LocString fileFilter2 = default( LocString );
-			LocString fileFilter3 = default( LocString );
+			LocString csvFileFilter = default( LocString );
+			LocString excelFileFilter = default( LocString );
+			LocString plainTextFileFilter = default( LocString );
 			try
 			{
 				this.removeSelectedButton.IsEnabled = !this.model.RecipientsAreImported();
@@ -147,33 +147,33 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				switch ( this.model.RecipientsSource )
 				{
 					case BulkSendMailRecipientsSource.CommaSeparatedValuesFile:
-						fileFilter = new LocString();
-						fileFilter.SetKey( "CommaSeparatedValuesFileFilter" );
-						fileFilter.DefaultValue = LocalizationManager.Manager.GetString( "CommaSeparatedValuesFileFilter" );
-						this.fileChooser.Filter = fileFilter.Value;
+						csvFileFilter = new LocString();
+						csvFileFilter.SetKey( "CommaSeparatedValuesFileFilter" );
+						csvFileFilter.DefaultValue = LocalizationManager.Manager.GetString( "CommaSeparatedValuesFileFilter" );
+						this.fileChooser.Filter = csvFileFilter.Value;
 						this.fileChooser.DefaultExtension = this.model.RecipientsFileAllowedExtensions[ 0 ];
 						break;
 
 					case BulkSendMailRecipientsSource.ExcelFile:
-						fileFilter2 = new LocString();
-						fileFilter2.SetKey( "ExcelFileFilter" );
-						fileFilter2.DefaultValue = LocalizationManager.Manager.GetString( "ExcelFileFilter" );
-						this.fileChooser.Filter = fileFilter2.Value;
+						excelFileFilter = new LocString();
+						excelFileFilter.SetKey( "ExcelFileFilter" );
+						excelFileFilter.DefaultValue = LocalizationManager.Manager.GetString( "ExcelFileFilter" );
+						this.fileChooser.Filter = excelFileFilter.Value;
 						this.fileChooser.DefaultExtension = this.model.RecipientsFileAllowedExtensions[ 0 ];
 						break;
 
 					case BulkSendMailRecipientsSource.PlainTextFile:
-						fileFilter3 = new LocString();
-						fileFilter3.SetKey( "PlainTextFileFilter" );
-						fileFilter3.DefaultValue = LocalizationManager.Manager.GetString( "PlainTextFileFilter" );
-						this.fileChooser.Filter = fileFilter3.Value;
+						plainTextFileFilter = new LocString();
+						plainTextFileFilter.SetKey( "PlainTextFileFilter" );
+						plainTextFileFilter.DefaultValue = LocalizationManager.Manager.GetString( "PlainTextFileFilter" );
+						this.fileChooser.Filter = plainTextFileFilter.Value;
 						this.fileChooser.DefaultExtension = this.model.RecipientsFileAllowedExtensions[ 0 ];
 						break;
 				}
 			}
 			catch ( Exception exception )
 			{
-				logger.Error( exception, this, fileFilter, fileFilter2, fileFilter3 );
+				logger.Error( exception, this, csvFileFilter, excelFileFilter, plainTextFileFilter );
 				throw;
 			}
 		}
@@ -351,7 +351,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				// that row.
 				this.recipientsGridView.CurrentItem = recipient;
 				this.recipientsGridView.SelectedItem = recipient;
-				bool beginEditSucceeded = this.recipientsGridView.BeginEdit();
+				this.recipientsGridView.BeginEdit();
 			}
 			catch ( Exception exception )
 			{
@@ -376,7 +376,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				foreach ( var recipient in this.recipientsGridView.SelectedItems.OfType<BulkSendMailRecipient>().ToList() )
 				{
 					_recipient = recipient;
-					bool removed = this.model.Recipients.Remove( recipient );
+					this.model.Recipients.Remove( recipient );
 				}
 			}
 			catch ( Exception exception )

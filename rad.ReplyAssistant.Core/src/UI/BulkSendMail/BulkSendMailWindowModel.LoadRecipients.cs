@@ -83,16 +83,16 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				// Invoke blocks until the whole loop has run on the dispatcher thread.
 				InvokeOnDispatcher(new Action(() =>
 				                              	{
-				                              		foreach (BulkSendMailRecipient recipOfLoop in recipients)
+				                              		foreach (BulkSendMailRecipient newRecipient in recipients)
 				                              		{
 																								// Counts the recipients already in the list that have
 																								// the same address, ignoring case.
-																								var existingRecips = this.recipients.Where(c => string.Equals(c.MailAddress, recipOfLoop.MailAddress, StringComparison.OrdinalIgnoreCase));
-																								UInt32 existingRecipsCount = Convert.ToUInt32(existingRecips.Count());
+																								var existingRecips = this.recipients.Where(c => string.Equals(c.MailAddress, newRecipient.MailAddress, StringComparison.OrdinalIgnoreCase));
+																								int existingRecipsCount = existingRecips.Count();
 																								// 0 matches gives None, 2 or more give
 																								// DuplicatesWithDifferentContactIDs, and exactly 1
 																								// is split by whether it comes from outside Outlook.
-																								recipOfLoop.DupReason = (existingRecipsCount < 1)
+																								newRecipient.DupReason = (existingRecipsCount < 1)
 				                              		                                ? BulkSendMailRecipientDupReason.None
 				                              		                                : ((existingRecipsCount > 1)
 				                              		                                   	? BulkSendMailRecipientDupReason.DuplicatesWithDifferentContactIDs
@@ -100,7 +100,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 				                              		                                   	   	? BulkSendMailRecipientDupReason.ExternalWithExistingInternalContactID
 				                              		                                   	   	: BulkSendMailRecipientDupReason.DuplicatesWithSameContactIDs));
 																								// Duplicates are kept; their reason shows in the list.
-																								this.recipients.Add(recipOfLoop);
+																								this.recipients.Add(newRecipient);
 				                              		}
 				                              	}));
 			}

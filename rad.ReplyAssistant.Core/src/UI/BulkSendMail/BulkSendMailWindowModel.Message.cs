@@ -20,17 +20,17 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         {
             var bulkSendMailMessage = new BulkSendMailMessage();
             bulkSendMailMessage.To = bulkSendMailRecipient.MailAddress;
-            bulkSendMailMessage.Subject = ((MailItem) MailItem).Subject;
+            bulkSendMailMessage.Subject = MailItem.Subject;
 
             // Only plain and unspecified master formats map to PlainText; HTML and RTF both become
             // Html.
-            bulkSendMailMessage.BodyFormat = (TextFormat)
-                (((MailItem) MailItem).BodyFormat != OlBodyFormat.olFormatPlain
-                 && ((MailItem) MailItem).BodyFormat != OlBodyFormat.olFormatUnspecified
-                    ? (short) TextFormat.Html : (short) TextFormat.PlainText);
+            bulkSendMailMessage.BodyFormat =
+                MailItem.BodyFormat != OlBodyFormat.olFormatPlain
+                && MailItem.BodyFormat != OlBodyFormat.olFormatUnspecified
+                    ? TextFormat.Html : TextFormat.PlainText;
 
-            bulkSendMailMessage.Body = ((MailItem) MailItem).Body;
-            bulkSendMailMessage.BodyHtml = ((MailItem) MailItem).HTMLBody;
+            bulkSendMailMessage.Body = MailItem.Body;
+            bulkSendMailMessage.BodyHtml = MailItem.HTMLBody;
 
             var emailTemplateModel = new EmailTemplateModel();
             emailTemplateModel.CultureId = new CultureInfo(language);
@@ -111,32 +111,30 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             if (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml))
                 bulkSendMailMessage.BodyHtml = Regex.Replace(bulkSendMailMessage.BodyHtml, @"(?i)<info\b[^>]*>(.*?)</info>", "");
 
-            var priceProposalTag = new LocString
+            var closingTag = new LocString
             {
                 Key = StringTable.ReadString(19143),
                 DefaultValue = StringTable.ReadString(19158)
             }.ToString();
             // The closing tag (the placeholders menu's closing) in either body is enough. The
             // closing is rendered once and shared by both bodies.
-            if ((!string.IsNullOrEmpty(bulkSendMailMessage.Body) && bulkSendMailMessage.Body.Contains(priceProposalTag))
-                || (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml) && bulkSendMailMessage.BodyHtml.Contains(priceProposalTag)))
+            if ((!string.IsNullOrEmpty(bulkSendMailMessage.Body) && bulkSendMailMessage.Body.Contains(closingTag))
+                || (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml) && bulkSendMailMessage.BodyHtml.Contains(closingTag)))
             {
-                var newPlainText = EmailService.GetClosingText(emailTemplateModel);
-                emailTemplateModel.Closing = newPlainText;
+                emailTemplateModel.Closing = EmailService.GetClosingText(emailTemplateModel);
             }
 
-            var priceProposalOnlyNetPriceTag = new LocString
+            var signatureTag = new LocString
             {
                 Key = StringTable.ReadString(19181),
                 DefaultValue = StringTable.ReadString(19192)
             }.ToString();
             // Independent of the tag above: the signature tag takes the same closing, which is
             // rendered only once.
-            if ((!string.IsNullOrEmpty(bulkSendMailMessage.Body) && bulkSendMailMessage.Body.Contains(priceProposalOnlyNetPriceTag))
-                || (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml) && bulkSendMailMessage.BodyHtml.Contains(priceProposalOnlyNetPriceTag)))
+            if ((!string.IsNullOrEmpty(bulkSendMailMessage.Body) && bulkSendMailMessage.Body.Contains(signatureTag))
+                || (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml) && bulkSendMailMessage.BodyHtml.Contains(signatureTag)))
             {
-                string newPlainText = EmailService.GetClosingText(emailTemplateModel);
-                emailTemplateModel.Closing = newPlainText;
+                emailTemplateModel.Closing = EmailService.GetClosingText(emailTemplateModel);
             }
 
             // This must run before the HTML step, because an HTML-format master builds its HTML
@@ -151,7 +149,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 // HTML masters get a body rebuilt from the plain text, with double spaces
                 // converted and the layout header added when one is set. Other formats get
                 // placeholders replaced in their own HTML.
-                if (((MailItem) MailItem).BodyFormat == OlBodyFormat.olFormatHTML)
+                if (MailItem.BodyFormat == OlBodyFormat.olFormatHTML)
                 {
                     string bodyHtml = ReplaceBodyTextPlaceHolder(bulkSendMailMessage.Body, emailTemplateModel, false);
                     bodyHtml = HtmlTools.ConvertTextToHtml(bodyHtml);

@@ -5,8 +5,8 @@ using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Windows;
-using flexcelLib = FlexCel.Core;
-using xlsLib = FlexCel.XlsAdapter;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
 using Microsoft.Office.Interop.Outlook;
 using Licensing;
 using rad.ReplyAssistant.Core.Localization;
@@ -31,7 +31,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         /// ignores case. With duplicate headers the leftmost wins, and null means no column has
         /// that header.
         /// </summary>
-        private int? FindColumnIndex(xlsLib.XlsFile xlsData, string property)
+        private int? FindColumnIndex(XlsFile xlsData, string property)
         {
             for (int i = 1; i <= xlsData.ColCountInRow(1); i++)
             {
@@ -50,17 +50,17 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         /// Returns the cell as the spreadsheet shows it, with its number format applied, then
         /// trimmed. An empty cell gives null. Each read overwrites lastErrorCode.
         /// </summary>
-        private string GetCellText(xlsLib.XlsFile xlsData, int rowIndex, int colIndex)
+        private string GetCellText(XlsFile xlsData, int rowIndex, int colIndex)
         {
             object value = xlsData.GetCellValue(rowIndex, colIndex, ref lastErrorCode);
             if (value == null)
                 return null;
 
-            System.Drawing.Color col = System.Drawing.Color.Black;
+            System.Drawing.Color color = System.Drawing.Color.Black;
             string format = xlsData.GetFormat(xlsData.GetCellFormat(rowIndex, colIndex)).Format;
             // Without formatting, dates and numbers would come back as raw doubles instead of the
             // text the user sees.
-            value = flexcelLib.TFlxNumberFormat.FormatValue(value, format, ref col, xlsData).ToString();
+            value = TFlxNumberFormat.FormatValue(value, format, ref color, xlsData).ToString();
 
             return value.ToString().Trim();
         }
@@ -69,33 +69,33 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         /// The email is always set. Names and gender are filled in only when the entry resolves to
         /// a contact, and a failing GetContact leaves just the email.
         /// </summary>
-        private BulkSendMailRecipient CreateRecipient(AddressEntry recipient)
+        private BulkSendMailRecipient CreateRecipient(AddressEntry addressEntry)
         {
-            ContactItem ci = null;
+            ContactItem contact = null;
 
             try
             {
                 BulkSendMailRecipient resultRecipient = new BulkSendMailRecipient();
-                resultRecipient.MailAddress = recipient.Address;
+                resultRecipient.MailAddress = addressEntry.Address;
 
                 try
                 {
-                    ci = recipient.GetContact();
+                    contact = addressEntry.GetContact();
                 }
                 catch (Exception)
                 {
                     // Guess we're just gonna ignore this
                 }
 
-                if (ci != null)
+                if (contact != null)
                 {
-                    resultRecipient.Firstname = ci.FirstName;
-                    resultRecipient.Lastname = ci.LastName;
-                    resultRecipient.Fullname = ci.FullName;
+                    resultRecipient.Firstname = contact.FirstName;
+                    resultRecipient.Lastname = contact.LastName;
+                    resultRecipient.Fullname = contact.FullName;
                     // An unspecified gender falls back to detection from the first name.
                     // Any other enum value throws, and the finally block still releases the
                     // contact.
-                    switch (ci.Gender)
+                    switch (contact.Gender)
                     {
                         case OlGender.olUnspecified:
                             resultRecipient.Gender = NameHelper
@@ -116,8 +116,8 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             }
             finally
             {
-                if (ci != null) // Created with GetContact() - so we need to destroy this.
-                    Marshal.ReleaseComObject(ci);
+                if (contact != null) // Created with GetContact() - so we need to destroy this.
+                    Marshal.ReleaseComObject(contact);
             }
         }
 
@@ -128,24 +128,21 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         /// </summary>
         private void SendMails()
         {
-            BulkSendMailRecipient recipient = null;
             MailItem outlookItem = null;
 
             // Since we need to change Properties of both the UI (current recipient, progress) and Outlook
             // objects (message being sent), we cannot invoke the complete method in the
             // UI thread. Each call, however, is wrapped in InvokeOnDispatcher.
 
-            bool exec = true;
+            bool completed = true;
 
             InvokeOnDispatcher(new Action(SetBusyState));
 
-            foreach (BulkSendMailRecipient recip in recipients)
+            foreach (BulkSendMailRecipient recipient in recipients)
             {
-                recipient = recip;
-
                 if (backgroundWorker.CancellationPending) // See whether the process should be cancelled
                 {
-                    exec = false;
+                    completed = false;
                     break;
                 }
 
@@ -169,7 +166,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                     // Send mail
                     if (backgroundWorker.CancellationPending)
                     {
-                        exec = false;
+                        completed = false;
                         break;
                     }
 
@@ -183,15 +180,15 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
                 if (backgroundWorker.CancellationPending)
                 {
-                    exec = false;
+                    completed = false;
                     break;
                 }
 
                 InvokeOnDispatcher(new Action(ReportCompletion));
             }
 
-            // exec is false only when the loop stopped because of cancellation.
-            InvokeOnDispatcher(new Action(() => OnSendingFinished(exec)));
+            // completed is false only when the loop stopped because of cancellation.
+            InvokeOnDispatcher(new Action(() => OnSendingFinished(completed)));
         }
 
         /// <summary>
@@ -223,7 +220,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             sb.German = StringTable.ReadString(20312);
             sb.English = StringTable.ReadString(20387);
             var captionText = sb.Value;
-            MessageBoxResult result = MessageBox.Show(
+            MessageBox.Show(
                 messageBoxText,
                 captionText,
                 MessageBoxButton.OK,
@@ -318,10 +315,10 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
         private string ReplaceLink(Match m)
         {
-            string command;
-            if (linkMap.TryGetValue(m.Groups[ConstantTable.GetInt(2588)].Value, out command))
+            string tempFilePath;
+            if (linkMap.TryGetValue(m.Groups[ConstantTable.GetInt(2588)].Value, out tempFilePath))
                 return string.Format(@"href=""{1}""", m.Groups[ConstantTable.GetInt(2592)].Value,
-                    new Uri(command, UriKind.Absolute).AbsoluteUri);
+                    new Uri(tempFilePath, UriKind.Absolute).AbsoluteUri);
 
             // Links with no entry in linkMap keep their original markup.
             return m.Value;

@@ -18,7 +18,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         /// </summary>
         private void ReadRecipients( FlexCel.XlsAdapter.XlsFile xls )
         {
-            var lsCItoAdd = new List< BulkSendMailRecipient > ();
+            var recipientsToAdd = new List< BulkSendMailRecipient > ();
 
             xls.ActiveSheet = ConstantTable.GetInt( 1888 );
 
@@ -55,19 +55,19 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             // The bound is inclusive and is read again on every pass.
             while ( row <= xls.GetRowCount ( ConstantTable.GetInt( 1916 ) ) )
             {
-                BulkSendMailRecipient cItoAdd = new BulkSendMailRecipient ();
+                BulkSendMailRecipient recipient = new BulkSendMailRecipient ();
 
                 if ( colFirstName != null )
-                    cItoAdd.Firstname = GetCellText ( xls, row, colFirstName.Value );
+                    recipient.Firstname = GetCellText ( xls, row, colFirstName.Value );
 
                 if ( colLastName != null )
-                    cItoAdd.Lastname = GetCellText ( xls, row, colLastName.Value );
+                    recipient.Lastname = GetCellText ( xls, row, colLastName.Value );
 
                 if ( colEmail != null )
-                    cItoAdd.MailAddress = GetCellText ( xls, row, colEmail.Value );
+                    recipient.MailAddress = GetCellText ( xls, row, colEmail.Value );
 
                 if ( colFormalGreetingBorA != null )
-                    cItoAdd.Salutation = GetCellText ( xls, row, colFormalGreetingBorA.Value );
+                    recipient.Salutation = GetCellText ( xls, row, colFormalGreetingBorA.Value );
 
                 if ( colGenderBorA != null )
                 {
@@ -75,16 +75,14 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
 
                     if ( !string.IsNullOrEmpty ( genderAsString ) )
                     {
-                        string male = LRM.GenderValueMaleHe;
                         // The cell must equal the localized word exactly, ignoring case only. For
                         // example, "HE" matches "he", but "he " does not.
-                        if ( genderAsString.Equals( male, StringComparison.OrdinalIgnoreCase ) )
-                            cItoAdd.Gender = Gender.Male;
+                        if ( genderAsString.Equals( LRM.GenderValueMaleHe, StringComparison.OrdinalIgnoreCase ) )
+                            recipient.Gender = Gender.Male;
                         else
                         {
-                            string female = LRM.GenderValueFemaleShe;
-                            if ( genderAsString.Equals( female, StringComparison.OrdinalIgnoreCase ) )
-                                cItoAdd.Gender = Gender.Female;
+                            if ( genderAsString.Equals( LRM.GenderValueFemaleShe, StringComparison.OrdinalIgnoreCase ) )
+                                recipient.Gender = Gender.Female;
                         }
                     }
                 }
@@ -92,44 +90,44 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
                 // Absent optional columns give an empty string. The fields above instead keep the
                 // value BulkSendMailRecipient starts with. Columns the recipient has no field for
                 // go to its custom values, in this order.
-                cItoAdd.CustomValue1 = colLanguageCode != null ? this.GetCellText ( xls, row, colLanguageCode.Value ) : "";
+                recipient.CustomValue1 = colLanguageCode != null ? this.GetCellText ( xls, row, colLanguageCode.Value ) : "";
 
-                cItoAdd.CustomValue2 = colLanguageName != null ? this.GetCellText ( xls, row, colLanguageName.Value ) : "";
+                recipient.CustomValue2 = colLanguageName != null ? this.GetCellText ( xls, row, colLanguageName.Value ) : "";
 
-                cItoAdd.CustomValue3 = colJobTitle != null ? GetCellText ( xls, row, colJobTitle.Value ) : "";
-                cItoAdd.CustomValue4 = colDepartment != null ? GetCellText ( xls, row, colDepartment.Value ) : "";
-                cItoAdd.CustomValue5 = colCompanyName != null ? GetCellText ( xls, row, colCompanyName.Value ) : "";
-                cItoAdd.CustomValue6 = colBusinessPhone != null ? GetCellText ( xls, row, colBusinessPhone.Value ) : "";
-                cItoAdd.CustomValue7 = colMobilePhone != null ? GetCellText ( xls, row, colMobilePhone.Value ) : "";
-                cItoAdd.CustomValue8 = colWebPage != null ? GetCellText ( xls, row, colWebPage.Value ) : "";
-                cItoAdd.CustomValue9 = colWorkAddressCity != null ? GetCellText ( xls, row, colWorkAddressCity.Value ) : "";
-                cItoAdd.CustomValue10 = colWorkAddressCountry != null ? GetCellText ( xls, row, colWorkAddressCountry.Value ) : "";
-                cItoAdd.CustomValue11 = colWorkAddressPOBox != null ? GetCellText ( xls, row, colWorkAddressPOBox.Value ) : "";
-                cItoAdd.CustomValue12 = colWorkAddressPostalCode != null ? GetCellText ( xls, row, colWorkAddressPostalCode.Value ) : "";
-                cItoAdd.CustomValue13 = colWorkAddressState != null ? GetCellText ( xls, row, colWorkAddressState.Value ) : "";
-                cItoAdd.CustomValue14 = colWorkAddressStreet != null ? GetCellText ( xls, row, colWorkAddressStreet.Value ) : "";
-                cItoAdd.CustomValue15 = colHomeAddressCity != null ? GetCellText ( xls, row, colHomeAddressCity.Value ) : "";
-                cItoAdd.CustomValue16 = colHomeAddressCountry != null ? GetCellText ( xls, row, colHomeAddressCountry.Value ) : "";
-                cItoAdd.CustomValue17 = colHomeAddressPOBox != null ? GetCellText ( xls, row, colHomeAddressPOBox.Value ) : "";
-                cItoAdd.CustomValue18 = colHomeAddressPostalCode != null ? GetCellText ( xls, row, colHomeAddressPostalCode.Value ) : "";
-                cItoAdd.CustomValue19 = colHomeAddressState != null ? GetCellText ( xls, row, colHomeAddressState.Value ) : "";
-                cItoAdd.CustomValue20 = colHomeAddressStreet != null ? GetCellText ( xls, row, colHomeAddressStreet.Value ) : "";
+                recipient.CustomValue3 = colJobTitle != null ? GetCellText ( xls, row, colJobTitle.Value ) : "";
+                recipient.CustomValue4 = colDepartment != null ? GetCellText ( xls, row, colDepartment.Value ) : "";
+                recipient.CustomValue5 = colCompanyName != null ? GetCellText ( xls, row, colCompanyName.Value ) : "";
+                recipient.CustomValue6 = colBusinessPhone != null ? GetCellText ( xls, row, colBusinessPhone.Value ) : "";
+                recipient.CustomValue7 = colMobilePhone != null ? GetCellText ( xls, row, colMobilePhone.Value ) : "";
+                recipient.CustomValue8 = colWebPage != null ? GetCellText ( xls, row, colWebPage.Value ) : "";
+                recipient.CustomValue9 = colWorkAddressCity != null ? GetCellText ( xls, row, colWorkAddressCity.Value ) : "";
+                recipient.CustomValue10 = colWorkAddressCountry != null ? GetCellText ( xls, row, colWorkAddressCountry.Value ) : "";
+                recipient.CustomValue11 = colWorkAddressPOBox != null ? GetCellText ( xls, row, colWorkAddressPOBox.Value ) : "";
+                recipient.CustomValue12 = colWorkAddressPostalCode != null ? GetCellText ( xls, row, colWorkAddressPostalCode.Value ) : "";
+                recipient.CustomValue13 = colWorkAddressState != null ? GetCellText ( xls, row, colWorkAddressState.Value ) : "";
+                recipient.CustomValue14 = colWorkAddressStreet != null ? GetCellText ( xls, row, colWorkAddressStreet.Value ) : "";
+                recipient.CustomValue15 = colHomeAddressCity != null ? GetCellText ( xls, row, colHomeAddressCity.Value ) : "";
+                recipient.CustomValue16 = colHomeAddressCountry != null ? GetCellText ( xls, row, colHomeAddressCountry.Value ) : "";
+                recipient.CustomValue17 = colHomeAddressPOBox != null ? GetCellText ( xls, row, colHomeAddressPOBox.Value ) : "";
+                recipient.CustomValue18 = colHomeAddressPostalCode != null ? GetCellText ( xls, row, colHomeAddressPostalCode.Value ) : "";
+                recipient.CustomValue19 = colHomeAddressState != null ? GetCellText ( xls, row, colHomeAddressState.Value ) : "";
+                recipient.CustomValue20 = colHomeAddressStreet != null ? GetCellText ( xls, row, colHomeAddressStreet.Value ) : "";
 
                 // This must come after Firstname is filled, because the guess is built from it. It also applies when the gender cell held a value matching
                 // neither localized word. It runs even for rows that are dropped below.
-                if ( cItoAdd.Gender == Gender.Unknown )
-                    cItoAdd.Gender = NameHelper.GetGender ( cItoAdd.Firstname );
+                if ( recipient.Gender == Gender.Unknown )
+                    recipient.Gender = NameHelper.GetGender ( recipient.Firstname );
 
                 // Rows without an e-mail address are silently skipped, so a default greeting is
                 // built only for rows that are kept.
-                if ( !cItoAdd.MailAddress.IsNullOrEmpty () )
+                if ( !recipient.MailAddress.IsNullOrEmpty () )
                 {
                     // With the name columns absent, FirstName and LastName are never assigned and
                     // keep the values BulkSendMailRecipient starts with.
-                    if ( cItoAdd.Salutation.IsNullOrEmpty () )
-                        cItoAdd.Salutation = string.Format ( LRM.AddressRecipientFromFrequentContactList, cItoAdd.Firstname, cItoAdd.Lastname );
+                    if ( recipient.Salutation.IsNullOrEmpty () )
+                        recipient.Salutation = string.Format ( LRM.AddressRecipientFromFrequentContactList, recipient.Firstname, recipient.Lastname );
 
-                    lsCItoAdd.Add ( cItoAdd );
+                    recipientsToAdd.Add ( recipient );
                 }
 
                 row += ConstantTable.GetInt( 1912 );
@@ -137,7 +135,7 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             } // while ( row <= xls.GetRowCount () )
 
             // This is called even when no row qualified, passing an empty list.
-            ProcessRecipients ( lsCItoAdd );
+            ProcessRecipients ( recipientsToAdd );
         }
     }
 }

@@ -10,8 +10,8 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail {
         /// Throws XmlException on malformed input. Nothing is caught here, so a parse error leaves
         /// ProcessRecipients uncalled.
         /// </summary>
-        private void ParseRecipientsXml(string d) {
-            XElement root = XElement.Parse(d);
+        private void ParseRecipientsXml(string xml) {
+            XElement root = XElement.Parse(xml);
             List<BulkSendMailRecipient> recipients = new List<BulkSendMailRecipient>();
             // Only direct children of the root named "contact" are read. XML names are
             // case-sensitive, so "Contact" is ignored.
