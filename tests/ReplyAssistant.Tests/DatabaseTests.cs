@@ -46,7 +46,7 @@ namespace ReplyAssistant.Tests
 
                 var error = Assert.Throws<InvalidOperationException>(() => new DatabaseManager().ConnectToDatabase());
                 Assert.Contains("newer version", error.Message);
-                Assert.Equal(4, env.Database.GetDatabaseVersion(path));
+                Assert.Equal(DatabaseManager.CurrentDatabaseVersion + 1, env.Database.GetDatabaseVersion(path));
             }
         }
 

@@ -1060,10 +1060,9 @@ namespace zalnomex.ReplyAssistant.Addin
             
             this.isAppPreinitialized = true;
 
-            // HostApplication is cast to the coclass here. OutlookApp gives the _Application
-            // interface, and LanguageSettings is read through that interface.
+            // HostApplication is cast to the coclass here.
             Microsoft.Office.Interop.Outlook.Application outlookApp = (Microsoft.Office.Interop.Outlook.Application)HostApplication;
-            Microsoft.Office.Core.LanguageSettings languageSettings = ((Microsoft.Office.Interop.Outlook._Application)outlookApp).LanguageSettings;
+            Microsoft.Office.Core.LanguageSettings languageSettings = outlookApp.LanguageSettings;
             int langID = languageSettings.get_LanguageID(Microsoft.Office.Core.MsoAppLanguageID.msoLanguageIDUI);
             // LanguageSettings is a COM object obtained only to read the UI language ID. It is
             // released right away so that no reference to it stays open for the add-in's lifetime.
@@ -1097,7 +1096,7 @@ namespace zalnomex.ReplyAssistant.Addin
                 LocalizationManager.Current.FallbackCulture = new CultureInfo("en");
             }
 
-            ApplicationManager.Current.OutlookApplication = OutlookApp as Microsoft.Office.Interop.Outlook.Application;
+            ApplicationManager.Current.OutlookApplication = outlookApp;
             ApplicationManager.Current.ExplorerReplWithTemplateRibbonMenu = ExplorerReplyWithTemplateRibbonMenu;
             ApplicationManager.Current.ExplorerNewMailFromTemplateRibbonMenu = ExplorerNewMailFromTemplateRibbonMenu;
             ApplicationManager.Current.ExplorerSettingsRibbonButton = ExplorerSettingsRibbonButton;
