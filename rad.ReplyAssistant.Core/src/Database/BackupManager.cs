@@ -61,7 +61,6 @@ namespace rad.ReplyAssistant.Core.Database
         public bool BackupDatabase(string backupFilePath)
         {
             string databaseFilePath = default(string);
-            Exception databaseException = default(Exception);
             bool succeeded;
             if (Log.IsEnabled(LogLevel.Trace))
             {
@@ -91,10 +90,9 @@ namespace rad.ReplyAssistant.Core.Database
             {
                 // Every exception is logged and reported as false. Callers never see the
                 // exception.
-                databaseException = backupException;
                 if (Log.IsEnabled(LogLevel.Error))
                 {
-                    Log.Error("Exception while trying to backup the database. {0}", databaseException);
+                    Log.Error("Exception while trying to backup the database. {0}", backupException);
                 }
 
                 succeeded = false;
@@ -114,7 +112,6 @@ namespace rad.ReplyAssistant.Core.Database
             string databaseFileBackupTemporaryName = default(string);
             string databaseFileBackupTemporaryPath = default(string);
             long backupFileSize = default(long);
-            Exception renameDatabaseException = default(Exception);
             if (Log.IsEnabled(LogLevel.Trace))
             {
                 Log.Trace("Attempting to restore database from backup {0}", backupFilePath);
@@ -196,10 +193,9 @@ namespace rad.ReplyAssistant.Core.Database
             }
             catch (Exception restoreDatabaseException)
             {
-                renameDatabaseException = restoreDatabaseException;
                 if (Log.IsEnabled(LogLevel.Error))
                 {
-                    Log.Error("Exception thrown while attempting to restore database {0}", renameDatabaseException);
+                    Log.Error("Exception thrown while attempting to restore database {0}", restoreDatabaseException);
                 }
 
                 return false;

@@ -380,10 +380,8 @@ namespace rad.ReplyAssistant.Core.Extensions
                 return "";
             }
 
-            string separator = "";
-            string source = value;
             // Each character is replaced by its readable form: "a\tb" becomes a, backslash, t, b.
-            return string.Join(separator, source.Select(d => ToReadableChar(d)).ToArray());
+            return string.Join("", value.Select(d => ToReadableChar(d)).ToArray());
         }
 
         public static GreetingForm ToGreetingForm(this string value)

@@ -40,10 +40,7 @@ namespace rad.ReplyAssistant.Core.Email.NameDetection {
 		/// </summary>
 		public IEnumerable<Contact> FindNamesInText(string text, int maximumNumberOfWordsToProcess) {
 			foreach (var regex in regexes) {
-				// Own copy per pass so the lambda never captures the shared C# 4 foreach variable.
-				Regex localRegex = regex;
-				var matchesInRegex = new Func<MatchCollection>(() => localRegex.Matches(text));
-				var matches = matchesInRegex().OfType<Match>();
+				var matches = regex.Matches(text).OfType<Match>();
 				foreach (Match match in matches) {
 					string first = match.Groups["first"].Value;
 					string last = match.Groups["last"].Value;
