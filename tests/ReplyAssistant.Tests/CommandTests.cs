@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -70,6 +71,7 @@ namespace ReplyAssistant.Tests
                 Assert.Equal("hans.schmidt@example.com", reply.Recipients.Items.Single().Address);
                 // RemoveRedundantReplyPrefixes is on in the seed data: "RE: AW: Ihre Nachricht" is cut.
                 Assert.Equal("AW: Ihre Nachricht", reply.Subject);
+                Assert.False(mail.UnRead);
                 Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
             }
         }
@@ -157,9 +159,28 @@ namespace ReplyAssistant.Tests
                 }
                 Assert.Equal(1, Regex.Matches(reply.Body, "Grüßen\r\nTom Wagner").Count);
 
+                using (var context = env.Context())
+                using (var transaction = context.BeginTransaction(true))
+                {
+                    context.EmailTemplateVariants.Single(v => v.EmailTemplateId == 1 && v.Language == "de-DE").Body += " %CurrentWeekday%";
+                    context.SubmitChanges();
+                    transaction.Commit();
+                }
+
                 // The template's salutation and closing are in the mail already: neither is written again.
-                Open(Open(templates).Controls.OfType<ADXRibbonMenu>().Single()).Controls.OfType<ADXRibbonButton>().First().PerformClick();
+                // Its date is German, as the reply, on an English machine too.
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+                try
+                {
+                    Open(Open(templates).Controls.OfType<ADXRibbonMenu>().Single()).Controls.OfType<ADXRibbonButton>().First().PerformClick();
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
                 Assert.Contains("vielen Dank für Ihre Nachricht", reply.Body);
+                Assert.Contains(CultureInfo.GetCultureInfo("de-DE").DateTimeFormat.DayNames, day => reply.Body.Contains(day));
                 Assert.Equal(1, Regex.Matches(reply.Body, "Sehr geehrte Frau Schmidt,").Count);
                 Assert.Equal(1, Regex.Matches(reply.Body, "Grüßen\r\nTom Wagner").Count);
                 Assert.DoesNotContain("$", reply.Body);

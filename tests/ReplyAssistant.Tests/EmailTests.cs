@@ -128,7 +128,7 @@ namespace ReplyAssistant.Tests
         }
 
         [Fact]
-        public void AnAttachmentIsMissedOnlyWhenTheNewTextMentionsIt()
+        public void AnAttachmentIsMissedOnlyWhenTheNewTextMentionsItAndWordReplacesTextOfTwoLines()
         {
             using (var env = new TestEnvironment())
             {
@@ -141,6 +141,20 @@ namespace ReplyAssistant.Tests
 
                 reply.Body = "Anbei meine Antwort." + reply.Body;
                 Assert.True(emails.IsAttachmentMentionedInMailBody(reply));
+
+                // The divider that comes first cuts, whatever its place in the list of dividers.
+                reply.Body = "Danke!\r\n-----Ursprüngliche Nachricht-----\r\nHere are the documents, attached.\r\n" +
+                             "-----Original Message-----\r\nCan you send me the documents?";
+                Assert.False(emails.IsAttachmentMentionedInMailBody(reply));
+
+                // Word finds and writes the closing of two lines in the HTML reply.
+                var htmlReply = (InMemoryMailItem)env.Outlook.Receive("Mary Jones", "mary@example.com", "Documents", "<p>Hello Eva</p>", html: true).Reply();
+                htmlReply.Body = "Danke!\r\nViele Grüße\r\nTom\r\n" + htmlReply.Body;
+                htmlReply.Display();
+                Assert.True(emails.ReplaceTextInMailBody(env.Outlook.ActiveInspector(), "Viele Grüße" + Environment.NewLine + "Tom",
+                    "Mit freundlichen Grüßen" + Environment.NewLine + "Tom Wagner"));
+                Assert.StartsWith("Danke!\r\nMit freundlichen Grüßen\r\nTom Wagner\r\n", htmlReply.Body);
+                Assert.Equal(OlBodyFormat.olFormatHTML, htmlReply.BodyFormat);
             }
         }
     }

@@ -277,7 +277,7 @@ namespace rad.ReplyAssistant.Core.Email
         /// <summary>
         /// The body up to the first divider text (ignoring case), or the whole body.
         /// </summary>
-        private string GetNewText(string body)
+        internal string GetNewText(string body)
         {
             if (string.IsNullOrEmpty(body))
             {

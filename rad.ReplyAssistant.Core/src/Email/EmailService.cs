@@ -302,20 +302,8 @@ namespace rad.ReplyAssistant.Core.Email
                 return body;
             }
 
-            // Dividers are tried in the order of EmailAnalyzer.DividerTexts, not by position. The
-            // first divider in that list that occurs anywhere cuts the body, case-insensitively,
-            // even if another divider appears earlier in the text.
-            foreach (var dividerText in EmailAnalyzer.DividerTexts)
-            {
-                int dividerTextIndex = body.IndexOf(dividerText, StringComparison.OrdinalIgnoreCase);
-
-                if (dividerTextIndex != -1)
-                {
-                    return body.Substring(0, dividerTextIndex);
-                }
-            }
-
-            return body;
+            // The divider that comes first in the body cuts it, case-insensitively.
+            return EmailAnalyzer.GetNewText(body);
         }
 
         public string GetClosingText(EmailTemplateModel templateModel)
@@ -1024,23 +1012,23 @@ namespace rad.ReplyAssistant.Core.Email
                 {
                     try
                     {
-                        // Line breaks in both texts are swapped for a marker before Word searches.
-                        // The old text is tried with one marker and, only if nothing was replaced,
-                        // with the other. Every occurrence is replaced, and any exception yields
+                        // Line breaks in both texts are swapped for Word's codes before Word searches.
+                        // The old text is tried as line breaks (^l) and, only if nothing was replaced,
+                        // as paragraph marks (^p). Every occurrence is replaced, and any exception yields
                         // false.
-                        newText = newText.Replace(Environment.NewLine, "¿hx¿");
+                        newText = newText.Replace(Environment.NewLine, "^l");
 
                         documentRange = document.Content;
                         find = documentRange.Find;
                         System.Console.Out.WriteLine(documentRange.Text);
 
                         if (!find.Execute(
-                                FindText: oldText.Replace(Environment.NewLine, "¿hx¿"),
+                                FindText: oldText.Replace(Environment.NewLine, "^l"),
                                 ReplaceWith: newText,
                                 Replace: Microsoft.Office.Interop.Word.WdReplace.wdReplaceAll))
                         {
                             return find.Execute(
-                                FindText: oldText.Replace(Environment.NewLine, "¿p¿"),
+                                FindText: oldText.Replace(Environment.NewLine, "^p"),
                                 ReplaceWith: newText,
                                 Replace: Microsoft.Office.Interop.Word.WdReplace.wdReplaceAll);
                         }

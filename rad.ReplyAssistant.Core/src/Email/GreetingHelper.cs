@@ -251,7 +251,7 @@ namespace rad.ReplyAssistant.Core.Email
         /// The menu and language forms (FullDefault, Custom, FrenchFormal, ...) as Formal or
         /// Informal; Default stays Unknown, so the user's preference decides.
         /// </summary>
-        private static GreetingForm GetBasicGreetingForm(GreetingForm greetingForm)
+        internal static GreetingForm GetBasicGreetingForm(GreetingForm greetingForm)
         {
             if ((greetingForm & (GreetingForm.Formal | GreetingForm.FullDefault | GreetingForm.FullTitleDefault | GreetingForm.FrenchFormal | GreetingForm.ItalianFormal)) != 0)
             {

@@ -361,7 +361,7 @@ namespace rad.ReplyAssistant.Core.UI
 
                             reply.Display(Missing.Value);
 
-                            mailItem.UnRead = true;
+                            mailItem.UnRead = false;
                         }
                     }
                 }

@@ -1315,13 +1315,12 @@ namespace rad.ReplyAssistant.Core.UI.InlineResponse
 						emailTemplateModel.Salutation = HtmlTools.ConvertTextToHtml(emailTemplateModel.Salutation);
 					}
 
-					// Formatting uses the thread's current culture, while the variant was chosen
-					// by the message culture.
+					// Formatting uses the reply's culture, by which the variant was chosen.
 					var renderedTemplate = TemplateService.RenderEmailTemplate(
 						templateVariant,
 						emailTemplateModel,
 						format,
-						CultureInfo.CurrentCulture);
+						UICulture);
 
 					// Aborted or incomplete renders leave the mail item untouched and do not
 					// record the template as last selected.

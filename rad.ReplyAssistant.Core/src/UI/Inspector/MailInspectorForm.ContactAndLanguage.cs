@@ -236,6 +236,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                             if (mailMessage != null)
                             {
                                 contact.Fullname = mailMessage.Fullname;
+                                contact.Firstname = mailMessage.Firstname;
+                                contact.Lastname = mailMessage.Lastname;
                                 contact.GenderAsEnum = mailMessage.Gender;
                             }
 

@@ -82,7 +82,8 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
 
             var templateModel = EmailService.CreateEmailTemplateModel(message, true, !isNewMail, null);
 
-            CurrentGreetingForm = templateModel.GreetingForm != GreetingForm.Unknown ? templateModel.GreetingForm : GreetingForm.Informal;
+            var form = Email.GreetingHelper.GetBasicGreetingForm(templateModel.GreetingForm);
+            CurrentGreetingForm = form != GreetingForm.Unknown ? form : GreetingForm.Informal;
         }
 
         private void HelpButton_OnClick(object sender, RoutedEventArgs e)

@@ -104,7 +104,7 @@ namespace rad.ReplyAssistant.Core.UI.Inspector
                         contact.Language = culture.Name;
                         contact.Firstname = model.Firstname;
                         contact.Lastname = model.Lastname;
-                        contact.Language = culture.Name;
+                        contact.GenderAsEnum = model.Gender;
                         context.ContactInfos.InsertOnSubmit(contact);
                         context.SubmitChanges();
                         transaction.Commit();
