@@ -4,6 +4,7 @@ using System.Linq;
 using rad.ReplyAssistant.Core.Database;
 using rad.ReplyAssistant.Core.Tools;
 using rad.ReplyAssistant.Core.UI.Settings;
+using rad.ReplyAssistant.Core.UI.Templating;
 using Xunit;
 
 namespace ReplyAssistant.Tests
@@ -78,6 +79,23 @@ namespace ReplyAssistant.Tests
                     Assert.Equal(TextFormat.Html, variants[1].BodyFormatAsEnum);
                     Assert.Equal("<p>Hello</p>", variants[1].BodyHtml);
                     Assert.Equal(template.Id, context.GetTemplatesIdsContainedInFolder(folder.Id).Single());
+                }
+
+                // The editor refuses a blank name, and reports the errors of every variant.
+                using (var editor = env.Resolve<EditEmailTemplateWindowModel>())
+                {
+                    editor.TemplateId = 3;
+                    editor.Initialize();
+                    editor.EmailTemplate.Title = "   ";
+                    Assert.False(editor.Save());
+                    Assert.Equal("Please enter a name for this template", editor.ValidationErrors.Single().ErrorMessage);
+                    editor.EmailTemplate.Title = "Angebot";
+                    foreach (var variant in editor.Variants)
+                    {
+                        variant.Body = " ";
+                    }
+                    Assert.False(editor.Save());
+                    Assert.Equal(2, editor.ValidationErrors.Count);
                 }
             }
         }

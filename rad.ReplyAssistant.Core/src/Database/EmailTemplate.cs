@@ -288,8 +288,8 @@ namespace rad.ReplyAssistant.Core.Database
 
         protected override void ValidateOverride()
         {
-          // Null and empty titles both fail this check; a title made only of spaces passes it.
-          if (string.IsNullOrEmpty(this._title))
+          // Null, empty and blank titles all fail this check.
+          if (string.IsNullOrWhiteSpace(this._title))
             ValidationErrors.Add(new ValidationError(this, "Title", "Please enter a name for this template"));
         }
     }

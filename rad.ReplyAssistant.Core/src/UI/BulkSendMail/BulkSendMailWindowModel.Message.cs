@@ -106,10 +106,10 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
             }
 
             // Case-insensitive and lazy, so each match ends at the first closing tag. Because '.'
-            // does not match a newline here, an info element spanning lines is left in place. This
+            // matches a newline here too, an info element spanning lines is removed as well. This
             // runs before the tag checks, so a tag inside a removed element triggers nothing.
             if (!string.IsNullOrEmpty(bulkSendMailMessage.BodyHtml))
-                bulkSendMailMessage.BodyHtml = Regex.Replace(bulkSendMailMessage.BodyHtml, @"(?i)<info\b[^>]*>(.*?)</info>", "");
+                bulkSendMailMessage.BodyHtml = Regex.Replace(bulkSendMailMessage.BodyHtml, @"(?is)<info\b[^>]*>(.*?)</info>", "");
 
             var closingTag = new LocString
             {

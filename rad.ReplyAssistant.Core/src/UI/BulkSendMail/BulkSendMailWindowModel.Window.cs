@@ -54,11 +54,12 @@ namespace rad.ReplyAssistant.Core.UI.BulkSendMail
         }
 
         /// <summary>
-        /// True while mails are being sent; the window then cancels instead of closing.
+        /// True while mails are being sent; the window then cancels instead of closing. Once
+        /// OnSendingFinished has run it is false, although the worker may still be busy.
         /// </summary>
         public bool CanCancel()
         {
-            return backgroundWorker.IsBusy;
+            return IsSendingEmails;
         }
 
         /// <summary>

@@ -116,9 +116,9 @@ namespace rad.ReplyAssistant.Core.UI.Components
             var result = new List<CultureInfo>();
             result.Add(new CultureInfo("en-us"));
             result.Add(new CultureInfo("zh-cn"));
-            // The manager's cultures come first and en-US and zh-CN are always appended, so a
-            // culture also present in the manager's list is listed twice.
-            return cultures.Concat(result);
+            // The manager's cultures come first and en-US and zh-CN are appended unless the
+            // manager's list holds them already, so each culture is listed once.
+            return cultures.Concat(result).Distinct();
         }
     }
 }

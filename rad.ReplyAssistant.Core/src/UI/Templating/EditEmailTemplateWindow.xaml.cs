@@ -919,7 +919,7 @@ namespace rad.ReplyAssistant.Core.UI.Templating
     /// </summary>
     private void ModelOnEmailTemplatePropertyChanged( object sender, PropertyChangedEventArgs propertyChangedEventArgs )
     {
-      if ( propertyChangedEventArgs.PropertyName == "BodyFormat" )
+      if ( propertyChangedEventArgs.PropertyName == "Title" )
       {
         UpdateWindowName();
       }

@@ -269,9 +269,9 @@ namespace rad.ReplyAssistant.Core.UI.Templating
 				this.ValidationErrors.AddRange(this.EmailTemplate.ValidationErrors);
 				return false;
 			}
-			// Once any variant is invalid, errors from every variant are collected, not just the
-			// first.
-			if (this.Variants.Any(d => !d.Validate()))
+			// Every variant is validated; once any is invalid, errors from every variant are
+			// collected, not just the first.
+			if (this.Variants.Count(d => !d.Validate()) > 0)
 			{
 				foreach (var emailTemplateVariant in this.Variants)
 				{
