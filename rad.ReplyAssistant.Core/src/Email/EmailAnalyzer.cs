@@ -71,15 +71,6 @@ namespace rad.ReplyAssistant.Core.Email
         [Dependency]
         public NameHelper NameHelper { get; set; }
 
-        /// <summary>
-        /// The text before the first of these that a body holds is the new text; the rest is the
-        /// quoted original.
-        /// </summary>
-        public IEnumerable<string> DividerTexts
-        {
-            get { return _dividerTexts; }
-        }
-
         #endregion
         #region /* ------ PUBLIC FUNCTIONS --------------------------------------------------- */
 
