@@ -50,7 +50,7 @@ namespace ReplyAssistant.Tests
         }
 
         [Fact]
-        public void TheReplyMenuListsTheTemplatesAndAClickRepliesToTheSenderWithTheTemplateQueued()
+        public void TheReplyMenuRepliesWithASuggestedTemplateAndItsFoldersOpenANewMail()
         {
             using (var env = new TestEnvironment())
             {
@@ -65,13 +65,19 @@ namespace ReplyAssistant.Tests
                 Assert.Equal("Beispiele / Examples", folder.Caption);
                 Assert.Equal(new[] { "Danke für Ihre Nachricht / Thank you for your message", "Terminvorschlag / Proposing a meeting" }, Captions(folder));
 
-                folder.Controls.OfType<ADXRibbonButton>().Last().PerformClick();
+                suggested.PerformClick();
 
                 var reply = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
                 Assert.Equal("hans.schmidt@example.com", reply.Recipients.Items.Single().Address);
                 // RemoveRedundantReplyPrefixes is on in the seed data: "RE: AW: Ihre Nachricht" is cut.
                 Assert.Equal("AW: Ihre Nachricht", reply.Subject);
                 Assert.False(mail.UnRead);
+                Assert.Equal(1, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
+
+                // The folders below the new-mail heading open a new mail.
+                folder.Controls.OfType<ADXRibbonButton>().Last().PerformClick();
+                var newMail = (InMemoryMailItem)((InMemoryInspector)env.Outlook.ActiveInspector()).CurrentItem;
+                Assert.Equal(0, newMail.Recipients.Count);
                 Assert.Equal(2, env.Resolve<ActionQueue>().Dequeue<CreateReplyFromTemplateAction>().TemplateId);
             }
         }

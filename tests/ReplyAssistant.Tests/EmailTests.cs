@@ -50,6 +50,11 @@ namespace ReplyAssistant.Tests
                 Assert.Equal("Mary", english.Firstname);
                 Assert.Equal("Hi Mary,", english.Salutation);
                 Assert.StartsWith("Best wishes", english.Closing);
+
+                // A hyphen in the domain and a plus in the local part are valid; a domain without its top level is not.
+                Assert.True(emails.IsValidEmailAddress("anna.schmidt@beispiel-gmbh.de"));
+                Assert.True(emails.IsValidEmailAddress("mary+lunch@example.com"));
+                Assert.False(emails.IsValidEmailAddress("mary@example"));
             }
         }
 

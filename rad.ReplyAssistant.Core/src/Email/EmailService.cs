@@ -58,7 +58,7 @@ namespace rad.ReplyAssistant.Core.Email
                 "转发：" 
             };
 
-        private readonly Regex _emailAddressRegEx = new Regex("^[_A-Za-z0-9-]+(\\.[_A-Za-z0-9-]+)*@[A-Za-z0-9]+(\\.[A-Za-z0-9]+)*(\\.[A-Za-z]{2,})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private readonly Regex _emailAddressRegEx = new Regex("^[_A-Za-z0-9+-]+(\\.[_A-Za-z0-9+-]+)*@[A-Za-z0-9-]+(\\.[A-Za-z0-9-]+)*(\\.[A-Za-z]{2,})$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         #endregion
         #region /* ------ PUBLIC PROPERTIES --------------------------------------------------- */
@@ -1053,11 +1053,6 @@ namespace rad.ReplyAssistant.Core.Email
                 if (documentRange != null)
                 {
                     Marshal.ReleaseComObject(documentRange);
-                }
-
-                if (find != null)
-                {
-                    Marshal.ReleaseComObject(find);
                 }
             }
         }

@@ -152,7 +152,7 @@ namespace rad.ReplyAssistant.Core.UI
                             continue;
 
                         createMenuEventArgs.AddControl(
-                           CreateControlMenuForTemplateFolder(templateFolder, true));
+                           CreateControlMenuForTemplateFolder(templateFolder, false));
                     }
 
                     foreach (var template in rootFolder.EmailTemplates.OrderBy(x => x.Position))
@@ -166,7 +166,7 @@ namespace rad.ReplyAssistant.Core.UI
                                 x => x.Language == EmailAnalyzer.AnalyzeEmail(message).Name);
 
                         createMenuEventArgs.AddControl(
-                            CreateControlButtonForTemplate(template, true, controlButtonExistingVariant));
+                            CreateControlButtonForTemplate(template, false, controlButtonExistingVariant));
                     }
                 }
             }

@@ -1120,10 +1120,13 @@ namespace rad.ReplyAssistant.Core.UI.Components
                     if (changed)
                     {
                         // The tree holds entities from a context that is already disposed. The row
-                        // is loaded again in this context so SubmitChanges sees the update.
+                        // is loaded again in this context so SubmitChanges sees the update, and the
+                        // tree's entity takes the new values too, as the tree is not rebuilt.
                         var template = databaseContext.EmailTemplates.First(x => x.Id == childTemplate.Id);
                         template.Position = position;
                         template.FolderId = folder.Id;
+                        childTemplate.Position = position;
+                        childTemplate.FolderId = folder.Id;
                     }
                 }
                 else if (child.EmailTemplateFolder != null)
@@ -1135,6 +1138,8 @@ namespace rad.ReplyAssistant.Core.UI.Components
                         var templateFolder = databaseContext.EmailTemplateFolders.First(x => x.Id == childFolder.Id);
                         templateFolder.Position = position;
                         templateFolder.ParentFolderId = folder.Id;
+                        childFolder.Position = position;
+                        childFolder.ParentFolderId = folder.Id;
                     }
 
                     // Depth-first, so every nested folder's children are renumbered from 0 under

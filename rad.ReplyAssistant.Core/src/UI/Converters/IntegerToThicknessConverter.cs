@@ -41,13 +41,13 @@ public class IntegerToThicknessConverter : IValueConverter
             var length = i * Scale;
             switch (Direction)
             {
-                case Direction.Up:
-                    return new Thickness(length, 0, 0, 0);
                 case Direction.Left:
+                    return new Thickness(length, 0, 0, 0);
+                case Direction.Up:
                     return new Thickness(0, length, 0, 0);
-                case Direction.Down:
-                    return new Thickness(0, 0, length, 0);
                 case Direction.Right:
+                    return new Thickness(0, 0, length, 0);
+                case Direction.Down:
                     return new Thickness(0, 0, 0, length);
                 default:
                     throw new ArgumentOutOfRangeException();
